@@ -162,7 +162,6 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-
 		public static void print(object message)
 		{
 			Debug.Log(message);

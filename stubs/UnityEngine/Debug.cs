@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public static class Debug
 	{
-
 		public static void Log(object message)
 		{
 			Console.WriteLine(message);

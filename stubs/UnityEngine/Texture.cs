@@ -16,7 +16,6 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-
 		public virtual int width
 		{
 			get { return 0; }

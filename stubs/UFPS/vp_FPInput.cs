@@ -1,0 +1,217 @@
+// Stand-in for UFPS's vp_FPInput (as modified by the project), part 2: the HUD's buttons (the static
+// events of MyUIGameLayoutForm) become the player's activities, a touch that starts on the joystick's
+// side of the screen moves the player and one on the other side looks around. Kept apart from part 1
+// because it needs MyUIGameLayoutForm, MyConfig and EasyTouch's Gesture.
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class vp_FPInput
+{
+	// The grenades weapon: pressing the throwable button takes it, releasing throws (its reload).
+	public int ThrowableWeaponID = 31;
+	// Seconds after the throw before the previous weapon comes back.
+	public float ThrowRecoverTime = 1f;
+
+	int m_WeaponBeforeThrow = -1;
+	// Touches that started on the joystick's side, with where they started.
+	readonly Dictionary<int, Vector2> m_MoveTouches = new Dictionary<int, Vector2>();
+
+	partial void HookHud(bool aOn)
+	{
+		if (aOn)
+		{
+			MyUIGameLayoutForm.On_FireDown += onFireDown;
+			MyUIGameLayoutForm.On_FireUp += onFireUp;
+			MyUIGameLayoutForm.On_AimDown += onAimDown;
+			MyUIGameLayoutForm.On_AimUp += onAimUp;
+			MyUIGameLayoutForm.On_ReloadDown += onReloadDown;
+			MyUIGameLayoutForm.On_JumpDown += onJumpDown;
+			MyUIGameLayoutForm.On_CrouchDown += onCrouchDown;
+			MyUIGameLayoutForm.On_CrouchUp += onCrouchUp;
+			MyUIGameLayoutForm.On_RunDown += onRunDown;
+			MyUIGameLayoutForm.On_RunUp += onRunUp;
+			MyUIGameLayoutForm.On_ThrowableDown += onThrowableDown;
+			MyUIGameLayoutForm.On_ThrowableUp += onThrowableUp;
+			MyUIGameLayoutForm.On_SlomoDown += onSlomoDown;
+			MyUIGameLayoutForm.On_SlomoUp += onSlomoUp;
+		}
+		else
+		{
+			MyUIGameLayoutForm.On_FireDown -= onFireDown;
+			MyUIGameLayoutForm.On_FireUp -= onFireUp;
+			MyUIGameLayoutForm.On_AimDown -= onAimDown;
+			MyUIGameLayoutForm.On_AimUp -= onAimUp;
+			MyUIGameLayoutForm.On_ReloadDown -= onReloadDown;
+			MyUIGameLayoutForm.On_JumpDown -= onJumpDown;
+			MyUIGameLayoutForm.On_CrouchDown -= onCrouchDown;
+			MyUIGameLayoutForm.On_CrouchUp -= onCrouchUp;
+			MyUIGameLayoutForm.On_RunDown -= onRunDown;
+			MyUIGameLayoutForm.On_RunUp -= onRunUp;
+			MyUIGameLayoutForm.On_ThrowableDown -= onThrowableDown;
+			MyUIGameLayoutForm.On_ThrowableUp -= onThrowableUp;
+			MyUIGameLayoutForm.On_SlomoDown -= onSlomoDown;
+			MyUIGameLayoutForm.On_SlomoUp -= onSlomoUp;
+		}
+	}
+
+	void onFireDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Attack.TryStart();
+		}
+	}
+
+	void onFireUp(UIButton aSender)
+	{
+		m_Player.Attack.Stop();
+	}
+
+	void onAimDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Zoom.TryStart();
+		}
+	}
+
+	void onAimUp(UIButton aSender)
+	{
+		m_Player.Zoom.Stop();
+	}
+
+	void onReloadDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Reload.TryStart();
+		}
+	}
+
+	// A jump ends when the player lands, so the button's release does nothing.
+	void onJumpDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Jump.TryStart();
+		}
+	}
+
+	void onCrouchDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Crouch.TryStart();
+		}
+	}
+
+	void onCrouchUp(UIButton aSender)
+	{
+		m_Player.Crouch.Stop();
+	}
+
+	void onRunDown(UIButton aSender)
+	{
+		if (InputAllowed)
+		{
+			m_Player.Run.TryStart();
+		}
+	}
+
+	void onRunUp(UIButton aSender)
+	{
+		m_Player.Run.Stop();
+	}
+
+	void onThrowableDown(UIButton aSender)
+	{
+		if (InputAllowed && m_Player.Throwable.TryStart())
+		{
+			m_WeaponBeforeThrow = m_Player.CurrentWeaponID.Get();
+			m_Player.SetWeapon.Argument = ThrowableWeaponID;
+			m_Player.SetWeapon.Start();
+		}
+	}
+
+	void onThrowableUp(UIButton aSender)
+	{
+		if (!m_Player.Throwable.Active)
+		{
+			return;
+		}
+		m_Player.Throwable.Stop();
+		if (!m_Player.Reload.TryStart())
+		{
+			SwitchBackAfterThrow();
+		}
+	}
+
+	protected virtual void OnStop_Reload()
+	{
+		if (m_WeaponBeforeThrow >= 0)
+		{
+			vp_Timer.In(ThrowRecoverTime, SwitchBackAfterThrow);
+		}
+	}
+
+	void SwitchBackAfterThrow()
+	{
+		if (m_WeaponBeforeThrow >= 0 && m_Player.CurrentWeaponID.Get() == ThrowableWeaponID)
+		{
+			m_Player.SetWeapon.Argument = m_WeaponBeforeThrow;
+			m_Player.SetWeapon.Start();
+		}
+		m_WeaponBeforeThrow = -1;
+	}
+
+	void onSlomoDown()
+	{
+		m_Player.SlomoActive.Set(true);
+	}
+
+	void onSlomoUp()
+	{
+		m_Player.SlomoActive.Set(false);
+	}
+
+	// Zone "m" is the joystick's (moving) half of the screen, "c" the other (looking) half.
+	public bool isGestureInJoystickZone(string aZone, Gesture aGesture)
+	{
+		bool lMove = IsMoveSide(aGesture.position);
+		return aZone == "m" ? lMove : !lMove;
+	}
+
+	bool IsMoveSide(Vector2 aPosition)
+	{
+		bool lJoystickLeft = GameManager.Manager.mConfig.mJoystickPosX < Screen.width / 2f;
+		return (aPosition.x < Screen.width / 2f) == lJoystickLeft;
+	}
+
+	// A move touch pushes the player by how far it went from where it started, one joystick radius
+	// being full speed; a look touch turns by how far it moved this frame (a tenth per pixel).
+	partial void ReadTouches(ref Vector2 aMove, ref Vector2 aLook)
+	{
+		float lRadius = GameManager.Manager.mConfig.mJoystickZoneRadius > 0f ? GameManager.Manager.mConfig.mJoystickZoneRadius : 100f;
+		for (int i = 0; i < Input.touchCount; i++)
+		{
+			Touch lTouch = Input.GetTouch(i);
+			if (lTouch.phase == TouchPhase.Began && IsMoveSide(lTouch.position))
+			{
+				m_MoveTouches[lTouch.fingerId] = lTouch.position;
+			}
+			Vector2 lStart;
+			if (m_MoveTouches.TryGetValue(lTouch.fingerId, out lStart))
+			{
+				aMove += (lTouch.position - lStart) / lRadius;
+			}
+			else
+			{
+				aLook += lTouch.deltaPosition * 0.1f;
+			}
+			if (lTouch.phase == TouchPhase.Ended || lTouch.phase == TouchPhase.Canceled)
+			{
+				m_MoveTouches.Remove(lTouch.fingerId);
+			}
+		}
+	}
+}
