@@ -82,6 +82,8 @@ public static class Program
 	public static System.Collections.Generic.List<string> Screen()
 	{
 		System.Collections.Generic.List<string> vLines = new System.Collections.Generic.List<string>();
+		foreach (string vShown in UI.describeScreen())
+			vLines.Add("ui " + vShown);
 		foreach (GUIDraw vDraw in Engine.GuiLog)
 			vLines.Add("gui " + vDraw);
 		return vLines;

@@ -13,6 +13,8 @@ public abstract class MyUIDialog
 	public static float FIRST_COLUMN_LEFT = 0.035f;
 	public static float FIRST_COLUMN_TOP = 0.05f;
 	public static int RETURN_OK = 0;
+	// Fading step of the dialogs' alpha
+	public static float mAlphaVariationForDialog = MyUI.DIALOG_FADING_FACTOR;
 	/// <summary>
 	/// Defaults to RETURN_OK. The RETURN_ACTION_* values below tell the parent form what follow-up
 	/// action to take.

@@ -8,6 +8,13 @@ public abstract class MyUIForm
 
     public MyConfig mConfig;
 
+    // Fading step of the widgets' alpha (MyUI.FADING_STEP_PERCENTAGE)
+    public const float ALPHA_STEP = MyUI.FADING_STEP_PERCENTAGE;
+    protected const float PERCENTAGE = MyUI.FADING_STEP_PERCENTAGE;
+
+    // The screen that each screen was last reached from by navigateTo, for navigateBack()
+    private static Dictionary<short, short> sReachedFrom = new Dictionary<short, short>();
+
     protected int BUTTON_WIDTH_DLG = (int)(330 * UI.UIScaleFactor);
     protected int BUTTON_WIDTH_SMALL_DLG = (int)(212 * UI.UIScaleFactor);
     protected int BUTTON_WIDTH_EXSMALL_DLG = (int)(180 * UI.UIScaleFactor);
@@ -769,6 +776,7 @@ public abstract class MyUIForm
     /// </summary>
     public void navigateTo(short aScreenId, MyUIContext aContext = null)
     {
+        sReachedFrom[aScreenId] = mScreenId;
         if (On_NavigateTo != null)
         {
             On_NavigateTo(aScreenId, aContext);
@@ -788,6 +796,13 @@ public abstract class MyUIForm
         {
             On_NavigateBack(aScreenId, aContext);
         }
+    }
+
+    // Back to the screen this one was reached from (the main menu if unknown)
+    public void navigateBack()
+    {
+        short lScreenId;
+        navigateBack(sReachedFrom.TryGetValue(mScreenId, out lScreenId) ? lScreenId : MyUI.SCREEN_MAIN, null);
     }
 
     protected void loadGame(MyUIGameInfo aInfo)

@@ -502,7 +502,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 	{
 		base.onMFiConfigChanged(aConnected);
 		updateActionButtonsState(false);
-		updateActionButtonsVisibility(aForClassBound: true);
+		updateActionButtonsVisibility(aShow: true);
 		mRadar.hidden = true;
 		mPauseButton.hidden = true;
 	}

@@ -404,7 +404,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		}
 		// Turns on the per-frame updateGeneric calls; preDestroy turns them off with the same 0.7
 		// value.
-		processUpdateGeneric(aActivate: true, 0.7f);
+		processUpdateGeneric(aStart: true, 0.7f);
 	}
 
 	/// <summary>
@@ -524,7 +524,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		base.preDestroy();
 		MyUI.clearPlayerNameInfo();
 		MyUI.clearMedalPlayerNameInfo();
-		processUpdateGeneric(aActivate: false, 0.7f);
+		processUpdateGeneric(aStart: false, 0.7f);
 	}
 
 	public override void destroy()
@@ -532,7 +532,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		// The event is unsubscribed first so a late score completion cannot navigate while the
 		// widgets are being torn down.
 		GameManager.On_MP_Score_Completed -= onCompleteShowingScore;
-		processAddingScore(aActivate: false);
+		processAddingScore(aStart: false);
 		base.destroy();
 		mLabelScreenTitle.destroy();
 		mLabelScreenTitle = null;
@@ -667,12 +667,12 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		{
 			if (!mScoreDlg.updateAddingScore())
 			{
-				processAddingScore(aActivate: false);
+				processAddingScore(aStart: false);
 			}
 		}
 		else
 		{
-			processAddingScore(aActivate: false);
+			processAddingScore(aStart: false);
 		}
 	}
 
@@ -682,7 +682,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		if (mScoreDlg != null)
 		{
 			mScoreDlg.startAddingScore();
-			processAddingScore(aActivate: true);
+			processAddingScore(aStart: true);
 		}
 	}
 

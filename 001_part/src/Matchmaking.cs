@@ -1,0 +1,1095 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+/**
+ * The match's life on top of Photon and MatchController: the room (Network), the members and their
+ * profiles, the wait and the vote, the roulette, the load, the rounds, the end and the score. It sends
+ * MatchController's RPCs and makes the remote soldiers. The host (GameManager.mIsHost) decides: it
+ * launches the selection, picks the vote, loads, starts and ends the match; every client follows the RPCs.
+ */
+public class Matchmaking : MonoBehaviour
+{
+	private enum eState
+	{
+		IDLE,			// not in a room
+		WAITING_PLAYER,	// fewer than MIN_PLAYERS players
+		WAITING_VOTE,	// the vote's countdown runs
+		SELECTING,		// the roulette, then the chosen vote
+		LOADING,		// the level loads
+		RUNNING,
+		ROUND_END,		// the break between two rounds
+		ENDED,			// the score screen
+		SPECTATING		// joined while a match runs
+	}
+
+	private const int MATCH_VIEW_ID			= 1;	// the MatchController's (scene) view
+	private const int SOLDIER_VIEW			= 1;	// a soldier's view is its player's ID * 1000 + this
+	private const int MIN_PLAYERS			= 2;
+	private const int LAST_ROUND			= 2;	// rounds count from 0: three rounds
+	private const float VOTE_TIME			= 30f;	// seconds, every time below in seconds
+	private const float VOTE_RED_TIME		= 9f;	// the countdown's last seconds turn red
+	private const float VOTE_GRACE			= 5f;	// the host's wait for late votes
+	private const float SELECTION_TIME		= 6f;	// the roulette
+	private const float PREPARE_TIME		= 3f;
+	private const float LOAD_TIME			= 30f;	// the host's wait for every level loaded
+	private const float ROUND_BREAK			= 5f;
+	private const float SCORE_TIME			= 15f;
+	private const float HOT_JOIN_MIN_TIME	= 30f;	// a match closer to its end takes no one more
+	private const string REMOTE_PLAYER_PREFAB	= "RemotePlayer";
+	// Room property: the remaining seconds of the running match ("0" when none, as EndMatch writes it)
+	private const string ROOM_RUNNING		= "__|running|__";
+
+	public MatchController controller;
+
+	private static Matchmaking sCurrent;
+
+	private eState mState = eState.IDLE;
+	private float mTimer;
+	private float mIntroTimer;
+	private Network mNetwork;
+	private PhotonView mView;
+	private bool mVoted;
+	private bool mRedNotified;
+	private string mSelectedPlayer;
+	private bool mSelectionSent;
+	private string mLevel;
+	private int mGameMode;
+	private bool mRanked;
+	private float mRoundTime;
+	private bool mLevelLoaded;
+	private bool mMatchStarted;
+	private bool mHotJoin;
+	private MyUIContext mContext;
+	private bool mRecording;
+	private bool mSpeaker;
+	private Dictionary<string, bool> mSeen = new Dictionary<string, bool>();
+
+	void Awake()
+	{
+		GameObject matchObject = new GameObject("MatchController");
+		DontDestroyOnLoad(matchObject);
+		mView = matchObject.AddComponent<PhotonView>();
+		mView.viewID = MATCH_VIEW_ID;
+		controller = matchObject.AddComponent<MatchController>();
+		controller.matchMaking = this;
+		controller.OnLoadMatch += onLoadMatch;
+		controller.OnMatchStarted += onMatchStarted;
+		controller.OnRoundEnded += onRoundEnded;
+		controller.OnMatchEnded += onMatchEnded;
+		controller.OnCreateRemotePlayer += onCreateRemotePlayer;
+		controller.OnSendPhotonPlayerInfo += sendPlayerInfo;
+		controller.OnSendPhotonBasicPlayerInfo += sendBasicPlayerInfo;
+
+		// One match at a time: a new game's Matchmaking takes the events from the old one.
+		if (sCurrent != null)
+		{
+			sCurrent.OnDestroy();
+		}
+		sCurrent = this;
+		GameManager.On_MP_Match_Launch += launch;
+		GameManager.On_MP_Match_Quit += quit;
+		GameManager.On_MP_Match_Player_Ready += onPlayerReady;
+		GameManager.On_MP_Match_Voting_Completed += onVotingCompleted;
+		GameManager.On_MP_Match_Selection_Completed += onSelectionCompleted;
+		GameManager.On_MP_Voice_Owner_Changed += onVoiceOwnerChanged;
+		GameManager.On_Chat_Send += onChatSend;
+		GameManager.On_Grenade_Thrown += onGrenadeThrown;
+		GameManager.On_MP_Player_Dead += onPlayerDead;
+		GameManager.On_MP_Player_Respawn += onPlayerRespawn;
+		GameManager.On_Wolf_Grabbed += onWolfGrabbed;
+		vp_Pickup.On_PickupItem += onPickupItem;
+
+		InvokeRepeating("onTick", 1f, 1f);
+	}
+
+	void OnDestroy()
+	{
+		GameManager.On_MP_Match_Launch -= launch;
+		GameManager.On_MP_Match_Quit -= quit;
+		GameManager.On_MP_Match_Player_Ready -= onPlayerReady;
+		GameManager.On_MP_Match_Voting_Completed -= onVotingCompleted;
+		GameManager.On_MP_Match_Selection_Completed -= onSelectionCompleted;
+		GameManager.On_MP_Voice_Owner_Changed -= onVoiceOwnerChanged;
+		GameManager.On_Chat_Send -= onChatSend;
+		GameManager.On_Grenade_Thrown -= onGrenadeThrown;
+		GameManager.On_MP_Player_Dead -= onPlayerDead;
+		GameManager.On_MP_Player_Respawn -= onPlayerRespawn;
+		GameManager.On_Wolf_Grabbed -= onWolfGrabbed;
+		vp_Pickup.On_PickupItem -= onPickupItem;
+	}
+
+	#region "State asked by the match creation form"
+	public bool isMatchWaitingForPlayer()
+	{
+		return mState == eState.WAITING_PLAYER;
+	}
+
+	public bool isMatchWaitingForPlayerVote()
+	{
+		return mState == eState.WAITING_VOTE;
+	}
+
+	public bool isSelectingMatch()
+	{
+		return mState == eState.SELECTING;
+	}
+
+	// Tells On_MP_Match_Joined again for every member whose profile is known, the last one with
+	// aLastMember set; aRefresh also asks the other members to send their profile again.
+	public void broadcastMatchMembers(bool aRefresh)
+	{
+		List<MyUIPlayerInfo> infos = new List<MyUIPlayerInfo>();
+		foreach (PhotonPlayer member in controller.Members)
+		{
+			MyUIPlayerInfo info = controller.getMemberInfo(member.name);
+			if (info != null)
+			{
+				infos.Add(info);
+			}
+		}
+		for (int i = 0; i < infos.Count; i++)
+		{
+			if (GameManager.On_MP_Match_Joined != null)
+			{
+				GameManager.On_MP_Match_Joined(infos[i].playerName, infos[i], i == infos.Count - 1);
+			}
+		}
+		if (aRefresh && PhotonNetwork.inRoom)
+		{
+			send("SendPhotonPlayerInfo", PhotonTargets.Others, GameManager.Manager.PlayerName);
+		}
+	}
+	#endregion
+
+	#region "Senders used by Player, ThirdPersonSimpleAnimation and MatchController"
+	public void syncPlayer(Vector3 aPos, Quaternion aRot, float aRotCamX, string aAnim, short aPacketId, PhotonPlayer[] aPlayers)
+	{
+		foreach (PhotonPlayer player in aPlayers)
+		{
+			sendTo(player, "SyncPlayerUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId);
+		}
+	}
+
+	public void syncPlayerAndGrenade(Vector3 aPos, Quaternion aRot, float aRotCamX, string aAnim, short aPacketId, Vector3 aPosGrenade, Quaternion aRotGrenade, PhotonPlayer[] aPlayers)
+	{
+		foreach (PhotonPlayer player in aPlayers)
+		{
+			sendTo(player, "SyncPlayerAndGrenadeUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId, aPosGrenade, aRotGrenade);
+		}
+	}
+
+	// A hit by the local player (or the local player's own regeneration, as a negative damage): every
+	// client counts it. A kill also tells the victim where the hit came from, for its ragdoll.
+	public void onEnemyDamaged(string aVictimName, int aDamage, bool aHeadShot, bool aDead, int aWeaponId, Vector3 aSource, Vector3 aHitPoint)
+	{
+		if (!PhotonNetwork.inRoom)
+		{
+			return;
+		}
+		send("Damaged", PhotonTargets.All, GameManager.Manager.PlayerName, aVictimName, aDamage, aHeadShot, aDead, aWeaponId, aSource, aHitPoint);
+
+		PhotonPlayer victim = controller.getMemberByName(aVictimName);
+		if (aDead && victim != null && !victim.IsLocal)
+		{
+			sendTo(victim, "SyncPlayerDamagePosition", aVictimName, aHitPoint, aHitPoint - aSource, string.Empty);
+		}
+	}
+
+	// The master client arbitrates the speaker token.
+	public void tryAcquireSpeakerOwnership(string aPlayerName)
+	{
+		send("AcquireSpeakerOwnership", PhotonTargets.MasterClient, aPlayerName);
+	}
+
+	public void speakerOwnershipAcquired(string aPlayerName)
+	{
+		send("SpeakerOwnershipAcquired", PhotonTargets.All, aPlayerName);
+	}
+	#endregion
+
+	#region "Room"
+	// The match creation form opens without a match: find or make a room.
+	private void launch()
+	{
+		GameManager.debugLog("Matchmaking.launch()");
+		leave();
+		mNetwork = gameObject.AddComponent<Network>();
+	}
+
+	private void quit()
+	{
+		GameManager.debugLog("Matchmaking.quit()");
+		leave();
+		GameManager.Manager.gameMPReadyForStartMatchSequence = false;
+	}
+
+	// Disabling Network leaves the room.
+	private void leave()
+	{
+		stopLocalPlayer();
+		if (mNetwork != null)
+		{
+			Destroy(mNetwork);
+			mNetwork = null;
+		}
+		controller.reset();
+		mState = eState.IDLE;
+	}
+
+	void OnJoinedRoom()
+	{
+		string me = GameManager.Manager.PlayerName;
+		bool spectator = getRoomRemainingTime() > 0;
+		GameManager.debugLog("Matchmaking.OnJoinedRoom(): " + PhotonNetwork.room.name + ", spectator " + spectator);
+
+		controller.reset();
+		clearMatch();
+		controller.AddMember(PhotonNetwork.room, me, spectator);
+		foreach (PhotonPlayer member in PhotonNetwork.otherPlayers)
+		{
+			controller.AddMember(PhotonNetwork.room, member.name);
+		}
+		mState = spectator ? eState.SPECTATING : eState.WAITING_PLAYER;
+
+		sendPlayerInfo(null);
+		send("SendPhotonPlayerInfo", PhotonTargets.Others, me);
+
+		if (GameManager.On_MP_Match_Joined != null)
+		{
+			GameManager.On_MP_Match_Joined(me, controller.getMemberInfo(me), false);
+		}
+		if (GameManager.On_MP_Match_OfficiallyJoined != null)
+		{
+			GameManager.On_MP_Match_OfficiallyJoined(spectator);
+		}
+	}
+
+	void OnLeftRoom()
+	{
+		if (mState != eState.IDLE)
+		{
+			stopLocalPlayer();
+			controller.reset();
+			mState = eState.IDLE;
+		}
+	}
+
+	void OnPhotonPlayerConnected(PhotonPlayer aPlayer)
+	{
+		GameManager.debugLog("Matchmaking.OnPhotonPlayerConnected(): " + aPlayer.name);
+		controller.AddMember(PhotonNetwork.room, aPlayer.name);
+		if (GameManager.On_MP_Match_PlayerStateChanged != null)
+		{
+			GameManager.On_MP_Match_PlayerStateChanged(aPlayer.name, true);
+		}
+		if (GameManager.Manager.mIsHost && isMatchPlaying() && mTimer > HOT_JOIN_MIN_TIME)
+		{
+			hotJoin(aPlayer);
+		}
+	}
+
+	void OnPhotonPlayerDisconnected(PhotonPlayer aPlayer)
+	{
+		GameManager.debugLog("Matchmaking.OnPhotonPlayerDisconnected(): " + aPlayer.name);
+		controller.RemoveMember(PhotonNetwork.room, aPlayer.name);
+		mSeen.Remove(aPlayer.name);
+		if (GameManager.On_MP_Match_PlayerStateChanged != null)
+		{
+			GameManager.On_MP_Match_PlayerStateChanged(aPlayer.name, false);
+		}
+		if (mVoted && mState == eState.WAITING_VOTE && controller.getActivePlayerCount() < MIN_PLAYERS &&
+		    GameManager.On_MP_Match_FailedToRematch_NoAvailablePlayer != null)
+		{
+			GameManager.On_MP_Match_FailedToRematch_NoAvailablePlayer();
+		}
+	}
+
+	// The remaining seconds of the room's running match, 0 when none runs.
+	private int getRoomRemainingTime()
+	{
+		int remaining;
+		string running = PhotonNetwork.room.customProperties[ROOM_RUNNING] as string;
+		return (running != null && int.TryParse(running, out remaining)) ? remaining : 0;
+	}
+
+	private void setRoomRemainingTime(float aTime)
+	{
+		Hashtable properties = new Hashtable();
+		properties.Add(ROOM_RUNNING, ((int)aTime).ToString());
+		PhotonNetwork.room.SetCustomProperties(properties);
+	}
+	#endregion
+
+	#region "Profiles"
+	// The local player's profile, to a member or (null) to all the others.
+	private void sendPlayerInfo(string aMemberName)
+	{
+		PhotonPlayer to = aMemberName == null ? null : controller.getMemberByName(aMemberName);
+		if (aMemberName != null && to == null)
+		{
+			return;
+		}
+		GameManager manager = GameManager.Manager;
+		string me = manager.PlayerName;
+		sendProfile(to, "SyncGameCountry", me, manager.mConfig.mSelectedIndexCountry);
+		sendProfile(to, "SyncGameClan", me, manager.PlayerClan ?? string.Empty);
+		sendProfile(to, "SyncGameMPScore", me, manager.getEroceReyalp());
+		sendProfile(to, "SyncGameMPRank", me, manager.PlayerRank);
+		sendProfile(to, "SyncGameMPKills", me, manager.PlayerKillsStat);
+		sendProfile(to, "SyncGameMPDeaths", me, manager.PlayerDeathsStat);
+		sendProfile(to, "SyncGameMPHeadshot", me, manager.PlayerHeadshotsStat);
+		sendProfile(to, "SyncGameMPGameplayed", me, manager.getGPReyalp());
+		sendProfile(to, "SyncGameSoldierColorIdx", me, manager.mConfig.mSelectedBodyColorIndex);
+		sendProfile(to, "SyncGameSoldierHeadColorIdx", me, manager.mConfig.mSelectedHeadColorIndex);
+		sendProfile(to, "SyncGameSoldierHeadIdx", me, manager.mConfig.mSelectedHeadIndex);
+		sendProfile(to, "SyncGameSoldierCamoIdx", me, manager.mConfig.getPrimaryCamo());
+		sendProfile(to, "SyncGameSoldierWeaponIdx", me, manager.mConfig.getPrimaryWeapon());
+		sendProfile(to, "SyncGamePowerfullDevice", me, manager.IsPowerfullDevice());
+		sendProfile(to, "SyncGameFriends", me, manager.getLocalPlayerFriendsListInRoom());
+		sendProfile(to, "SyncSpectator", me, controller.isPlayerSpectator(me));
+		// No photo is sent as the one byte "~", which deletes the member's old one.
+		string photo = manager.mConfig.mPhotoNetworkPath;
+		sendProfile(to, "SyncPlayerPhoto", me, (!string.IsNullOrEmpty(photo) && File.Exists(photo)) ? File.ReadAllBytes(photo) : new byte[] { (byte)'~' });
+	}
+
+	private void sendProfile(PhotonPlayer aTo, string aMethod, params object[] aArgs)
+	{
+		if (aTo == null)
+		{
+			send(aMethod, PhotonTargets.Others, aArgs);
+		}
+		else
+		{
+			sendTo(aTo, aMethod, aArgs);
+		}
+	}
+
+	// What a member in the match level needs of the local player: its soldier.
+	private void sendBasicPlayerInfo(string aMemberName)
+	{
+		PhotonPlayer to = controller.getMemberByName(aMemberName);
+		if (to != null && mLevelLoaded && !controller.isPlayerSpectator(GameManager.Manager.PlayerName))
+		{
+			GameManager manager = GameManager.Manager;
+			sendTo(to, "CreateRemotePlayer", manager.PlayerName, PhotonNetwork.player.ID, manager.mConfig.mSelectedBodyColorIndex,
+			       manager.mConfig.getPrimaryWeapon(), manager.mConfig.getPrimaryCamo(), manager.mConfig.mSelectedHeadIndex,
+			       manager.mConfig.mSelectedHeadColorIndex, manager.PlayerClan ?? string.Empty);
+		}
+	}
+	#endregion
+
+	#region "Wait, vote and selection"
+	// The local vote, made on the game wizard or at random.
+	private void onPlayerReady()
+	{
+		if (mVoted || !PhotonNetwork.inRoom)
+		{
+			return;
+		}
+		mVoted = true;
+		GameManager manager = GameManager.Manager;
+		send("Ready", PhotonTargets.All, manager.PlayerName);
+		send("MatchSelected", PhotonTargets.All, manager.PlayerName, manager.gameInfo.levelName, manager.gameInfo.gameModeId, manager.gameMPSelectingRandom);
+	}
+
+	private void tickWaiting()
+	{
+		if (controller.getActivePlayerCount() < MIN_PLAYERS)
+		{
+			mState = eState.WAITING_PLAYER;
+			return;
+		}
+		if (mState == eState.WAITING_PLAYER)
+		{
+			// The countdown starts once the match creation form shows.
+			if (!GameManager.Manager.gameMPReadyForStartMatchSequence)
+			{
+				return;
+			}
+			mState = eState.WAITING_VOTE;
+			mTimer = VOTE_TIME;
+			mRedNotified = false;
+			if (GameManager.On_MP_Match_Waiting_To_Begin != null)
+			{
+				GameManager.On_MP_Match_Waiting_To_Begin();
+			}
+		}
+
+		mTimer -= 1f;
+		if (!mVoted && mTimer >= 0f)
+		{
+			if (GameManager.On_MP_Match_Waiting_Time_Notify != null)
+			{
+				GameManager.On_MP_Match_Waiting_Time_Notify(((int)mTimer).ToString());
+			}
+			if (!mRedNotified && mTimer <= VOTE_RED_TIME)
+			{
+				mRedNotified = true;
+				if (GameManager.On_MP_Match_Waiting_Time_Notify_Start != null)
+				{
+					GameManager.On_MP_Match_Waiting_Time_Notify_Start();
+				}
+			}
+			// The forms then vote at random for the local player.
+			if (mTimer <= 0f && GameManager.On_MP_Match_Waiting_Time_Notify_End != null)
+			{
+				GameManager.On_MP_Match_Waiting_Time_Notify_End();
+			}
+		}
+
+		if (GameManager.Manager.mIsHost && (controller.MatchReady || mTimer <= -VOTE_GRACE))
+		{
+			launchSelection();
+		}
+	}
+
+	// The host draws the vote that wins among the members' votes; without any, the countdown starts again.
+	private void launchSelection()
+	{
+		List<string> voters = getVoters();
+		if (voters.Count == 0)
+		{
+			mTimer = VOTE_TIME;
+			return;
+		}
+		mSelectedPlayer = voters[UnityEngine.Random.Range(0, voters.Count)];
+		send("LaunchMatchSelection", PhotonTargets.All, UnityEngine.Random.Range(10f, 20f));
+	}
+
+	private List<string> getVoters()
+	{
+		List<string> voters = new List<string>();
+		foreach (PhotonPlayer member in controller.Members)
+		{
+			if (controller.isPlayerReady(member.name) && !string.IsNullOrEmpty(controller.getMemberLevel(member.name)))
+			{
+				voters.Add(member.name);
+			}
+		}
+		return voters;
+	}
+
+	// The roulette starts on every client.
+	private void onVotingCompleted(float aRandomRange)
+	{
+		mState = eState.SELECTING;
+		mTimer = SELECTION_TIME;
+		mSelectionSent = false;
+	}
+
+	private void onSelectionCompleted(string aPlayerName)
+	{
+		mSelectedPlayer = aPlayerName;
+	}
+
+	// The host tells the chosen vote after the roulette, then loads it.
+	private void tickSelecting()
+	{
+		mTimer -= 1f;
+		if (!GameManager.Manager.mIsHost || mTimer > 0f)
+		{
+			return;
+		}
+		// The chosen player left: draw again.
+		if (mSelectedPlayer != null && controller.getMemberByName(mSelectedPlayer) == null)
+		{
+			mSelectedPlayer = null;
+			mSelectionSent = false;
+		}
+		if (!mSelectionSent)
+		{
+			if (mSelectedPlayer == null)
+			{
+				List<string> voters = getVoters();
+				if (voters.Count == 0)
+				{
+					mState = eState.WAITING_PLAYER;
+					return;
+				}
+				mSelectedPlayer = voters[UnityEngine.Random.Range(0, voters.Count)];
+			}
+			mSelectionSent = true;
+			mTimer = PREPARE_TIME;
+			send("CompleteMatchSelection", PhotonTargets.All, mSelectedPlayer);
+		}
+		else
+		{
+			loadMatch();
+		}
+	}
+
+	// Teams alternate over the players in a random order; each player gets its own spawn point.
+	private void loadMatch()
+	{
+		List<string> players = new List<string>();
+		foreach (PhotonPlayer member in controller.Members)
+		{
+			if (!controller.isPlayerSpectator(member.name))
+			{
+				players.Insert(UnityEngine.Random.Range(0, players.Count + 1), member.name);
+			}
+		}
+		Dictionary<string, bool> team1 = new Dictionary<string, bool>();
+		Dictionary<string, int> respawnId = new Dictionary<string, int>();
+		Dictionary<string, string> teamRespawn = new Dictionary<string, string>();
+		for (int i = 0; i < players.Count; i++)
+		{
+			team1[players[i]] = (i % 2) == 0;
+			respawnId[players[i]] = i;
+			teamRespawn[players[i]] = getTeamRespawnId(team1[players[i]], i / 2);
+		}
+		send("LoadMatch", PhotonTargets.All, controller.getMemberLevel(mSelectedPlayer), controller.getMemberGamemodeId(mSelectedPlayer), true, team1, respawnId, teamRespawn);
+	}
+	#endregion
+
+	#region "Load, rounds and end"
+	private void onLoadMatch(string aLevelname, int aGameMode, bool aRankedMatch, Dictionary<string, bool> aPlayerTeam1, Dictionary<string, int> aPlayerRespawnId, Dictionary<string, string> aPlayerTeamRespawn)
+	{
+		GameManager manager = GameManager.Manager;
+		string me = manager.PlayerName;
+		GameManager.debugLog("Matchmaking.onLoadMatch(): " + aLevelname + " - " + aGameMode);
+
+		// A spectator that the host takes in joins the running match.
+		mHotJoin = mState == eState.SPECTATING;
+		if (!mHotJoin)
+		{
+			controller.ResetGameScore();
+		}
+		controller.ResetGameHealth(false);
+		if (mHotJoin)
+		{
+			send("SyncSpectator", PhotonTargets.Others, me, false);
+		}
+
+		mLevel = aLevelname;
+		mGameMode = aGameMode;
+		mRanked = aRankedMatch;
+		mLevelLoaded = false;
+		mMatchStarted = false;
+		mSeen.Clear();
+		controller.setGameController(createGameController(aGameMode));
+		// A round lasts the mode's time limit (minutes); a round-based mode shares it among its rounds.
+		mRoundTime = MyConfig.GameModesTimeLimit[aGameMode] * 60f;
+		if (controller.isMatchRoundBased())
+		{
+			mRoundTime /= LAST_ROUND + 1;
+		}
+
+		manager.PlayingRanked = aRankedMatch;
+		manager.PlayerRespawnId = aPlayerRespawnId.ContainsKey(me) ? aPlayerRespawnId[me] : -1;
+		manager.PlayerTeamRespawnId = aPlayerTeamRespawn.ContainsKey(me) ? aPlayerTeamRespawn[me] : null;
+		manager.PlayerRespawnIdDone = false;
+
+		mContext = new MyUIContext();
+		mContext.multiplayer = true;
+		mContext.gameModeId = aGameMode;
+		mContext.levelName = aLevelname;
+		mContext.ranked = aRankedMatch;
+		mContext.teamGamePlay = controller.isTeamGame();
+		mContext.team1 = controller.isPlayerPartOfTeam1(me);
+		MyUIGameInfo info = new MyUIGameInfo();
+		info.levelName = aLevelname;
+		info.gameModeId = aGameMode;
+		info.context = mContext;
+		manager.gameInfo = info;
+
+		mState = eState.LOADING;
+		mTimer = LOAD_TIME;
+		if (GameManager.On_MP_Match_Begin_Load != null)
+		{
+			GameManager.On_MP_Match_Begin_Load(info);
+		}
+	}
+
+	// The id of a team's spawn point (MyConfig names them "1_0".., "2_0"..).
+	private string getTeamRespawnId(bool aTeam1, int aIndex)
+	{
+		return (aTeam1 ? "1_" : "2_") + aIndex;
+	}
+
+	private IGameController createGameController(int aGameMode)
+	{
+		switch (aGameMode)
+		{
+		case 1:
+			return new MatchController.TDMController(controller);
+		case 2:
+			return new MatchController.SDController(controller);
+		case 4:
+			return new MatchController.SPController(controller);
+		case 5:
+			return new MatchController.BDController(controller);
+		default:	// free for all, and mega speed
+			return new MatchController.FFAController(controller);
+		}
+	}
+
+	// The match level is loaded: the local soldier starts sending, and every member learns of it.
+	void OnLevelWasLoaded(int aLevel)
+	{
+		if (mState != eState.LOADING || mLevelLoaded || !Application.loadedLevelName.Equals(mLevel))
+		{
+			return;
+		}
+		mLevelLoaded = true;
+		string me = GameManager.Manager.PlayerName;
+		startLocalPlayer();
+		send("LevelLoaded", PhotonTargets.All, me);
+		foreach (PhotonPlayer member in PhotonNetwork.otherPlayers)
+		{
+			sendBasicPlayerInfo(member.name);
+		}
+		send("SendPhotonBasicPlayerInfo", PhotonTargets.Others, me);
+	}
+
+	// The host starts once every player's level is loaded (or the wait is over). The match begins here
+	// once started and once MyUI shows the in-game screen (it marks the context running).
+	private void tickLoading()
+	{
+		mTimer -= 1f;
+		if (GameManager.Manager.mIsHost && !mMatchStarted && !mHotJoin && (controller.MatchLoaded || mTimer <= 0f))
+		{
+			setRoomRemainingTime(mRoundTime);
+			send("NotifyJoined", PhotonTargets.All, true);
+			send("StartMatch", PhotonTargets.All);
+		}
+		if (!mLevelLoaded || !mContext.matchRunning || !(mMatchStarted || mHotJoin))
+		{
+			return;
+		}
+		if (!mHotJoin)
+		{
+			beginMatch(mRoundTime);
+			return;
+		}
+		int remaining = getRoomRemainingTime();
+		if (remaining <= 0)
+		{
+			GameManager.debugLog("Matchmaking: the match ended while loading, too late to join");
+			stopLocalPlayer();
+			mState = eState.WAITING_PLAYER;
+			if (GameManager.On_MP_Match_HotJoin_TooLate != null)
+			{
+				GameManager.On_MP_Match_HotJoin_TooLate();
+			}
+			return;
+		}
+		beginMatch(remaining);
+	}
+
+	private void onMatchStarted()
+	{
+		mMatchStarted = true;
+	}
+
+	private void beginMatch(float aTime)
+	{
+		GameManager.debugLog("Matchmaking.beginMatch(): " + aTime + " s");
+		beginRound(aTime);
+		if (GameManager.On_MP_Round_End_Starts != null)
+		{
+			GameManager.On_MP_Round_End_Starts();
+		}
+		mIntroTimer = ROUND_BREAK;
+	}
+
+	private void beginRound(float aTime)
+	{
+		mState = eState.RUNNING;
+		mTimer = aTime;
+		GameManager.Manager.PlayerRespawnIdDone = false;
+		if (GameManager.On_MP_Match_Begin != null)
+		{
+			GameManager.On_MP_Match_Begin();
+		}
+	}
+
+	private bool isMatchPlaying()
+	{
+		return mState == eState.RUNNING || mState == eState.ROUND_END;
+	}
+
+	private void tickRunning()
+	{
+		mTimer -= 1f;
+		if (GameManager.On_MP_Match_Game_Time_Notify != null)
+		{
+			GameManager.On_MP_Match_Game_Time_Notify(Mathf.Max(mTimer, 0f));
+		}
+		if (mIntroTimer > 0f)
+		{
+			mIntroTimer -= 1f;
+			if (mIntroTimer <= 0f && GameManager.On_MP_Round_End_Ends != null)
+			{
+				GameManager.On_MP_Round_End_Ends();
+			}
+		}
+		updateCulling();
+		// Every client counts the wolf and bomb seconds, as it counts the kills.
+		controller.updateTeamBasedGameProgress();
+
+		if (!GameManager.Manager.mIsHost)
+		{
+			return;
+		}
+		setRoomRemainingTime(Mathf.Max(mTimer, 1f));
+
+		if (mTimer <= 0f || controller.isMatchCompleted())
+		{
+			bool over = !controller.isMatchRoundBased() || controller.getRound() >= LAST_ROUND ||
+			            controller.getActivePlayerCount() <= 1 || controller.allMemberOfSameTeam();
+			send(over ? "EndMatch" : "EndRound", PhotonTargets.All);
+		}
+	}
+
+	// The break between two rounds, with the next round's role shown.
+	private void onRoundEnded()
+	{
+		mState = eState.ROUND_END;
+		mTimer = ROUND_BREAK;
+		if (GameManager.On_MP_Round_End_Starts != null)
+		{
+			GameManager.On_MP_Round_End_Starts();
+		}
+	}
+
+	private void tickRoundEnd()
+	{
+		mTimer -= 1f;
+		if (mTimer > 0f)
+		{
+			return;
+		}
+		if (GameManager.On_MP_Round_End_Ends != null)
+		{
+			GameManager.On_MP_Round_End_Ends();
+		}
+		beginRound(mRoundTime);
+	}
+
+	private void onMatchEnded()
+	{
+		GameManager.debugLog("Matchmaking.onMatchEnded()");
+		bool playing = mState != eState.SPECTATING;
+		mState = eState.ENDED;
+		mTimer = SCORE_TIME;
+		mHotJoin = false;
+		stopLocalPlayer();
+
+		if (GameManager.Manager.mIsHost)
+		{
+			Dictionary<string, int> scores = new Dictionary<string, int>();
+			foreach (PhotonPlayer member in controller.Members)
+			{
+				MyUIPlayerInfo info = controller.getMemberInfo(member.name);
+				if (info != null)
+				{
+					scores[member.name] = info.score;
+				}
+			}
+			send("SyncGameScore", PhotonTargets.Others, scores);
+			send("NotifyJoined", PhotonTargets.All, false);
+		}
+		if (playing)
+		{
+			controller.updateMPScore();
+		}
+		if (GameManager.On_MP_Match_End != null)
+		{
+			GameManager.On_MP_Match_End();
+		}
+	}
+
+	// After the score, the room waits for the next vote.
+	private void tickEnded()
+	{
+		mTimer -= 1f;
+		if (mTimer > 0f)
+		{
+			return;
+		}
+		string me = GameManager.Manager.PlayerName;
+		if (controller.isPlayerSpectator(me))
+		{
+			send("SyncSpectator", PhotonTargets.All, me, false);
+		}
+		clearMatch();
+		mState = eState.WAITING_PLAYER;
+		if (GameManager.On_MP_Score_Completed != null)
+		{
+			GameManager.On_MP_Score_Completed(PhotonNetwork.inRoom);
+		}
+	}
+
+	private void clearMatch()
+	{
+		GameManager manager = GameManager.Manager;
+		controller.MatchEndDone = false;
+		mVoted = false;
+		mSelectedPlayer = null;
+		mSelectionSent = false;
+		mLevelLoaded = false;
+		mMatchStarted = false;
+		mHotJoin = false;
+		manager.gameMPSelectingMatch = false;
+		manager.gameMPSelectingRandom = false;
+		manager.gameMPSelectionAckReceived = false;
+		manager.gameMPSelectionDone = false;
+	}
+
+	// The host takes a player who joins a running match in: the smaller team, the players' counts, the load.
+	private void hotJoin(PhotonPlayer aPlayer)
+	{
+		GameManager.debugLog("Matchmaking.hotJoin(): " + aPlayer.name);
+		Dictionary<string, bool> team1 = new Dictionary<string, bool>();
+		int team1Count = 0;
+		foreach (PhotonPlayer member in controller.Members)
+		{
+			if (member != aPlayer && !controller.isPlayerSpectator(member.name))
+			{
+				team1[member.name] = controller.isPlayerPartOfTeam1(member.name);
+				team1Count += team1[member.name] ? 1 : -1;
+			}
+		}
+		team1[aPlayer.name] = team1Count <= 0;
+		send("SyncPlayerTeam", PhotonTargets.All, aPlayer.name, team1[aPlayer.name]);
+
+		Dictionary<string, int> respawnId = new Dictionary<string, int>();
+		respawnId[aPlayer.name] = team1.Count - 1;
+		Dictionary<string, string> teamRespawn = new Dictionary<string, string>();
+		teamRespawn[aPlayer.name] = getTeamRespawnId(team1[aPlayer.name], UnityEngine.Random.Range(0, 4));
+		sendTo(aPlayer, "LoadMatch", mLevel, mGameMode, mRanked, team1, respawnId, teamRespawn);
+
+		int team1Wins, team2Wins, round;
+		bool teamGame;
+		controller.getStats(out team1Wins, out team2Wins, out round, out teamGame);
+		foreach (string member in team1.Keys)
+		{
+			MyUIPlayerInfo info = controller.getMemberInfo(member);
+			if (info != null)
+			{
+				sendTo(aPlayer, "SyncInGameStats", member, info.kill, info.death, 0, 0, team1Wins, team2Wins, round, teamGame);
+			}
+		}
+	}
+	#endregion
+
+	#region "Soldiers"
+	// The local soldier: the UFPS player, with its view, Player and dummy third-person body.
+	private void startLocalPlayer()
+	{
+		GameObject local = GameManager.Manager.mAppManager.Player;
+		local.GetComponent<PhotonView>().viewID = PhotonNetwork.player.ID * 1000 + SOLDIER_VIEW;
+		Player player = local.GetComponent<Player>();
+		player.CharacterName = GameManager.Manager.PlayerName;
+		player.enabled = true;
+		player.initRemotePlayer(true);
+	}
+
+	// Disabling the local Player drops its UFPS bindings; its coroutines stop with it.
+	private void stopLocalPlayer()
+	{
+		Player player = GameManager.Manager.mAppManager.Player.GetComponent<Player>();
+		if (player != null && player.enabled)
+		{
+			player.StopAllCoroutines();
+			player.enabled = false;
+		}
+	}
+
+	// A member's soldier in the match level (the RemotePlayer prefab: PhotonView, Player and
+	// ThirdPersonSimpleAnimation), its view numbered as the member's own.
+	private void onCreateRemotePlayer(string aPlayerName, int aPhotonPlayerId, int aSoldierColorIdx, int aSoldierWeaponIdx, int aSoldierCamoIdx, int aSoldierHeadIdx, int aSoldierHeadColorIdx, string aClan)
+	{
+		if (!mLevelLoaded || GameManager.Manager.IsLocalPlayer(aPlayerName) || GameManager.Manager.getEnemyForPlayer(aPlayerName) != null)
+		{
+			return;
+		}
+		GameManager.debugLog("Matchmaking.onCreateRemotePlayer(): " + aPlayerName);
+		GameObject soldier = (GameObject)Instantiate(Resources.Load(REMOTE_PLAYER_PREFAB, typeof(GameObject)));
+		soldier.name = aPlayerName;
+		soldier.GetComponent<PhotonView>().viewID = aPhotonPlayerId * 1000 + SOLDIER_VIEW;
+		Player player = soldier.GetComponent<Player>();
+		player.CharacterName = aPlayerName;
+		player.SoldierColor = aSoldierColorIdx;
+		player.SoldierWeapon = aSoldierWeaponIdx + 1;
+		player.mLatestSoldierWeapon = aSoldierWeaponIdx + 1;
+		player.SoldierCamo = aSoldierCamoIdx;
+		player.SoldierHead = aSoldierHeadIdx;
+		player.SoldierHeadColor = aSoldierHeadColorIdx;
+		player.Clan = aClan;
+		player.initRemotePlayer(false);
+		GameManager.Manager.setEnemyWeaponForPlayer(aPlayerName, 0, aSoldierWeaponIdx + 1, aSoldierCamoIdx);
+	}
+
+	// Each remote player learns whether the local player sees it, to send less often when not.
+	private void updateCulling()
+	{
+		foreach (Player soldier in FindObjectsOfType<Player>())
+		{
+			if (soldier.gameObject == GameManager.Manager.mAppManager.Player)
+			{
+				continue;
+			}
+			IOCcustom occlusion = soldier.GetComponent<IOCcustom>();
+			bool seen = occlusion == null || occlusion.isSeen();
+			bool previous;
+			PhotonPlayer member = controller.getMemberByName(soldier.CharacterName);
+			if (member != null && (!mSeen.TryGetValue(soldier.CharacterName, out previous) || previous != seen))
+			{
+				mSeen[soldier.CharacterName] = seen;
+				sendTo(member, "SyncPlayerCulling", GameManager.Manager.PlayerName, seen);
+			}
+		}
+	}
+	#endregion
+
+	#region "Local events sent to the match"
+	private void onChatSend(string aMessage)
+	{
+		if (PhotonNetwork.inRoom)
+		{
+			send("Chatting", PhotonTargets.All, GameManager.Manager.PlayerName, aMessage);
+		}
+	}
+
+	private void onGrenadeThrown(int aGrenadeType)
+	{
+		if (isMatchPlaying())
+		{
+			send("ThrowGrenade", PhotonTargets.Others, GameManager.Manager.PlayerName, aGrenadeType);
+		}
+	}
+
+	private void onPlayerDead(bool aSpectating)
+	{
+		if (isMatchPlaying())
+		{
+			send("Dead", PhotonTargets.All, GameManager.Manager.PlayerName, aSpectating);
+		}
+	}
+
+	private void onPlayerRespawn(Vector3 aPosition)
+	{
+		if (isMatchPlaying())
+		{
+			send("Respawn", PhotonTargets.All, GameManager.Manager.PlayerName, aPosition);
+		}
+	}
+
+	// The wolf carried by the local player.
+	private void onWolfGrabbed(bool aGrabbed)
+	{
+		if (!isMatchPlaying())
+		{
+			return;
+		}
+		if (aGrabbed)
+		{
+			send("SyncWolfInfo", PhotonTargets.Others, GameManager.Manager.PlayerName, true);
+		}
+		else
+		{
+			send("UpdateObjectStatus", PhotonTargets.Others, "yp", GameManager.Manager.PlayerName, false);
+		}
+	}
+
+	// A pickup taken by the local player goes for everyone; slow motion too.
+	private void onPickupItem(string aInventoryName)
+	{
+		if (!isMatchPlaying())
+		{
+			return;
+		}
+		Vector3 playerPosition = GameManager.Manager.mAppManager.Player.transform.position;
+		GameObject nearest = null;
+		foreach (GameObject pickup in GameObject.FindGameObjectsWithTag("Pickup"))
+		{
+			vp_Pickup pickupCom = pickup.GetComponent<vp_Pickup>();
+			if (pickupCom != null && pickupCom.InventoryName.Equals(aInventoryName) &&
+			    (nearest == null || Vector3.Distance(pickup.transform.position, playerPosition) < Vector3.Distance(nearest.transform.position, playerPosition)))
+			{
+				nearest = pickup;
+			}
+		}
+		if (nearest != null)
+		{
+			send("RemovePickup", PhotonTargets.Others, aInventoryName, nearest.transform.position);
+		}
+		if (aInventoryName.Equals("Slomo"))
+		{
+			send("UpdateSlomoMode", PhotonTargets.Others, true);
+		}
+	}
+
+	// The speaker token follows the local voice recording.
+	private void updateVoice()
+	{
+		bool recording = Microphone.IsRecording(null);
+		if (recording && !mRecording)
+		{
+			controller.tryAcquireSpeakerOwnership();
+		}
+		else if (!recording && mRecording && mSpeaker)
+		{
+			send("ReleaseSpeakerOwnership", PhotonTargets.All, GameManager.Manager.PlayerName);
+		}
+		mRecording = recording;
+	}
+
+	private void onVoiceOwnerChanged(string aPlayerName, bool aAcquired)
+	{
+		if (GameManager.Manager.IsLocalPlayer(aPlayerName))
+		{
+			mSpeaker = aAcquired;
+		}
+	}
+	#endregion
+
+	// Once a second.
+	private void onTick()
+	{
+		if (!PhotonNetwork.inRoom)
+		{
+			return;
+		}
+		switch (mState)
+		{
+		case eState.WAITING_PLAYER:
+		case eState.WAITING_VOTE:
+			tickWaiting();
+			break;
+		case eState.SELECTING:
+			tickSelecting();
+			break;
+		case eState.LOADING:
+			tickLoading();
+			break;
+		case eState.RUNNING:
+			tickRunning();
+			break;
+		case eState.ROUND_END:
+			tickRoundEnd();
+			break;
+		case eState.ENDED:
+			tickEnded();
+			break;
+		}
+		if (isMatchPlaying())
+		{
+			updateVoice();
+		}
+	}
+
+	private void send(string aMethod, PhotonTargets aTargets, params object[] aArgs)
+	{
+		mView.RPC(aMethod, aTargets, aArgs);
+	}
+
+	private void sendTo(PhotonPlayer aPlayer, string aMethod, params object[] aArgs)
+	{
+		mView.RPC(aMethod, aPlayer, aArgs);
+	}
+}

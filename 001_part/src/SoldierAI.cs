@@ -1,0 +1,51 @@
+using UnityEngine;
+
+// A CPU enemy (the tutorial's dummies and sniper): it takes the bullets' damage and tells when it dies
+public class SoldierAI : vp_DamageHandler
+{
+	public delegate void OnCPUEnemyDeadEvent(string aCpuName);
+	public static event OnCPUEnemyDeadEvent On_CPU_Enemy_Dead;
+
+	// An invincible soldier takes no damage
+	public bool mInvicible;
+
+	private bool mSniper;
+
+	// A sniper faces the player, and is invincible until mInvicible is cleared
+	public bool Sniper
+	{
+		get { return mSniper; }
+		set
+		{
+			mSniper = value;
+			mInvicible = value;
+		}
+	}
+
+	void Update()
+	{
+		if (mSniper)
+		{
+			transform.LookAt(GameManager.Manager.mAppManager.Player.transform.position);
+		}
+	}
+
+	public override void Damage(int aDamage, Vector3 aSource)
+	{
+		if (mInvicible)
+		{
+			return;
+		}
+		base.Damage(aDamage, aSource);
+	}
+
+	public override void Die()
+	{
+		base.Die();
+		GameManager.debugLog("SoldierAI.Die(): " + name);
+		if (On_CPU_Enemy_Dead != null)
+		{
+			On_CPU_Enemy_Dead(name);
+		}
+	}
+}
