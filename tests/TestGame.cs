@@ -1,6 +1,7 @@
 // Starts the game as the host does, each test in a fresh data folder, and drives it with the host's commands.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,13 +15,58 @@ public static class TestGame
 	{
 		DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		PhotonNetwork.ResetStandIn();
 		Program.Start(aScene);
+	}
+
+	// The start again on the same data folder, as a player who quits and opens the game again.
+	public static void Restart()
+	{
+		PhotonNetwork.ResetStandIn();
+		Program.Start(Scenes.FIRST_SCENE);
+		Run("frames 400");
+	}
+
+	// A first start plays the tutorial; this one starts on the main menu, with a saved config that says it was shown.
+	public static void StartAtMainMenu()
+	{
+		Start();
+		Run("frames 400");
+		GameManager.Manager.mConfig.mTutorialShown = true;
+		GameManager.Manager.mConfig.saveControlsConfig();
+		Restart();
 	}
 
 	public static void Run(params string[] aCommands)
 	{
 		foreach (string vCommand in aCommands)
 			Program.Command(vCommand);
+	}
+
+	// The form on screen (MyUI keeps it private, as Unity's inspector would show it).
+	public static MyUIForm Form
+	{
+		get { return (MyUIForm)typeof(MyUI).GetField("mCurrentScreen", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(MyUI.Manager); }
+	}
+
+	public static short ScreenId
+	{
+		get { return Form.mScreenId; }
+	}
+
+	// Taps the visible sprite made from this frame, where a finger would reach it, and lets the fades run.
+	public static void Tap(string aFrameName, int aFrames = 60)
+	{
+		UIObject vObject = UIToolkit.findVisible(aFrameName);
+		Assert.True(vObject != null, aFrameName + " is not on screen");
+		Vector2? vPoint = UIToolkit.tapPoint(vObject);
+		Assert.True(vPoint.HasValue, aFrameName + " is covered");
+		Run("tap " + vPoint.Value.x + " " + vPoint.Value.y, "frames " + aFrames);
+	}
+
+	public static bool Shows(string aText)
+	{
+		return Program.Screen().Exists(l => l.Contains(aText));
 	}
 
 	public static int Count(string aName)
