@@ -15,16 +15,33 @@ public static class TestGame
 	{
 		DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-		PhotonNetwork.ResetStandIn();
+		NewProcess();
 		Program.Start(aScene);
 	}
 
 	// The start again on the same data folder, as a player who quits and opens the game again.
 	public static void Restart()
 	{
-		PhotonNetwork.ResetStandIn();
+		NewProcess();
 		Program.Start(Scenes.FIRST_SCENE);
 		Run("frames 400");
+	}
+
+	// Each start runs as in a new process: the game's statics (the events that forms and components subscribe to,
+	// the singletons) start again from their initial values.
+	static void NewProcess()
+	{
+		foreach (Type vType in typeof(GameManager).Assembly.GetTypes())
+		{
+			if (vType.IsGenericTypeDefinition)
+				continue;
+			foreach (FieldInfo vField in vType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(vField.FieldType) && !vField.IsLiteral && !vField.IsInitOnly)
+					vField.SetValue(null, null);
+			if (vType.TypeInitializer != null)
+				vType.TypeInitializer.Invoke(null, null);
+		}
+		PhotonNetwork.ResetStandIn();
 	}
 
 	// A first start plays the tutorial; this one starts on the main menu, with a saved config that says it was shown.

@@ -11,7 +11,7 @@ public class SoldierAI : vp_DamageHandler
 
 	private bool mSniper;
 
-	// A sniper faces the player, and is invincible until mInvicible is cleared
+	// A sniper turns to face the player, and is invincible until mInvicible is cleared
 	public bool Sniper
 	{
 		get { return mSniper; }
@@ -26,7 +26,8 @@ public class SoldierAI : vp_DamageHandler
 	{
 		if (mSniper)
 		{
-			transform.LookAt(GameManager.Manager.mAppManager.Player.transform.position);
+			Vector3 vTarget = GameManager.Manager.mAppManager.Player.transform.position;
+			transform.LookAt(new Vector3(vTarget.x, transform.position.y, vTarget.z));
 		}
 	}
 
