@@ -21,7 +21,7 @@ public static class Scenes
 		Engine.RegisterScene("empty", () => { });
 		Engine.RegisterScene("tutorial", BuildTutorial);
 		Engine.RegisterScene("gunrange", () => Ground(MyConfig.INIT_POS_GUNRANGE));
-		Engine.RegisterScene("rock", () => Ground(MyConfig.INIT_POS_ROCK));
+		Engine.RegisterScene("rock", BuildHunting);
 		foreach (string vLevel in MyConfig.GameLevels)
 			Engine.RegisterScene(vLevel, () => BuildMatchLevel(vLevel));
 		Engine.RegisterScene("grenades", BuildGrenadeDemo);
@@ -87,6 +87,7 @@ public static class Scenes
 			typeof(vp_FPController), typeof(vp_FPWeaponHandler), typeof(vp_FPInput), typeof(vp_PlayerDamageHandler),
 			typeof(PhotonView), typeof(ThirdPersonSimpleAnimation), typeof(Player));
 		vPlayer.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+		vPlayer.GetComponent<vp_PlayerDamageHandler>().FallImpactSounds.Add(Resources.Load<AudioClip>("FallImpactSound"));
 		GameObject vCamera = Make("FPSCamera", vPlayer, typeof(Camera), typeof(vp_FPCamera), typeof(IOCcam));
 		vCamera.tag = "MainCamera";
 		vCamera.transform.localPosition = new Vector3(0f, 1.75f, 0f);
@@ -186,7 +187,11 @@ public static class Scenes
 		vSoldier.tag = "Enemy";
 		foreach (Type vType in new[] { typeof(CharacterController), typeof(AudioSource), typeof(IOCcustom), typeof(PhotonView), typeof(ThirdPersonSimpleAnimation), typeof(Player) })
 			Fill(vSoldier.AddComponent(vType));
-		vSoldier.GetComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+		// the body's controller stays within the bones, below the head, so that shots reach the bones' zones
+		CharacterController vController = vSoldier.GetComponent<CharacterController>();
+		vController.center = new Vector3(0f, 0.75f, 0f);
+		vController.height = 1.5f;
+		vController.radius = 0.25f;
 		ThirdPersonSimpleAnimation vBody = vSoldier.GetComponent<ThirdPersonSimpleAnimation>();
 		vBody.BloodImpactFx = Engine.Prefab("Effects/BloodImpact");
 		vBody.BloodImpactFx.AddComponent<AutoDestroy>();
@@ -195,6 +200,8 @@ public static class Scenes
 		GameObject vModel = Soldier(vSoldier, aWeapons, SOLDIER_CLIPS);
 		GameObject vSpine = Make("Bip01 Spine", Make("Bip01 Pelvis", Make("Bip01", Make("Root_Bone", vModel))), typeof(CapsuleCollider), typeof(Rigidbody), typeof(DamageZone));
 		vSpine.transform.localPosition = new Vector3(0f, 1.2f, 0f);
+		vSpine.GetComponent<CapsuleCollider>().radius = 0.35f;
+		vSpine.GetComponent<CapsuleCollider>().height = 0.9f;
 		GameObject vHead = Make("Bip01 Head", vSpine, typeof(SphereCollider), typeof(Rigidbody), typeof(DamageZone));
 		vHead.transform.localPosition = new Vector3(0f, 0.5f, 0f);
 		vHead.GetComponent<SphereCollider>().radius = 0.15f;
@@ -224,7 +231,8 @@ public static class Scenes
 		Vector3 vStart = MyConfig.INIT_POS_TUTORIAL;
 		Ground(vStart);
 		Pickup("PickupAssaultUSA", vStart + new Vector3(0f, 0f, 6f), "1M4");
-		Pickup("PickupSniper", vStart + new Vector3(3f, 0f, 8f), "5Sniper");
+		// past the line (z = -55) that the run step ends at, since it is taken after that step
+		Pickup("PickupSniper", vStart + new Vector3(3f, 0f, 30f), "5Sniper");
 		Enemy("EnemyDummy", vStart + new Vector3(-2f, 0f, 15f));
 		for (int i = 1; i <= 4; i++)
 			Enemy("EnemyDummy" + i, vStart + new Vector3(-14f + 3f * i, 0f, 22f)).tag = "EnemyDummy";
@@ -233,6 +241,25 @@ public static class Scenes
 		vRifle.transform.localPosition = new Vector3(0f, 1.6f, 0.5f);
 		vRifle.ProjectileFiringRate = 1.5f;
 		vRifle.ProjectileDamage = 1;
+	}
+
+	// The hunting level: CPU soldiers ahead of the player's start that face him and shoot at him, and come
+	// back after they die.
+	static void BuildHunting()
+	{
+		Vector3 vStart = MyConfig.INIT_POS_ROCK;
+		Ground(vStart);
+		foreach (Vector3 vPlace in new[] { new Vector3(-6f, 0f, 25f), new Vector3(0f, 0f, 30f), new Vector3(7f, 0f, 22f) })
+		{
+			SoldierAI vSoldier = Enemy("Hunted", vStart + vPlace).GetComponent<SoldierAI>();
+			vSoldier.Sniper = true;
+			vSoldier.mInvicible = false;
+			vp_Shooter vRifle = Make("Rifle", vSoldier.gameObject, typeof(AudioSource), typeof(vp_Shooter)).GetComponent<vp_Shooter>();
+			vRifle.transform.localPosition = new Vector3(0f, 1.6f, 0.5f);
+			vRifle.ProjectileFiringRate = 1f;
+			vRifle.ProjectileDamage = 5;
+			vRifle.ShootingFromCPU = true;
+		}
 	}
 
 	// A multiplayer level: the ground and the pickups that MatchController finds (tag "Pickup"), the slow
@@ -325,6 +352,7 @@ public static class Scenes
 		vGrenade.AddComponent<MeshRenderer>();
 		AudioSource vBounce = vGrenade.AddComponent<AudioSource>();
 		vBounce.playOnAwake = false;
+		vBounce.clip = Resources.Load<AudioClip>("GrenadeBounce");
 		vGrenade.AddComponent<GrenadeCollisionSound>().GrenadeCollisionAudio = new[] { vBounce };
 		return (T)Fill(vGrenade.AddComponent<T>());
 	}

@@ -18,4 +18,23 @@ public class GrenadesTests
 		Assert.Equal(1, TestGame.Count("Grenade(Clone)"));
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	// Job 33: the fourth type, the flashbang, whites the screen out from 0.25 s after its 2 s fuse, fading
+	// over the 5 s that the overlay stays.
+	[Fact]
+	public void AFlashbangWhitesTheScreenOutAndFades()
+	{
+		TestGame.Start("grenades");
+		TestGame.Run("key Fire2", "key Fire2", "key Fire2", "key Fire1");
+		Assert.Equal(1, TestGame.Count("FlashbangGrenade(Clone)"));
+		TestGame.Run("frames 108");
+		Assert.Empty(Engine.GuiLog);
+		TestGame.Run("frames 10");
+		Assert.StartsWith("texture [0,0 1280x720]", Engine.GuiLog[0].ToString());
+		Assert.InRange(Engine.GuiLog[0].color.a, 0.95f, 1f);
+		TestGame.Run("frames 200");
+		Assert.InRange(Engine.GuiLog[0].color.a, 0.1f, 0.3f);
+		TestGame.Run("frames 60");
+		Assert.Empty(Engine.GuiLog);
+	}
 }

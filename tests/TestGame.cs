@@ -28,20 +28,65 @@ public static class TestGame
 	}
 
 	// Each start runs as in a new process: the game's statics (the events that forms and components subscribe to,
-	// the singletons) start again from their initial values.
+	// the singletons, the lists they keep) go back to the values they had before the first start.
+	static System.Collections.Generic.List<Tuple<FieldInfo, object, object[]>> sInitialStatics;
+
 	static void NewProcess()
 	{
-		foreach (Type vType in typeof(GameManager).Assembly.GetTypes())
+		if (sInitialStatics == null)
 		{
-			if (vType.IsGenericTypeDefinition)
-				continue;
-			foreach (FieldInfo vField in vType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(vField.FieldType) && !vField.IsLiteral && !vField.IsInitOnly)
-					vField.SetValue(null, null);
-			if (vType.TypeInitializer != null)
-				vType.TypeInitializer.Invoke(null, null);
+			sInitialStatics = new System.Collections.Generic.List<Tuple<FieldInfo, object, object[]>>();
+			foreach (Type vType in typeof(GameManager).Assembly.GetTypes())
+			{
+				if (vType.IsGenericTypeDefinition)
+					continue;
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(vType.TypeHandle);
+				foreach (FieldInfo vField in vType.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					if (!vField.IsLiteral)
+					{
+						object vValue = vField.GetValue(null);
+						sInitialStatics.Add(Tuple.Create(vField, vValue, Contents(vValue)));
+					}
+			}
+		}
+		foreach (Tuple<FieldInfo, object, object[]> vInitial in sInitialStatics)
+		{
+			if (vInitial.Item3 != null)
+				Refill(vInitial.Item2, vInitial.Item3);
+			if (!vInitial.Item1.IsInitOnly)
+				vInitial.Item1.SetValue(null, vInitial.Item2);
 		}
 		PhotonNetwork.ResetStandIn();
+	}
+
+	// The items of a collection (array, list, dictionary, set), to put back into the same object.
+	static object[] Contents(object aValue)
+	{
+		if (aValue is string || !(aValue is System.Collections.IEnumerable) || aValue.GetType().GetMethod("Clear", Type.EmptyTypes) == null && !(aValue is Array))
+			return null;
+		System.Collections.Generic.List<object> vItems = new System.Collections.Generic.List<object>();
+		System.Collections.IEnumerable vEnumerable = aValue is System.Collections.IDictionary vDictionary ? new System.Collections.Generic.List<System.Collections.DictionaryEntry>(System.Linq.Enumerable.Cast<System.Collections.DictionaryEntry>(vDictionary)) : (System.Collections.IEnumerable)aValue;
+		foreach (object vItem in vEnumerable)
+			vItems.Add(vItem);
+		return vItems.ToArray();
+	}
+
+	static void Refill(object aCollection, object[] aItems)
+	{
+		if (aCollection is Array vArray)
+		{
+			Array.Copy(aItems, vArray, aItems.Length);
+			return;
+		}
+		aCollection.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(aCollection, null);
+		MethodInfo vAdd = Array.Find(aCollection.GetType().GetMethods(), m => m.Name == "Add" && m.GetParameters().Length == 1);
+		foreach (object vItem in aItems)
+		{
+			if (aCollection is System.Collections.IDictionary vDictionary)
+				vDictionary.Add(((System.Collections.DictionaryEntry)vItem).Key, ((System.Collections.DictionaryEntry)vItem).Value);
+			else
+				vAdd.Invoke(aCollection, new[] { vItem });
+		}
 	}
 
 	// A first start plays the tutorial; this one starts on the main menu, with a saved config that says it was shown.

@@ -61,9 +61,12 @@ public class Matchmaking : MonoBehaviour
 	private bool mLevelLoaded;
 	private bool mMatchStarted;
 	private bool mHotJoin;
+	// The match's HUD is up (MyUIGameLayoutForm made for the running match); the match begins only then.
+	private bool mHudShown;
 	private MyUIContext mContext;
 	private bool mRecording;
 	private bool mSpeaker;
+	private bool mScoreToSave;
 	private Dictionary<string, bool> mSeen = new Dictionary<string, bool>();
 
 	void Awake()
@@ -99,6 +102,7 @@ public class Matchmaking : MonoBehaviour
 		GameManager.On_MP_Player_Dead += onPlayerDead;
 		GameManager.On_MP_Player_Respawn += onPlayerRespawn;
 		GameManager.On_Wolf_Grabbed += onWolfGrabbed;
+		GameManager.On_MP_Match_End_Load += onMatchHudShown;
 		vp_Pickup.On_PickupItem += onPickupItem;
 
 		InvokeRepeating("onTick", 1f, 1f);
@@ -117,6 +121,7 @@ public class Matchmaking : MonoBehaviour
 		GameManager.On_MP_Player_Dead -= onPlayerDead;
 		GameManager.On_MP_Player_Respawn -= onPlayerRespawn;
 		GameManager.On_Wolf_Grabbed -= onWolfGrabbed;
+		GameManager.On_MP_Match_End_Load -= onMatchHudShown;
 		vp_Pickup.On_PickupItem -= onPickupItem;
 	}
 
@@ -567,6 +572,7 @@ public class Matchmaking : MonoBehaviour
 		mGameMode = aGameMode;
 		mRanked = aRankedMatch;
 		mLevelLoaded = false;
+		mHudShown = false;
 		mMatchStarted = false;
 		mSeen.Clear();
 		controller.setGameController(createGameController(aGameMode));
@@ -645,7 +651,7 @@ public class Matchmaking : MonoBehaviour
 	}
 
 	// The host starts once every player's level is loaded (or the wait is over). The match begins here
-	// once started and once MyUI shows the in-game screen (it marks the context running).
+	// once started and once the in-game screen is up, so that the HUD sees the first spawn.
 	private void tickLoading()
 	{
 		mTimer -= 1f;
@@ -655,7 +661,7 @@ public class Matchmaking : MonoBehaviour
 			send("NotifyJoined", PhotonTargets.All, true);
 			send("StartMatch", PhotonTargets.All);
 		}
-		if (!mLevelLoaded || !mContext.matchRunning || !(mMatchStarted || mHotJoin))
+		if (!mLevelLoaded || !mHudShown || !(mMatchStarted || mHotJoin))
 		{
 			return;
 		}
@@ -682,6 +688,11 @@ public class Matchmaking : MonoBehaviour
 	private void onMatchStarted()
 	{
 		mMatchStarted = true;
+	}
+
+	private void onMatchHudShown()
+	{
+		mHudShown = true;
 	}
 
 	private void beginMatch(float aTime)
@@ -772,7 +783,7 @@ public class Matchmaking : MonoBehaviour
 	private void onMatchEnded()
 	{
 		GameManager.debugLog("Matchmaking.onMatchEnded()");
-		bool playing = mState != eState.SPECTATING;
+		mScoreToSave = mState != eState.SPECTATING;
 		mState = eState.ENDED;
 		mTimer = SCORE_TIME;
 		mHotJoin = false;
@@ -792,10 +803,6 @@ public class Matchmaking : MonoBehaviour
 			send("SyncGameScore", PhotonTargets.Others, scores);
 			send("NotifyJoined", PhotonTargets.All, false);
 		}
-		if (playing)
-		{
-			controller.updateMPScore();
-		}
 		if (GameManager.On_MP_Match_End != null)
 		{
 			GameManager.On_MP_Match_End();
@@ -809,6 +816,12 @@ public class Matchmaking : MonoBehaviour
 		if (mTimer > 0f)
 		{
 			return;
+		}
+		// The score screen tallies the match score onto the MP score shown, which takes it in only now.
+		if (mScoreToSave)
+		{
+			mScoreToSave = false;
+			controller.updateMPScore();
 		}
 		string me = GameManager.Manager.PlayerName;
 		if (controller.isPlayerSpectator(me))

@@ -34,7 +34,9 @@ public class MyConfig : MonoBehaviour
 	public static int[] GameModesTimeLimit = { 10, 10, 8, 5, 12, 12 };
 
 	// START POSITIONS
-	public static readonly Vector3 INIT_POS_TUTORIAL = new Vector3(0f, 1.1f, 0f);
+	// The tutorial's run step ends when the player, running forward (+z), reaches z = -55
+	// (MyUITutorialForm.updateGeneric), so its start lies behind that line.
+	public static readonly Vector3 INIT_POS_TUTORIAL = new Vector3(0f, 1.1f, -80f);
 	public static readonly Vector3 INIT_POS_GUNRANGE = new Vector3(10f, 1.1f, -5f);
 	public static readonly Vector3 INIT_POS_ROCK = new Vector3(-12f, 2.1f, 8f);
 	public static readonly Vector3 INIT_POS_SURVIVAL = new Vector3(40f, 1.6f, 40f);

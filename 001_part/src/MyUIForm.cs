@@ -12,9 +12,6 @@ public abstract class MyUIForm
     public const float ALPHA_STEP = MyUI.FADING_STEP_PERCENTAGE;
     protected const float PERCENTAGE = MyUI.FADING_STEP_PERCENTAGE;
 
-    // The screen that each screen was last reached from by navigateTo, for navigateBack()
-    private static Dictionary<short, short> sReachedFrom = new Dictionary<short, short>();
-
     protected int BUTTON_WIDTH_DLG = (int)(330 * UI.UIScaleFactor);
     protected int BUTTON_WIDTH_SMALL_DLG = (int)(212 * UI.UIScaleFactor);
     protected int BUTTON_WIDTH_EXSMALL_DLG = (int)(180 * UI.UIScaleFactor);
@@ -776,7 +773,6 @@ public abstract class MyUIForm
     /// </summary>
     public void navigateTo(short aScreenId, MyUIContext aContext = null)
     {
-        sReachedFrom[aScreenId] = mScreenId;
         if (On_NavigateTo != null)
         {
             On_NavigateTo(aScreenId, aContext);
@@ -798,11 +794,10 @@ public abstract class MyUIForm
         }
     }
 
-    // Back to the screen this one was reached from (the main menu if unknown)
+    // Back to match creation (14), the only screen that opens the wizard's first step
     public void navigateBack()
     {
-        short lScreenId;
-        navigateBack(sReachedFrom.TryGetValue(mScreenId, out lScreenId) ? lScreenId : MyUI.SCREEN_MAIN, null);
+        navigateBack(MyUI.SCREEN_MPMATCH_CREATE, null);
     }
 
     protected void loadGame(MyUIGameInfo aInfo)

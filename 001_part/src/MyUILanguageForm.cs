@@ -27,7 +27,8 @@ public class MyUILanguageForm : MyUIForm
         (int)(-415f * UI.UIScaleFactor),
         (int)(-570f * UI.UIScaleFactor),
         (int)(-737f * UI.UIScaleFactor),
-        (int)(-910f * UI.UIScaleFactor)
+        (int)(-910f * UI.UIScaleFactor),
+        (int)(-1080f * UI.UIScaleFactor)
     };
 
     /// <summary>

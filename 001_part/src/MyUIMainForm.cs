@@ -56,9 +56,7 @@ public class MyUIMainForm : MyUIForm
 		mMultiplayerButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		mMultiplayerButton.onTouchUpInside += this.onButtonUp;
         
-        // The button stored in mMultiplayerButton shows the "btnSingleplayer" text, and the click
-        // handler sends this button to the online flow.
-        mMultiplayerCaption = mTextCreator.addTextInstance(LanguageManager.GetText("btnSingleplayer") , 0, 0, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+        mMultiplayerCaption = mTextCreator.addTextInstance(LanguageManager.GetText("btnMultiplayer") , 0, 0, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mMultiplayerCaption.parentUIObject = mMultiplayerButton;
 		mMultiplayerCaption.positionCenter();
 		mMultiplayerButton.userDataExtended = 1;

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// A CPU enemy (the tutorial's dummies and sniper): it takes the bullets' damage and tells when it dies
+// A CPU enemy (the tutorial's dummies and sniper, the hunting level's soldiers): it takes the bullets' damage
+// and tells when it dies
 public class SoldierAI : vp_DamageHandler
 {
 	public delegate void OnCPUEnemyDeadEvent(string aCpuName);
@@ -40,10 +41,12 @@ public class SoldierAI : vp_DamageHandler
 		base.Damage(aDamage, aSource);
 	}
 
+	// Each death counts for the single player score (MyUISingleScoreDialog); loading a level resets it
 	public override void Die()
 	{
 		base.Die();
 		GameManager.debugLog("SoldierAI.Die(): " + name);
+		GameManager.Manager.SinglePlayerNumberOfKill++;
 		if (On_CPU_Enemy_Dead != null)
 		{
 			On_CPU_Enemy_Dead(name);

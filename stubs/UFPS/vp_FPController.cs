@@ -89,6 +89,7 @@ public class vp_FPController : MonoBehaviour
 				lPosition.y = m_GroundY;
 				m_Airborne = false;
 				m_Player.Jump.Stop();
+				m_Player.FallImpact.Send((-m_VerticalSpeed / 10f).ToString());
 			}
 		}
 		transform.position = lPosition;

@@ -140,7 +140,14 @@ public partial class vp_FPInput
 			return;
 		}
 		m_Player.Throwable.Stop();
-		if (!m_Player.Reload.TryStart())
+		bool lThrown = m_Player.Reload.TryStart();
+		// No grenade left after this one (or none for it): the HUD puts its button away.
+		vp_FPWeapon lGrenades = GetComponentInChildren<vp_FPWeapon>();
+		if (lGrenades != null && m_Player.GetItemCount.Send(lGrenades.ClipType) == "0" && GameManager.On_Grenade_Empty != null)
+		{
+			GameManager.On_Grenade_Empty();
+		}
+		if (!lThrown)
 		{
 			SwitchBackAfterThrow();
 		}

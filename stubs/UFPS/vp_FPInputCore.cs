@@ -38,9 +38,11 @@ public partial class vp_FPInput : MonoBehaviour
 		HookHud(false);
 	}
 
+	// PauseGame is not part of it: the tutorial leaves it set (its buttons start inactive) while it
+	// lets the player move; the pause menu and the layout editor turn AllowGameplayInput off.
 	bool InputAllowed
 	{
-		get { return m_Player.AllowGameplayInput.Get() && !m_Player.PauseGame.Get() && !m_Player.Dead.Active; }
+		get { return m_Player.AllowGameplayInput.Get() && !m_Player.Dead.Active; }
 	}
 
 	void Update()
@@ -52,6 +54,12 @@ public partial class vp_FPInput : MonoBehaviour
 		{
 			lMove = Vector2.zero;
 			lLook = Vector2.zero;
+		}
+		// Automatic run (the Controls' run mode without the button): the move touch pushed forward
+		// beyond the joystick's radius.
+		if (!GameManager.Manager.mConfig.mRunWithButton)
+		{
+			Follow(m_Player.Run, lMove.y > 1f);
 		}
 		if (lMove.magnitude > 1f)
 		{

@@ -44,6 +44,8 @@ public class vp_FPPlayerEventHandler : MonoBehaviour
 	public vp_Message<string, string> GetItemCount;
 	public vp_Message<string, string> ForceIdle;
 	public vp_Message<float> BombShake;
+	// How hard the player landed (the controller's landing speed over 10 m/s), as text.
+	public vp_Message<string> FallImpact;
 	public vp_Message Stop;
 
 	// Attempts

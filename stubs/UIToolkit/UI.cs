@@ -171,14 +171,16 @@ public class UI : MonoBehaviour
 		}
 	}
 
-	// the enabled and disabled touchable sprites under p, the front one first (lower depth, then newer)
+	// the enabled and disabled touchable sprites under p, the front one first (lower depth, then newer); a
+	// passive sprite on a touchable one (a row's status icon, whose placeholder frame covers the row) leaves
+	// the touch to it
 	internal static List<UITouchableSprite> touchablesAt(Vector2 p)
 	{
 		List<UITouchableSprite> l = new List<UITouchableSprite>();
 		foreach (UIObject o in sObjects)
 		{
 			UITouchableSprite t = o as UITouchableSprite;
-			if (t != null && t.visible && t.screenRect.Contains(p))
+			if (t != null && t.visible && t.screenRect.Contains(p) && !(t.passive && t.parentUIObject is UITouchableSprite))
 				l.Add(t);
 		}
 		l.Sort(frontFirst);

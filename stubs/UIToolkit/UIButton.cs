@@ -39,6 +39,12 @@ public abstract class UITouchableSprite : UISprite
 		return new Rect(r.x - o.left, r.y - o.top, r.width + o.left + o.right, r.height + o.top + o.bottom).Contains(p);
 	}
 
+	// nobody listens to its touches (a status icon, say)
+	internal virtual bool passive
+	{
+		get { return false; }
+	}
+
 	internal virtual void touchBegan(Vector2 p)
 	{
 		mHighlighted = true;
@@ -111,6 +117,11 @@ public class UIButton : UITouchableSprite
 	public override string frameName
 	{
 		get { return mHighlighted ? mHighlightedFrame : base.frameName; }
+	}
+
+	internal override bool passive
+	{
+		get { return onTouchDown == null && onTouchUp == null && onTouchUpInside == null && onTouchDownDisabled == null && onSwipe == null; }
 	}
 
 	// swipes over the button raise onSwipe

@@ -71,10 +71,11 @@ public class UIObject
 		set { mHidden = value; }
 	}
 
+	// where the object is on the screen (the forms read it as screen coordinates, y negated)
 	public virtual Vector3 position
 	{
-		get { return mPosition; }
-		set { mPosition = value; }
+		get { return worldPosition; }
+		set { mPosition = mParent != null ? value - mParent.worldPosition : value; }
 	}
 
 	internal Vector3 worldPosition
@@ -90,7 +91,7 @@ public class UIObject
 		{
 			Vector3 world = worldPosition;
 			mParent = value;
-			position = world - (value != null ? value.worldPosition : Vector3.zero);
+			position = world;
 		}
 	}
 
@@ -118,7 +119,7 @@ public class UIObject
 		Vector3 pw = mParent != null ? mParent.worldPosition : Vector3.zero;
 		float wx = pr.x + x + (mCentered ? width / 2f : 0f);
 		float wy = -(pr.y + y + (mCentered ? height / 2f : 0f));
-		position = new Vector3(wx - pw.x, wy - pw.y, mPosition.z);
+		mPosition = new Vector3(wx - pw.x, wy - pw.y, mPosition.z);
 	}
 
 	internal float parentWidth
@@ -220,11 +221,15 @@ public class UIObject
 }
 
 // A frame of a toolkit's atlas. The atlases are not here: every frame is a blank placeholder of
-// FRAME_WIDTH x FRAME_HEIGHT pixels (times the scale factor) until the code sets the size.
+// FRAME_WIDTH x FRAME_HEIGHT pixels (times the scale factor) until the code sets the size, but for the
+// panel frame of the forms and dialogs, which they measure and lay their rows out in.
 public class UISprite : UIObject
 {
 	public const float FRAME_WIDTH = 128f;
 	public const float FRAME_HEIGHT = 64f;
+	const string PANEL_FRAME = "frame.png";
+	const float PANEL_WIDTH = 960f;
+	const float PANEL_HEIGHT = 540f;
 
 	internal string mFrame;
 	protected float mWidth, mHeight;
@@ -244,8 +249,8 @@ public class UISprite : UIObject
 		: base(aManager, aFrame, aManager != null ? aManager.transform : null)
 	{
 		mFrame = aFrame;
-		mWidth = FRAME_WIDTH * UI.UIScaleFactor;
-		mHeight = FRAME_HEIGHT * UI.UIScaleFactor;
+		mWidth = (aFrame == PANEL_FRAME ? PANEL_WIDTH : FRAME_WIDTH) * UI.UIScaleFactor;
+		mHeight = (aFrame == PANEL_FRAME ? PANEL_HEIGHT : FRAME_HEIGHT) * UI.UIScaleFactor;
 		depth = aDepth;
 		mPosition = new Vector3(x, -y, aDepth);
 	}

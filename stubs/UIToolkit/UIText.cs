@@ -133,10 +133,17 @@ public class UITextInstance : UIObject
 		set
 		{
 			Vector3 p = position;
-			float anchorX = p.x + alignOffsetX, anchorY = p.y - alignOffsetY;
 			measure(value);
-			position = new Vector3(anchorX - alignOffsetX, anchorY + alignOffsetY, p.z);
+			position = p;
 		}
+	}
+
+	// the anchor that the alignment refers to (the right edge of right-aligned text, the middle of
+	// middle-aligned text), as the forms read it to place fields beside a caption
+	public override Vector3 position
+	{
+		get { return base.position + new Vector3(alignOffsetX, -alignOffsetY, 0f); }
+		set { base.position = value - new Vector3(alignOffsetX, -alignOffsetY, 0f); }
 	}
 
 	public override float width

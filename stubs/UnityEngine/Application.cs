@@ -78,7 +78,7 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform
 		{
-			get { return RuntimePlatform.Android; }
+			get { return Engine.Platform; }
 		}
 
 		public static bool isEditor
@@ -116,6 +116,7 @@ namespace UnityEngine
 			OpenedUrls.Clear();
 			QuitRequested = false;
 			Engine.Language = SystemLanguage.English;
+			Engine.Platform = RuntimePlatform.Android;
 		}
 	}
 
@@ -123,6 +124,8 @@ namespace UnityEngine
 	{
 		// The language Application.systemLanguage reports.
 		public static SystemLanguage Language = SystemLanguage.English;
+		// The platform Application.platform reports.
+		public static RuntimePlatform Platform = RuntimePlatform.Android;
 	}
 
 	public static class SystemInfo

@@ -261,7 +261,8 @@ namespace UnityEngine
 			return i == 0 ? v.x : i == 1 ? v.y : v.z;
 		}
 
-		// Distance along a normalized direction to the collider's shape, from outside.
+		// Distance along a normalized direction to the collider's shape, from outside: as in Unity, a ray
+		// that starts inside a collider does not detect it.
 		internal static bool Cast(Collider col, Vector3 origin, Vector3 dir, float maxDistance, out RaycastHit hit)
 		{
 			hit = new RaycastHit();
@@ -275,8 +276,6 @@ namespace UnityEngine
 				if (disc < 0f)
 					return false;
 				t = -b - Mathf.Sqrt(disc);
-				if (t < 0f)
-					t = q <= 0f ? 0f : -1f;
 				if (t < 0f)
 					return false;
 				normal = (origin + dir * t - c).normalized;
@@ -314,6 +313,8 @@ namespace UnityEngine
 					if (tmin > tmax)
 						return false;
 				}
+				if (axis < 0)
+					return false;
 				t = tmin;
 				normal = new Vector3(axis == 0 ? sign : 0f, axis == 1 ? sign : 0f, axis == 2 ? sign : 0f);
 			}

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace UnityEngine
@@ -49,13 +50,14 @@ namespace UnityEngine
 		static Dictionary<string, Object> sLoaded = new Dictionary<string, Object>();
 		static string sFolder;
 
-		// 001_part/Resources, looked for upwards from the working folder, then from the assembly's folder.
+		// 001_part/Resources, looked for upwards from the working folder, the assembly's folder, then this source
+		// file's folder (for a build whose output lies outside the project).
 		internal static string Folder
 		{
 			get
 			{
 				if (sFolder == null)
-					foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+					foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, SourceFolder() })
 						for (DirectoryInfo d = new DirectoryInfo(start); d != null && sFolder == null; d = d.Parent)
 						{
 							string p = Path.Combine(d.FullName, "001_part", "Resources");
@@ -64,6 +66,11 @@ namespace UnityEngine
 						}
 				return sFolder;
 			}
+		}
+
+		static string SourceFolder([CallerFilePath] string aFile = "")
+		{
+			return Path.GetDirectoryName(aFile);
 		}
 
 		public static Object Load(string path)

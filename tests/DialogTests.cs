@@ -1,0 +1,163 @@
+// Job 15: the dialogs, each opened where the game opens it and closed with its own buttons: error (and the text of
+// each error id), progress, rating, single score. The support, regions, profile and in-game score dialogs are tested
+// where their screens are: SettingsTests (About), LobbyTests (lobby, match room), HudTests (the match's scoreboard).
+using System;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using GameServer;
+using UnityEngine;
+using Xunit;
+
+public class DialogTests
+{
+	static string Text(string aKey)
+	{
+		return LanguageManager.GetText(aKey);
+	}
+
+	static bool ShowsText(string aText)
+	{
+		return TestGame.Shows("\"" + aText + "\"");
+	}
+
+	// The middle of a caption on screen, found by its text.
+	static Vector2 TextPoint(string aText)
+	{
+		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains("\"" + aText + "\""));
+		Assert.True(vLine != null, aText + " is not on screen");
+		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
+		return new Vector2(int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f, int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f);
+	}
+
+	// Taps the button under a caption.
+	static void TapText(string aText, int aFrames = 60)
+	{
+		Vector2 vPoint = TextPoint(aText);
+		TestGame.Run(FormattableString.Invariant($"tap {vPoint.x} {vPoint.y}"), "frames " + aFrames);
+	}
+
+	// A guest's sign-in: the progress dialog covers the login form (whose back button is off) until the server
+	// answers; its refusal ends on the main menu with the error dialog, which OK closes.
+	[Fact]
+	public void TheProgressDialogCoversTheSignInAndARefusalEndsInTheErrorDialog()
+	{
+		TestGame.StartAtMainMenu();
+		Server.Save(new Store { MinimumVersion = "99.0" });
+		TapText(Text("btnMultiplayer"));
+		TapText(Text("btnPlayAsGuest"), 20);
+		Assert.True(ShowsText(Text("labelLoggingIn")));
+		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("back.png")));
+		TestGame.Run("tap 77 681", "frames 5");
+		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
+
+		TestGame.Run("frames 100");
+		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
+		Assert.False(ShowsText(Text("labelLoggingIn")));
+		Assert.True(ShowsText(Text("errorMustUpgrade")));
+		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("about.png")));
+		TapText(Text("btnOk"), 10);
+		Assert.False(ShowsText(Text("errorMustUpgrade")));
+		TapText(Text("btnMainPractice"));
+		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
+	}
+
+	[Fact]
+	public void EachErrorIdShowsItsOwnText()
+	{
+		Dictionary<int, string> vTexts = new Dictionary<int, string>
+		{
+			{ 3, Text("errorSigninBadEmail") }, { 4, Text("errorAccountExist") }, { 5, Text("errorMustUpgrade") },
+			{ 7, Text("errorNotAllowed") }, { 8, Text("errorSigninGeneral") }, { 9, Text("errorDisconnected") },
+			{ 10, Text("errorPayment") }, { 11, Text("msgPaymentRestored") }, { 12, Text("errorPaymentRestored") },
+			{ 13, string.Format(Text("errorPaymentNotReady"), "Google Play") }, { 14, Text("errorPaymentSuccess") },
+			{ 15, Text("msgSlowDeviceWarning") }, { 17, Text("labelAdsDisabledByInApp") }, { 6, "Unknown Error" }
+		};
+		TestGame.StartAtMainMenu();
+		foreach (KeyValuePair<int, string> vError in vTexts)
+		{
+			TestGame.Form.showDialog(new MyUIContext { errorId = vError.Key });
+			TestGame.Run("frames 2");
+			Assert.True(ShowsText(vError.Value), "error " + vError.Key);
+			TapText(Text("btnOk"), 2);
+			Assert.False(ShowsText(vError.Value), "error " + vError.Key + " still open");
+		}
+	}
+
+	// The prompt that a sign-in arms (MyUIMPLoginForm) opens with the next main menu and names the store; "not now"
+	// closes it, counts the showing and keeps it from opening again, without the store. (Rating is in MenuTests.)
+	[Fact]
+	public void TheRatingPromptNamesTheStoreAndNotNowOnlyCountsTheShowing()
+	{
+		TestGame.StartAtMainMenu();
+		GameManager.Manager.mConfig.mRatingReady = true;
+		GameManager.Manager.mConfig.saveGameSettingsConfig();
+		TestGame.Restart();
+		Assert.True(TestGame.Shows(Text("labelRate")));
+		Assert.True(TestGame.Shows(string.Format(Text("labelRate1"), Text("labelGoogleStore"))));
+		TapText(Text("btnNotNow"), 10);
+		Assert.False(ShowsText(Text("btnRate")));
+		Assert.Empty(Application.OpenedUrls);
+		TapText(Text("btnMainPractice"));
+		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
+
+		TestGame.Restart();
+		Assert.False(ShowsText(Text("btnRate")));
+		Assert.Equal(1, GameManager.Manager.mConfig.mRatingShownCount);
+		Assert.False(GameManager.Manager.mConfig.mRatingDone);
+	}
+
+	// Main menu → Practice → Hunting, on the HUD of the rock level.
+	static void Hunt()
+	{
+		TestGame.StartAtMainMenu();
+		TapText(Text("btnMainPractice"));
+		TapText(Text("btnHunting"), 420);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+	}
+
+	// A swipe in the look half turns the view onto the target (half a degree per pixel at sensitivity 1), then
+	// the fire button is held until it falls.
+	static void ShootDown(GameObject aTarget)
+	{
+		vp_FPCamera vCamera = GameManager.Manager.mAppManager.Camera;
+		Vector3 vTo = aTarget.transform.position + Vector3.up - vCamera.transform.position;
+		Vector2 vNow = GameManager.Manager.mAppManager.PlayerEventHandler.Rotation.Get();
+		float vYaw = ((Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg - vNow.y) % 360f + 540f) % 360f - 180f;
+		float vPitch = -Mathf.Atan2(vTo.y, new Vector2(vTo.x, vTo.z).magnitude) * Mathf.Rad2Deg - vNow.x;
+		float vPixels = 0.5f * vCamera.MouseSensitivity;
+		TestGame.Run(FormattableString.Invariant($"drag 960 360 {960 + vYaw / vPixels} {360 + vPitch / vPixels}"));
+		Vector2 vFire = UIToolkit.tapPoint(UIToolkit.findVisible("bullet.png")).Value;
+		for (int i = 0; i < 40 && aTarget.activeSelf; i++)
+			TestGame.Run(FormattableString.Invariant($"drag {vFire.x} {vFire.y} {vFire.x} {vFire.y}"));
+		Assert.False(aTarget.activeSelf);
+	}
+
+	// The hunted shoot back: when the player falls, his score counts the one he shot down.
+	[Fact]
+	public void TheScoreOfADeathWhileHuntingCountsTheSoldiersShotDown()
+	{
+		Hunt();
+		ShootDown(GameObject.Find("Hunted"));
+		for (int i = 0; i < 1500 && !GameManager.Manager.mAppManager.PlayerEventHandler.Dead.Active; i++)
+			Engine.Frame();
+		TestGame.Run("frames 10");
+		Assert.True(ShowsText(string.Format(Text("labelNumberOfKill"), 1)));
+		Assert.True(ShowsText(Text("labelNumberOfKillBad")));
+	}
+
+	[Fact]
+	public void TheHuntingVerdictIsBadBelowTenNormalBelowThirtyFiveElseGood()
+	{
+		Hunt();
+		foreach (KeyValuePair<int, string> vCase in new Dictionary<int, string> { { 9, "labelNumberOfKillBad" }, { 10, "labelNumberOfKillNormal" }, { 34, "labelNumberOfKillNormal" }, { 35, "labelNumberOfKillGood" } })
+		{
+			GameManager.Manager.SinglePlayerNumberOfKill = vCase.Key;
+			MyUISingleScoreDialog vDialog = new MyUISingleScoreDialog(TestGame.Form, new MyUIContext());
+			vDialog.createDialog();
+			TestGame.Run("frames 1");
+			Assert.True(ShowsText(string.Format(Text("labelNumberOfKill"), vCase.Key)), vCase.Key + " kills");
+			Assert.True(ShowsText(Text(vCase.Value)), vCase.Key + " kills");
+			vDialog.destroy();
+		}
+	}
+}

@@ -1,0 +1,295 @@
+// Job 27, the in-game HUD (screen 11): in the single player levels, reached from the main menu (Practice → the
+// level → loading → in game), and in a multiplayer match. Each button acts on the player through UFPS (vp_FPInput
+// takes the HUD's events); the labels, crosshair, radar, kill feed and dialogs show the result.
+using System;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class HudTests
+{
+	const string RIVAL = "Rival";
+
+	// Practice → "Shooting range" (gunrange) or "Hunting" (rock) by its caption key, through the loading screen, into the game.
+	static vp_FPPlayerEventHandler Play(string aLevelButton, bool aStart = true)
+	{
+		if (aStart)
+			TestGame.StartAtMainMenu();
+		TapText("btnMainPractice", 60);
+		TapText(aLevelButton, 400);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		return GameManager.Manager.mAppManager.PlayerEventHandler;
+	}
+
+	// Taps the button under a caption, found by its text.
+	static void TapText(string aKey, int aFrames)
+	{
+		string vLine = Program.Screen().Find(l => l.Contains("\"" + LanguageManager.GetText(aKey) + "\""));
+		Assert.True(vLine != null, aKey + " is not on screen");
+		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
+		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
+		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
+		TestGame.Run(FormattableString.Invariant($"tap {vX} {vY}"), "frames " + aFrames);
+	}
+
+	// A finger held on the button for some frames: the state while it is down, then released.
+	static void Hold(string aFrameName, int aFrames, Action aWhileDown)
+	{
+		Vector2 vPoint = UIToolkit.tapPoint(UIToolkit.findVisible(aFrameName)).Value;
+		Vector2 vDevice = new Vector2(vPoint.x, Screen.height - vPoint.y);
+		Engine.TouchDown(0, vDevice);
+		Engine.Frames(aFrames);
+		aWhileDown();
+		Engine.TouchUp(0, vDevice);
+		Engine.Frames(5);
+	}
+
+	static string Label(string aField)
+	{
+		return ((UITextInstance)typeof(MyUIGameLayoutForm).GetField(aField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TestGame.Form)).text.Trim();
+	}
+
+	// Job 27: fire spends a round shown by the ammo label; a tap on the weapon panel reloads from a clip (clip label),
+	// and a reload of a full gun is refused; a swipe there switches to the pistol, with its icon and its own counts.
+	[Fact]
+	public void FireReloadAndSwitchShowInTheLabels()
+	{
+		Play("btnGunrange");
+		Assert.Equal(new[] { "30", "5", "100%" }, new[] { Label("mLabelAmmo"), Label("mLabelClip"), Label("mLabelHealth") });
+		TestGame.Tap("bullet.png", 20);
+		TestGame.Tap("bullet.png", 20);
+		Assert.Equal("28", Label("mLabelAmmo"));
+		TestGame.Tap("weapons_hud.png", 100);
+		Assert.Equal(new[] { "30", "4" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
+		TestGame.Tap("weapons_hud.png", 100);
+		Assert.Equal(new[] { "30", "4" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
+		TestGame.Run("drag 1205 23 1005 23", "frames 30");
+		Assert.NotNull(UIToolkit.findVisible("weapon_hud_20.png"));
+		Assert.Equal(new[] { "12", "5" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
+	}
+
+	// Job 27: aim zooms the camera while held; jump lifts the player until he lands; crouch and run last while held (run has its button with the Controls' run mode);
+	// slow motion slows time until toggled off.
+	[Fact]
+	public void AimJumpCrouchRunAndSlowMotionActOnThePlayer()
+	{
+		TestGame.StartAtMainMenu();
+		GameManager.Manager.mConfig.mRunWithButton = true;
+		GameManager.Manager.mConfig.saveControlsConfig();
+		vp_FPPlayerEventHandler vPlayer = Play("btnGunrange", false);
+		Camera vCamera = GameManager.Manager.mAppManager.Camera.GetComponent<Camera>();
+		Hold("aim.png", 10, () =>
+		{
+			Assert.Equal(45f, vCamera.fieldOfView);
+			Assert.Null(UIToolkit.findVisible("cross_aim0.png"));
+		});
+		Assert.Equal(75f, vCamera.fieldOfView);
+		Assert.NotNull(UIToolkit.findVisible("cross_aim0.png"));
+
+		float vGround = vPlayer.transform.position.y;
+		TestGame.Tap("jump.png", 10);
+		Assert.True(vPlayer.transform.position.y > vGround + 0.3f);
+		TestGame.Run("frames 60");
+		Assert.Equal(vGround, vPlayer.transform.position.y);
+
+		Hold("crouch.png", 5, () => Assert.True(vPlayer.Crouch.Active));
+		Assert.False(vPlayer.Crouch.Active);
+		Hold("running.png", 5, () => Assert.True(vPlayer.Run.Active));
+		Assert.False(vPlayer.Run.Active);
+
+		TestGame.Tap("slomo.png", 10);
+		Assert.Equal(0.4f, Time.timeScale);
+		TestGame.Tap("slomo_press.png", 10);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	// Job 27: with the sniper of the second loadout, aim opens the scope (its overlay and a narrower view) instead.
+	[Fact]
+	public void TheSniperScopeOpensOnAim()
+	{
+		TestGame.StartAtMainMenu();
+		GameManager.Manager.mConfig.mSelectedLoadoutIndex = 1;
+		Play("btnGunrange", false);
+		Camera vCamera = GameManager.Manager.mAppManager.Camera.GetComponent<Camera>();
+		Hold("aim.png", 10, () =>
+		{
+			Assert.Equal(30f, vCamera.fieldOfView);
+			Assert.NotNull(UIToolkit.findVisible("sniper_view_landscape.png"));
+		});
+		TestGame.Run("frames 30");
+		Assert.Equal(75f, vCamera.fieldOfView);
+		Assert.Null(UIToolkit.findVisible("sniper_view_landscape.png"));
+	}
+
+	// Job 27: in single player the clips never run out: the reload that takes the last clip refills them (20).
+	[Fact]
+	public void TheLastClipIsRefilledInSinglePlayer()
+	{
+		Play("btnGunrange");
+		for (int i = 4; i >= 1; i--)
+		{
+			TestGame.Tap("bullet.png", 20);
+			TestGame.Tap("weapons_hud.png", 100);
+			Assert.Equal(i.ToString(), Label("mLabelClip"));
+		}
+		TestGame.Tap("bullet.png", 20);
+		TestGame.Tap("weapons_hud.png", 100);
+		Assert.Equal(new[] { "30", "20" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
+	}
+
+	// Job 27: the throwable button takes the grenades and throws one on release (looking up, far enough not to be
+	// hurt); once none is left it goes away.
+	[Fact]
+	public void TheGrenadeButtonThrowsUntilNoneIsLeft()
+	{
+		vp_FPPlayerEventHandler vPlayer = Play("btnGunrange");
+		TestGame.Run("drag 800 500 800 400");
+		Hold("grenade_frag.png", 5, () => Assert.Equal("31Grenades", vPlayer.CurrentWeaponName.Get()));
+		TestGame.Run("frames 60");
+		Assert.Equal(1, TestGame.Count("Grenade_Frag_HD(Clone)"));
+		Assert.Equal("2", vPlayer.GetItemCount.Send("GrenadeClip"));
+		TestGame.Run("frames 100");
+		Assert.Equal("1M4", vPlayer.CurrentWeaponName.Get());
+		TestGame.Tap("grenade_frag.png", 160);
+		TestGame.Tap("grenade_frag.png", 160);
+		Assert.Null(UIToolkit.findVisible("grenade_frag.png"));
+		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+	}
+
+	// Job 27: pause opens the options over the game with the player's input off; resume comes back to the HUD.
+	[Fact]
+	public void PauseOpensTheOptionsAndResumeComesBack()
+	{
+		vp_FPPlayerEventHandler vPlayer = Play("btnGunrange");
+		TestGame.Tap("pause.png", 100);
+		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
+		Assert.False(vPlayer.AllowGameplayInput.Get());
+		TapText("btnResume", 100);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		TestGame.Tap("bullet.png", 20);
+		Assert.Equal("29", Label("mLabelAmmo"));
+	}
+
+	// Job 27: on the hunting level the CPU soldiers' shots take the health shown; the death puts the HUD away and
+	// shows the kills scored; 6 s later the main menu comes back.
+	[Fact]
+	public void ADeathEndsTheSinglePlayerGame()
+	{
+		vp_FPPlayerEventHandler vPlayer = Play("btnHunting");
+		for (int i = 0; i < 40 && vPlayer.Health.Get() == 100; i++)
+			Seconds(0.2f);
+		Assert.Equal(vPlayer.Health.Get() + "%", Label("mLabelHealth"));
+		Assert.NotEqual("100%", Label("mLabelHealth"));
+		for (int i = 0; i < 100 && !vPlayer.Dead.Active; i++)
+			Seconds(0.2f);
+		Seconds(0.5f);
+		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		Assert.True(TestGame.Shows(string.Format(LanguageManager.GetText("labelNumberOfKill"), 0)));
+		TestGame.Run("frames 700");
+		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
+	}
+
+	// Job 27: on the hunting level the radar shows the three CPU soldiers; the crosshair is red on the one ahead,
+	// opens up with a shot and is white again once the player looks away.
+	[Fact]
+	public void TheRadarAndTheCrosshairShowTheSoldiers()
+	{
+		Play("btnHunting");
+		Assert.Equal(3, Program.Screen().FindAll(l => l.Contains("radar_dot.png")).Count);
+		Assert.NotNull(UIToolkit.findVisible("cross_aim_red0.png"));
+		TestGame.Tap("bullet.png", 0);
+		Assert.Null(UIToolkit.findVisible("cross_aim_red0.png"));
+		Assert.Contains(Program.Screen(), l => l.Contains("cross_aim_red"));
+		TestGame.Run("frames 20");
+		Assert.NotNull(UIToolkit.findVisible("cross_aim_red0.png"));
+		TestGame.Run("drag 800 400 1000 400", "frames 20");
+		Assert.NotNull(UIToolkit.findVisible("cross_aim0.png"));
+	}
+
+	// Job 27, in a match: the HUD is up from the start; the rival's kill shows in the kill feed (for 10 s) and offers
+	// the loadout cards; the one picked is the weapon of the respawn, with the health back; the time button opens
+	// and closes the scoreboard.
+	[Fact]
+	public void InAMatchTheKillFeedLoadoutPickAndScoreboardShow()
+	{
+		PhotonPlayer vRival = PlayMatch();
+		TestGame.Tap("bullet.png", 20);
+		Assert.Equal("29", Label("mLabelAmmo"));
+
+		Send(vRival, "Damaged", RIVAL, GameManager.Manager.PlayerName, 100, false, true, 1, Vector3.zero, Vector3.zero);
+		Seconds(0.5f);
+		Assert.Equal(1, GuiLines(RIVAL));
+		Assert.Equal(1, GuiLines(GameManager.Manager.PlayerName));
+		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		TestGame.Tap("weapon_hud_5.png", 5);
+		Assert.Null(UIToolkit.findVisible("loadout.png"));
+		Seconds(4);
+		Assert.Equal("100%", Label("mLabelHealth"));
+		Assert.Equal("5Sniper", GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponName.Get());
+		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+
+		TestGame.Run("tap 640 32", "frames 60");
+		Assert.Equal(2, GuiLines(RIVAL));
+		TestGame.Run("tap 640 32", "frames 60");
+		Assert.Equal(1, GuiLines(RIVAL));
+		Seconds(6);
+		Assert.Equal(0, GuiLines(RIVAL));
+	}
+
+	// The OnGUI texts (kill feed, scoreboard names) showing this text.
+	static int GuiLines(string aText)
+	{
+		return Program.Screen().FindAll(l => l.StartsWith("gui ") && l.Contains("\"" + aText + "\"")).Count;
+	}
+
+	// Game time in bigger steps (the match counts in seconds).
+	static void Seconds(float aSeconds)
+	{
+		Engine.FrameStep = 0.1f;
+		Engine.Frames(Mathf.CeilToInt(aSeconds / 0.1f));
+		Engine.FrameStep = 0.02f;
+	}
+
+	static void Send(PhotonPlayer aFrom, string aMethod, params object[] aArgs)
+	{
+		PhotonNetwork.SendRpcAs(aFrom, GameManager.Manager.matchmaking.controller.photonView, aMethod, aArgs);
+	}
+
+	// Multiplayer → guest → lobby → Play; a rival joins (with the profile its client sends) and both vote free for
+	// all; both load the level and the match runs.
+	static PhotonPlayer PlayMatch()
+	{
+		TestGame.StartAtMainMenu();
+		TapText("btnMultiplayer", 60);
+		TapText("btnPlayAsGuest", 100);
+		TapText("btnOk", 60);
+		TapText("btnPlay", 60);
+		PhotonPlayer vRival = PhotonNetwork.AddRemotePlayer(RIVAL);
+		foreach (string vSync in new[] { "SyncGameCountry 3", "SyncGameMPScore 5200", "SyncGameSoldierColorIdx 0", "SyncGameSoldierHeadColorIdx 0",
+			"SyncGameSoldierHeadIdx 0", "SyncGameSoldierCamoIdx 0", "SyncGameSoldierWeaponIdx 0", "SyncGameMPGameplayed 4" })
+			Send(vRival, vSync.Split(' ')[0], RIVAL, int.Parse(vSync.Split(' ')[1]));
+		foreach (string vSync in new[] { "SyncGameMPRank", "SyncGameMPKills", "SyncGameMPDeaths", "SyncGameMPHeadshot" })
+			Send(vRival, vSync, RIVAL, 1L);
+		Send(vRival, "SyncGameClan", RIVAL, "");
+		Send(vRival, "SyncGamePowerfullDevice", RIVAL, true);
+		Send(vRival, "SyncGameFriends", RIVAL, new string[0]);
+		Send(vRival, "SyncSpectator", RIVAL, false);
+		Send(vRival, "SyncPlayerPhoto", RIVAL, new byte[] { (byte)'~' });
+		Seconds(2);
+		TapText("btnVote", 60);
+		TapText("btnNext", 60);
+		TapText("btnStart", 60);
+		Send(vRival, "Ready", RIVAL);
+		Send(vRival, "MatchSelected", RIVAL, "helipad", 0, false);
+		for (int i = 0; i < 40 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "LoadMatch"); i++)
+			Seconds(0.5f);
+		Send(vRival, "LevelLoaded", RIVAL);
+		Send(vRival, "CreateRemotePlayer", RIVAL, vRival.ID, 0, 0, 0, 0, 0, "");
+		for (int i = 0; i < 40 && UIToolkit.findVisible("bullet.png") == null; i++)
+			Seconds(0.5f);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Seconds(1);
+		return vRival;
+	}
+}

@@ -1,0 +1,66 @@
+// Job 13: the single player menu (19): Hunting, Gun range and Tutorial each go through the loading screen (17) to
+// their level, with the player at the level's start and its music playing.
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+public class SinglePlayerTests
+{
+	// Taps the button under a caption, found by its text.
+	static void TapText(string aKey, int aFrames = 60)
+	{
+		string vText = "\"" + LanguageManager.GetText(aKey) + "\"";
+		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains(vText));
+		Assert.True(vLine != null, aKey + " is not on screen");
+		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
+		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
+		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
+		TestGame.Run("tap " + vX + " " + vY, "frames " + aFrames);
+	}
+
+	// Main menu → Practice → this button; the loading screen shows, then the level's screen.
+	static void Launch(string aButtonKey)
+	{
+		TestGame.StartAtMainMenu();
+		TapText("btnMainPractice");
+		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
+		TapText(aButtonKey);
+		Assert.Equal(MyUI.SCREEN_LOADING, TestGame.ScreenId);
+		TestGame.Run("frames 360");
+	}
+
+	static Vector3 PlayerPosition
+	{
+		get { return GameManager.Manager.mAppManager.Player.transform.position; }
+	}
+
+	[Fact]
+	public void HuntingLoadsTheRockLevelAtItsStartWithItsMusic()
+	{
+		Launch("btnHunting");
+		Assert.Equal("rock", Application.loadedLevelName);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Assert.Equal(MyConfig.INIT_POS_ROCK, PlayerPosition);
+		AudioSource vMusic = GameManager.Manager.mAppManager.PlayerMusic;
+		Assert.Same(GameManager.Manager.WarBGMusic, vMusic.clip);
+		Assert.True(vMusic.isPlaying);
+	}
+
+	// The gun range hands the player his primary weapon; the tutorial is launched by hand (it comes back here).
+	[Fact]
+	public void GunRangeHoldsThePrimaryWeaponAndTheTutorialKnowsItWasLaunchedByHand()
+	{
+		Launch("btnGunrange");
+		Assert.Equal("gunrange", Application.loadedLevelName);
+		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Assert.Equal(MyConfig.INIT_POS_GUNRANGE, PlayerPosition);
+		Assert.Equal(GameManager.Manager.mConfig.getPrimaryWeapon() + 1, GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponID.Get());
+
+		Launch("btnTutorial");
+		Assert.Equal("tutorial", Application.loadedLevelName);
+		Assert.Equal(MyUI.SCREEN_TUTORIAL, TestGame.ScreenId);
+		Assert.Equal(MyConfig.INIT_POS_TUTORIAL, PlayerPosition);
+		Assert.True(TestGame.Form.mContext.manualLaunch);
+		Assert.True(GameManager.Manager.mAppManager.PlayerMusic.isPlaying);
+	}
+}
