@@ -35,7 +35,7 @@ public class GrenadeTests
 		return vFound;
 	}
 
-	// Runs until the grenade goes off (its mesh is hidden), and a frame more.
+	// Runs until the grenade goes off (its mesh is hidden), and two frames more.
 	internal static void Fuse(GameObject aGrenade)
 	{
 		for (int i = 0; i < 300 && aGrenade.GetComponent<Renderer>().enabled; i++)
