@@ -108,6 +108,14 @@ namespace UnityEngine
 			Engine.SendAll("OnApplicationQuit", null);
 		}
 
+		// The machine's language (its UI culture, as LANG sets it), as a device reports its own.
+		static SystemLanguage DeviceLanguage()
+		{
+			SystemLanguage language;
+			string name = System.Globalization.CultureInfo.CurrentUICulture.EnglishName.Split(' ')[0];
+			return Enum.TryParse(name, out language) ? language : SystemLanguage.Unknown;
+		}
+
 		internal static void ResetAll()
 		{
 			sLevelName = "";
@@ -115,7 +123,7 @@ namespace UnityEngine
 			targetFrameRate = -1;
 			OpenedUrls.Clear();
 			QuitRequested = false;
-			Engine.Language = SystemLanguage.English;
+			Engine.Language = DeviceLanguage();
 			Engine.Platform = RuntimePlatform.Android;
 		}
 	}
@@ -123,7 +131,7 @@ namespace UnityEngine
 	public static partial class Engine
 	{
 		// The language Application.systemLanguage reports.
-		public static SystemLanguage Language = SystemLanguage.English;
+		public static SystemLanguage Language = SystemLanguage.Unknown;
 		// The platform Application.platform reports.
 		public static RuntimePlatform Platform = RuntimePlatform.Android;
 	}
