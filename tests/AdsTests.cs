@@ -8,23 +8,12 @@ using Xunit;
 
 public class AdsTests
 {
-	// Taps the button under a caption, found by its text.
-	static void TapText(string aKey, int aFrames = 100)
-	{
-		string vText = "\"" + LanguageManager.GetText(aKey) + "\"";
-		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains(vText));
-		Assert.True(vLine != null, aKey + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
-		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
-		TestGame.Run(FormattableString.Invariant($"tap {vX} {vY}"), "frames " + aFrames);
-	}
 
 	// Main menu → Multiplayer → play as guest: the lobby.
 	static void LogInAsGuest()
 	{
-		TapText("btnMultiplayer");
-		TapText("btnPlayAsGuest", 200);
+		TestGame.TapKey("btnMultiplayer", 100);
+		TestGame.TapKey("btnPlayAsGuest", 200);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 	}
 
@@ -41,7 +30,7 @@ public class AdsTests
 		string vMe = GameManager.Manager.PlayerName;
 		Assert.Equal(new[] { vMe + " started on AdColony", vMe + " watched on AdColony" }, AdReports());
 		Assert.True(TestGame.Shows(LanguageManager.GetText("labelAdsDisabledByInApp")));
-		TapText("btnOk");
+		TestGame.TapKey("btnOk", 100);
 
 		// back to the main menu and in again at once: no ad is due
 		TestGame.Tap("back.png", 200);

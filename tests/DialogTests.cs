@@ -15,11 +15,6 @@ public class DialogTests
 		return LanguageManager.GetText(aKey);
 	}
 
-	static bool ShowsText(string aText)
-	{
-		return TestGame.Shows("\"" + aText + "\"");
-	}
-
 	// The middle of a caption on screen, found by its text.
 	static Vector2 TextPoint(string aText)
 	{
@@ -29,13 +24,6 @@ public class DialogTests
 		return new Vector2(int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f, int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f);
 	}
 
-	// Taps the button under a caption.
-	static void TapText(string aText, int aFrames = 60)
-	{
-		Vector2 vPoint = TextPoint(aText);
-		TestGame.Run(FormattableString.Invariant($"tap {vPoint.x} {vPoint.y}"), "frames " + aFrames);
-	}
-
 	// A guest's sign-in: the progress dialog covers the login form (whose back button is off) until the server
 	// answers; its refusal ends on the main menu with the error dialog, which OK closes.
 	[Fact]
@@ -43,21 +31,21 @@ public class DialogTests
 	{
 		TestGame.StartAtMainMenu();
 		Server.Save(new Store { MinimumVersion = "99.0" });
-		TapText(Text("btnMultiplayer"));
-		TapText(Text("btnPlayAsGuest"), 20);
-		Assert.True(ShowsText(Text("labelLoggingIn")));
+		TestGame.TapText(Text("btnMultiplayer"));
+		TestGame.TapText(Text("btnPlayAsGuest"), 20);
+		Assert.True(TestGame.Shows("\"" + Text("labelLoggingIn") + "\""));
 		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("back.png")));
 		TestGame.Run("tap 77 681", "frames 5");
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 
 		TestGame.Run("frames 100");
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
-		Assert.False(ShowsText(Text("labelLoggingIn")));
-		Assert.True(ShowsText(Text("errorMustUpgrade")));
+		Assert.False(TestGame.Shows("\"" + Text("labelLoggingIn") + "\""));
+		Assert.True(TestGame.Shows("\"" + Text("errorMustUpgrade") + "\""));
 		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("about.png")));
-		TapText(Text("btnOk"), 10);
-		Assert.False(ShowsText(Text("errorMustUpgrade")));
-		TapText(Text("btnMainPractice"));
+		TestGame.TapText(Text("btnOk"), 10);
+		Assert.False(TestGame.Shows("\"" + Text("errorMustUpgrade") + "\""));
+		TestGame.TapText(Text("btnMainPractice"));
 		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
 	}
 
@@ -77,9 +65,9 @@ public class DialogTests
 		{
 			TestGame.Form.showDialog(new MyUIContext { errorId = vError.Key });
 			TestGame.Run("frames 2");
-			Assert.True(ShowsText(vError.Value), "error " + vError.Key);
-			TapText(Text("btnOk"), 2);
-			Assert.False(ShowsText(vError.Value), "error " + vError.Key + " still open");
+			Assert.True(TestGame.Shows("\"" + vError.Value + "\""), "error " + vError.Key);
+			TestGame.TapText(Text("btnOk"), 2);
+			Assert.False(TestGame.Shows("\"" + vError.Value + "\""), "error " + vError.Key + " still open");
 		}
 	}
 
@@ -94,14 +82,14 @@ public class DialogTests
 		TestGame.Restart();
 		Assert.True(TestGame.Shows(Text("labelRate")));
 		Assert.True(TestGame.Shows(string.Format(Text("labelRate1"), Text("labelGoogleStore"))));
-		TapText(Text("btnNotNow"), 10);
-		Assert.False(ShowsText(Text("btnRate")));
+		TestGame.TapText(Text("btnNotNow"), 10);
+		Assert.False(TestGame.Shows("\"" + Text("btnRate") + "\""));
 		Assert.Empty(Application.OpenedUrls);
-		TapText(Text("btnMainPractice"));
+		TestGame.TapText(Text("btnMainPractice"));
 		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
 
 		TestGame.Restart();
-		Assert.False(ShowsText(Text("btnRate")));
+		Assert.False(TestGame.Shows("\"" + Text("btnRate") + "\""));
 		Assert.Equal(1, GameManager.Manager.mConfig.mRatingShownCount);
 		Assert.False(GameManager.Manager.mConfig.mRatingDone);
 	}
@@ -110,8 +98,8 @@ public class DialogTests
 	static void Hunt()
 	{
 		TestGame.StartAtMainMenu();
-		TapText(Text("btnMainPractice"));
-		TapText(Text("btnHunting"), 420);
+		TestGame.TapText(Text("btnMainPractice"));
+		TestGame.TapText(Text("btnHunting"), 420);
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 	}
 
@@ -141,8 +129,8 @@ public class DialogTests
 		for (int i = 0; i < 1500 && !GameManager.Manager.mAppManager.PlayerEventHandler.Dead.Active; i++)
 			Engine.Frame();
 		TestGame.Run("frames 10");
-		Assert.True(ShowsText(string.Format(Text("labelNumberOfKill"), 1)));
-		Assert.True(ShowsText(Text("labelNumberOfKillBad")));
+		Assert.True(TestGame.Shows("\"" + string.Format(Text("labelNumberOfKill"), 1) + "\""));
+		Assert.True(TestGame.Shows("\"" + Text("labelNumberOfKillBad") + "\""));
 	}
 
 	[Fact]
@@ -155,8 +143,8 @@ public class DialogTests
 			MyUISingleScoreDialog vDialog = new MyUISingleScoreDialog(TestGame.Form, new MyUIContext());
 			vDialog.createDialog();
 			TestGame.Run("frames 1");
-			Assert.True(ShowsText(string.Format(Text("labelNumberOfKill"), vCase.Key)), vCase.Key + " kills");
-			Assert.True(ShowsText(Text(vCase.Value)), vCase.Key + " kills");
+			Assert.True(TestGame.Shows("\"" + string.Format(Text("labelNumberOfKill"), vCase.Key) + "\""), vCase.Key + " kills");
+			Assert.True(TestGame.Shows("\"" + Text(vCase.Value) + "\""), vCase.Key + " kills");
 			vDialog.destroy();
 		}
 	}

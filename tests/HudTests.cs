@@ -16,21 +16,10 @@ public class HudTests
 	{
 		if (aStart)
 			TestGame.StartAtMainMenu();
-		TapText("btnMainPractice", 60);
-		TapText(aLevelButton, 400);
+		TestGame.TapKey("btnMainPractice", 60);
+		TestGame.TapKey(aLevelButton, 400);
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		return GameManager.Manager.mAppManager.PlayerEventHandler;
-	}
-
-	// Taps the button under a caption, found by its text.
-	static void TapText(string aKey, int aFrames)
-	{
-		string vLine = Program.Screen().Find(l => l.Contains("\"" + LanguageManager.GetText(aKey) + "\""));
-		Assert.True(vLine != null, aKey + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
-		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
-		TestGame.Run(FormattableString.Invariant($"tap {vX} {vY}"), "frames " + aFrames);
 	}
 
 	// A finger held on the button for some frames: the state while it is down, then released.
@@ -165,7 +154,7 @@ public class HudTests
 		TestGame.Tap("pause.png", 100);
 		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
 		Assert.False(vPlayer.AllowGameplayInput.Get());
-		TapText("btnResume", 100);
+		TestGame.TapKey("btnResume", 100);
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		TestGame.Tap("bullet.png", 20);
 		Assert.Equal("29", Label("mLabelAmmo"));
@@ -261,10 +250,10 @@ public class HudTests
 	static PhotonPlayer PlayMatch()
 	{
 		TestGame.StartAtMainMenu();
-		TapText("btnMultiplayer", 60);
-		TapText("btnPlayAsGuest", 100);
-		TapText("btnOk", 60);
-		TapText("btnPlay", 60);
+		TestGame.TapKey("btnMultiplayer", 60);
+		TestGame.TapKey("btnPlayAsGuest", 100);
+		TestGame.TapKey("btnOk", 60);
+		TestGame.TapKey("btnPlay", 60);
 		PhotonPlayer vRival = PhotonNetwork.AddRemotePlayer(RIVAL);
 		foreach (string vSync in new[] { "SyncGameCountry 3", "SyncGameMPScore 5200", "SyncGameSoldierColorIdx 0", "SyncGameSoldierHeadColorIdx 0",
 			"SyncGameSoldierHeadIdx 0", "SyncGameSoldierCamoIdx 0", "SyncGameSoldierWeaponIdx 0", "SyncGameMPGameplayed 4" })
@@ -277,9 +266,9 @@ public class HudTests
 		Send(vRival, "SyncSpectator", RIVAL, false);
 		Send(vRival, "SyncPlayerPhoto", RIVAL, new byte[] { (byte)'~' });
 		Seconds(2);
-		TapText("btnVote", 60);
-		TapText("btnNext", 60);
-		TapText("btnStart", 60);
+		TestGame.TapKey("btnVote", 60);
+		TestGame.TapKey("btnNext", 60);
+		TestGame.TapKey("btnStart", 60);
 		Send(vRival, "Ready", RIVAL);
 		Send(vRival, "MatchSelected", RIVAL, "helipad", 0, false);
 		for (int i = 0; i < 40 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "LoadMatch"); i++)

@@ -23,7 +23,7 @@ public class LobbyTests
 	static void SignInAgain()
 	{
 		TestGame.Tap("back.png");
-		LoginTests.TapText("btnMultiplayer", 120);
+		TestGame.TapKey("btnMultiplayer", 120);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 	}
 
@@ -74,7 +74,7 @@ public class LobbyTests
 
 		TestGame.Tap("server.png");
 		Assert.True(TestGame.Shows("\"Australia\""));
-		LoginTests.TapText("Japan");
+		TestGame.TapKey("Japan");
 		Assert.Equal(CloudRegionCode.jp, PhotonNetwork.CloudRegion);
 		Assert.True(Shows("labelPlayerOnline", "Japan", 0, 1));
 	}
@@ -94,11 +94,11 @@ public class LobbyTests
 			TestGame.Tap("back.png", 100);
 			Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 		}
-		LoginTests.TapText("btnCustomize", 100);
+		TestGame.TapKey("btnCustomize", 100);
 		Assert.Equal(MyUI.SCREEN_SOLDIER, TestGame.ScreenId);
 		TestGame.Tap("back.png", 100);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
-		LoginTests.TapText("btnPlay", 100);
+		TestGame.TapKey("btnPlay", 100);
 		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
 		TestGame.Tap("back.png", 100);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
@@ -113,10 +113,10 @@ public class LobbyTests
 	public void RemoveAdsIsRefusedByTheStoreAndGoneOnceBought()
 	{
 		SignIn();
-		LoginTests.TapText("btnDisableAds", 100);
+		TestGame.TapKey("btnDisableAds", 100);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 		Assert.True(Shows("errorPayment"));
-		LoginTests.TapText("btnOk");
+		TestGame.TapKey("btnOk");
 		Assert.True(Shows("btnDisableAds"));
 
 		InAppStore.MarkBought("quavovex.inapp.removeads");
@@ -143,7 +143,7 @@ public class LobbyTests
 		Assert.Equal("2AK47", HeldWeapon());
 
 		TestGame.Restart();
-		LoginTests.TapText("btnMultiplayer", 120);
+		TestGame.TapKey("btnMultiplayer", 120);
 		Assert.Equal("2AK47", HeldWeapon());
 		TestGame.Tap("weapon_button.png", 100);
 		Assert.True(Shows("labelWeaponAK47"));
@@ -172,13 +172,13 @@ public class LobbyTests
 		Assert.True(TestGame.Shows("ui button offline.png"));
 
 		TapPlayer("carol");
-		LoginTests.TapText("btnRemoveFriend");
+		TestGame.TapKey("btnRemoveFriend");
 		Assert.Equal(new[] { "bob" }, Friends("alice"));
 		Assert.False(TestGame.Shows("\"carol\""));
 		Assert.False(TestGame.Shows("ui button offline.png"));
 
 		TapPlayer("bob");
-		LoginTests.TapText("btnJoinGame", 150);
+		TestGame.TapKey("btnJoinGame", 150);
 		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
 		Assert.Equal("bobroom", PhotonNetwork.room.name);
 	}
@@ -208,10 +208,10 @@ public class LobbyTests
 		SignIn();
 		TestGame.Tap("photo_place_holder_small.png", 100);
 		Assert.True(Shows("labelPhotoSale1"));
-		LoginTests.TapText("btnActivate", 100);
+		TestGame.TapKey("btnActivate", 100);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 		Assert.True(Shows("errorPayment"));
-		LoginTests.TapText("btnOk");
+		TestGame.TapKey("btnOk");
 
 		InAppStore.MarkBought("nbs.inapp.photo_cuztomization");
 		string vImage = System.IO.Path.Combine(TestGame.DataDir, "album.png");
@@ -219,9 +219,9 @@ public class LobbyTests
 		Prime31.EtceteraAndroid.albumImagePath = vImage;
 		TestGame.Tap("photo_place_holder_small.png", 100);
 		Assert.True(Shows("labelPhotoPurchased"));
-		LoginTests.TapText("btnTakePhoto");
+		TestGame.TapKey("btnTakePhoto");
 		Assert.True(Shows("labelTipPhoto2"));
-		LoginTests.TapText("btnOk", 30);
+		TestGame.TapKey("btnOk", 30);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(TestGame.DataDir, "PhotoCard.png")));
 		TestGame.Tap("back.png", 100);
 		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(TestGame.DataDir, "PhotoNetwork.png")));
@@ -234,7 +234,7 @@ public class LobbyTests
 	{
 		SignIn();
 		LoginTests.OtherAccount("bob", "pass1");
-		LoginTests.TapText("btnPlay", 100);
+		TestGame.TapKey("btnPlay", 100);
 		Join("bob", 7, 3, new Texture2D(8, 8).EncodeToPNG());
 		Join("PlayerGuest9", 0, 0, new byte[] { (byte)'~' });
 		TestGame.Run("frames 100");
@@ -243,22 +243,22 @@ public class LobbyTests
 		Assert.True(Shows("labelKills", 7));
 		Assert.True(Shows("labelDeaths", 3));
 		Assert.True(Shows("labelKDRatio", 7f / 3f));
-		LoginTests.TapText("btnAddFriend");
+		TestGame.TapKey("btnAddFriend");
 		Assert.Equal(new[] { "bob" }, Friends("alice"));
 
 		TapPlayer("bob");
 		Assert.False(Shows("btnAddFriend"));
-		LoginTests.TapText("btnRemoveFriend");
+		TestGame.TapKey("btnRemoveFriend");
 		Assert.Empty(Friends("alice"));
 
 		TapPlayer("bob");
-		LoginTests.TapText("btnReport");
+		TestGame.TapKey("btnReport");
 		Assert.Contains(Server.Load().Reports, r => r.Kind == "abuse" && r.From == "alice" && r.Text == "bob");
 
 		TapPlayer("PlayerGuest9");
 		Assert.False(Shows("btnAddFriend"));
 		Assert.False(Shows("btnReport"));
-		LoginTests.TapText("btnOk");
+		TestGame.TapKey("btnOk");
 	}
 
 	// A remote player joins the match room and tells the others about themselves, as their game does.

@@ -7,17 +7,6 @@ using Xunit;
 
 public class LoginTests
 {
-	// Taps the button under a caption, found by its text in the language shown.
-	internal static void TapText(string aKey, int aFrames = 60)
-	{
-		string vText = LanguageManager.GetText(aKey);
-		string vLine = Program.Screen().Find(l => l.StartsWith("ui text \"" + vText + "\""));
-		Assert.True(vLine != null, vText + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		float x = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
-		float y = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
-		TestGame.Run(FormattableString.Invariant($"tap {x} {y}"), "frames " + aFrames);
-	}
 
 	// Taps the login field drawn aIndex-th (0 username, 1 password, 2 e-mail or clan) and types into it.
 	internal static void Type(int aIndex, string aText)
@@ -39,9 +28,9 @@ public class LoginTests
 	// From the main menu: Multiplayer, then one of the guest form's three ways.
 	static void OpenLogin(string aWay)
 	{
-		TapText("btnMultiplayer");
+		TestGame.TapKey("btnMultiplayer");
 		Assert.Equal(MyUI.SCREEN_GUEST_PLAYER, TestGame.ScreenId);
-		TapText(aWay);
+		TestGame.TapKey(aWay);
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 	}
 
@@ -52,9 +41,9 @@ public class LoginTests
 		Type(0, aName);
 		Type(1, aPassword);
 		Type(2, aName + "@example.com");
-		TapText("btnCreateAccount", 120);
+		TestGame.TapKey("btnCreateAccount", 120);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
-		TapText("btnOk");
+		TestGame.TapKey("btnOk");
 	}
 
 	// Another player's account, made on the server as their own client would.
@@ -80,31 +69,31 @@ public class LoginTests
 
 		// the next start: Multiplayer goes to the login form, which signs in without a tap
 		TestGame.Restart();
-		TapText("btnMultiplayer", 120);
+		TestGame.TapKey("btnMultiplayer", 120);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 		Assert.True(ShowsName("alice"));
 
 		// automatic sign-in off (Options, Game settings), then the login form waits for the button
 		TestGame.Tap("back.png");
 		TestGame.Tap("settings.png");
-		TapText("btnGameSetting");
+		TestGame.TapKey("btnGameSetting");
 		TestGame.Tap("text_button_small_on.png");
 		TestGame.Tap("back.png");
 		TestGame.Tap("back.png");
-		TapText("btnMultiplayer", 120);
+		TestGame.TapKey("btnMultiplayer", 120);
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 		Assert.Equal("alice", Field(0));
 
 		int vStatus = -1;
 		GameManager.On_MP_Network_Login_Completed += (c, s) => vStatus = s;
 		Type(1, "wrong");
-		TapText("btnSignin", 120);
+		TestGame.TapKey("btnSignin", 120);
 		Assert.Equal(2, vStatus);
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorSignin")));
 
 		Type(1, "secret1");
-		TapText("btnSignin", 120);
+		TestGame.TapKey("btnSignin", 120);
 		Assert.Equal(0, vStatus);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 	}
@@ -120,17 +109,17 @@ public class LoginTests
 		Type(0, "bob");
 		Type(1, "pass2");
 		Type(2, "bob2@example.com");
-		TapText("btnCreateAccount", 120);
+		TestGame.TapKey("btnCreateAccount", 120);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorAccountExist")));
 
 		Type(0, "carol");
 		Type(2, "carol.example.com");
-		TapText("btnCreateAccount", 120);
+		TestGame.TapKey("btnCreateAccount", 120);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorSigninBadEmail")));
 
 		Type(0, "");
 		Type(2, "carol@example.com");
-		TapText("btnCreateAccount", 120);
+		TestGame.TapKey("btnCreateAccount", 120);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorSigninGeneral")));
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 
@@ -142,14 +131,14 @@ public class LoginTests
 		Type(0, "bob");
 		Type(1, "pass1");
 		Type(2, "DEV");
-		TapText("btnSignin", 120);
+		TestGame.TapKey("btnSignin", 120);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorBadClan")));
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 
 		Type(2, "ABC");
-		TapText("btnSignin", 120);
+		TestGame.TapKey("btnSignin", 120);
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
-		TapText("btnOk");
+		TestGame.TapKey("btnOk");
 		Assert.True(ShowsName("[ABC] bob"));
 	}
 
@@ -162,7 +151,7 @@ public class LoginTests
 		OpenLogin("btnPlayAsGuest");
 		TestGame.Run("frames 120");
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
-		TapText("btnOk");
+		TestGame.TapKey("btnOk");
 		Assert.True(ShowsName("PlayerGuest1"));
 
 		TestGame.Tap("back.png");

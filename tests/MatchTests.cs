@@ -21,23 +21,6 @@ public class MatchTests
 		get { return GameManager.Manager.matchmaking.controller; }
 	}
 
-	// Taps the button under a caption, found by its text.
-	static void TapText(string aKey, int aFrames = 60)
-	{
-		string vText = "\"" + LanguageManager.GetText(aKey) + "\"";
-		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains(vText));
-		Assert.True(vLine != null, aKey + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
-		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
-		TestGame.Run("tap " + vX + " " + vY, "frames " + aFrames);
-	}
-
-	static bool ShowsText(string aKey)
-	{
-		return TestGame.Shows(LanguageManager.GetText(aKey));
-	}
-
 	// Game time in bigger frame steps (the match counts whole seconds, one tick a frame at most).
 	static void Seconds(float aSeconds, float aStep = 0.1f)
 	{
@@ -50,9 +33,9 @@ public class MatchTests
 	static void IntoLobbyAsGuest()
 	{
 		TestGame.StartAtMainMenu();
-		TapText("btnMultiplayer");
-		TapText("btnPlayAsGuest", 100);
-		TapText("btnOk");
+		TestGame.TapKey("btnMultiplayer");
+		TestGame.TapKey("btnPlayAsGuest", 100);
+		TestGame.TapKey("btnOk");
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 	}
 
@@ -102,11 +85,11 @@ public class MatchTests
 	// Vote → the game mode (screen 8) and the level (screen 9) picked with the arrows → back to the room.
 	static void VoteOnWizard(int aMode, string aLevel = LEVEL)
 	{
-		TapText("btnVote");
+		TestGame.TapKey("btnVote");
 		PickOnWizard(aMode);
-		TapText("btnNext");
+		TestGame.TapKey("btnNext");
 		PickOnWizard(Array.IndexOf(MyConfig.GameLevels, aLevel));
-		TapText("btnStart");
+		TestGame.TapKey("btnStart");
 	}
 
 	// The wizard opens on the last pick: back to the first item (its left arrow then hides), then right.
@@ -135,7 +118,7 @@ public class MatchTests
 	static PhotonPlayer PlayMatch(int aMode)
 	{
 		IntoLobbyAsGuest();
-		TapText("btnPlay");
+		TestGame.TapKey("btnPlay");
 		PhotonPlayer vRival = Join(RIVAL);
 		Seconds(2);
 		VoteOnWizard(aMode);
@@ -166,7 +149,7 @@ public class MatchTests
 	public void AVoteOnTheWizardGoesThroughTheRouletteToTheChosenMatch()
 	{
 		IntoLobbyAsGuest();
-		TapText("btnPlay");
+		TestGame.TapKey("btnPlay");
 		Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
 		Assert.True(TestGame.Shows("\"1/8\""));
 		PhotonPlayer vRival = Join(RIVAL);
@@ -177,10 +160,10 @@ public class MatchTests
 		Assert.True(TestGame.Shows(LanguageManager.GetText("labelModeTDMShort") + " / " + LanguageManager.GetText("labelLevelHelipad")));
 		Vote(vRival, 4, "shipyard");
 		Seconds(1.5f);
-		Assert.True(ShowsText("labelMatchSelectingGame"));
+		Assert.True(TestGame.ShowsKey("labelMatchSelectingGame"));
 		for (int i = 0; i < 30 && Sent("LoadMatch").Count == 0; i++)
 			Seconds(0.5f);
-		Assert.True(ShowsText("labelMatchPreparing"));
+		Assert.True(TestGame.ShowsKey("labelMatchPreparing"));
 		bool vMine = GameManager.Manager.gameMPSelectedPlayername == Me;
 		object[] vLoad = Sent("LoadMatch")[0].Args;
 		Assert.Equal(vMine ? LEVEL : "shipyard", vLoad[0]);
@@ -198,13 +181,13 @@ public class MatchTests
 	public void TheRoomWaitsForASecondPlayerAndTheCountdownVotesAtRandom()
 	{
 		IntoLobbyAsGuest();
-		TapText("btnPlay");
+		TestGame.TapKey("btnPlay");
 		Seconds(5);
-		Assert.False(ShowsText("btnVote"));
+		Assert.False(TestGame.ShowsKey("btnVote"));
 		Assert.True(TestGame.Shows("\"1/8\""));
 		PhotonPlayer vRival = Join(RIVAL);
 		Seconds(2);
-		Assert.True(ShowsText("btnVote") && ShowsText("btnRandom"));
+		Assert.True(TestGame.ShowsKey("btnVote") && TestGame.ShowsKey("btnRandom"));
 		Assert.Empty(Sent("MatchSelected"));
 		Seconds(30);
 		object[] vVote = Assert.Single(Sent("MatchSelected")).Args;
@@ -213,7 +196,7 @@ public class MatchTests
 		Assert.Contains((string)vVote[1], MyConfig.GameLevels);
 		PhotonNetwork.RemoveRemotePlayer(RIVAL);
 		Seconds(1);
-		Assert.True(ShowsText("errorRematchNoPlayer"));
+		Assert.True(TestGame.ShowsKey("errorRematchNoPlayer"));
 		TestGame.Tap("back.png");
 		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
 		Assert.False(PhotonNetwork.inRoom);
@@ -274,7 +257,7 @@ public class MatchTests
 			{
 				Assert.Equal(vRound + 1, Sent("EndRound").Count);
 				// the break shows the local player's role in the next round, the other one
-				Assert.True(ShowsText(vProtecting ? "labelRoundHunt" : "labelRoundProtect"));
+				Assert.True(TestGame.ShowsKey(vProtecting ? "labelRoundHunt" : "labelRoundProtect"));
 				Seconds(6);
 			}
 		}
@@ -307,7 +290,7 @@ public class MatchTests
 				Send(vRival, "BombState", RIVAL, true, 0);
 				GameObject vBomb = new GameObject("Bomb(Clone)");
 				Seconds(0.5f);
-				Assert.True(ShowsText("labelBombPlanted"));
+				Assert.True(TestGame.ShowsKey("labelBombPlanted"));
 				Seconds(RoundTime(5) - 5, 1f);
 				Assert.Equal(vRound, Controller.getRound());
 				Seconds(6, 1f);
@@ -317,7 +300,7 @@ public class MatchTests
 			if (vRound < 2)
 			{
 				Assert.Equal(vRound + 1, Controller.getRound());
-				Assert.True(ShowsText(vPlanting ? "labelRoundDefuse" : "labelRoundPlanBomb"));
+				Assert.True(TestGame.ShowsKey(vPlanting ? "labelRoundDefuse" : "labelRoundPlanBomb"));
 				Seconds(6);
 			}
 		}
@@ -357,7 +340,7 @@ public class MatchTests
 		Assert.True(TestGame.Shows("gg"));
 
 		TestGame.Tap("pause.png");
-		TapText("btnStartRecording");
+		TestGame.TapKey("btnStartRecording");
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		Seconds(1.5f);
 		Assert.Equal(new object[] { Me }, Assert.Single(Sent("SpeakerOwnershipAcquired")).Args);
@@ -371,7 +354,7 @@ public class MatchTests
 		Seconds(0.2f);
 		Assert.Equal(2, Sent("SpeakerOwnershipAcquired").Count);
 		TestGame.Tap("pause.png");
-		TapText("btnStartRecording");
+		TestGame.TapKey("btnStartRecording");
 		Seconds(1.5f);
 		Assert.Equal(2, Sent("SpeakerOwnershipAcquired").Count);
 		Assert.Null(UIToolkit.findVisible("speaker.png"));
@@ -426,13 +409,13 @@ public class MatchTests
 		vProperties.Add("low", true);
 		vProperties.Add("__|running|__", "200");
 		PhotonNetwork.AddRemoteRoom("BossRoom", 8, vProperties, "Boss");
-		TapText("btnPlay");
+		TestGame.TapKey("btnPlay");
 		Assert.Equal("BossRoom", PhotonNetwork.room.name);
 		Assert.False(GameManager.Manager.mIsHost);
 		PhotonPlayer vBoss = PhotonNetwork.otherPlayers[0];
 		SendProfile(vBoss, false);
 		Seconds(1);
-		Assert.True(ShowsText("labelMatchSpectator"));
+		Assert.True(TestGame.ShowsKey("labelMatchSpectator"));
 		Assert.Contains(Sent("SyncSpectator"), r => r.Args[0].Equals(Me) && true.Equals(r.Args[1]));
 
 		// the host's hot join

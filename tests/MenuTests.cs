@@ -33,24 +33,9 @@ public class MenuTests
 		return ((UIToggleButton)Field(aToggle)).selected;
 	}
 
-	static bool ShowsText(string aKey)
-	{
-		return TestGame.Shows("\"" + LanguageManager.GetText(aKey) + "\"");
-	}
-
 	static MyConfig Config
 	{
 		get { return GameManager.Manager.mConfig; }
-	}
-
-	// Taps the button under a caption, found by its text.
-	static void TapText(string aKey, int aFrames = TRANSITION)
-	{
-		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains("\"" + LanguageManager.GetText(aKey) + "\""));
-		Assert.True(vLine != null, aKey + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		TestGame.Run("tap " + (int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f) + " "
-			+ (int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f), "frames " + aFrames);
 	}
 
 	// As a guest: Play, a rival joins the room, both vote free-for-all on helipad, the match loads.
@@ -58,15 +43,15 @@ public class MenuTests
 	{
 		TestGame.StartAtMainMenu();
 		TapField("mMultiplayerButton");
-		TapText("btnPlayAsGuest", 100);
-		TapText("btnOk");
-		TapText("btnPlay", 60);
+		TestGame.TapKey("btnPlayAsGuest", 100);
+		TestGame.TapKey("btnOk", TRANSITION);
+		TestGame.TapKey("btnPlay", 60);
 		PhotonPlayer vRival = PhotonNetwork.AddRemotePlayer("Rival");
 		TestGame.Run("frames 100");
-		TapText("btnVote");
-		TapText("btnNext");
+		TestGame.TapKey("btnVote", TRANSITION);
+		TestGame.TapKey("btnNext", TRANSITION);
 		TestGame.Tap("arrow_right.png", 5);
-		TapText("btnStart");
+		TestGame.TapKey("btnStart", TRANSITION);
 		PhotonView vView = GameManager.Manager.matchmaking.controller.photonView;
 		PhotonNetwork.SendRpcAs(vRival, vView, "Ready", "Rival");
 		PhotonNetwork.SendRpcAs(vRival, vView, "MatchSelected", "Rival", "helipad", 0, false);
@@ -85,8 +70,8 @@ public class MenuTests
 	public void MainMenuButtonsOpenTheirScreens()
 	{
 		TestGame.StartAtMainMenu();
-		Assert.True(ShowsText("btnMultiplayer"));
-		Assert.True(ShowsText("btnMainPractice"));
+		Assert.True(TestGame.ShowsKey("btnMultiplayer"));
+		Assert.True(TestGame.ShowsKey("btnMainPractice"));
 		(string, short)[] vButtons = { ("mMultiplayerButton", MyUI.SCREEN_GUEST_PLAYER), ("mSingleplayerButton", MyUI.SCREEN_SINGLEPLAYER),
 			("mOptionsButton", MyUI.SCREEN_OPTIONS), ("mAboutButton", MyUI.SCREEN_ABOUT) };
 		foreach ((string vButton, short vScreen) in vButtons)
@@ -114,7 +99,7 @@ public class MenuTests
 		GameManager.Manager.SetDynamicAllowedDevice(false);
 		TapField("mMultiplayerButton");
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
-		Assert.True(ShowsText("errorNotAllowed"));
+		Assert.True(TestGame.ShowsKey("errorNotAllowed"));
 		TapObject(((MyUIErrorDialog)Field("mErrorDlg")).mOkButton);
 
 		GameManager.Manager.SetDynamicAllowedDevice(true);
@@ -133,13 +118,13 @@ public class MenuTests
 		Config.mRatingReady = true;
 		Config.saveGameSettingsConfig();
 		TestGame.Restart();
-		Assert.True(ShowsText("btnRate"));
+		Assert.True(TestGame.ShowsKey("btnRate"));
 		TapObject(((MyUIRatingDialog)Field("mRatingDlg")).mRateButton);
-		Assert.False(ShowsText("btnRate"));
+		Assert.False(TestGame.ShowsKey("btnRate"));
 		Assert.Single(Application.OpenedUrls);
 
 		TestGame.Restart();
-		Assert.False(ShowsText("btnRate"));
+		Assert.False(TestGame.ShowsKey("btnRate"));
 		Assert.True(Config.mRatingDone);
 		Assert.Equal(1, Config.mRatingShownCount);
 	}
@@ -149,19 +134,19 @@ public class MenuTests
 	public void TheLowPowerNoticeShowsOnce()
 	{
 		TestGame.StartAtMainMenu();
-		Assert.False(ShowsText("msgSlowDeviceWarning"));
+		Assert.False(TestGame.ShowsKey("msgSlowDeviceWarning"));
 		GameManager.Manager.SetDynamicPowerfullDevice(false);
 		TestGame.Tap("settings.png", TRANSITION);
 		TestGame.Tap("back.png", TRANSITION);
-		Assert.True(ShowsText("msgSlowDeviceWarning"));
+		Assert.True(TestGame.ShowsKey("msgSlowDeviceWarning"));
 		TapObject(((MyUIErrorDialog)Field("mErrorDlg")).mOkButton);
-		Assert.False(ShowsText("msgSlowDeviceWarning"));
+		Assert.False(TestGame.ShowsKey("msgSlowDeviceWarning"));
 
 		TestGame.Restart();
 		GameManager.Manager.SetDynamicPowerfullDevice(false);
 		TestGame.Tap("settings.png", TRANSITION);
 		TestGame.Tap("back.png", TRANSITION);
-		Assert.False(ShowsText("msgSlowDeviceWarning"));
+		Assert.False(TestGame.ShowsKey("msgSlowDeviceWarning"));
 	}
 
 	// --- Job 4: options
@@ -195,18 +180,18 @@ public class MenuTests
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		TestGame.Tap("pause.png", TRANSITION);
 		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
-		Assert.True(ShowsText("btnResume") && ShowsText("btnSound") && ShowsText("btnControls") && ShowsText("btnGameSetting") && ShowsText("btnMainMenu"));
-		Assert.False(ShowsText("btnCountry") || ShowsText("btnStartSpectate") || UIToolkit.findVisible("back.png") != null);
+		Assert.True(TestGame.ShowsKey("btnResume") && TestGame.ShowsKey("btnSound") && TestGame.ShowsKey("btnControls") && TestGame.ShowsKey("btnGameSetting") && TestGame.ShowsKey("btnMainMenu"));
+		Assert.False(TestGame.ShowsKey("btnCountry") || TestGame.ShowsKey("btnStartSpectate") || UIToolkit.findVisible("back.png") != null);
 
 		TapField("mRecordingButton");
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		Assert.True(GameManager.Manager.isCurrentlyRecording());
 		TestGame.Tap("pause.png", TRANSITION);
-		Assert.True(ShowsText("btnStopRecording"));
+		Assert.True(TestGame.ShowsKey("btnStopRecording"));
 		TapField("mSoundsButton");
 		TestGame.Tap("back.png", TRANSITION);
 		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
-		Assert.True(ShowsText("btnResume"));
+		Assert.True(TestGame.ShowsKey("btnResume"));
 
 		TapField("mResumeButton");
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
@@ -228,7 +213,7 @@ public class MenuTests
 		Assert.True(GameManager.Manager.mAppManager.PlayerEventHandler.Fly.Active);
 		// spectating, the pause button stays where it was, unseen
 		TestGame.Run("tap 64 32", "frames " + TRANSITION);
-		Assert.True(ShowsText("btnStopSpectate"));
+		Assert.True(TestGame.ShowsKey("btnStopSpectate"));
 
 		TapField("mSoundsButton");
 		TapField("mMusicToogleButton", 2);
@@ -264,13 +249,13 @@ public class MenuTests
 		TestGame.Tap("settings.png", TRANSITION);
 		TapField("mSoundsButton");
 		Assert.False(Selected("mSFXToogleButton") || Selected("mMusicToogleButton"));
-		Assert.True(ShowsText("labelOff") && !ShowsText("labelOn"));
+		Assert.True(TestGame.ShowsKey("labelOff") && !TestGame.ShowsKey("labelOn"));
 		Assert.False(Config.mSFXSoundEnabled || Config.mMusicEnabled);
 
 		TapField("mMusicToogleButton", 2);
 		Assert.True(vMusic.isPlaying);
 		Assert.Same(GameManager.Manager.MainMusic, vMusic.clip);
-		Assert.True(ShowsText("labelOn"));
+		Assert.True(TestGame.ShowsKey("labelOn"));
 	}
 
 	// --- Job 6: controls

@@ -6,25 +6,14 @@ using Xunit;
 
 public class SinglePlayerTests
 {
-	// Taps the button under a caption, found by its text.
-	static void TapText(string aKey, int aFrames = 60)
-	{
-		string vText = "\"" + LanguageManager.GetText(aKey) + "\"";
-		string vLine = Program.Screen().Find(l => l.StartsWith("ui text ") && l.Contains(vText));
-		Assert.True(vLine != null, aKey + " is not on screen");
-		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
-		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
-		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
-		TestGame.Run("tap " + vX + " " + vY, "frames " + aFrames);
-	}
 
 	// Main menu → Practice → this button; the loading screen shows, then the level's screen.
 	static void Launch(string aButtonKey)
 	{
 		TestGame.StartAtMainMenu();
-		TapText("btnMainPractice");
+		TestGame.TapKey("btnMainPractice");
 		Assert.Equal(MyUI.SCREEN_SINGLEPLAYER, TestGame.ScreenId);
-		TapText(aButtonKey);
+		TestGame.TapKey(aButtonKey);
 		Assert.Equal(MyUI.SCREEN_LOADING, TestGame.ScreenId);
 		TestGame.Run("frames 360");
 	}

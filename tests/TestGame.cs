@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -124,6 +125,28 @@ public static class TestGame
 		Vector2? vPoint = UIToolkit.tapPoint(vObject);
 		Assert.True(vPoint.HasValue, aFrameName + " is covered");
 		Run("tap " + vPoint.Value.x + " " + vPoint.Value.y, "frames " + aFrames);
+	}
+
+	// Taps the middle of a caption found by its text, as a player taps the button he reads, and lets the fades run.
+	public static void TapText(string aText, int aFrames = 60)
+	{
+		string vLine = Program.Screen().Find(l => l.StartsWith("ui text \"" + aText + "\""));
+		Assert.True(vLine != null, aText + " is not on screen");
+		Match vRect = Regex.Match(vLine, @"x=(-?\d+) y=(-?\d+) w=(\d+) h=(\d+)");
+		float vX = int.Parse(vRect.Groups[1].Value) + int.Parse(vRect.Groups[3].Value) / 2f;
+		float vY = int.Parse(vRect.Groups[2].Value) + int.Parse(vRect.Groups[4].Value) / 2f;
+		Run(FormattableString.Invariant($"tap {vX} {vY}"), "frames " + aFrames);
+	}
+
+	// The same for the caption that LanguageManager gives for this key.
+	public static void TapKey(string aKey, int aFrames = 60)
+	{
+		TapText(LanguageManager.GetText(aKey), aFrames);
+	}
+
+	public static bool ShowsKey(string aKey)
+	{
+		return Shows("\"" + LanguageManager.GetText(aKey) + "\"");
 	}
 
 	public static bool Shows(string aText)
