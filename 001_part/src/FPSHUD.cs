@@ -7,11 +7,6 @@ public class FPSHUD : MonoBehaviour
 	private int mFrames;
 	private float mStartTime;
 
-	void Start()
-	{
-		resetFPSRate();
-	}
-
 	void Update()
 	{
 		mFrames++;

@@ -425,10 +425,7 @@ public class GameManager : MonoBehaviour
 			PlayerPrefs.SetInt(PREFS_REGION, (int)aRegion);
 			PlayerPrefs.Save();
 		}
-		if (PhotonNetwork.connected || PhotonNetwork.connecting)
-		{
-			disconnectFromMPServer();
-		}
+		disconnectFromMPServer();
 		PhotonNetwork.playerName = PlayerName;
 		PhotonNetwork.ConnectToRegion(aRegion, Application.version);
 	}

@@ -63,7 +63,6 @@ public class Matchmaking : MonoBehaviour
 	private bool mHotJoin;
 	// The match's HUD is up (MyUIGameLayoutForm made for the running match); the match begins only then.
 	private bool mHudShown;
-	private MyUIContext mContext;
 	private bool mRecording;
 	private bool mSpeaker;
 	private bool mScoreToSave;
@@ -453,17 +452,18 @@ public class Matchmaking : MonoBehaviour
 	// The host draws the vote that wins among the members' votes; without any, the countdown starts again.
 	private void launchSelection()
 	{
-		List<string> voters = getVoters();
-		if (voters.Count == 0)
+		string voter = drawVoter();
+		if (voter == null)
 		{
 			mTimer = VOTE_TIME;
 			return;
 		}
-		mSelectedPlayer = voters[UnityEngine.Random.Range(0, voters.Count)];
+		mSelectedPlayer = voter;
 		send("LaunchMatchSelection", PhotonTargets.All, UnityEngine.Random.Range(10f, 20f));
 	}
 
-	private List<string> getVoters()
+	// A member who voted, drawn at random; null when nobody did.
+	private string drawVoter()
 	{
 		List<string> voters = new List<string>();
 		foreach (PhotonPlayer member in controller.Members)
@@ -473,7 +473,7 @@ public class Matchmaking : MonoBehaviour
 				voters.Add(member.name);
 			}
 		}
-		return voters;
+		return (voters.Count > 0) ? voters[UnityEngine.Random.Range(0, voters.Count)] : null;
 	}
 
 	// The roulette starts on every client.
@@ -507,13 +507,12 @@ public class Matchmaking : MonoBehaviour
 		{
 			if (mSelectedPlayer == null)
 			{
-				List<string> voters = getVoters();
-				if (voters.Count == 0)
+				mSelectedPlayer = drawVoter();
+				if (mSelectedPlayer == null)
 				{
 					mState = eState.WAITING_PLAYER;
 					return;
 				}
-				mSelectedPlayer = voters[UnityEngine.Random.Range(0, voters.Count)];
 			}
 			mSelectionSent = true;
 			mTimer = PREPARE_TIME;
@@ -588,17 +587,17 @@ public class Matchmaking : MonoBehaviour
 		manager.PlayerTeamRespawnId = aPlayerTeamRespawn.ContainsKey(me) ? aPlayerTeamRespawn[me] : null;
 		manager.PlayerRespawnIdDone = false;
 
-		mContext = new MyUIContext();
-		mContext.multiplayer = true;
-		mContext.gameModeId = aGameMode;
-		mContext.levelName = aLevelname;
-		mContext.ranked = aRankedMatch;
-		mContext.teamGamePlay = controller.isTeamGame();
-		mContext.team1 = controller.isPlayerPartOfTeam1(me);
+		MyUIContext context = new MyUIContext();
+		context.multiplayer = true;
+		context.gameModeId = aGameMode;
+		context.levelName = aLevelname;
+		context.ranked = aRankedMatch;
+		context.teamGamePlay = controller.isTeamGame();
+		context.team1 = controller.isPlayerPartOfTeam1(me);
 		MyUIGameInfo info = new MyUIGameInfo();
 		info.levelName = aLevelname;
 		info.gameModeId = aGameMode;
-		info.context = mContext;
+		info.context = context;
 		manager.gameInfo = info;
 
 		mState = eState.LOADING;
@@ -846,9 +845,7 @@ public class Matchmaking : MonoBehaviour
 		mLevelLoaded = false;
 		mMatchStarted = false;
 		mHotJoin = false;
-		manager.gameMPSelectingMatch = false;
 		manager.gameMPSelectingRandom = false;
-		manager.gameMPSelectionAckReceived = false;
 		manager.gameMPSelectionDone = false;
 	}
 

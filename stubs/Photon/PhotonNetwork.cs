@@ -23,14 +23,12 @@ public static class PhotonNetwork
 
 	static readonly List<Room> sRooms = new List<Room>();
 	static readonly List<Pending> sQueue = new List<Pending>();
-	static readonly List<GameObject> sInstantiated = new List<GameObject>();
 	static PhotonPlayer sLocal = new PhotonPlayer("", true, -1);
 	static Room sRoom;
 	static bool sConnected;
 	static bool sConnecting;
 	static bool sInsideLobby;
 	static CloudRegionCode sRegion = CloudRegionCode.none;
-	static int sLastViewNumber;
 	static float sRoundTrip;
 	static PhotonHandler sHandler;
 
@@ -53,11 +51,6 @@ public static class PhotonNetwork
 	public static bool connecting
 	{
 		get { return sConnecting; }
-	}
-
-	public static bool insideLobby
-	{
-		get { return sInsideLobby; }
 	}
 
 	public static bool inRoom
@@ -166,12 +159,6 @@ public static class PhotonNetwork
 	}
 
 	//--- Connection
-
-	// The settings' region is the first one (eu).
-	public static bool ConnectUsingSettings(string gameVersion)
-	{
-		return ConnectToRegion(CloudRegionCode.eu, gameVersion);
-	}
 
 	// CloudRegionCode.none picks the best region: they are all the same cloud here, so eu.
 	public static bool ConnectToRegion(CloudRegionCode region, string gameVersion)
@@ -391,7 +378,7 @@ public static class PhotonNetwork
 		sRoom = aRoom;
 	}
 
-	// Leaves the room (dropped when nobody is left) and destroys what this client instantiated in it.
+	// Leaves the room (dropped when nobody is left).
 	static void LeaveCurrentRoom()
 	{
 		Room left = sRoom;
@@ -402,14 +389,6 @@ public static class PhotonNetwork
 			sRooms.Remove(left);
 		}
 		sLocal.ID = -1;
-		foreach (GameObject go in sInstantiated)
-		{
-			if (go != null)
-			{
-				UnityEngine.Object.Destroy(go);
-			}
-		}
-		sInstantiated.Clear();
 	}
 
 	//--- Friends
@@ -440,46 +419,7 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	//--- Objects and RPCs
-
-	// Stand-in extra: what Instantiate adds to the object of a prefab name (Resources only gives a
-	// blank placeholder here). The game's own code or the host fills it.
-	public static readonly Dictionary<string, Action<GameObject>> PrefabBuilders = new Dictionary<string, Action<GameObject>>();
-
-	// Creates "<name>(Clone)" from Resources, with a PhotonView owned by the local player; the remote
-	// copies would live in the other processes.
-	public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, int group)
-	{
-		if (sRoom == null)
-		{
-			Debug.LogError("PhotonNetwork: Instantiate of " + prefabName + " outside a room.");
-			return null;
-		}
-		GameObject prefab = Resources.Load(prefabName, typeof(GameObject)) as GameObject;
-		GameObject go = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab, position, rotation) : new GameObject();
-		go.name = prefabName + "(Clone)";
-		go.transform.position = position;
-		go.transform.rotation = rotation;
-		PhotonView view = go.GetComponent<PhotonView>();
-		if (view == null)
-		{
-			view = go.AddComponent<PhotonView>();
-		}
-		view.viewID = sLocal.ID * 1000 + (++sLastViewNumber % 1000);
-		Action<GameObject> builder;
-		if (PrefabBuilders.TryGetValue(prefabName, out builder))
-		{
-			builder(go);
-		}
-		sInstantiated.Add(go);
-		return go;
-	}
-
-	public static void Destroy(GameObject targetGo)
-	{
-		sInstantiated.Remove(targetGo);
-		UnityEngine.Object.Destroy(targetGo);
-	}
+	//--- RPCs
 
 	// Runs here for the targets that include this client (at once, or next frame when via the server);
 	// the part for remote players is recorded in SentRpcs.
@@ -755,17 +695,13 @@ public static class PhotonNetwork
 	{
 		sRooms.Clear();
 		sQueue.Clear();
-		sInstantiated.Clear();
 		SentRpcs.Clear();
-		PrefabBuilders.Clear();
-		PhotonView.sViews.Clear();
 		sLocal = new PhotonPlayer("", true, -1);
 		sRoom = null;
 		sConnected = false;
 		sConnecting = false;
 		sInsideLobby = false;
 		sRegion = CloudRegionCode.none;
-		sLastViewNumber = 0;
 		sRoundTrip = 0;
 		Friends = null;
 		autoJoinLobby = true;

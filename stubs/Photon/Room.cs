@@ -35,39 +35,6 @@ public class PhotonPlayer
 		customProperties = new Hashtable();
 	}
 
-	public bool isLocal
-	{
-		get { return IsLocal; }
-	}
-
-	public bool isMasterClient
-	{
-		get { return PhotonNetwork.masterClient == this; }
-	}
-
-	// Merges the update (a null value removes a key) and tells the scene, as PUN does.
-	public void SetCustomProperties(Hashtable propertiesToSet)
-	{
-		customProperties.Merge(propertiesToSet);
-		if (PhotonNetwork.room != null && PhotonNetwork.room.players.Contains(this))
-		{
-			PhotonNetwork.Callback("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
-		}
-	}
-
-	// A player of the current room (or the local player) by ID.
-	public static PhotonPlayer Find(int id)
-	{
-		foreach (PhotonPlayer player in PhotonNetwork.playerList)
-		{
-			if (player.ID == id)
-			{
-				return player;
-			}
-		}
-		return null;
-	}
-
 	public override string ToString()
 	{
 		return "#" + ID.ToString("00") + " '" + name + "'";
@@ -114,11 +81,6 @@ public class RoomInfo
 		get { return mOpen; }
 	}
 
-	public bool visible
-	{
-		get { return mVisible; }
-	}
-
 	public Hashtable customProperties
 	{
 		get { return mProperties; }
@@ -160,7 +122,7 @@ public class Room : RoomInfo
 		set { mOpen = value; }
 	}
 
-	public new bool visible
+	public bool visible
 	{
 		get { return mVisible; }
 		set { mVisible = value; }
@@ -263,9 +225,4 @@ public class FriendInfo
 	public string Name { get; internal set; }
 	public bool IsOnline { get; internal set; }
 	public string Room { get; internal set; }
-
-	public bool IsInRoom
-	{
-		get { return IsOnline && !string.IsNullOrEmpty(Room); }
-	}
 }

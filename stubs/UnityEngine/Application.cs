@@ -52,14 +52,6 @@ namespace UnityEngine
 			Engine.sPendingLevel = name;
 		}
 
-		public static void LoadLevel(int index)
-		{
-			if (index >= 0 && index < Engine.sScenes.Count)
-				Engine.sPendingLevel = Engine.sScenes[index].Key;
-			else
-				Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
-		}
-
 		public static string persistentDataPath
 		{
 			get
@@ -71,19 +63,9 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath
-		{
-			get { return Directory.GetCurrentDirectory(); }
-		}
-
 		public static RuntimePlatform platform
 		{
 			get { return Engine.Platform; }
-		}
-
-		public static bool isEditor
-		{
-			get { return false; }
 		}
 
 		public static SystemLanguage systemLanguage

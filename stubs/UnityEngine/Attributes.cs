@@ -1,5 +1,5 @@
 // Stand-in for Unity's script attributes: RequireComponent makes AddComponent add the required component first;
-// SerializeField makes Instantiate copy a private field; HideInInspector only marks a field for the editor.
+// SerializeField makes Instantiate copy a private field.
 using System;
 
 namespace UnityEngine
@@ -17,11 +17,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
 	{
 	}
 }

@@ -61,12 +61,6 @@ namespace UnityEngine
 			Array.Copy(mData, offsetSamples * mChannels, data, 0, Math.Min(data.Length, mData.Length - offsetSamples * mChannels));
 			return true;
 		}
-
-		public bool SetData(float[] data, int offsetSamples)
-		{
-			Array.Copy(data, 0, mData, offsetSamples * mChannels, Math.Min(data.Length, mData.Length - offsetSamples * mChannels));
-			return true;
-		}
 	}
 
 	public class AudioSource : Behaviour
@@ -75,10 +69,8 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		float mStartedAt = -1f;
-		bool mPaused;
 
 		// Clips given to PlayOneShot, for the host and tests to see.
 		public List<AudioClip> OneShots = new List<AudioClip>();
@@ -101,7 +93,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (mStartedAt < 0f || mPaused)
+				if (mStartedAt < 0f)
 					return false;
 				if (!loop && (clip == null || (Time.time - mStartedAt) * Mathf.Abs(pitch) >= clip.length))
 					mStartedAt = -1f;
@@ -109,39 +101,20 @@ namespace UnityEngine
 			}
 		}
 
-		public float time
-		{
-			get { return isPlaying && clip != null ? ((Time.time - mStartedAt) * Mathf.Abs(pitch)) % clip.length : 0f; }
-			set { mStartedAt = Time.time - value; }
-		}
-
 		public void Play()
 		{
 			mStartedAt = Time.time;
-			mPaused = false;
 		}
 
 		public void Stop()
 		{
 			mStartedAt = -1f;
-			mPaused = false;
-		}
-
-		public void Pause()
-		{
-			mPaused = true;
 		}
 
 		public void PlayOneShot(AudioClip clip)
 		{
 			OneShots.Add(clip);
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-		public static bool pause;
 	}
 
 	public static class Microphone

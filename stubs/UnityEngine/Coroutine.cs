@@ -11,8 +11,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour mOwner;
-		internal IEnumerator mRoutine;
-		internal string mMethodName;
 		internal Stack<IEnumerator> mStack = new Stack<IEnumerator>();
 		internal object mWait;
 		internal int mFrame;

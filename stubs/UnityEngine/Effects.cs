@@ -40,11 +40,6 @@ namespace UnityEngine
 			}
 		}
 
-		public float time
-		{
-			get { return isPlaying ? Time.time - mStartedAt : 0f; }
-		}
-
 		public void Play()
 		{
 			Play(true);
@@ -70,10 +65,6 @@ namespace UnityEngine
 			if (withChildren)
 				foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>())
 					p.mStartedAt = -1f;
-		}
-
-		public void Clear()
-		{
 		}
 	}
 
@@ -152,12 +143,6 @@ namespace UnityEngine
 			mStates.Add(new AnimationState { clip = clip, name = newName });
 		}
 
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s != null ? s.clip : null;
-		}
-
 		public bool isPlaying
 		{
 			get { return mStates.Exists(s => s.Playing(wrapMode)); }
@@ -199,13 +184,6 @@ namespace UnityEngine
 		public void Stop()
 		{
 			foreach (AnimationState s in mStates)
-				s.enabled = false;
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s != null)
 				s.enabled = false;
 		}
 	}

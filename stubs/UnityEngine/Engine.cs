@@ -189,7 +189,7 @@ namespace UnityEngine
 						{
 							b.mStarted = more = true;
 							if (CallResult(b, "Start", null) is IEnumerator e)
-								StartCoroutine(b, e, "Start");
+								StartCoroutine(b, e);
 						}
 			}
 		}
@@ -362,14 +362,14 @@ namespace UnityEngine
 
 		// --- coroutines and Invoke
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (!owner.gameObject.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { mOwner = owner, mRoutine = routine, mMethodName = methodName };
+			Coroutine c = new Coroutine { mOwner = owner };
 			c.mStack.Push(routine);
 			sCoroutines.Add(c);
 			Advance(c);

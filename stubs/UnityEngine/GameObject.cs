@@ -1,15 +1,9 @@
-// Stand-in for Unity's GameObject: name, tag, layer, active state, components, Find, tags, messages.
+// Stand-in for Unity's GameObject: name, tag, layer, active state, components, Find, tags.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions
-	{
-		RequireReceiver,
-		DontRequireReceiver
-	}
-
 	public sealed class GameObject : Object
 	{
 		internal List<Component> mComponents = new List<Component>();
@@ -68,11 +62,6 @@ namespace UnityEngine
 			Engine.RefreshTree(this);
 		}
 
-		public bool CompareTag(string aTag)
-		{
-			return tag == aTag;
-		}
-
 		// --- components
 
 		public Component AddComponent(Type type)
@@ -103,14 +92,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return (T)(object)GetComponent(typeof(T));
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in mComponents)
-				if (c.GetType().Name == type && !c.mDestroyed)
-					return c;
-			return null;
 		}
 
 		public Component[] GetComponents(Type type)
@@ -188,40 +169,6 @@ namespace UnityEngine
 		public T GetComponentInParent<T>()
 		{
 			return (T)(object)GetComponentInParent(typeof(T));
-		}
-
-		// --- messages
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		bool Broadcast(string methodName, object parameter)
-		{
-			if (!activeInHierarchy)
-				return false;
-			bool got = Engine.Send(this, methodName, parameter);
-			foreach (Transform child in mTransform.mChildren.ToArray())
-				got |= child.gameObject.Broadcast(methodName, parameter);
-			return got;
 		}
 
 		// --- finding

@@ -2,7 +2,6 @@
 // Nothing comes from a device: the host (or a test) feeds touches, keys, buttons, axes and typed text
 // through the Feed* methods, and Input.BeginFrame(), called by the frame loop at the start of each frame,
 // turns what was fed since the last frame into this frame's state.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -62,7 +61,6 @@ namespace UnityEngine
 		private static readonly List<Finger> sFingers = new List<Finger>();
 		private static readonly HashSet<string> sHeld = new HashSet<string>();
 		private static readonly HashSet<string> sDown = new HashSet<string>();
-		private static readonly HashSet<string> sUp = new HashSet<string>();
 		private static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 		private static Touch[] sTouches = new Touch[0];
 		private static Vector3 sMouse;
@@ -71,7 +69,6 @@ namespace UnityEngine
 		private static int sLastTapCount;
 
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
 
 		public static Touch[] touches { get { return (Touch[])sTouches.Clone(); } }
 		public static int touchCount { get { return sTouches.Length; } }
@@ -79,10 +76,7 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return sHeld.Contains("k" + key); }
 		public static bool GetKeyDown(KeyCode key) { return sDown.Contains("k" + key); }
-		public static bool GetKeyUp(KeyCode key) { return sUp.Contains("k" + key); }
-		public static bool GetButton(string name) { return sHeld.Contains("b" + name); }
 		public static bool GetButtonDown(string name) { return sDown.Contains("b" + name); }
-		public static bool GetButtonUp(string name) { return sUp.Contains("b" + name); }
 
 		// Axes hold the fed value until it is fed again (no smoothing)
 		public static float GetAxis(string name) { return GetAxisRaw(name); }
@@ -94,17 +88,9 @@ namespace UnityEngine
 
 		// As on a phone, the first touch also acts as mouse button 0; other buttons are the Mouse keys
 		public static Vector3 mousePosition { get { return sMouse; } }
-		public static bool GetMouseButton(int button)
-		{
-			return GetKey(KeyCode.Mouse0 + button) || (button == 0 && sTouches.Length > 0 && sTouches[0].phase != TouchPhase.Ended);
-		}
 		public static bool GetMouseButtonDown(int button)
 		{
 			return GetKeyDown(KeyCode.Mouse0 + button) || (button == 0 && sTouches.Length > 0 && sTouches[0].phase == TouchPhase.Began);
-		}
-		public static bool GetMouseButtonUp(int button)
-		{
-			return GetKeyUp(KeyCode.Mouse0 + button) || (button == 0 && sTouches.Length > 0 && sTouches[0].phase == TouchPhase.Ended);
 		}
 
 		// ---- The stand-in's feeding side (not Unity API). Positions use Unity's bottom-left origin. ----
@@ -165,15 +151,14 @@ namespace UnityEngine
 		}
 
 		// Called once at the start of each frame. A touch is Began on its first frame, then Moved or
-		// Stationary, Ended on the frame it is released and gone on the next. Key and button Down/Up
-		// last one frame. A second press or release of the same thing fed before one frame has used
+		// Stationary, Ended on the frame it is released and gone on the next. A key or button Down
+		// lasts one frame. A second press or release of the same thing fed before one frame has used
 		// the first waits for the next frame, so that a whole tap fed at once still spans frames.
 		public static void BeginFrame()
 		{
 			float now = Time.realtimeSinceStartup;
 			sFingers.RemoveAll(f => f.touch.phase == TouchPhase.Ended || f.touch.phase == TouchPhase.Canceled);
 			sDown.Clear();
-			sUp.Clear();
 			Dictionary<Finger, Vector2> start = new Dictionary<Finger, Vector2>();
 			foreach (Finger f in sFingers)
 			{
@@ -201,10 +186,7 @@ namespace UnityEngine
 				}
 				else
 				{
-					if (sHeld.Remove(e.id))
-					{
-						sUp.Add(e.id);
-					}
+					sHeld.Remove(e.id);
 					changed.Add(e.id);
 				}
 			}
@@ -280,14 +262,12 @@ namespace UnityEngine
 			sFingers.Clear();
 			sHeld.Clear();
 			sDown.Clear();
-			sUp.Clear();
 			sAxes.Clear();
 			sTouches = new Touch[0];
 			sMouse = Vector3.zero;
 			sLastTapTime = -10f;
 			TouchScreenKeyboard.sOpen = null;
 			multiTouchEnabled = true;
-			acceleration = new Vector3(0f, 0f, -1f);
 		}
 	}
 

@@ -73,11 +73,6 @@ namespace UnityEngine
 			return Engine.Clone(original, position, rotation, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Engine.Clone(original, null, null, parent);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Engine.Clone(original, null, null, null);
@@ -99,11 +94,6 @@ namespace UnityEngine
 				Engine.sDestroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			Engine.DestroyNow(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target is Component c ? c.gameObject : target as GameObject;
@@ -115,11 +105,6 @@ namespace UnityEngine
 		{
 			Object[] all = FindObjectsOfType(type);
 			return all.Length > 0 ? all[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
 		}
 
 		public static Object[] FindObjectsOfType(Type type)

@@ -17,17 +17,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "UILayer" };
-		public int value;
-
-		public static implicit operator int(LayerMask m)
-		{
-			return m.value;
-		}
-
-		public static implicit operator LayerMask(int v)
-		{
-			return new LayerMask { value = v };
-		}
 
 		public static int NameToLayer(string layerName)
 		{
@@ -55,22 +44,6 @@ namespace UnityEngine
 
 	public class Collision
 	{
-		public Collider collider;
-
-		public GameObject gameObject
-		{
-			get { return collider.gameObject; }
-		}
-
-		public Transform transform
-		{
-			get { return collider.transform; }
-		}
-
-		public Rigidbody rigidbody
-		{
-			get { return collider.attachedRigidbody; }
-		}
 	}
 
 	public class Collider : Component
@@ -135,7 +108,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public int direction = 1;
 
 		internal override bool Shape(out Vector3 c, out Vector3 half)
 		{
@@ -178,18 +150,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public Vector3 position
-		{
-			get { return transform.position; }
-			set { transform.position = value; }
-		}
-
-		public Quaternion rotation
-		{
-			get { return transform.rotation; }
-			set { transform.rotation = value; }
-		}
-
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			float dt = Time.fixedDeltaTime;
@@ -209,11 +169,6 @@ namespace UnityEngine
 					break;
 			}
 			mSleeping = false;
-		}
-
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force)
-		{
-			AddForce(new Vector3(x, y, z), mode);
 		}
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
@@ -350,26 +305,6 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return RaycastAll(origin, direction, maxDistance, layerMask).Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		}
-
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(ray.origin, ray.direction, maxDistance, layerMask);
-		}
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-		{
-			return Raycast(start, end - start, (end - start).magnitude, layerMask);
-		}
-
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
 		{
 			return Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
@@ -464,8 +399,8 @@ namespace UnityEngine
 				Engine.Send(other.gameObject, "OnTrigger" + phase, self);
 				return;
 			}
-			Engine.Send(self.gameObject, "OnCollision" + phase, new Collision { collider = other });
-			Engine.Send(other.gameObject, "OnCollision" + phase, new Collision { collider = self });
+			Engine.Send(self.gameObject, "OnCollision" + phase, new Collision());
+			Engine.Send(other.gameObject, "OnCollision" + phase, new Collision());
 		}
 
 		internal static void ResetAll()

@@ -84,11 +84,6 @@ namespace UnityEngine
 			Set(key, value);
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			Set(key, value);
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Set(key, value ?? "");
@@ -99,31 +94,9 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
 		}
 
-		public static float GetFloat(string key, float defaultValue = 0f)
-		{
-			return Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-		}
-
 		public static string GetString(string key, string defaultValue = "")
 		{
 			return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-		}
-
-		public static bool HasKey(string key)
-		{
-			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			if (Values.Remove(key))
-				Save();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Save();
 		}
 
 		// Forgets the values read, so that the next use reads the file again (for tests).

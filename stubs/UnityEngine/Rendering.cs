@@ -23,7 +23,6 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public float orthographicSize = 5f;
 		public bool orthographic;
-		public float depth;
 		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
 
 		// The enabled camera tagged MainCamera.
@@ -56,13 +55,6 @@ namespace UnityEngine
 				halfH = 1e-6f;
 			float x = p.x / (halfH * aspect), y = p.y / halfH;
 			return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, p.z);
-		}
-
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			float halfH = orthographic ? orthographicSize : position.z * System.MathF.Tan(fieldOfView * 0.5f * System.MathF.PI / 180f);
-			float x = (position.x / Screen.width * 2f - 1f) * halfH * aspect, y = (position.y / Screen.height * 2f - 1f) * halfH;
-			return transform.TransformPoint(new Vector3(x, y, position.z));
 		}
 	}
 
@@ -179,15 +171,12 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float intensity = 1f;
-		public float range = 10f;
-		public Color color = Color.white;
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = "";
 		public Color color = Color.white;
-		public int fontSize;
 	}
 
 	public static class Cursor

@@ -18,11 +18,6 @@ namespace UnityEngine
 			mBytes = new byte[0];
 		}
 
-		public TextAsset(string text)
-		{
-			mBytes = Encoding.UTF8.GetBytes(text);
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			mBytes = bytes;
@@ -31,11 +26,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return Encoding.UTF8.GetString(mBytes); }
-		}
-
-		public byte[] bytes
-		{
-			get { return mBytes; }
 		}
 
 		public override string ToString()
@@ -137,12 +127,6 @@ namespace UnityEngine
 	public static partial class Engine
 	{
 		internal static Dictionary<string, Object> sResources = new Dictionary<string, Object>();
-
-		// Makes what Resources.Load(path) returns (an AudioClip, a Texture2D, a prefab, ...).
-		public static void RegisterResource(string path, Object asset)
-		{
-			sResources[path] = asset;
-		}
 
 		// A prefab: a GameObject kept out of the scene (not found, not updated, not destroyed by a level load) that
 		// Resources.Load(path) returns; its components get Awake only in the copies that Instantiate makes.

@@ -33,7 +33,6 @@ namespace UnityEngine
 	{
 		int mWidth, mHeight;
 		Color[] mPixels;
-		TextureFormat mFormat;
 
 		// A blank placeholder texture (Resources.Load of an image).
 		internal Texture2D() : this(8, 8)
@@ -48,7 +47,6 @@ namespace UnityEngine
 		{
 			mWidth = width;
 			mHeight = height;
-			mFormat = format;
 			mPixels = new Color[width * height];
 		}
 
@@ -69,35 +67,9 @@ namespace UnityEngine
 			get { return mHeight; }
 		}
 
-		public TextureFormat format
-		{
-			get { return mFormat; }
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, mWidth - 1);
-			y = Mathf.Clamp(y, 0, mHeight - 1);
-			return mPixels[y * mWidth + x];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < mWidth && y < mHeight)
-				mPixels[y * mWidth + x] = color;
-		}
-
 		public Color[] GetPixels()
 		{
 			return (Color[])mPixels.Clone();
-		}
-
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				Array.Copy(mPixels, (y + j) * mWidth + x, block, j * blockWidth, blockWidth);
-			return block;
 		}
 
 		public void SetPixels(Color[] colors)

@@ -21,11 +21,6 @@ namespace UnityEngine
 			get { return sInFixed ? fixedDeltaTime : sDelta; }
 		}
 
-		public static float unscaledTime
-		{
-			get { return (float)sUnscaledTime; }
-		}
-
 		public static float unscaledDeltaTime
 		{
 			get { return sUnscaledDelta; }

@@ -28,11 +28,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform p)
-		{
-			SetParent(p, true);
-		}
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			Vector3 pos = position;
@@ -55,16 +50,6 @@ namespace UnityEngine
 		public Transform root
 		{
 			get { return mParent == null ? this : mParent.root; }
-		}
-
-		public int childCount
-		{
-			get { return mChildren.Count; }
-		}
-
-		public Transform GetChild(int index)
-		{
-			return mChildren[index];
 		}
 
 		public IEnumerator GetEnumerator()
@@ -143,12 +128,6 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return mLocalRotation.eulerAngles; }
-			set { mLocalRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale); }
@@ -165,11 +144,6 @@ namespace UnityEngine
 			get { return rotation * Vector3.right; }
 		}
 
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-		}
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 v = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, p);
@@ -181,16 +155,6 @@ namespace UnityEngine
 			Vector3 v = (mParent == null ? p : mParent.InverseTransformPoint(p)) - mLocalPosition;
 			v = Quaternion.Inverse(mLocalRotation) * v;
 			return new Vector3(v.x / mLocalScale.x, v.y / mLocalScale.y, v.z / mLocalScale.z);
-		}
-
-		public Vector3 TransformDirection(Vector3 d)
-		{
-			return rotation * d;
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
 		}
 
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
@@ -226,11 +190,6 @@ namespace UnityEngine
 			Vector3 d = worldPosition - position;
 			if (d.sqrMagnitude > 0f)
 				rotation = Quaternion.LookRotation(d, worldUp);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
 		}
 	}
 }

@@ -1,14 +1,12 @@
-// Stand-in for Unity's WWW: a file:// address reads the file at once; any other address fails with an error,
-// as there is no network here.
+// Stand-in for Unity's WWW: a file:// address is done at once, with an error if the file is missing; any other
+// address fails with an error, as there is no network here.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
 	public class WWW
 	{
-		byte[] mBytes = new byte[0];
 		string mError;
 
 		public WWW(string url)
@@ -19,9 +17,7 @@ namespace UnityEngine
 				return;
 			}
 			string path = Uri.TryCreate(url, UriKind.Absolute, out Uri u) ? u.LocalPath : url.Substring(7);
-			if (File.Exists(path))
-				mBytes = File.ReadAllBytes(path);
-			else
+			if (!File.Exists(path))
 				mError = "Couldn't open file " + path;
 		}
 
@@ -30,24 +26,9 @@ namespace UnityEngine
 			return new WWW(url);
 		}
 
-		public bool isDone
-		{
-			get { return true; }
-		}
-
 		public string error
 		{
 			get { return mError; }
-		}
-
-		public byte[] bytes
-		{
-			get { return mBytes; }
-		}
-
-		public string text
-		{
-			get { return Encoding.UTF8.GetString(mBytes); }
 		}
 	}
 }
