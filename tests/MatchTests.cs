@@ -515,4 +515,24 @@ public class MatchTests
 		Assert.True(vSoldier.transform.Find("21Magnum").gameObject.activeSelf);
 		Assert.False(vSoldier.transform.Find("1M4").gameObject.activeSelf);
 	}
+
+	// Job 29 in a match: after the first respawn (at the point the host dealt), a respawn takes a spawn point that
+	// no rival's soldier stands on; here rivals' soldiers stand on six of the eight points.
+	[Fact]
+	public void ARespawnTakesASpawnPointNoRivalStandsOn()
+	{
+		PhotonPlayer vRival = PlayMatch(0);
+		RivalKillsMe(vRival);
+		GameObject vSoldier = GameManager.Manager.getEnemyForPlayer(RIVAL);
+		MyConfig vConfig = GameManager.Manager.mConfig;
+		for (int i = 1; i < 7; i++)
+			UnityEngine.Object.Instantiate(vSoldier).transform.position = vConfig.getRespawnPositionFromId(i).transform.position;
+		vSoldier.transform.position = new Vector3(0f, -100f, 0f);
+		for (int i = 0; i < 5; i++)
+		{
+			RivalKillsMe(vRival);
+			Vector3 vAt = GameManager.Manager.mAppManager.Player.transform.position;
+			Assert.Contains(new[] { 0, 7 }, p => (vConfig.getRespawnPositionFromId(p).transform.position - vAt).magnitude < 2f);
+		}
+	}
 }
