@@ -103,17 +103,10 @@ public class DialogTests
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 	}
 
-	// A swipe in the look half turns the view onto the target (half a degree per pixel at sensitivity 1), then
-	// the fire button is held until it falls.
+	// The view turned onto the target, then the fire button held until it falls.
 	static void ShootDown(GameObject aTarget)
 	{
-		vp_FPCamera vCamera = GameManager.Manager.mAppManager.Camera;
-		Vector3 vTo = aTarget.transform.position + Vector3.up - vCamera.transform.position;
-		Vector2 vNow = GameManager.Manager.mAppManager.PlayerEventHandler.Rotation.Get();
-		float vYaw = ((Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg - vNow.y) % 360f + 540f) % 360f - 180f;
-		float vPitch = -Mathf.Atan2(vTo.y, new Vector2(vTo.x, vTo.z).magnitude) * Mathf.Rad2Deg - vNow.x;
-		float vPixels = 0.5f * vCamera.MouseSensitivity;
-		TestGame.Run(FormattableString.Invariant($"drag 960 360 {960 + vYaw / vPixels} {360 + vPitch / vPixels}"));
+		TestGame.LookAt(aTarget);
 		Vector2 vFire = UIToolkit.tapPoint(UIToolkit.findVisible("bullet.png")).Value;
 		for (int i = 0; i < 40 && aTarget.activeSelf; i++)
 			TestGame.Run(FormattableString.Invariant($"drag {vFire.x} {vFire.y} {vFire.x} {vFire.y}"));

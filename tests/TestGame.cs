@@ -144,6 +144,19 @@ public static class TestGame
 		TapText(LanguageManager.GetText(aKey), aFrames);
 	}
 
+	// A swipe in the look half of the screen turns the view onto the middle of the target: a look touch turns half
+	// a degree per pixel at sensitivity 1 (the input's tenth of a pixel, 5 degrees each).
+	public static void LookAt(GameObject aTarget)
+	{
+		vp_FPCamera vCamera = GameManager.Manager.mAppManager.Camera;
+		Vector3 vTo = aTarget.transform.position + Vector3.up - vCamera.transform.position;
+		Vector2 vNow = GameManager.Manager.mAppManager.PlayerEventHandler.Rotation.Get();
+		float vYaw = ((Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg - vNow.y) % 360f + 540f) % 360f - 180f;
+		float vPitch = -Mathf.Atan2(vTo.y, new Vector2(vTo.x, vTo.z).magnitude) * Mathf.Rad2Deg - vNow.x;
+		float vPixels = 0.5f * vCamera.MouseSensitivity;
+		Run(FormattableString.Invariant($"drag 960 360 {960 + vYaw / vPixels} {360 + vPitch / vPixels}"));
+	}
+
 	public static bool ShowsKey(string aKey)
 	{
 		return Shows("\"" + LanguageManager.GetText(aKey) + "\"");

@@ -9,7 +9,6 @@ using Xunit;
 public class TutorialTests
 {
 	const int MOVE_X = 300;
-	const int LOOK_X = 960;
 	const int STICK_Y = 400;
 
 	static object FormField(string aName)
@@ -49,19 +48,6 @@ public class TutorialTests
 		Engine.Frames(2);
 	}
 
-	// A swipe in the look half turns the view onto the middle of the target.
-	static void AimAt(GameObject aTarget)
-	{
-		vp_FPCamera vCamera = GameManager.Manager.mAppManager.Camera;
-		Vector3 vTo = aTarget.transform.position + Vector3.up - vCamera.transform.position;
-		Vector2 vNow = GameManager.Manager.mAppManager.PlayerEventHandler.Rotation.Get();
-		float vYaw = ((Mathf.Atan2(vTo.x, vTo.z) * Mathf.Rad2Deg - vNow.y) % 360f + 540f) % 360f - 180f;
-		float vPitch = -Mathf.Atan2(vTo.y, new Vector2(vTo.x, vTo.z).magnitude) * Mathf.Rad2Deg - vNow.x;
-		// a look touch turns half a degree per pixel at sensitivity 1 (the input's tenth of a pixel, 5 degrees each)
-		float vPixels = 0.5f * vCamera.MouseSensitivity;
-		TestGame.Run(FormattableString.Invariant($"drag {LOOK_X} 360 {LOOK_X + vYaw / vPixels} {360 + vPitch / vPixels}"));
-	}
-
 	static Vector2 ButtonPoint(string aField)
 	{
 		Vector2? vPoint = UIToolkit.tapPoint((UIObject)FormField(aField));
@@ -77,7 +63,7 @@ public class TutorialTests
 		for (int i = 0; i < 40 && vTarget.activeSelf; i++)
 		{
 			if (i % 5 == 0)
-				AimAt(vTarget);
+				TestGame.LookAt(vTarget);
 			TestGame.Run(FormattableString.Invariant($"drag {vFire.x} {vFire.y} {vFire.x} {vFire.y}"));
 		}
 		Assert.False(vTarget.activeSelf, aTarget + " still stands");
@@ -130,7 +116,7 @@ public class TutorialTests
 		Assert.Equal("HowtoCrouch", Step);
 		Tap("mCrouchButton");
 		Assert.Equal("GetTheSniper", Step);
-		AimAt(GameObject.Find("PickupSniper"));
+		TestGame.LookAt(GameObject.Find("PickupSniper"));
 		HoldStick(0, 60, 400);
 		Assert.Equal("HowtoZoom", Step);
 	}
@@ -191,7 +177,7 @@ public class TutorialTests
 
 		// unzoomed, the sniper takes no damage
 		GameObject vSniper = GameObject.Find("EnemySniper");
-		AimAt(vSniper);
+		TestGame.LookAt(vSniper);
 		Vector2 vFire = ButtonPoint("mFireButton");
 		for (int i = 0; i < 15; i++)
 			TestGame.Run(FormattableString.Invariant($"drag {vFire.x} {vFire.y} {vFire.x} {vFire.y}"));
