@@ -111,8 +111,14 @@ namespace UnityEngine
 
 		internal override bool Shape(out Vector3 c, out Vector3 half)
 		{
-			c = transform.TransformPoint(center);
-			half = Vector3.Scale(new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius), transform.lossyScale);
+			return CapsuleShape(transform, center, radius, height, out c, out half);
+		}
+
+		// A capsule (also the character controller's) taken as the box around it.
+		internal static bool CapsuleShape(Transform t, Vector3 center, float radius, float height, out Vector3 c, out Vector3 half)
+		{
+			c = t.TransformPoint(center);
+			half = Vector3.Scale(new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius), t.lossyScale);
 			return false;
 		}
 	}
@@ -126,9 +132,7 @@ namespace UnityEngine
 
 		internal override bool Shape(out Vector3 c, out Vector3 half)
 		{
-			c = transform.TransformPoint(center);
-			half = Vector3.Scale(new Vector3(radius, Mathf.Max(radius, height * 0.5f), radius), transform.lossyScale);
-			return false;
+			return CapsuleCollider.CapsuleShape(transform, center, radius, height, out c, out half);
 		}
 	}
 
