@@ -1,6 +1,7 @@
 // The start: plays Unity's part for the game's scripts. It registers a builder for each scene that the code
 // loads, loads the first scene, runs the frame loop and takes typed commands on standard input:
-// frames N, tap X Y, drag X1 Y1 X2 Y2, key K, type TEXT, screen, quit. The log goes to standard output.
+// frames N, tap X Y, drag X1 Y1 X2 Y2, key K, type TEXT, screen, quit, and the other players' commands
+// (Rivals). The log goes to standard output.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -72,7 +73,8 @@ public static class Program
 		case "quit":
 			return false;
 		default:
-			Console.WriteLine("unknown command: " + vWords[0]);
+			if (!Rivals.Command(vWords[0], vRest))
+				Console.WriteLine("unknown command: " + vWords[0]);
 			break;
 		}
 		return true;

@@ -262,8 +262,8 @@ public static class Scenes
 		}
 	}
 
-	// A multiplayer level: the ground and the pickups that MatchController finds (tag "Pickup"), the slow
-	// motion one by its name, with the sound it plays.
+	// A multiplayer level: the ground, the pickups that MatchController finds (tag "Pickup"), the slow motion
+	// one by its name, with the sound it plays, and the wolf.
 	static void BuildMatchLevel(string aLevel)
 	{
 		Vector3 vStart = LevelStart(aLevel);
@@ -272,6 +272,14 @@ public static class Scenes
 		GameObject vSlomo = Pickup("PickupSlomo", vStart + new Vector3(-4f, 0f, 4f), "Slomo");
 		vSlomo.tag = "Pickup";
 		vSlomo.AddComponent<AudioSource>().playOnAwake = false;
+		// the wolf of the wolf modes, at the middle of the spawn points: a touch grabs it, the bullets can kill it
+		GameObject vWolf = Make("wolf", null, typeof(SphereCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(AnimalAI));
+		vWolf.transform.position = vStart;
+		SphereCollider vBody = vWolf.GetComponent<SphereCollider>();
+		vBody.isTrigger = true;
+		vBody.center = new Vector3(0f, 0.5f, 0f);
+		vBody.radius = 0.6f;
+		vWolf.GetComponent<Rigidbody>().isKinematic = true;
 	}
 
 	static Vector3 LevelStart(string aLevel)

@@ -245,40 +245,10 @@ public class HudTests
 		PhotonNetwork.SendRpcAs(aFrom, GameManager.Manager.matchmaking.controller.photonView, aMethod, aArgs);
 	}
 
-	// Multiplayer → guest → lobby → Play; a rival joins (with the profile its client sends) and both vote free for
-	// all; both load the level and the match runs.
+	// A free-for-all match against the rival, as the host plays it.
 	static PhotonPlayer PlayMatch()
 	{
-		TestGame.StartAtMainMenu();
-		TestGame.TapKey("btnMultiplayer", 60);
-		TestGame.TapKey("btnPlayAsGuest", 100);
-		TestGame.TapKey("btnOk", 60);
-		TestGame.TapKey("btnPlay", 60);
-		PhotonPlayer vRival = PhotonNetwork.AddRemotePlayer(RIVAL);
-		foreach (string vSync in new[] { "SyncGameCountry 3", "SyncGameMPScore 5200", "SyncGameSoldierColorIdx 0", "SyncGameSoldierHeadColorIdx 0",
-			"SyncGameSoldierHeadIdx 0", "SyncGameSoldierCamoIdx 0", "SyncGameSoldierWeaponIdx 0", "SyncGameMPGameplayed 4" })
-			Send(vRival, vSync.Split(' ')[0], RIVAL, int.Parse(vSync.Split(' ')[1]));
-		foreach (string vSync in new[] { "SyncGameMPRank", "SyncGameMPKills", "SyncGameMPDeaths", "SyncGameMPHeadshot" })
-			Send(vRival, vSync, RIVAL, 1L);
-		Send(vRival, "SyncGameClan", RIVAL, "");
-		Send(vRival, "SyncGamePowerfullDevice", RIVAL, true);
-		Send(vRival, "SyncGameFriends", RIVAL, new string[0]);
-		Send(vRival, "SyncSpectator", RIVAL, false);
-		Send(vRival, "SyncPlayerPhoto", RIVAL, new byte[] { (byte)'~' });
-		Seconds(2);
-		TestGame.TapKey("btnVote", 60);
-		TestGame.TapKey("btnNext", 60);
-		TestGame.TapKey("btnStart", 60);
-		Send(vRival, "Ready", RIVAL);
-		Send(vRival, "MatchSelected", RIVAL, "helipad", 0, false);
-		for (int i = 0; i < 40 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "LoadMatch"); i++)
-			Seconds(0.5f);
-		Send(vRival, "LevelLoaded", RIVAL);
-		Send(vRival, "CreateRemotePlayer", RIVAL, vRival.ID, 0, 0, 0, 0, 0, "");
-		for (int i = 0; i < 40 && UIToolkit.findVisible("bullet.png") == null; i++)
-			Seconds(0.5f);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
-		Seconds(1);
-		return vRival;
+		TestGame.PlayMatch(0);
+		return Array.Find(PhotonNetwork.otherPlayers, p => p.name == RIVAL);
 	}
 }

@@ -1,15 +1,16 @@
-// Jobs 23-25: the match room and its vote, a match of each mode with a remote player added through the Photon
-// stand-in (the tests act for it with the RPCs its client would send), and the score screen.
+// Jobs 23-25: the match room and its vote, a match of each mode with a remote player, and the score screen; the
+// host's commands for the other players (Rivals) act for their clients.
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 public class MatchTests
 {
-	const string RIVAL = "Rival";
-	const string LEVEL = "helipad";
+	const string RIVAL = TestGame.RIVAL;
+	const string LEVEL = TestGame.LEVEL;
 
 	static string Me
 	{
@@ -21,84 +22,14 @@ public class MatchTests
 		get { return GameManager.Manager.matchmaking.controller; }
 	}
 
-	// Game time in bigger frame steps (the match counts whole seconds, one tick a frame at most).
-	static void Seconds(float aSeconds, float aStep = 0.1f)
-	{
-		Engine.FrameStep = aStep;
-		Engine.Frames(Mathf.CeilToInt(aSeconds / aStep));
-		Engine.FrameStep = 0.02f;
-	}
-
-	// Main menu → Multiplayer → play as guest; the lobby's ad notice is closed.
-	static void IntoLobbyAsGuest()
-	{
-		TestGame.StartAtMainMenu();
-		TestGame.TapKey("btnMultiplayer");
-		TestGame.TapKey("btnPlayAsGuest", 100);
-		TestGame.TapKey("btnOk");
-		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
-	}
-
 	static void Send(PhotonPlayer aFrom, string aMethod, params object[] aArgs)
 	{
 		PhotonNetwork.SendRpcAs(aFrom, Controller.photonView, aMethod, aArgs);
 	}
 
-	// A remote player comes into the room and sends its profile, as its client does on joining.
-	static PhotonPlayer Join(string aName, bool aSpectator = false)
+	static PhotonPlayer Player(string aName)
 	{
-		PhotonPlayer vPlayer = PhotonNetwork.AddRemotePlayer(aName);
-		SendProfile(vPlayer, aSpectator);
-		return vPlayer;
-	}
-
-	// Its profile (what Matchmaking sends for the local player); a spectator joined while a match ran.
-	static void SendProfile(PhotonPlayer aPlayer, bool aSpectator)
-	{
-		string vName = aPlayer.name;
-		Send(aPlayer, "SyncGameCountry", vName, 3);
-		Send(aPlayer, "SyncGameClan", vName, "");
-		Send(aPlayer, "SyncGameMPScore", vName, 5200);
-		Send(aPlayer, "SyncGameMPRank", vName, 7L);
-		Send(aPlayer, "SyncGameMPKills", vName, 40L);
-		Send(aPlayer, "SyncGameMPDeaths", vName, 20L);
-		Send(aPlayer, "SyncGameMPHeadshot", vName, 5L);
-		Send(aPlayer, "SyncGameMPGameplayed", vName, 4);
-		Send(aPlayer, "SyncGameSoldierColorIdx", vName, 0);
-		Send(aPlayer, "SyncGameSoldierHeadColorIdx", vName, 0);
-		Send(aPlayer, "SyncGameSoldierHeadIdx", vName, 0);
-		Send(aPlayer, "SyncGameSoldierCamoIdx", vName, 0);
-		Send(aPlayer, "SyncGameSoldierWeaponIdx", vName, 0);
-		Send(aPlayer, "SyncGamePowerfullDevice", vName, true);
-		Send(aPlayer, "SyncGameFriends", vName, new string[0]);
-		Send(aPlayer, "SyncSpectator", vName, aSpectator);
-		Send(aPlayer, "SyncPlayerPhoto", vName, new byte[] { (byte)'~' });
-	}
-
-	// A remote player's vote, as its client sends it (once).
-	static void Vote(PhotonPlayer aPlayer, int aMode, string aLevel = LEVEL)
-	{
-		Send(aPlayer, "Ready", aPlayer.name);
-		Send(aPlayer, "MatchSelected", aPlayer.name, aLevel, aMode, false);
-	}
-
-	// Vote → the game mode (screen 8) and the level (screen 9) picked with the arrows → back to the room.
-	static void VoteOnWizard(int aMode, string aLevel = LEVEL)
-	{
-		TestGame.TapKey("btnVote");
-		PickOnWizard(aMode);
-		TestGame.TapKey("btnNext");
-		PickOnWizard(Array.IndexOf(MyConfig.GameLevels, aLevel));
-		TestGame.TapKey("btnStart");
-	}
-
-	// The wizard opens on the last pick: back to the first item (its left arrow then hides), then right.
-	static void PickOnWizard(int aIndex)
-	{
-		while (UIToolkit.findVisible("arrow_left.png") != null)
-			TestGame.Tap("arrow_left.png", 5);
-		for (int i = 0; i < aIndex; i++)
-			TestGame.Tap("arrow_right.png", 5);
+		return Array.Find(PhotonNetwork.otherPlayers, p => p.name == aName);
 	}
 
 	static List<PhotonNetwork.RemoteRpc> Sent(string aMethod)
@@ -106,34 +37,10 @@ public class MatchTests
 		return PhotonNetwork.SentRpcs.FindAll(r => r.Method == aMethod);
 	}
 
-	// What the remote player's client does once the host loads the match: its level is loaded, and it answers the
-	// local client's call for soldiers with its own.
-	static void LoadAs(PhotonPlayer aPlayer)
-	{
-		Send(aPlayer, "LevelLoaded", aPlayer.name);
-		Send(aPlayer, "CreateRemotePlayer", aPlayer.name, aPlayer.ID, 0, 0, 0, 0, 0, "");
-	}
-
-	// From the lobby: Play, the rival joins, both vote this mode, the roulette, the load; the match runs on the HUD.
 	static PhotonPlayer PlayMatch(int aMode)
 	{
-		IntoLobbyAsGuest();
-		TestGame.TapKey("btnPlay");
-		PhotonPlayer vRival = Join(RIVAL);
-		Seconds(2);
-		VoteOnWizard(aMode);
-		Vote(vRival, aMode);
-		// once the local level is loaded (its client asks the others for their soldiers)
-		for (int i = 0; i < 60 && Sent("SendPhotonBasicPlayerInfo").Count == 0; i++)
-			Seconds(0.5f);
-		LoadAs(vRival);
-		for (int i = 0; i < 40 && !(TestGame.ScreenId == MyUI.SCREEN_INGAME && Controller.Joined); i++)
-			Seconds(0.5f);
-		// the match begins on the next second's tick
-		Seconds(1);
-		Assert.Equal(LEVEL, Application.loadedLevelName);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
-		return vRival;
+		TestGame.PlayMatch(aMode);
+		return Player(RIVAL);
 	}
 
 	// The rival kills the local player, whose client reports the death and respawns after its delay.
@@ -143,28 +50,31 @@ public class MatchTests
 		Seconds(4, 0.5f);
 	}
 
-	// Job 23: Play opens a room; with a second player the vote opens; the local vote is made on the game wizard;
-	// the roulette draws one of the two votes and that match loads for both.
+	// Job 23: Play opens a room, which a rival online joins; the vote opens; the local vote is made on the game
+	// wizard; the roulette stops on one of the two votes, and that match loads for both.
 	[Fact]
 	public void AVoteOnTheWizardGoesThroughTheRouletteToTheChosenMatch()
 	{
 		IntoLobbyAsGuest();
-		TestGame.TapKey("btnPlay");
+		Run("rival " + RIVAL);
+		TapKey("btnPlay");
 		Assert.True(PhotonNetwork.inRoom && PhotonNetwork.isMasterClient);
-		Assert.True(TestGame.Shows("\"1/8\""));
-		PhotonPlayer vRival = Join(RIVAL);
 		Seconds(2);
-		Assert.True(TestGame.Shows("\"2/8\""));
+		Assert.True(Shows("\"2/8\""));
 		VoteOnWizard(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
-		Assert.True(TestGame.Shows(LanguageManager.GetText("labelModeTDMShort") + " / " + LanguageManager.GetText("labelLevelHelipad")));
-		Vote(vRival, 4, "shipyard");
-		Seconds(1.5f);
-		Assert.True(TestGame.ShowsKey("labelMatchSelectingGame"));
+		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, ScreenId);
+		Assert.True(Shows(LanguageManager.GetText("labelModeTDMShort") + " / " + LanguageManager.GetText("labelLevelHelipad")));
+		Run("vote Rival 4 shipyard", "frames 60");
+		Assert.True(ShowsKey("labelMatchSelectingGame"));
+		// the pick is told only once the roulette stops, and it is the vote the roulette stopped on
+		for (int i = 0; i < 1000 && !GameManager.Manager.gameMPSelectionDone; i++)
+			Run("frames 1");
+		Assert.Empty(Sent("CompleteMatchSelection"));
+		bool vMine = GameManager.Manager.gameMPSelectedPlayername == Me;
 		for (int i = 0; i < 30 && Sent("LoadMatch").Count == 0; i++)
 			Seconds(0.5f);
-		Assert.True(TestGame.ShowsKey("labelMatchPreparing"));
-		bool vMine = GameManager.Manager.gameMPSelectedPlayername == Me;
+		Assert.True(ShowsKey("labelMatchPreparing"));
+		Assert.Equal(GameManager.Manager.gameMPSelectedPlayername, Sent("CompleteMatchSelection")[0].Args[0]);
 		object[] vLoad = Sent("LoadMatch")[0].Args;
 		Assert.Equal(vMine ? LEVEL : "shipyard", vLoad[0]);
 		Assert.Equal(vMine ? 1 : 4, vLoad[1]);
@@ -175,30 +85,36 @@ public class MatchTests
 		Assert.Equal(vMine ? 1 : 4, GameManager.Manager.gameInfo.gameModeId);
 	}
 
-	// Job 23: alone, the room waits; the vote's countdown ends in a random vote; the other player leaving then
-	// leaves nobody to play against.
+	// Job 23: a room opened with nobody else online, or with every other player busy in a full running match,
+	// has nobody to play with; a rival coming online after Play joins; the vote's countdown ends in a random vote;
+	// the other player leaving then leaves nobody to play against.
 	[Fact]
-	public void TheRoomWaitsForASecondPlayerAndTheCountdownVotesAtRandom()
+	public void TheRoomNeedsASecondPlayerAndTheCountdownVotesAtRandom()
 	{
 		IntoLobbyAsGuest();
-		TestGame.TapKey("btnPlay");
+		TapKey("btnPlay");
+		Assert.True(ShowsKey("errorNoPlayer"));
+		Tap("back.png");
+		Run("room Boss 200 a b c d e f g");
+		TapKey("btnPlay");
 		Seconds(5);
-		Assert.False(TestGame.ShowsKey("btnVote"));
-		Assert.True(TestGame.Shows("\"1/8\""));
-		PhotonPlayer vRival = Join(RIVAL);
+		Assert.True(Shows(string.Format(LanguageManager.GetText("errorPlayerBusyMany"), 1)));
+		Tap("back.png");
+		TapKey("btnPlay");
+		Run("rival " + RIVAL);
 		Seconds(2);
-		Assert.True(TestGame.ShowsKey("btnVote") && TestGame.ShowsKey("btnRandom"));
+		Assert.True(ShowsKey("btnVote") && ShowsKey("btnRandom"));
 		Assert.Empty(Sent("MatchSelected"));
 		Seconds(30);
 		object[] vVote = Assert.Single(Sent("MatchSelected")).Args;
 		Assert.Equal(Me, vVote[0]);
 		Assert.True((bool)vVote[3]);
 		Assert.Contains((string)vVote[1], MyConfig.GameLevels);
-		PhotonNetwork.RemoveRemotePlayer(RIVAL);
+		Run("leave " + RIVAL);
 		Seconds(1);
-		Assert.True(TestGame.ShowsKey("errorRematchNoPlayer"));
-		TestGame.Tap("back.png");
-		Assert.Equal(MyUI.SCREEN_MPLOBBY, TestGame.ScreenId);
+		Assert.True(ShowsKey("errorRematchNoPlayer"));
+		Tap("back.png");
+		Assert.Equal(MyUI.SCREEN_MPLOBBY, ScreenId);
 		Assert.False(PhotonNetwork.inRoom);
 	}
 
@@ -210,7 +126,7 @@ public class MatchTests
 		PhotonPlayer vRival = PlayMatch(1);
 		for (int i = 0; i < 49; i++)
 			RivalKillsMe(vRival);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
 		Assert.Equal(49, Controller.getMemberInfo(RIVAL).kill);
 		Assert.Equal(49, Controller.getMemberInfo(Me).death);
 		Assert.Equal(49, Sent("Dead").Count);
@@ -218,7 +134,7 @@ public class MatchTests
 		RivalKillsMe(vRival);
 		Assert.Single(Sent("EndMatch"));
 		Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Equal(RIVAL, Controller.getPlayerInfoByRank(1).playerName);
 		Assert.Equal(Controller.isPlayerPartOfTeam1(RIVAL), Controller.isTeam1Winners());
 	}
@@ -230,42 +146,56 @@ public class MatchTests
 	}
 
 	// Job 24 (hunt): three rounds, the sides taking turns to protect the wolf; its death ends a round early for
-	// the hunters, the clock gives it to the protectors; the side with more rounds wins the match.
+	// the hunters (the rival's kill, or the local player's shots), the clock gives it to the protectors; the side
+	// with more rounds wins the match.
 	[Fact]
 	public void HuntIsPlayedInThreeRoundsWonByTheWolfsDeathOrTheClock()
 	{
 		PhotonPlayer vRival = PlayMatch(4);
 		Assert.Equal(Controller.isPlayerPartOfTeam1(Me), Controller.isLocalPlayerProtecting());
+		bool vRivalKilled = false;
 		for (int vRound = 0; vRound < 3; vRound++)
 		{
 			bool vProtecting = Controller.isLocalPlayerProtecting();
 			Assert.Equal(vRound, Controller.getRound());
-			if (vProtecting)
+			if (vProtecting && !vRivalKilled)
 			{
 				// the rival hunts and kills the wolf
+				vRivalKilled = true;
 				Send(vRival, "UpdateObjectStatus", "yp_dead", RIVAL, false);
 				Seconds(1.5f);
+				Assert.False(Controller.isLocalPlayerWinLastRound());
 			}
-			else
+			else if (vProtecting)
 			{
 				Seconds(RoundTime(4) - 5, 1f);
 				Assert.Equal(vRound, Controller.getRound());
 				Seconds(6, 1f);
+				Assert.True(Controller.isLocalPlayerWinLastRound());
 			}
-			Assert.False(Controller.isLocalPlayerWinLastRound());
+			else
+			{
+				GameObject vWolf = GameObject.Find("wolf");
+				LookAt(vWolf);
+				for (int i = 0; i < 40 && vWolf.activeSelf; i++)
+					Tap("bullet.png", 5);
+				Assert.Equal(new object[] { "yp_dead", Me, false }, Sent("UpdateObjectStatus")[^1].Args);
+				Seconds(1.5f);
+				Assert.True(Controller.isLocalPlayerWinLastRound());
+			}
 			if (vRound < 2)
 			{
 				Assert.Equal(vRound + 1, Sent("EndRound").Count);
 				// the break shows the local player's role in the next round, the other one
-				Assert.True(TestGame.ShowsKey(vProtecting ? "labelRoundHunt" : "labelRoundProtect"));
+				Assert.True(ShowsKey(vProtecting ? "labelRoundHunt" : "labelRoundProtect"));
 				Seconds(6);
 			}
 		}
 		Assert.Single(Sent("EndMatch"));
 		Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
-		Assert.Equal(Controller.isPlayerPartOfTeam1(RIVAL), Controller.isTeam1Winners());
-		Assert.Equal(!Controller.isPlayerPartOfTeam1(RIVAL), Controller.isTeam2Winners());
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
+		Assert.Equal(Controller.isPlayerPartOfTeam1(Me), Controller.isTeam1Winners());
+		Assert.Equal(!Controller.isPlayerPartOfTeam1(Me), Controller.isTeam2Winners());
 	}
 
 	// Job 24 (bomb): three rounds, the sides taking turns to plant; a planted bomb left to the clock wins the round
@@ -288,40 +218,58 @@ public class MatchTests
 			{
 				// the rival plants: its client's bomb is on every client
 				Send(vRival, "BombState", RIVAL, true, 0);
-				GameObject vBomb = new GameObject("Bomb(Clone)");
+				Run("spawn Rival Bomb");
 				Seconds(0.5f);
-				Assert.True(TestGame.ShowsKey("labelBombPlanted"));
+				Assert.True(ShowsKey("labelBombPlanted"));
 				Seconds(RoundTime(5) - 5, 1f);
 				Assert.Equal(vRound, Controller.getRound());
 				Seconds(6, 1f);
-				UnityEngine.Object.Destroy(vBomb);
+				UnityEngine.Object.Destroy(GameObject.Find("Bomb(Clone)"));
 			}
 			Assert.False(Controller.isLocalPlayerWinLastRound());
 			if (vRound < 2)
 			{
 				Assert.Equal(vRound + 1, Controller.getRound());
-				Assert.True(TestGame.ShowsKey(vPlanting ? "labelRoundDefuse" : "labelRoundPlanBomb"));
+				Assert.True(ShowsKey(vPlanting ? "labelRoundDefuse" : "labelRoundPlanBomb"));
 				Seconds(6);
 			}
 		}
 		Assert.Single(Sent("EndMatch"));
 		Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Equal(Controller.isPlayerPartOfTeam1(RIVAL), Controller.isTeam1Winners());
 	}
 
-	// Job 24 (wolf): the clock ends it (nothing in these sources grabs the wolf, whose holding would score).
+	// Job 24 (wolf): the local soldier grabs the wolf by touching it and carries it, his team counting the seconds;
+	// his death releases it; a rival's grab puts it on the rival's soldier, for the rival's team.
 	[Fact]
-	public void TheWolfModeEndsAtItsTimeLimit()
+	public void TheWolfIsGrabbedByTouchAndCountsForItsCarriersTeam()
 	{
-		PlayMatch(2);
-		Seconds(MyConfig.GameModesTimeLimit[2] * 60 - 4, 1f);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
-		Assert.Empty(Sent("EndMatch"));
+		PhotonPlayer vRival = PlayMatch(2);
+		GameObject vWolf = GameObject.Find("wolf");
+		GameObject vMe = GameManager.Manager.mAppManager.Player;
+		GameManager.Manager.mAppManager.Teleport(vWolf.transform.position, Vector2.zero);
+		Seconds(5, 1f);
+		Assert.Equal(vMe.transform, vWolf.transform.parent);
+		Assert.Equal(new object[] { Me, true }, Assert.Single(Sent("SyncWolfInfo")).Args);
+		Assert.True(TeamSeconds(Me) >= 3);
+		Assert.Equal(0, TeamSeconds(RIVAL));
+		RivalKillsMe(vRival);
+		Assert.Null(vWolf.transform.parent);
+		Assert.Contains(Sent("UpdateObjectStatus"), r => r.Args[0].Equals("yp") && r.Args[1].Equals(Me) && false.Equals(r.Args[2]));
+		Send(vRival, "SyncWolfInfo", RIVAL, true);
 		Seconds(3, 1f);
-		Assert.Single(Sent("EndMatch"));
-		Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(GameManager.Manager.getEnemyForPlayer(RIVAL).transform, vWolf.transform.parent);
+		Assert.True(TeamSeconds(RIVAL) >= 2);
+	}
+
+	// The seconds that this player's team held the wolf.
+	static int TeamSeconds(string aPlayer)
+	{
+		int vTeam1, vTeam2, vRound;
+		bool vTeamGame;
+		Controller.getStats(out vTeam1, out vTeam2, out vRound, out vTeamGame);
+		return Controller.isPlayerPartOfTeam1(aPlayer) ? vTeam1 : vTeam2;
 	}
 
 	// Job 24: chat typed on the HUD goes to the other players and shows, as does theirs; the voice recording
@@ -330,18 +278,18 @@ public class MatchTests
 	public void ChatAndTheVoiceTokenReachTheOtherPlayers()
 	{
 		PhotonPlayer vRival = PlayMatch(0);
-		TestGame.Tap("chat.png", 5);
-		TestGame.Run("type hello all", "frames 5");
+		Tap("chat.png", 5);
+		Run("type hello all", "frames 5");
 		object[] vChat = Assert.Single(Sent("Chatting")).Args;
 		Assert.Equal(new object[] { Me, "hello all" }, vChat);
-		Assert.True(TestGame.Shows("hello all"));
+		Assert.True(Shows("hello all"));
 		Send(vRival, "Chatting", RIVAL, "gg");
 		Seconds(0.2f);
-		Assert.True(TestGame.Shows("gg"));
+		Assert.True(Shows("gg"));
 
-		TestGame.Tap("pause.png");
-		TestGame.TapKey("btnStartRecording");
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Tap("pause.png");
+		TapKey("btnStartRecording");
+		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
 		Seconds(1.5f);
 		Assert.Equal(new object[] { Me }, Assert.Single(Sent("SpeakerOwnershipAcquired")).Args);
 		Assert.NotNull(UIToolkit.findVisible("speaker.png"));
@@ -353,8 +301,8 @@ public class MatchTests
 		Send(vRival, "AcquireSpeakerOwnership", RIVAL);
 		Seconds(0.2f);
 		Assert.Equal(2, Sent("SpeakerOwnershipAcquired").Count);
-		TestGame.Tap("pause.png");
-		TestGame.TapKey("btnStartRecording");
+		Tap("pause.png");
+		TapKey("btnStartRecording");
 		Seconds(1.5f);
 		Assert.Equal(2, Sent("SpeakerOwnershipAcquired").Count);
 		Assert.Null(UIToolkit.findVisible("speaker.png"));
@@ -368,9 +316,10 @@ public class MatchTests
 		PhotonPlayer vRival = PlayMatch(1);
 		RivalKillsMe(vRival);
 		Seconds(30);
-		PhotonPlayer vLate = Join("Late", true);
+		Run("rival Late");
+		PhotonPlayer vLate = Player("Late");
 		Seconds(0.5f);
-		Assert.True(TestGame.Shows(string.Format(LanguageManager.GetText("labelJoined"), "Late")));
+		Assert.True(Shows(string.Format(LanguageManager.GetText("labelJoined"), "Late")));
 		PhotonNetwork.RemoteRpc vLoad = Assert.Single(Sent("LoadMatch").FindAll(r => r.To[0] == vLate));
 		Assert.Equal(LEVEL, vLoad.Args[0]);
 		Dictionary<string, bool> vTeam1 = (Dictionary<string, bool>)vLoad.Args[3];
@@ -381,21 +330,21 @@ public class MatchTests
 		Assert.Contains(Sent("SyncInGameStats"), r => r.To[0] == vLate && RIVAL.Equals(r.Args[0]) && 1.Equals(r.Args[1]));
 		// its client leaves the spectators, loads the level and sends its soldier
 		Send(vLate, "SyncSpectator", "Late", false);
-		LoadAs(vLate);
+		Run("loaded Late");
 		Seconds(0.5f);
 		Assert.True(Controller.isPlayerHotJoin("Late"));
 		Assert.NotNull(GameManager.Manager.getEnemyForPlayer("Late"));
 		Assert.Equal(3, Controller.getActivePlayerCount());
 
-		PhotonNetwork.RemoveRemotePlayer("Late");
+		Run("leave Late");
 		Seconds(0.5f);
-		Assert.True(TestGame.Shows(string.Format(LanguageManager.GetText("labelLeft"), "Late")));
+		Assert.True(Shows(string.Format(LanguageManager.GetText("labelLeft"), "Late")));
 		Assert.Null(GameManager.Manager.getEnemyForPlayer("Late"));
 		Seconds(2);
 		Assert.Empty(Sent("EndMatch"));
-		PhotonNetwork.RemoveRemotePlayer(RIVAL);
+		Run("leave " + RIVAL);
 		Seconds(2);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 	}
 
 	// Job 24: Play finds another host's open room whose match runs: the local player watches, the host takes it
@@ -404,18 +353,13 @@ public class MatchTests
 	public void JoiningAnotherHostsRunningMatchPlaysTheTimeLeft()
 	{
 		IntoLobbyAsGuest();
-		ExitGames.Client.Photon.Hashtable vProperties = new ExitGames.Client.Photon.Hashtable();
-		vProperties.Add("s", 0);
-		vProperties.Add("low", true);
-		vProperties.Add("__|running|__", "200");
-		PhotonNetwork.AddRemoteRoom("BossRoom", 8, vProperties, "Boss");
-		TestGame.TapKey("btnPlay");
-		Assert.Equal("BossRoom", PhotonNetwork.room.name);
+		Run("room Boss 200");
+		TapKey("btnPlay");
+		Assert.Equal("Boss", PhotonNetwork.room.name);
 		Assert.False(GameManager.Manager.mIsHost);
-		PhotonPlayer vBoss = PhotonNetwork.otherPlayers[0];
-		SendProfile(vBoss, false);
+		PhotonPlayer vBoss = Player("Boss");
 		Seconds(1);
-		Assert.True(TestGame.ShowsKey("labelMatchSpectator"));
+		Assert.True(ShowsKey("labelMatchSpectator"));
 		Assert.Contains(Sent("SyncSpectator"), r => r.Args[0].Equals(Me) && true.Equals(r.Args[1]));
 
 		// the host's hot join
@@ -425,18 +369,18 @@ public class MatchTests
 		Send(vBoss, "SyncInGameStats", "Boss", 3, 1, 0, 0, 3, 1, 0, true);
 		for (int i = 0; i < 40 && Application.loadedLevelName != LEVEL; i++)
 			Seconds(0.5f);
-		LoadAs(vBoss);
+		Run("loaded Boss");
 		Seconds(3);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
 		Assert.Contains(Sent("SyncSpectator"), r => r.Args[0].Equals(Me) && false.Equals(r.Args[1]));
 		Assert.Contains(Sent("CreateRemotePlayer"), r => r.Args[0].Equals(Me) && r.To[0] == vBoss);
 		Assert.NotNull(GameManager.Manager.getEnemyForPlayer("Boss"));
 		Assert.Equal(3, Controller.getMemberInfo("Boss").kill);
 		// the clock goes on from the room's time left
-		Assert.True(TestGame.Shows("03:1"));
+		Assert.True(Shows("03:1"));
 		Send(vBoss, "EndMatch");
 		Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Empty(Sent("EndMatch"));
 	}
 
@@ -453,33 +397,34 @@ public class MatchTests
 		for (int i = 0; i < 700 && Sent("EndMatch").Count == 0; i++)
 			Seconds(1, 1f);
 		Seconds(5);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Equal(RIVAL, Controller.getPlayerInfoByRank(1).playerName);
 		Assert.Equal(Me, Controller.getPlayerInfoByRank(2).playerName);
-		// the podium's MP scores, then the table's tally: the rival's 2 kills onto its 5200
-		Assert.True(TestGame.Shows("\"5200\""));
+		// the podium's MP scores, then the table's tally: the rival's match score (+6 for a win over a higher score)
+		// onto its 1000
+		Assert.True(Shows("\"1000\""));
 		Seconds(3);
-		Assert.True(TestGame.Shows("\"5202\""));
-		Assert.False(TestGame.Shows("\"5203\""));
-		for (int i = 0; i < 30 && TestGame.ScreenId != MyUI.SCREEN_MPMATCH_CREATE; i++)
+		Assert.True(Shows("\"1006\"") && Shows("\"    +6\""));
+		Assert.False(Shows("\"1007\""));
+		for (int i = 0; i < 30 && ScreenId != MyUI.SCREEN_MPMATCH_CREATE; i++)
 			Seconds(1);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, ScreenId);
 		Assert.Equal(2, GameManager.Manager.PlayerDeathsStat);
 		Assert.Equal(1, GameManager.Manager.getGPReyalp());
 		Assert.Equal(5000, GameManager.Manager.getEroceReyalp());
 
 		Seconds(2);
 		VoteOnWizard(4);
-		Vote(vRival, 4);
-		for (int i = 0; i < 60 && Sent("SendPhotonBasicPlayerInfo").Count < 2; i++)
-			Seconds(0.5f);
-		LoadAs(vRival);
+		Run("vote Rival 4 " + LEVEL);
+		for (int i = 0; i < 100 && Sent("SendPhotonBasicPlayerInfo").Count < 2; i++)
+			Seconds(0.5f, 0.02f);
+		Run("loaded " + RIVAL);
 		Seconds(3);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
 		Assert.Equal(4, GameManager.Manager.gameInfo.gameModeId);
-		PhotonNetwork.RemoveRemotePlayer(RIVAL);
+		Run("leave " + RIVAL);
 		Seconds(2);
-		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, TestGame.ScreenId);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 	}
 
 	// Job 24 (Player, ThirdPersonSimpleAnimation): the rival's soldier follows its client's packets, falls when

@@ -38,32 +38,6 @@ public class MenuTests
 		get { return GameManager.Manager.mConfig; }
 	}
 
-	// As a guest: Play, a rival joins the room, both vote free-for-all on helipad, the match loads.
-	static void PlayMultiplayerMatch()
-	{
-		TestGame.StartAtMainMenu();
-		TapField("mMultiplayerButton");
-		TestGame.TapKey("btnPlayAsGuest", 100);
-		TestGame.TapKey("btnOk", TRANSITION);
-		TestGame.TapKey("btnPlay", 60);
-		PhotonPlayer vRival = PhotonNetwork.AddRemotePlayer("Rival");
-		TestGame.Run("frames 100");
-		TestGame.TapKey("btnVote", TRANSITION);
-		TestGame.TapKey("btnNext", TRANSITION);
-		TestGame.Tap("arrow_right.png", 5);
-		TestGame.TapKey("btnStart", TRANSITION);
-		PhotonView vView = GameManager.Manager.matchmaking.controller.photonView;
-		PhotonNetwork.SendRpcAs(vRival, vView, "Ready", "Rival");
-		PhotonNetwork.SendRpcAs(vRival, vView, "MatchSelected", "Rival", "helipad", 0, false);
-		for (int i = 0; i < 40 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "LoadMatch"); i++)
-			TestGame.Run("frames 25");
-		PhotonNetwork.SendRpcAs(vRival, vView, "LevelLoaded", "Rival");
-		PhotonNetwork.SendRpcAs(vRival, vView, "CreateRemotePlayer", "Rival", vRival.ID, 0, 0, 0, 0, 0, "");
-		for (int i = 0; i < 80 && UIToolkit.findVisible("pause.png") == null; i++)
-			TestGame.Run("frames 25");
-		Assert.Equal("helipad", Application.loadedLevelName);
-	}
-
 	// --- Job 3: main menu
 
 	[Fact]
@@ -206,7 +180,7 @@ public class MenuTests
 	[Fact]
 	public void InAMultiplayerMatchTheOptionsSpectateAndQuitTheMatch()
 	{
-		PlayMultiplayerMatch();
+		TestGame.PlayMatch(0);
 		TestGame.Tap("pause.png", TRANSITION);
 		TapField("mSpectateButton");
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);

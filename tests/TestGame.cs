@@ -100,6 +100,64 @@ public static class TestGame
 		Restart();
 	}
 
+	public const string RIVAL = "Rival";
+	public const string LEVEL = "helipad";
+
+	// Game time in bigger frame steps (the match counts whole seconds, one tick a frame at most).
+	public static void Seconds(float aSeconds, float aStep = 0.1f)
+	{
+		Engine.FrameStep = aStep;
+		Engine.Frames(Mathf.CeilToInt(aSeconds / aStep));
+		Engine.FrameStep = 0.02f;
+	}
+
+	// Main menu → Multiplayer → play as guest; the lobby's ad notice is closed.
+	public static void IntoLobbyAsGuest()
+	{
+		StartAtMainMenu();
+		TapKey("btnMultiplayer");
+		TapKey("btnPlayAsGuest", 100);
+		TapKey("btnOk");
+		Assert.Equal(MyUI.SCREEN_MPLOBBY, ScreenId);
+	}
+
+	// Vote → the game mode (screen 8) and the level (screen 9) picked with the arrows → back to the room. The
+	// wizard opens on the last pick: back to the first item (its left arrow then hides), then right.
+	public static void VoteOnWizard(int aMode, string aLevel = LEVEL)
+	{
+		TapKey("btnVote");
+		int[] vPicks = { aMode, Array.IndexOf(MyConfig.GameLevels, aLevel) };
+		for (int vScreen = 0; vScreen < 2; vScreen++)
+		{
+			while (UIToolkit.findVisible("arrow_left.png") != null)
+				Tap("arrow_left.png", 5);
+			for (int i = 0; i < vPicks[vScreen]; i++)
+				Tap("arrow_right.png", 5);
+			TapKey(vScreen == 0 ? "btnNext" : "btnStart");
+		}
+	}
+
+	// From the lobby, with the rival online: Play, both vote this mode, the roulette, the load; the match runs.
+	public static void PlayMatch(int aMode)
+	{
+		IntoLobbyAsGuest();
+		Run("rival " + RIVAL);
+		TapKey("btnPlay");
+		Seconds(2);
+		VoteOnWizard(aMode);
+		Run("vote " + RIVAL + " " + aMode + " " + LEVEL);
+		// once the local level is loaded (its client asks the others for their soldiers)
+		for (int i = 0; i < 100 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "SendPhotonBasicPlayerInfo"); i++)
+			Seconds(0.5f, 0.02f);
+		Run("loaded " + RIVAL);
+		for (int i = 0; i < 40 && !(ScreenId == MyUI.SCREEN_INGAME && GameManager.Manager.matchmaking.controller.Joined); i++)
+			Seconds(0.5f);
+		// the match begins on the next second's tick
+		Seconds(1);
+		Assert.Equal(LEVEL, Application.loadedLevelName);
+		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
+	}
+
 	public static void Run(params string[] aCommands)
 	{
 		foreach (string vCommand in aCommands)

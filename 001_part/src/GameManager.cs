@@ -972,12 +972,14 @@ public class GameManager : MonoBehaviour
 		return false;
 	}
 
-	// A match level's own animals are switched off; a soldier's (the carried wolf) stays.
+	// A match level's own animals are switched off, but for the wolf in its modes (2 wolf, 4 hunt); a soldier's
+	// (the carried wolf) stays.
 	public void disableEnemyAnimals()
 	{
+		bool vWolfMode = gameInfo.gameModeId == 2 || gameInfo.gameModeId == 4;
 		foreach (AnimalAI vAnimal in FindObjectsOfType<AnimalAI>())
 		{
-			if (vAnimal.GetComponentInParent<Player>() == null)
+			if (vAnimal.GetComponentInParent<Player>() == null && !(vWolfMode && vAnimal.name == "wolf"))
 			{
 				vAnimal.gameObject.SetActive(false);
 			}

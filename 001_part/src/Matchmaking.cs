@@ -31,7 +31,7 @@ public class Matchmaking : MonoBehaviour
 	private const float VOTE_TIME			= 30f;	// seconds, every time below in seconds
 	private const float VOTE_RED_TIME		= 9f;	// the countdown's last seconds turn red
 	private const float VOTE_GRACE			= 5f;	// the host's wait for late votes
-	private const float SELECTION_TIME		= 6f;	// the roulette
+	private const float SELECTION_TIME		= 30f;	// the longest wait for the roulette to stop
 	private const float PREPARE_TIME		= 3f;
 	private const float LOAD_TIME			= 30f;	// the host's wait for every level loaded
 	private const float ROUND_BREAK			= 5f;
@@ -268,6 +268,35 @@ public class Matchmaking : MonoBehaviour
 		{
 			GameManager.On_MP_Match_OfficiallyJoined(spectator);
 		}
+		if (PhotonNetwork.otherPlayers.Length == 0)
+		{
+			noPlayerAvailable();
+		}
+	}
+
+	// The local player's room opened with nobody in it: nobody else online, or all of them in other rooms' matches.
+	private void noPlayerAvailable()
+	{
+		if (PhotonNetwork.countOfPlayers <= 1)
+		{
+			if (GameManager.On_MP_Match_FailedToJoin_NoAvailablePlayer != null)
+			{
+				GameManager.On_MP_Match_FailedToJoin_NoAvailablePlayer();
+			}
+		}
+		else if (PhotonNetwork.countOfPlayers == PhotonNetwork.countOfPlayersInRooms && GameManager.On_MP_Match_FailedToJoin_Many != null)
+		{
+			GameManager.On_MP_Match_FailedToJoin_Many(PhotonNetwork.countOfRooms - 1);
+		}
+	}
+
+	void OnPhotonCreateRoomFailed()
+	{
+		GameManager.debugLog("Matchmaking.OnPhotonCreateRoomFailed()");
+		if (GameManager.On_MP_Match_FailedToJoin != null)
+		{
+			GameManager.On_MP_Match_FailedToJoin();
+		}
 	}
 
 	void OnLeftRoom()
@@ -449,16 +478,14 @@ public class Matchmaking : MonoBehaviour
 		}
 	}
 
-	// The host draws the vote that wins among the members' votes; without any, the countdown starts again.
+	// The host starts the roulette among the members' votes; without any, the countdown starts again.
 	private void launchSelection()
 	{
-		string voter = drawVoter();
-		if (voter == null)
+		if (drawVoter() == null)
 		{
 			mTimer = VOTE_TIME;
 			return;
 		}
-		mSelectedPlayer = voter;
 		send("LaunchMatchSelection", PhotonTargets.All, UnityEngine.Random.Range(10f, 20f));
 	}
 
@@ -489,16 +516,21 @@ public class Matchmaking : MonoBehaviour
 		mSelectedPlayer = aPlayerName;
 	}
 
-	// The host tells the chosen vote after the roulette, then loads it.
+	// The host tells the vote on which its roulette stops, then loads it.
 	private void tickSelecting()
 	{
 		mTimer -= 1f;
-		if (!GameManager.Manager.mIsHost || mTimer > 0f)
+		GameManager manager = GameManager.Manager;
+		if (!manager.mIsHost || (mTimer > 0f && (mSelectionSent || !manager.gameMPSelectionDone)))
 		{
 			return;
 		}
-		// The chosen player left: draw again.
-		if (mSelectedPlayer != null && controller.getMemberByName(mSelectedPlayer) == null)
+		if (!mSelectionSent && manager.gameMPSelectionDone)
+		{
+			mSelectedPlayer = manager.gameMPSelectedPlayername;
+		}
+		// The chosen player left, or has no vote: draw again.
+		if (mSelectedPlayer != null && (controller.getMemberByName(mSelectedPlayer) == null || string.IsNullOrEmpty(controller.getMemberLevel(mSelectedPlayer))))
 		{
 			mSelectedPlayer = null;
 			mSelectionSent = false;
@@ -567,6 +599,7 @@ public class Matchmaking : MonoBehaviour
 			send("SyncSpectator", PhotonTargets.Others, me, false);
 		}
 
+		manager.WolfGrabbed = false;
 		mLevel = aLevelname;
 		mGameMode = aGameMode;
 		mRanked = aRankedMatch;
@@ -787,6 +820,7 @@ public class Matchmaking : MonoBehaviour
 		mTimer = SCORE_TIME;
 		mHotJoin = false;
 		stopLocalPlayer();
+		releaseWolf();
 
 		if (GameManager.Manager.mIsHost)
 		{
@@ -975,6 +1009,7 @@ public class Matchmaking : MonoBehaviour
 
 	private void onPlayerDead(bool aSpectating)
 	{
+		releaseWolf();
 		if (isMatchPlaying())
 		{
 			send("Dead", PhotonTargets.All, GameManager.Manager.PlayerName, aSpectating);
@@ -986,6 +1021,16 @@ public class Matchmaking : MonoBehaviour
 		if (isMatchPlaying())
 		{
 			send("Respawn", PhotonTargets.All, GameManager.Manager.PlayerName, aPosition);
+		}
+	}
+
+	// The wolf that the local soldier carries stays where he dies, or in the level when the match ends.
+	private void releaseWolf()
+	{
+		AnimalAI wolf = GameManager.Manager.mAppManager.Player.GetComponentInChildren<AnimalAI>();
+		if (wolf != null)
+		{
+			wolf.releaseTheWolf(false, GameManager.Manager.PlayerName);
 		}
 	}
 
@@ -1003,6 +1048,15 @@ public class Matchmaking : MonoBehaviour
 		else
 		{
 			send("UpdateObjectStatus", PhotonTargets.Others, "yp", GameManager.Manager.PlayerName, false);
+		}
+	}
+
+	// The wolf killed by the local player: in the hunt mode, the round goes to the hunters.
+	public void onWolfKilled()
+	{
+		if (isMatchPlaying())
+		{
+			send("UpdateObjectStatus", PhotonTargets.All, "yp_dead", GameManager.Manager.PlayerName, false);
 		}
 	}
 

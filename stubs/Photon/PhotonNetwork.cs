@@ -132,7 +132,7 @@ public static class PhotonNetwork
 
 	public static int countOfPlayers
 	{
-		get { return sConnected ? countOfPlayersInRooms + (sRoom == null ? 1 : 0) : 0; }
+		get { return sConnected ? countOfPlayersInRooms + (sRoom == null ? 1 : 0) + LobbyPlayers.Count : 0; }
 	}
 
 	// Round trip of the last operation, in ms: in-process it is one frame.
@@ -631,6 +631,9 @@ public static class PhotonNetwork
 	// RPCs this client sent to remote players (the latest 1000).
 	public static readonly List<RemoteRpc> SentRpcs = new List<RemoteRpc>();
 
+	// Remote players online outside any room (counted in countOfPlayers).
+	public static readonly List<string> LobbyPlayers = new List<string>();
+
 	// A room of remote players (the first is its master); every property is listed in the lobby.
 	public static Room AddRemoteRoom(string roomName, int maxPlayers, Hashtable properties, params string[] playerNames)
 	{
@@ -690,12 +693,19 @@ public static class PhotonNetwork
 		Enqueue(() => ExecuteRpc(view, methodName, parameters, sender));
 	}
 
+	// A remote player's PhotonNetwork.Instantiate: next frame its clone of the prefab is on this client too.
+	public static void InstantiateRemote(string prefabName, Vector3 position, Quaternion rotation)
+	{
+		Enqueue(() => UnityEngine.Object.Instantiate((GameObject)Resources.Load(prefabName, typeof(GameObject)), position, rotation));
+	}
+
 	// Back to the start: disconnected, no rooms, nothing queued (for tests, with Engine.Reset).
 	public static void ResetStandIn()
 	{
 		sRooms.Clear();
 		sQueue.Clear();
 		SentRpcs.Clear();
+		LobbyPlayers.Clear();
 		sLocal = new PhotonPlayer("", true, -1);
 		sRoom = null;
 		sConnected = false;
