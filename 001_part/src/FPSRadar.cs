@@ -36,9 +36,9 @@ public class FPSRadar : MonoBehaviour
 	}
 
 	// Top-left corner, in the toolkit's coordinates (those of the radar layout button)
-	public void setPosition(float x, float y)
+	public void setPosition(float aX, float aY)
 	{
-		mBackground.position = new Vector3(x, y, RADAR_Z);
+		mBackground.position = new Vector3(aX, aY, RADAR_Z);
 	}
 
 	public void updateWidgetsAlpha(bool aDecrease)

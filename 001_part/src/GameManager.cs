@@ -561,13 +561,11 @@ public class GameManager : MonoBehaviour
 		mGamesPlayed = aPlayer.GamesPlayed;
 	}
 
-	// The multiplayer score.
 	public int getEroceReyalp()
 	{
 		return mScore;
 	}
 
-	// Games played.
 	public int getGPReyalp()
 	{
 		return mGamesPlayed;

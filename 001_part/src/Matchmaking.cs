@@ -70,11 +70,11 @@ public class Matchmaking : MonoBehaviour
 
 	void Awake()
 	{
-		GameObject matchObject = new GameObject("MatchController");
-		DontDestroyOnLoad(matchObject);
-		mView = matchObject.AddComponent<PhotonView>();
+		GameObject vMatchObject = new GameObject("MatchController");
+		DontDestroyOnLoad(vMatchObject);
+		mView = vMatchObject.AddComponent<PhotonView>();
 		mView.viewID = MATCH_VIEW_ID;
-		controller = matchObject.AddComponent<MatchController>();
+		controller = vMatchObject.AddComponent<MatchController>();
 		controller.matchMaking = this;
 		controller.OnLoadMatch += onLoadMatch;
 		controller.OnMatchStarted += onMatchStarted;
@@ -144,20 +144,20 @@ public class Matchmaking : MonoBehaviour
 	// aLastMember set; aRefresh also asks the other members to send their profile again.
 	public void broadcastMatchMembers(bool aRefresh)
 	{
-		List<MyUIPlayerInfo> infos = new List<MyUIPlayerInfo>();
-		foreach (PhotonPlayer member in controller.Members)
+		List<MyUIPlayerInfo> vInfos = new List<MyUIPlayerInfo>();
+		foreach (PhotonPlayer vMember in controller.Members)
 		{
-			MyUIPlayerInfo info = controller.getMemberInfo(member.name);
-			if (info != null)
+			MyUIPlayerInfo vInfo = controller.getMemberInfo(vMember.name);
+			if (vInfo != null)
 			{
-				infos.Add(info);
+				vInfos.Add(vInfo);
 			}
 		}
-		for (int i = 0; i < infos.Count; i++)
+		for (int i = 0; i < vInfos.Count; i++)
 		{
 			if (GameManager.On_MP_Match_Joined != null)
 			{
-				GameManager.On_MP_Match_Joined(infos[i].playerName, infos[i], i == infos.Count - 1);
+				GameManager.On_MP_Match_Joined(vInfos[i].playerName, vInfos[i], i == vInfos.Count - 1);
 			}
 		}
 		if (aRefresh && PhotonNetwork.inRoom)
@@ -170,17 +170,17 @@ public class Matchmaking : MonoBehaviour
 	#region "Senders used by Player, ThirdPersonSimpleAnimation and MatchController"
 	public void syncPlayer(Vector3 aPos, Quaternion aRot, float aRotCamX, string aAnim, short aPacketId, PhotonPlayer[] aPlayers)
 	{
-		foreach (PhotonPlayer player in aPlayers)
+		foreach (PhotonPlayer vPlayer in aPlayers)
 		{
-			sendTo(player, "SyncPlayerUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId);
+			sendTo(vPlayer, "SyncPlayerUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId);
 		}
 	}
 
 	public void syncPlayerAndGrenade(Vector3 aPos, Quaternion aRot, float aRotCamX, string aAnim, short aPacketId, Vector3 aPosGrenade, Quaternion aRotGrenade, PhotonPlayer[] aPlayers)
 	{
-		foreach (PhotonPlayer player in aPlayers)
+		foreach (PhotonPlayer vPlayer in aPlayers)
 		{
-			sendTo(player, "SyncPlayerAndGrenadeUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId, aPosGrenade, aRotGrenade);
+			sendTo(vPlayer, "SyncPlayerAndGrenadeUpdate", GameManager.Manager.PlayerName, aPos, aRot, aRotCamX, aAnim, aPacketId, aPosGrenade, aRotGrenade);
 		}
 	}
 
@@ -194,10 +194,10 @@ public class Matchmaking : MonoBehaviour
 		}
 		send("Damaged", PhotonTargets.All, GameManager.Manager.PlayerName, aVictimName, aDamage, aHeadShot, aDead, aWeaponId, aSource, aHitPoint);
 
-		PhotonPlayer victim = controller.getMemberByName(aVictimName);
-		if (aDead && victim != null && !victim.IsLocal)
+		PhotonPlayer vVictim = controller.getMemberByName(aVictimName);
+		if (aDead && vVictim != null && !vVictim.IsLocal)
 		{
-			sendTo(victim, "SyncPlayerDamagePosition", aVictimName, aHitPoint, aHitPoint - aSource, string.Empty);
+			sendTo(vVictim, "SyncPlayerDamagePosition", aVictimName, aHitPoint, aHitPoint - aSource, string.Empty);
 		}
 	}
 
@@ -244,29 +244,29 @@ public class Matchmaking : MonoBehaviour
 
 	void OnJoinedRoom()
 	{
-		string me = GameManager.Manager.PlayerName;
-		bool spectator = getRoomRemainingTime() > 0;
-		GameManager.debugLog("Matchmaking.OnJoinedRoom(): " + PhotonNetwork.room.name + ", spectator " + spectator);
+		string vMe = GameManager.Manager.PlayerName;
+		bool vSpectator = getRoomRemainingTime() > 0;
+		GameManager.debugLog("Matchmaking.OnJoinedRoom(): " + PhotonNetwork.room.name + ", spectator " + vSpectator);
 
 		controller.reset();
 		clearMatch();
-		controller.AddMember(PhotonNetwork.room, me, spectator);
-		foreach (PhotonPlayer member in PhotonNetwork.otherPlayers)
+		controller.AddMember(PhotonNetwork.room, vMe, vSpectator);
+		foreach (PhotonPlayer vMember in PhotonNetwork.otherPlayers)
 		{
-			controller.AddMember(PhotonNetwork.room, member.name);
+			controller.AddMember(PhotonNetwork.room, vMember.name);
 		}
-		mState = spectator ? eState.SPECTATING : eState.WAITING_PLAYER;
+		mState = vSpectator ? eState.SPECTATING : eState.WAITING_PLAYER;
 
 		sendPlayerInfo(null);
-		send("SendPhotonPlayerInfo", PhotonTargets.Others, me);
+		send("SendPhotonPlayerInfo", PhotonTargets.Others, vMe);
 
 		if (GameManager.On_MP_Match_Joined != null)
 		{
-			GameManager.On_MP_Match_Joined(me, controller.getMemberInfo(me), false);
+			GameManager.On_MP_Match_Joined(vMe, controller.getMemberInfo(vMe), false);
 		}
 		if (GameManager.On_MP_Match_OfficiallyJoined != null)
 		{
-			GameManager.On_MP_Match_OfficiallyJoined(spectator);
+			GameManager.On_MP_Match_OfficiallyJoined(vSpectator);
 		}
 		if (PhotonNetwork.otherPlayers.Length == 0)
 		{
@@ -342,16 +342,16 @@ public class Matchmaking : MonoBehaviour
 	// The remaining seconds of the room's running match, 0 when none runs.
 	private int getRoomRemainingTime()
 	{
-		int remaining;
-		string running = PhotonNetwork.room.customProperties[ROOM_RUNNING] as string;
-		return (running != null && int.TryParse(running, out remaining)) ? remaining : 0;
+		int vRemaining;
+		string vRunning = PhotonNetwork.room.customProperties[ROOM_RUNNING] as string;
+		return (vRunning != null && int.TryParse(vRunning, out vRemaining)) ? vRemaining : 0;
 	}
 
 	private void setRoomRemainingTime(float aTime)
 	{
-		Hashtable properties = new Hashtable();
-		properties.Add(ROOM_RUNNING, ((int)aTime).ToString());
-		PhotonNetwork.room.SetCustomProperties(properties);
+		Hashtable vProperties = new Hashtable();
+		vProperties.Add(ROOM_RUNNING, ((int)aTime).ToString());
+		PhotonNetwork.room.SetCustomProperties(vProperties);
 	}
 	#endregion
 
@@ -359,32 +359,32 @@ public class Matchmaking : MonoBehaviour
 	// The local player's profile, to a member or (null) to all the others.
 	private void sendPlayerInfo(string aMemberName)
 	{
-		PhotonPlayer to = aMemberName == null ? null : controller.getMemberByName(aMemberName);
-		if (aMemberName != null && to == null)
+		PhotonPlayer vTo = aMemberName == null ? null : controller.getMemberByName(aMemberName);
+		if (aMemberName != null && vTo == null)
 		{
 			return;
 		}
-		GameManager manager = GameManager.Manager;
-		string me = manager.PlayerName;
-		sendProfile(to, "SyncGameCountry", me, manager.mConfig.mSelectedIndexCountry);
-		sendProfile(to, "SyncGameClan", me, manager.PlayerClan ?? string.Empty);
-		sendProfile(to, "SyncGameMPScore", me, manager.getEroceReyalp());
-		sendProfile(to, "SyncGameMPRank", me, manager.PlayerRank);
-		sendProfile(to, "SyncGameMPKills", me, manager.PlayerKillsStat);
-		sendProfile(to, "SyncGameMPDeaths", me, manager.PlayerDeathsStat);
-		sendProfile(to, "SyncGameMPHeadshot", me, manager.PlayerHeadshotsStat);
-		sendProfile(to, "SyncGameMPGameplayed", me, manager.getGPReyalp());
-		sendProfile(to, "SyncGameSoldierColorIdx", me, manager.mConfig.mSelectedBodyColorIndex);
-		sendProfile(to, "SyncGameSoldierHeadColorIdx", me, manager.mConfig.mSelectedHeadColorIndex);
-		sendProfile(to, "SyncGameSoldierHeadIdx", me, manager.mConfig.mSelectedHeadIndex);
-		sendProfile(to, "SyncGameSoldierCamoIdx", me, manager.mConfig.getPrimaryCamo());
-		sendProfile(to, "SyncGameSoldierWeaponIdx", me, manager.mConfig.getPrimaryWeapon());
-		sendProfile(to, "SyncGamePowerfullDevice", me, manager.IsPowerfullDevice());
-		sendProfile(to, "SyncGameFriends", me, manager.getLocalPlayerFriendsListInRoom());
-		sendProfile(to, "SyncSpectator", me, controller.isPlayerSpectator(me));
+		GameManager vManager = GameManager.Manager;
+		string vMe = vManager.PlayerName;
+		sendProfile(vTo, "SyncGameCountry", vMe, vManager.mConfig.mSelectedIndexCountry);
+		sendProfile(vTo, "SyncGameClan", vMe, vManager.PlayerClan ?? string.Empty);
+		sendProfile(vTo, "SyncGameMPScore", vMe, vManager.getEroceReyalp());
+		sendProfile(vTo, "SyncGameMPRank", vMe, vManager.PlayerRank);
+		sendProfile(vTo, "SyncGameMPKills", vMe, vManager.PlayerKillsStat);
+		sendProfile(vTo, "SyncGameMPDeaths", vMe, vManager.PlayerDeathsStat);
+		sendProfile(vTo, "SyncGameMPHeadshot", vMe, vManager.PlayerHeadshotsStat);
+		sendProfile(vTo, "SyncGameMPGameplayed", vMe, vManager.getGPReyalp());
+		sendProfile(vTo, "SyncGameSoldierColorIdx", vMe, vManager.mConfig.mSelectedBodyColorIndex);
+		sendProfile(vTo, "SyncGameSoldierHeadColorIdx", vMe, vManager.mConfig.mSelectedHeadColorIndex);
+		sendProfile(vTo, "SyncGameSoldierHeadIdx", vMe, vManager.mConfig.mSelectedHeadIndex);
+		sendProfile(vTo, "SyncGameSoldierCamoIdx", vMe, vManager.mConfig.getPrimaryCamo());
+		sendProfile(vTo, "SyncGameSoldierWeaponIdx", vMe, vManager.mConfig.getPrimaryWeapon());
+		sendProfile(vTo, "SyncGamePowerfullDevice", vMe, vManager.IsPowerfullDevice());
+		sendProfile(vTo, "SyncGameFriends", vMe, vManager.getLocalPlayerFriendsListInRoom());
+		sendProfile(vTo, "SyncSpectator", vMe, controller.isPlayerSpectator(vMe));
 		// No photo is sent as the one byte "~", which deletes the member's old one.
-		string photo = manager.mConfig.mPhotoNetworkPath;
-		sendProfile(to, "SyncPlayerPhoto", me, (!string.IsNullOrEmpty(photo) && File.Exists(photo)) ? File.ReadAllBytes(photo) : new byte[] { (byte)'~' });
+		string vPhoto = vManager.mConfig.mPhotoNetworkPath;
+		sendProfile(vTo, "SyncPlayerPhoto", vMe, (!string.IsNullOrEmpty(vPhoto) && File.Exists(vPhoto)) ? File.ReadAllBytes(vPhoto) : new byte[] { (byte)'~' });
 	}
 
 	private void sendProfile(PhotonPlayer aTo, string aMethod, params object[] aArgs)
@@ -402,13 +402,13 @@ public class Matchmaking : MonoBehaviour
 	// What a member in the match level needs of the local player: its soldier.
 	private void sendBasicPlayerInfo(string aMemberName)
 	{
-		PhotonPlayer to = controller.getMemberByName(aMemberName);
-		if (to != null && mLevelLoaded && !controller.isPlayerSpectator(GameManager.Manager.PlayerName))
+		PhotonPlayer vTo = controller.getMemberByName(aMemberName);
+		if (vTo != null && mLevelLoaded && !controller.isPlayerSpectator(GameManager.Manager.PlayerName))
 		{
-			GameManager manager = GameManager.Manager;
-			sendTo(to, "CreateRemotePlayer", manager.PlayerName, PhotonNetwork.player.ID, manager.mConfig.mSelectedBodyColorIndex,
-			       manager.mConfig.getPrimaryWeapon(), manager.mConfig.getPrimaryCamo(), manager.mConfig.mSelectedHeadIndex,
-			       manager.mConfig.mSelectedHeadColorIndex, manager.PlayerClan ?? string.Empty);
+			GameManager vManager = GameManager.Manager;
+			sendTo(vTo, "CreateRemotePlayer", vManager.PlayerName, PhotonNetwork.player.ID, vManager.mConfig.mSelectedBodyColorIndex,
+			       vManager.mConfig.getPrimaryWeapon(), vManager.mConfig.getPrimaryCamo(), vManager.mConfig.mSelectedHeadIndex,
+			       vManager.mConfig.mSelectedHeadColorIndex, vManager.PlayerClan ?? string.Empty);
 		}
 	}
 	#endregion
@@ -422,9 +422,9 @@ public class Matchmaking : MonoBehaviour
 			return;
 		}
 		mVoted = true;
-		GameManager manager = GameManager.Manager;
-		send("Ready", PhotonTargets.All, manager.PlayerName);
-		send("MatchSelected", PhotonTargets.All, manager.PlayerName, manager.gameInfo.levelName, manager.gameInfo.gameModeId, manager.gameMPSelectingRandom);
+		GameManager vManager = GameManager.Manager;
+		send("Ready", PhotonTargets.All, vManager.PlayerName);
+		send("MatchSelected", PhotonTargets.All, vManager.PlayerName, vManager.gameInfo.levelName, vManager.gameInfo.gameModeId, vManager.gameMPSelectingRandom);
 	}
 
 	private void tickWaiting()
@@ -492,15 +492,15 @@ public class Matchmaking : MonoBehaviour
 	// A member who voted, drawn at random; null when nobody did.
 	private string drawVoter()
 	{
-		List<string> voters = new List<string>();
-		foreach (PhotonPlayer member in controller.Members)
+		List<string> vVoters = new List<string>();
+		foreach (PhotonPlayer vMember in controller.Members)
 		{
-			if (controller.isPlayerReady(member.name) && !string.IsNullOrEmpty(controller.getMemberLevel(member.name)))
+			if (controller.isPlayerReady(vMember.name) && !string.IsNullOrEmpty(controller.getMemberLevel(vMember.name)))
 			{
-				voters.Add(member.name);
+				vVoters.Add(vMember.name);
 			}
 		}
-		return (voters.Count > 0) ? voters[UnityEngine.Random.Range(0, voters.Count)] : null;
+		return (vVoters.Count > 0) ? vVoters[UnityEngine.Random.Range(0, vVoters.Count)] : null;
 	}
 
 	// The roulette starts on every client.
@@ -520,14 +520,14 @@ public class Matchmaking : MonoBehaviour
 	private void tickSelecting()
 	{
 		mTimer -= 1f;
-		GameManager manager = GameManager.Manager;
-		if (!manager.mIsHost || (mTimer > 0f && (mSelectionSent || !manager.gameMPSelectionDone)))
+		GameManager vManager = GameManager.Manager;
+		if (!vManager.mIsHost || (mTimer > 0f && (mSelectionSent || !vManager.gameMPSelectionDone)))
 		{
 			return;
 		}
-		if (!mSelectionSent && manager.gameMPSelectionDone)
+		if (!mSelectionSent && vManager.gameMPSelectionDone)
 		{
-			mSelectedPlayer = manager.gameMPSelectedPlayername;
+			mSelectedPlayer = vManager.gameMPSelectedPlayername;
 		}
 		// The chosen player left, or has no vote: draw again.
 		if (mSelectedPlayer != null && (controller.getMemberByName(mSelectedPlayer) == null || string.IsNullOrEmpty(controller.getMemberLevel(mSelectedPlayer))))
@@ -559,32 +559,32 @@ public class Matchmaking : MonoBehaviour
 	// Teams alternate over the players in a random order; each player gets its own spawn point.
 	private void loadMatch()
 	{
-		List<string> players = new List<string>();
-		foreach (PhotonPlayer member in controller.Members)
+		List<string> vPlayers = new List<string>();
+		foreach (PhotonPlayer vMember in controller.Members)
 		{
-			if (!controller.isPlayerSpectator(member.name))
+			if (!controller.isPlayerSpectator(vMember.name))
 			{
-				players.Insert(UnityEngine.Random.Range(0, players.Count + 1), member.name);
+				vPlayers.Insert(UnityEngine.Random.Range(0, vPlayers.Count + 1), vMember.name);
 			}
 		}
-		Dictionary<string, bool> team1 = new Dictionary<string, bool>();
-		Dictionary<string, int> respawnId = new Dictionary<string, int>();
-		Dictionary<string, string> teamRespawn = new Dictionary<string, string>();
-		for (int i = 0; i < players.Count; i++)
+		Dictionary<string, bool> vTeam1 = new Dictionary<string, bool>();
+		Dictionary<string, int> vRespawnId = new Dictionary<string, int>();
+		Dictionary<string, string> vTeamRespawn = new Dictionary<string, string>();
+		for (int i = 0; i < vPlayers.Count; i++)
 		{
-			team1[players[i]] = (i % 2) == 0;
-			respawnId[players[i]] = i;
-			teamRespawn[players[i]] = getTeamRespawnId(team1[players[i]], i / 2);
+			vTeam1[vPlayers[i]] = (i % 2) == 0;
+			vRespawnId[vPlayers[i]] = i;
+			vTeamRespawn[vPlayers[i]] = getTeamRespawnId(vTeam1[vPlayers[i]], i / 2);
 		}
-		send("LoadMatch", PhotonTargets.All, controller.getMemberLevel(mSelectedPlayer), controller.getMemberGamemodeId(mSelectedPlayer), true, team1, respawnId, teamRespawn);
+		send("LoadMatch", PhotonTargets.All, controller.getMemberLevel(mSelectedPlayer), controller.getMemberGamemodeId(mSelectedPlayer), true, vTeam1, vRespawnId, vTeamRespawn);
 	}
 	#endregion
 
 	#region "Load, rounds and end"
 	private void onLoadMatch(string aLevelname, int aGameMode, bool aRankedMatch, Dictionary<string, bool> aPlayerTeam1, Dictionary<string, int> aPlayerRespawnId, Dictionary<string, string> aPlayerTeamRespawn)
 	{
-		GameManager manager = GameManager.Manager;
-		string me = manager.PlayerName;
+		GameManager vManager = GameManager.Manager;
+		string vMe = vManager.PlayerName;
 		GameManager.debugLog("Matchmaking.onLoadMatch(): " + aLevelname + " - " + aGameMode);
 
 		// A spectator that the host takes in joins the running match.
@@ -596,10 +596,10 @@ public class Matchmaking : MonoBehaviour
 		controller.ResetGameHealth(false);
 		if (mHotJoin)
 		{
-			send("SyncSpectator", PhotonTargets.Others, me, false);
+			send("SyncSpectator", PhotonTargets.Others, vMe, false);
 		}
 
-		manager.WolfGrabbed = false;
+		vManager.WolfGrabbed = false;
 		mLevel = aLevelname;
 		mGameMode = aGameMode;
 		mRanked = aRankedMatch;
@@ -615,29 +615,29 @@ public class Matchmaking : MonoBehaviour
 			mRoundTime /= LAST_ROUND + 1;
 		}
 
-		manager.PlayingRanked = aRankedMatch;
-		manager.PlayerRespawnId = aPlayerRespawnId.ContainsKey(me) ? aPlayerRespawnId[me] : -1;
-		manager.PlayerTeamRespawnId = aPlayerTeamRespawn.ContainsKey(me) ? aPlayerTeamRespawn[me] : null;
-		manager.PlayerRespawnIdDone = false;
+		vManager.PlayingRanked = aRankedMatch;
+		vManager.PlayerRespawnId = aPlayerRespawnId.ContainsKey(vMe) ? aPlayerRespawnId[vMe] : -1;
+		vManager.PlayerTeamRespawnId = aPlayerTeamRespawn.ContainsKey(vMe) ? aPlayerTeamRespawn[vMe] : null;
+		vManager.PlayerRespawnIdDone = false;
 
-		MyUIContext context = new MyUIContext();
-		context.multiplayer = true;
-		context.gameModeId = aGameMode;
-		context.levelName = aLevelname;
-		context.ranked = aRankedMatch;
-		context.teamGamePlay = controller.isTeamGame();
-		context.team1 = controller.isPlayerPartOfTeam1(me);
-		MyUIGameInfo info = new MyUIGameInfo();
-		info.levelName = aLevelname;
-		info.gameModeId = aGameMode;
-		info.context = context;
-		manager.gameInfo = info;
+		MyUIContext vContext = new MyUIContext();
+		vContext.multiplayer = true;
+		vContext.gameModeId = aGameMode;
+		vContext.levelName = aLevelname;
+		vContext.ranked = aRankedMatch;
+		vContext.teamGamePlay = controller.isTeamGame();
+		vContext.team1 = controller.isPlayerPartOfTeam1(vMe);
+		MyUIGameInfo vInfo = new MyUIGameInfo();
+		vInfo.levelName = aLevelname;
+		vInfo.gameModeId = aGameMode;
+		vInfo.context = vContext;
+		vManager.gameInfo = vInfo;
 
 		mState = eState.LOADING;
 		mTimer = LOAD_TIME;
 		if (GameManager.On_MP_Match_Begin_Load != null)
 		{
-			GameManager.On_MP_Match_Begin_Load(info);
+			GameManager.On_MP_Match_Begin_Load(vInfo);
 		}
 	}
 
@@ -672,14 +672,14 @@ public class Matchmaking : MonoBehaviour
 			return;
 		}
 		mLevelLoaded = true;
-		string me = GameManager.Manager.PlayerName;
+		string vMe = GameManager.Manager.PlayerName;
 		startLocalPlayer();
-		send("LevelLoaded", PhotonTargets.All, me);
-		foreach (PhotonPlayer member in PhotonNetwork.otherPlayers)
+		send("LevelLoaded", PhotonTargets.All, vMe);
+		foreach (PhotonPlayer vMember in PhotonNetwork.otherPlayers)
 		{
-			sendBasicPlayerInfo(member.name);
+			sendBasicPlayerInfo(vMember.name);
 		}
-		send("SendPhotonBasicPlayerInfo", PhotonTargets.Others, me);
+		send("SendPhotonBasicPlayerInfo", PhotonTargets.Others, vMe);
 	}
 
 	// The host starts once every player's level is loaded (or the wait is over). The match begins here
@@ -702,8 +702,8 @@ public class Matchmaking : MonoBehaviour
 			beginMatch(mRoundTime);
 			return;
 		}
-		int remaining = getRoomRemainingTime();
-		if (remaining <= 0)
+		int vRemaining = getRoomRemainingTime();
+		if (vRemaining <= 0)
 		{
 			GameManager.debugLog("Matchmaking: the match ended while loading, too late to join");
 			stopLocalPlayer();
@@ -714,7 +714,7 @@ public class Matchmaking : MonoBehaviour
 			}
 			return;
 		}
-		beginMatch(remaining);
+		beginMatch(vRemaining);
 	}
 
 	private void onMatchStarted()
@@ -781,9 +781,9 @@ public class Matchmaking : MonoBehaviour
 
 		if (mTimer <= 0f || controller.isMatchCompleted())
 		{
-			bool over = !controller.isMatchRoundBased() || controller.getRound() >= LAST_ROUND ||
+			bool vOver = !controller.isMatchRoundBased() || controller.getRound() >= LAST_ROUND ||
 			            controller.getActivePlayerCount() <= 1 || controller.allMemberOfSameTeam();
-			send(over ? "EndMatch" : "EndRound", PhotonTargets.All);
+			send(vOver ? "EndMatch" : "EndRound", PhotonTargets.All);
 		}
 	}
 
@@ -824,16 +824,16 @@ public class Matchmaking : MonoBehaviour
 
 		if (GameManager.Manager.mIsHost)
 		{
-			Dictionary<string, int> scores = new Dictionary<string, int>();
-			foreach (PhotonPlayer member in controller.Members)
+			Dictionary<string, int> vScores = new Dictionary<string, int>();
+			foreach (PhotonPlayer vMember in controller.Members)
 			{
-				MyUIPlayerInfo info = controller.getMemberInfo(member.name);
-				if (info != null)
+				MyUIPlayerInfo vInfo = controller.getMemberInfo(vMember.name);
+				if (vInfo != null)
 				{
-					scores[member.name] = info.score;
+					vScores[vMember.name] = vInfo.score;
 				}
 			}
-			send("SyncGameScore", PhotonTargets.Others, scores);
+			send("SyncGameScore", PhotonTargets.Others, vScores);
 			send("NotifyJoined", PhotonTargets.All, false);
 		}
 		if (GameManager.On_MP_Match_End != null)
@@ -856,10 +856,10 @@ public class Matchmaking : MonoBehaviour
 			mScoreToSave = false;
 			controller.updateMPScore();
 		}
-		string me = GameManager.Manager.PlayerName;
-		if (controller.isPlayerSpectator(me))
+		string vMe = GameManager.Manager.PlayerName;
+		if (controller.isPlayerSpectator(vMe))
 		{
-			send("SyncSpectator", PhotonTargets.All, me, false);
+			send("SyncSpectator", PhotonTargets.All, vMe, false);
 		}
 		clearMatch();
 		mState = eState.WAITING_PLAYER;
@@ -871,7 +871,7 @@ public class Matchmaking : MonoBehaviour
 
 	private void clearMatch()
 	{
-		GameManager manager = GameManager.Manager;
+		GameManager vManager = GameManager.Manager;
 		controller.MatchEndDone = false;
 		mVoted = false;
 		mSelectedPlayer = null;
@@ -879,42 +879,42 @@ public class Matchmaking : MonoBehaviour
 		mLevelLoaded = false;
 		mMatchStarted = false;
 		mHotJoin = false;
-		manager.gameMPSelectingRandom = false;
-		manager.gameMPSelectionDone = false;
+		vManager.gameMPSelectingRandom = false;
+		vManager.gameMPSelectionDone = false;
 	}
 
 	// The host takes a player who joins a running match in: the smaller team, the players' counts, the load.
 	private void hotJoin(PhotonPlayer aPlayer)
 	{
 		GameManager.debugLog("Matchmaking.hotJoin(): " + aPlayer.name);
-		Dictionary<string, bool> team1 = new Dictionary<string, bool>();
-		int team1Count = 0;
-		foreach (PhotonPlayer member in controller.Members)
+		Dictionary<string, bool> vTeam1 = new Dictionary<string, bool>();
+		int vTeam1Count = 0;
+		foreach (PhotonPlayer vMember in controller.Members)
 		{
-			if (member != aPlayer && !controller.isPlayerSpectator(member.name))
+			if (vMember != aPlayer && !controller.isPlayerSpectator(vMember.name))
 			{
-				team1[member.name] = controller.isPlayerPartOfTeam1(member.name);
-				team1Count += team1[member.name] ? 1 : -1;
+				vTeam1[vMember.name] = controller.isPlayerPartOfTeam1(vMember.name);
+				vTeam1Count += vTeam1[vMember.name] ? 1 : -1;
 			}
 		}
-		team1[aPlayer.name] = team1Count <= 0;
-		send("SyncPlayerTeam", PhotonTargets.All, aPlayer.name, team1[aPlayer.name]);
+		vTeam1[aPlayer.name] = vTeam1Count <= 0;
+		send("SyncPlayerTeam", PhotonTargets.All, aPlayer.name, vTeam1[aPlayer.name]);
 
-		Dictionary<string, int> respawnId = new Dictionary<string, int>();
-		respawnId[aPlayer.name] = team1.Count - 1;
-		Dictionary<string, string> teamRespawn = new Dictionary<string, string>();
-		teamRespawn[aPlayer.name] = getTeamRespawnId(team1[aPlayer.name], UnityEngine.Random.Range(0, 4));
-		sendTo(aPlayer, "LoadMatch", mLevel, mGameMode, mRanked, team1, respawnId, teamRespawn);
+		Dictionary<string, int> vRespawnId = new Dictionary<string, int>();
+		vRespawnId[aPlayer.name] = vTeam1.Count - 1;
+		Dictionary<string, string> vTeamRespawn = new Dictionary<string, string>();
+		vTeamRespawn[aPlayer.name] = getTeamRespawnId(vTeam1[aPlayer.name], UnityEngine.Random.Range(0, 4));
+		sendTo(aPlayer, "LoadMatch", mLevel, mGameMode, mRanked, vTeam1, vRespawnId, vTeamRespawn);
 
-		int team1Wins, team2Wins, round;
-		bool teamGame;
-		controller.getStats(out team1Wins, out team2Wins, out round, out teamGame);
-		foreach (string member in team1.Keys)
+		int vTeam1Wins, vTeam2Wins, vRound;
+		bool vTeamGame;
+		controller.getStats(out vTeam1Wins, out vTeam2Wins, out vRound, out vTeamGame);
+		foreach (string vMember in vTeam1.Keys)
 		{
-			MyUIPlayerInfo info = controller.getMemberInfo(member);
-			if (info != null)
+			MyUIPlayerInfo vInfo = controller.getMemberInfo(vMember);
+			if (vInfo != null)
 			{
-				sendTo(aPlayer, "SyncInGameStats", member, info.kill, info.death, 0, 0, team1Wins, team2Wins, round, teamGame);
+				sendTo(aPlayer, "SyncInGameStats", vMember, vInfo.kill, vInfo.death, 0, 0, vTeam1Wins, vTeam2Wins, vRound, vTeamGame);
 			}
 		}
 	}
@@ -924,22 +924,22 @@ public class Matchmaking : MonoBehaviour
 	// The local soldier: the UFPS player, with its view, Player and dummy third-person body.
 	private void startLocalPlayer()
 	{
-		GameObject local = GameManager.Manager.mAppManager.Player;
-		local.GetComponent<PhotonView>().viewID = PhotonNetwork.player.ID * 1000 + SOLDIER_VIEW;
-		Player player = local.GetComponent<Player>();
-		player.CharacterName = GameManager.Manager.PlayerName;
-		player.enabled = true;
-		player.initRemotePlayer(true);
+		GameObject vLocal = GameManager.Manager.mAppManager.Player;
+		vLocal.GetComponent<PhotonView>().viewID = PhotonNetwork.player.ID * 1000 + SOLDIER_VIEW;
+		Player vPlayer = vLocal.GetComponent<Player>();
+		vPlayer.CharacterName = GameManager.Manager.PlayerName;
+		vPlayer.enabled = true;
+		vPlayer.initRemotePlayer(true);
 	}
 
 	// Disabling the local Player drops its UFPS bindings; its coroutines stop with it.
 	private void stopLocalPlayer()
 	{
-		Player player = GameManager.Manager.mAppManager.Player.GetComponent<Player>();
-		if (player != null && player.enabled)
+		Player vPlayer = GameManager.Manager.mAppManager.Player.GetComponent<Player>();
+		if (vPlayer != null && vPlayer.enabled)
 		{
-			player.StopAllCoroutines();
-			player.enabled = false;
+			vPlayer.StopAllCoroutines();
+			vPlayer.enabled = false;
 		}
 	}
 
@@ -952,39 +952,39 @@ public class Matchmaking : MonoBehaviour
 			return;
 		}
 		GameManager.debugLog("Matchmaking.onCreateRemotePlayer(): " + aPlayerName);
-		GameObject soldier = (GameObject)Instantiate(Resources.Load(REMOTE_PLAYER_PREFAB, typeof(GameObject)));
-		soldier.name = aPlayerName;
-		soldier.GetComponent<PhotonView>().viewID = aPhotonPlayerId * 1000 + SOLDIER_VIEW;
-		Player player = soldier.GetComponent<Player>();
-		player.CharacterName = aPlayerName;
-		player.SoldierColor = aSoldierColorIdx;
-		player.SoldierWeapon = aSoldierWeaponIdx + 1;
-		player.mLatestSoldierWeapon = aSoldierWeaponIdx + 1;
-		player.SoldierCamo = aSoldierCamoIdx;
-		player.SoldierHead = aSoldierHeadIdx;
-		player.SoldierHeadColor = aSoldierHeadColorIdx;
-		player.Clan = aClan;
-		player.initRemotePlayer(false);
+		GameObject vSoldier = (GameObject)Instantiate(Resources.Load(REMOTE_PLAYER_PREFAB, typeof(GameObject)));
+		vSoldier.name = aPlayerName;
+		vSoldier.GetComponent<PhotonView>().viewID = aPhotonPlayerId * 1000 + SOLDIER_VIEW;
+		Player vPlayer = vSoldier.GetComponent<Player>();
+		vPlayer.CharacterName = aPlayerName;
+		vPlayer.SoldierColor = aSoldierColorIdx;
+		vPlayer.SoldierWeapon = aSoldierWeaponIdx + 1;
+		vPlayer.mLatestSoldierWeapon = aSoldierWeaponIdx + 1;
+		vPlayer.SoldierCamo = aSoldierCamoIdx;
+		vPlayer.SoldierHead = aSoldierHeadIdx;
+		vPlayer.SoldierHeadColor = aSoldierHeadColorIdx;
+		vPlayer.Clan = aClan;
+		vPlayer.initRemotePlayer(false);
 		GameManager.Manager.setEnemyWeaponForPlayer(aPlayerName, 0, aSoldierWeaponIdx + 1, aSoldierCamoIdx);
 	}
 
 	// Each remote player learns whether the local player sees it, to send less often when not.
 	private void updateCulling()
 	{
-		foreach (Player soldier in FindObjectsOfType<Player>())
+		foreach (Player vSoldier in FindObjectsOfType<Player>())
 		{
-			if (soldier.gameObject == GameManager.Manager.mAppManager.Player)
+			if (vSoldier.gameObject == GameManager.Manager.mAppManager.Player)
 			{
 				continue;
 			}
-			IOCcustom occlusion = soldier.GetComponent<IOCcustom>();
-			bool seen = occlusion == null || occlusion.isSeen();
-			bool previous;
-			PhotonPlayer member = controller.getMemberByName(soldier.CharacterName);
-			if (member != null && (!mSeen.TryGetValue(soldier.CharacterName, out previous) || previous != seen))
+			IOCcustom vOcclusion = vSoldier.GetComponent<IOCcustom>();
+			bool vSeen = vOcclusion == null || vOcclusion.isSeen();
+			bool vPrevious;
+			PhotonPlayer vMember = controller.getMemberByName(vSoldier.CharacterName);
+			if (vMember != null && (!mSeen.TryGetValue(vSoldier.CharacterName, out vPrevious) || vPrevious != vSeen))
 			{
-				mSeen[soldier.CharacterName] = seen;
-				sendTo(member, "SyncPlayerCulling", GameManager.Manager.PlayerName, seen);
+				mSeen[vSoldier.CharacterName] = vSeen;
+				sendTo(vMember, "SyncPlayerCulling", GameManager.Manager.PlayerName, vSeen);
 			}
 		}
 	}
@@ -1027,10 +1027,10 @@ public class Matchmaking : MonoBehaviour
 	// The wolf that the local soldier carries stays where he dies, or in the level when the match ends.
 	private void releaseWolf()
 	{
-		AnimalAI wolf = GameManager.Manager.mAppManager.Player.GetComponentInChildren<AnimalAI>();
-		if (wolf != null)
+		AnimalAI vWolf = GameManager.Manager.mAppManager.Player.GetComponentInChildren<AnimalAI>();
+		if (vWolf != null)
 		{
-			wolf.releaseTheWolf(false, GameManager.Manager.PlayerName);
+			vWolf.releaseTheWolf(false, GameManager.Manager.PlayerName);
 		}
 	}
 
@@ -1067,20 +1067,20 @@ public class Matchmaking : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 playerPosition = GameManager.Manager.mAppManager.Player.transform.position;
-		GameObject nearest = null;
-		foreach (GameObject pickup in GameObject.FindGameObjectsWithTag("Pickup"))
+		Vector3 vPlayerPosition = GameManager.Manager.mAppManager.Player.transform.position;
+		GameObject vNearest = null;
+		foreach (GameObject vPickup in GameObject.FindGameObjectsWithTag("Pickup"))
 		{
-			vp_Pickup pickupCom = pickup.GetComponent<vp_Pickup>();
-			if (pickupCom != null && pickupCom.InventoryName.Equals(aInventoryName) &&
-			    (nearest == null || Vector3.Distance(pickup.transform.position, playerPosition) < Vector3.Distance(nearest.transform.position, playerPosition)))
+			vp_Pickup vPickupCom = vPickup.GetComponent<vp_Pickup>();
+			if (vPickupCom != null && vPickupCom.InventoryName.Equals(aInventoryName) &&
+			    (vNearest == null || Vector3.Distance(vPickup.transform.position, vPlayerPosition) < Vector3.Distance(vNearest.transform.position, vPlayerPosition)))
 			{
-				nearest = pickup;
+				vNearest = vPickup;
 			}
 		}
-		if (nearest != null)
+		if (vNearest != null)
 		{
-			send("RemovePickup", PhotonTargets.Others, aInventoryName, nearest.transform.position);
+			send("RemovePickup", PhotonTargets.Others, aInventoryName, vNearest.transform.position);
 		}
 		if (aInventoryName.Equals("Slomo"))
 		{
@@ -1091,16 +1091,16 @@ public class Matchmaking : MonoBehaviour
 	// The speaker token follows the local voice recording.
 	private void updateVoice()
 	{
-		bool recording = Microphone.IsRecording(null);
-		if (recording && !mRecording)
+		bool vRecording = Microphone.IsRecording(null);
+		if (vRecording && !mRecording)
 		{
 			controller.tryAcquireSpeakerOwnership();
 		}
-		else if (!recording && mRecording && mSpeaker)
+		else if (!vRecording && mRecording && mSpeaker)
 		{
 			send("ReleaseSpeakerOwnership", PhotonTargets.All, GameManager.Manager.PlayerName);
 		}
-		mRecording = recording;
+		mRecording = vRecording;
 	}
 
 	private void onVoiceOwnerChanged(string aPlayerName, bool aAcquired)

@@ -105,9 +105,9 @@ public class MyUIWeaponsForm : MyUIForm
 		updateValues();
 	}
 
-	private UIButton createArrowButton(string aFrame, string aHighlightedFrame, int x, int y)
+	private UIButton createArrowButton(string aFrame, string aHighlightedFrame, int aX, int aY)
 	{
-		UIButton lButton = UIButton.create(UI.firstToolkit, aFrame, aHighlightedFrame, x, y, MAIN_Z);
+		UIButton lButton = UIButton.create(UI.firstToolkit, aFrame, aHighlightedFrame, aX, aY, MAIN_Z);
 		lButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		lButton.onTouchUpInside += onButtonUp;
 		// The soldier form's arrow size: 2/3 of the sprite's width and 0.4 of its height.

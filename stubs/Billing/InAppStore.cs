@@ -2,7 +2,6 @@
 // A purchase ends unpaid and a restore returns only what a test marked bought; both answer on a later frame.
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Billing
 {
@@ -31,7 +30,7 @@ namespace Billing
 		// done(productId, purchased) runs on a later frame; nobody pays here, so purchased is false.
 		public static void Purchase(string productId, Action<string, bool> done)
 		{
-			InAppStoreRunner.Later(() => done(productId, false));
+			GameServer.ServerRunner.Later(() => done(productId, false));
 		}
 
 		// restored(productIds) runs on a later frame with the products the store holds as bought.
@@ -39,40 +38,13 @@ namespace Billing
 		{
 			string[] bought = new string[sBought.Count];
 			sBought.CopyTo(bought);
-			InAppStoreRunner.Later(() => restored(bought));
+			GameServer.ServerRunner.Later(() => restored(bought));
 		}
 
 		// For tests only: the store holds productId as bought.
 		public static void MarkBought(string productId)
 		{
 			sBought.Add(productId);
-		}
-	}
-
-	// The hidden object whose Update answers the store's calls on a later frame.
-	class InAppStoreRunner : MonoBehaviour
-	{
-		static InAppStoreRunner sInstance;
-
-		readonly List<KeyValuePair<int, Action>> mPending = new List<KeyValuePair<int, Action>>();
-
-		public static void Later(Action action)
-		{
-			if (sInstance == null)
-			{
-				GameObject go = new GameObject("InAppStore");
-				DontDestroyOnLoad(go);
-				sInstance = go.AddComponent<InAppStoreRunner>();
-			}
-			sInstance.mPending.Add(new KeyValuePair<int, Action>(Time.frameCount, action));
-		}
-
-		void Update()
-		{
-			List<KeyValuePair<int, Action>> due = mPending.FindAll(p => p.Key < Time.frameCount);
-			mPending.RemoveAll(p => p.Key < Time.frameCount);
-			foreach (KeyValuePair<int, Action> p in due)
-				p.Value();
 		}
 	}
 }

@@ -365,7 +365,8 @@ namespace GameServer
 		}
 	}
 
-	// The hidden object whose Update hands the server's answers back on a later frame.
+	// The hidden object whose Update hands the stand-in servers' answers (this one's, the app store's) back on a
+	// later frame.
 	class ServerRunner : MonoBehaviour
 	{
 		static ServerRunner sInstance;

@@ -1,6 +1,6 @@
-// Stand-in for prime31's Etcetera plugin for Android: the album "picker" copies the image file that the test or
-// host names (albumImagePath) into persistentDataPath and hands its path back on a later frame, or reports
-// cancelled when none is named; image sizes and scaling work on the file for real.
+// Stand-in for prime31's Etcetera plugin for Android: the album "picker" copies the image file that a test names
+// (albumImagePath) into persistentDataPath and hands its path back on a later frame, or nothing when none is
+// named; image sizes and scaling work on the file for real.
 using System;
 using System.IO;
 using UnityEngine;
@@ -43,7 +43,6 @@ namespace Prime31
 	public class EtceteraAndroidManager : MonoBehaviour
 	{
 		public static event Action<string> albumChooserSucceededEvent;
-		public static event Action albumChooserCancelledEvent;
 		public static event Action<string> photoChooserSucceededEvent;
 
 		static EtceteraAndroidManager sInstance;
@@ -71,10 +70,7 @@ namespace Prime31
 				return;
 			mFrame = -1;
 			if (string.IsNullOrEmpty(mSource) || !File.Exists(mSource))
-			{
-				albumChooserCancelledEvent?.Invoke();
 				return;
-			}
 			string path = Path.Combine(Application.persistentDataPath, mName);
 			Directory.CreateDirectory(Application.persistentDataPath);
 			File.Copy(mSource, path, true);
