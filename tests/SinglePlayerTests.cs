@@ -1,5 +1,5 @@
 // Job 13: the single player menu (19): Hunting, Gun range and Tutorial each go through the loading screen (17) to
-// their level, with the player at the level's start and its music playing.
+// their level, with the player at the level's start; these levels have no music of their own (issue 23).
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -24,15 +24,13 @@ public class SinglePlayerTests
 	}
 
 	[Fact]
-	public void HuntingLoadsTheRockLevelAtItsStartWithItsMusic()
+	public void HuntingLoadsTheRockLevelAtItsStartWithNoMusic()
 	{
 		Launch("btnHunting");
 		Assert.Equal("rock", Application.loadedLevelName);
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
 		Assert.Equal(MyConfig.INIT_POS_ROCK, PlayerPosition);
-		AudioSource vMusic = GameManager.Manager.mAppManager.PlayerMusic;
-		Assert.Same(GameManager.Manager.WarBGMusic, vMusic.clip);
-		Assert.True(vMusic.isPlaying);
+		Assert.False(GameManager.Manager.mAppManager.PlayerMusic.isPlaying);
 	}
 
 	// The gun range hands the player his primary weapon; the tutorial is launched by hand (it comes back here).
@@ -50,6 +48,5 @@ public class SinglePlayerTests
 		Assert.Equal(MyUI.SCREEN_TUTORIAL, TestGame.ScreenId);
 		Assert.Equal(MyConfig.INIT_POS_TUTORIAL, PlayerPosition);
 		Assert.True(TestGame.Form.mContext.manualLaunch);
-		Assert.True(GameManager.Manager.mAppManager.PlayerMusic.isPlaying);
 	}
 }

@@ -65,14 +65,11 @@ public class AppManager
 		}
 	}
 
-	// The looping track of each level, as MyUISoundForm restarts it; the other game levels (gunrange,
-	// rock, survival, tutorial) have the war track, and "empty" has none.
+	// The looping track of each level, as MyUISoundForm restarts it; the other levels have none.
 	private AudioClip getLevelMusic(string aLevelName)
 	{
 		switch (aLevelName)
 		{
-		case "empty":
-			return null;
 		case "mainui":
 			return GameManager.Manager.MainMusic;
 		case "shipyard":
@@ -85,8 +82,11 @@ public class AppManager
 			return GameManager.Manager.ConstructionBGMusic;
 		case "helipad":
 			return GameManager.Manager.HeliportBGMusic;
-		default:
+		case "ww2":
+		case "ww2_night":
 			return GameManager.Manager.WarBGMusic;
+		default:
+			return null;
 		}
 	}
 
