@@ -284,11 +284,13 @@ public class MenuTests
 	}
 
 	// A radio group keeps one choice (the chosen one cannot be tapped off); Default puts back and saves the
-	// defaults; Customize layout opens the layout editor.
+	// defaults, Invert Y of the Game settings included; Customize layout opens the layout editor.
 	[Fact]
 	public void ControlsKeepOneChoiceADefaultAndOpenTheLayout()
 	{
 		TestGame.StartAtMainMenu();
+		Config.mInverseY = true;
+		Config.saveGameSettingsConfig();
 		TestGame.Tap("settings.png", TRANSITION);
 		TapField("mControlsButton");
 		TapField("mStaticFloatingButton", 2);
@@ -300,11 +302,42 @@ public class MenuTests
 		TapField("mDefaultButton", 2);
 		Assert.True(Selected("mStaticButton") && Selected("mFireControlButton") && Selected("mEnabledRightHandedButton"));
 		TestGame.Restart();
-		Assert.True(Config.mJoystickVisible && !Config.mJoystickStatic && Config.mFireWithButton);
+		Assert.True(Config.mJoystickVisible && !Config.mJoystickStatic && Config.mFireWithButton && !Config.mInverseY);
 
 		TestGame.Tap("settings.png", TRANSITION);
 		TapField("mControlsButton");
 		TapField("mLayoutButton");
 		Assert.Equal(MyUI.SCREEN_LAYOUT, TestGame.ScreenId);
+	}
+
+	// Issue 23: in play, with neither fire button a double tap on the look side fires; a look drag turns by the aim
+	// sensitivity, the other way up with Invert Y; the static joystick (centre 164, 584 until the layout is saved)
+	// pushes from its place and leaves the rest of the screen to looking, the dynamic one starts where the touch does.
+	[Fact]
+	public void TheControlsAndInvertYActInPlay()
+	{
+		TestGame.StartAtMainMenu();
+		Config.mFireWithButton = false;
+		Config.mInverseY = true;
+		Config.mAimSensitivity = 0.5f;
+		Config.saveControlsConfig();
+		TestGame.TapKey("btnMainPractice");
+		TestGame.TapKey("btnGunrange", 400);
+		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		TestGame.Run("tap 900 300", "tap 900 300", "frames 20");
+		Assert.True(TestGame.Shows("\"  29\""));
+
+		vp_FPPlayerEventHandler vPlayer = GameManager.Manager.mAppManager.PlayerEventHandler;
+		TestGame.Run("drag 960 360 960 340");
+		Assert.Equal(5f, vPlayer.Rotation.Get().x, 3);
+		Vector3 vAt = vPlayer.transform.position;
+		TestGame.Run("drag 450 400 450 340");
+		Assert.Equal(vAt, vPlayer.transform.position);
+		TestGame.Run("drag 224 524 224 524");
+		Assert.NotEqual(vAt, vPlayer.transform.position);
+		Config.mJoystickVisible = false;
+		vAt = vPlayer.transform.position;
+		TestGame.Run("drag 224 524 224 524");
+		Assert.Equal(vAt, vPlayer.transform.position);
 	}
 }

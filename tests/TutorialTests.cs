@@ -8,8 +8,9 @@ using Xunit;
 
 public class TutorialTests
 {
-	const int MOVE_X = 300;
-	const int STICK_Y = 400;
+	// The centre of the static joystick at its default place (5% in from the bottom left, a radius of 100).
+	const int MOVE_X = 164;
+	const int STICK_Y = 584;
 
 	static object FormField(string aName)
 	{
@@ -90,7 +91,7 @@ public class TutorialTests
 			TestGame.Run("drag 900 400 1000 380");
 		Assert.Equal("HowtoMove", Step);
 		for (int i = 0; i < 15; i++)
-			TestGame.Run("drag 300 400 300 300");
+			TestGame.Run($"drag {MOVE_X} {STICK_Y} {MOVE_X} {STICK_Y - 100}");
 		Assert.Equal("HowtoMoveFwd", Step);
 	}
 
@@ -159,7 +160,7 @@ public class TutorialTests
 
 		// three quick pushes in half a second of swiping are fumbling
 		for (int i = 0; i < 3; i++)
-			TestGame.Run("drag 300 400 330 400");
+			TestGame.Run($"drag {MOVE_X} {STICK_Y} {MOVE_X + 30} {STICK_Y}");
 		UITextInstance vTip = (UITextInstance)FormField("mHowtoMoveFwdTip");
 		Assert.Equal(LanguageManager.GetText("labelTutorialFailsMoving"), vTip.text);
 		Assert.Equal(new Color(1f, 0f, 0f), new Color(vTip.color.r, vTip.color.g, vTip.color.b));

@@ -498,8 +498,10 @@ public class MyConfig : MonoBehaviour
 	#endregion
 
 	#region "Save and load"
+	// Invert Y, which the Controls' default resets, is kept with the game settings
 	public void saveControlsConfig()
 	{
+		saveGameSettingsConfig();
 		saveConfig("ControlsConfig.txt", mLeftHanded, mFireWithButton, mFireWith2Buttons, mRunWithButton, mJoystickVisible,
 				mJoystickStatic, mAimSensitivity, mMoveSensitivity, mJoystickZoneRadius, mJoystickPosX, mJoystickPosY,
 				mTutorialShown, mCustomizationTipShown);

@@ -13,8 +13,10 @@ public partial class vp_FPInput
 	public float ThrowRecoverTime = 1f;
 
 	int m_WeaponBeforeThrow = -1;
-	// Touches that started on the joystick's side, with where they started.
+	// Touches that started on the joystick's side, with the joystick's centre for each.
 	readonly Dictionary<int, Vector2> m_MoveTouches = new Dictionary<int, Vector2>();
+	// The look touch that fires, in the Controls' double tap fire mode.
+	int m_FireTouch = -1;
 
 	partial void HookHud(bool aOn)
 	{
@@ -194,17 +196,26 @@ public partial class vp_FPInput
 		return (aPosition.x < Screen.width / 2f) == lJoystickLeft;
 	}
 
-	// A move touch pushes the player by how far it went from where it started, one joystick radius
-	// being full speed; a look touch turns by how far it moved this frame (a tenth per pixel).
+	// A move touch pushes the player by how far it is from the joystick's centre, one joystick radius
+	// being full speed. The static joystick stays at its place in the layout and takes only the touches
+	// that start on it (none while the tutorial hides it); the floating one comes to where a touch on the
+	// joystick's side starts off it; the dynamic one (no place of its own) always starts there. Any other
+	// touch looks, turning by how far it moved this frame (a tenth per pixel); with neither fire button,
+	// a double tap there fires while held.
 	partial void ReadTouches(ref Vector2 aMove, ref Vector2 aLook)
 	{
-		float lRadius = GameManager.Manager.mConfig.mJoystickZoneRadius > 0f ? GameManager.Manager.mConfig.mJoystickZoneRadius : 100f;
+		MyConfig lConfig = GameManager.Manager.mConfig;
+		float lRadius = lConfig.mJoystickZoneRadius > 0f ? lConfig.mJoystickZoneRadius : 100f;
+		// Until the layout is saved, the joystick is at its default place, 5% in from the bottom left.
+		Vector2 lCentre = lConfig.mJoystickZoneRadius > 0f ? new Vector2(lConfig.mJoystickPosX, lConfig.mJoystickPosY)
+			: new Vector2(Screen.width * 0.05f + lRadius, Screen.height * 0.05f + lRadius);
 		for (int i = 0; i < Input.touchCount; i++)
 		{
 			Touch lTouch = Input.GetTouch(i);
-			if (lTouch.phase == TouchPhase.Began && IsMoveSide(lTouch.position))
+			bool lOnJoystick = (lTouch.position - lCentre).magnitude <= lRadius;
+			if (lTouch.phase == TouchPhase.Began && (lConfig.mJoystickVisible ? lOnJoystick && !GameManager.Manager.HideStaticJoystick : IsMoveSide(lTouch.position)))
 			{
-				m_MoveTouches[lTouch.fingerId] = lTouch.position;
+				m_MoveTouches[lTouch.fingerId] = lOnJoystick && (lConfig.mJoystickVisible || lConfig.mJoystickStatic) ? lCentre : lTouch.position;
 			}
 			Vector2 lStart;
 			if (m_MoveTouches.TryGetValue(lTouch.fingerId, out lStart))
@@ -214,10 +225,20 @@ public partial class vp_FPInput
 			else
 			{
 				aLook += lTouch.deltaPosition * 0.1f;
+				if (lTouch.phase == TouchPhase.Began && lTouch.tapCount > 1 && !lConfig.mFireWithButton && !lConfig.mFireWith2Buttons && InputAllowed)
+				{
+					m_FireTouch = lTouch.fingerId;
+					m_Player.Attack.TryStart();
+				}
 			}
 			if (lTouch.phase == TouchPhase.Ended || lTouch.phase == TouchPhase.Canceled)
 			{
 				m_MoveTouches.Remove(lTouch.fingerId);
+				if (lTouch.fingerId == m_FireTouch)
+				{
+					m_FireTouch = -1;
+					m_Player.Attack.Stop();
+				}
 			}
 		}
 	}

@@ -66,6 +66,12 @@ public partial class vp_FPInput : MonoBehaviour
 			lMove /= lMove.magnitude;
 		}
 		m_Controller.MoveInput = lMove;
+		// The Controls' aim sensitivity and the Game settings' Invert Y
+		m_Camera.updateMouseSensitivity(GameManager.Manager.mConfig.mAimSensitivity);
+		if (GameManager.Manager.mConfig.mInverseY)
+		{
+			lLook.y = -lLook.y;
+		}
 		m_Camera.Rotate(lLook * LookDegrees);
 		Follow(m_Player.Walk, lMove.y > 0.1f);
 		Follow(m_Player.WalkBack, lMove.y < -0.1f);
