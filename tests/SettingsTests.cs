@@ -136,7 +136,7 @@ public class SettingsTests
 
 	//--- Country (6)
 
-	// Job 8: the country starts on the default one, the scroller picks another, and Back saves it for the next start.
+	// Job 8: the country starts on the default one (its flag in the middle), the scroller picks another, and Back saves it for the next start.
 	[Fact]
 	public void TheCountryChosenOnTheScrollerIsSavedOnBack()
 	{
@@ -145,6 +145,7 @@ public class SettingsTests
 		Assert.Equal(MyUI.SCREEN_COUNTRY, TestGame.ScreenId);
 		Assert.True(TestGame.Shows("\"CA\""));
 		Assert.Equal("CA", Config.mCountriesId[Config.mSelectedIndexCountry]);
+		Assert.Equal("CA", Field<UIButton[]>(TestGame.Form, "mCountriesButton").OrderBy(f => Mathf.Abs(f.screenRect.center.x - Screen.width / 2f)).First().userData);
 		DragFlags(2, "mCountriesButton");
 		string vChosen = Config.mCountriesId[Config.mSelectedIndexCountry];
 		Assert.NotEqual("CA", vChosen);
@@ -374,12 +375,14 @@ public class SettingsTests
 	//--- About (24)
 
 	// Job 10: the credits, the links (opened through Application.OpenURL), and Contact: the support dialog sends
-	// what the player typed to the game server, Cancel sends nothing; restoring purchases is offered on iOS only.
+	// what the player typed to the game server from the account saved before the start, Cancel sends nothing; restoring purchases is offered on iOS only.
 	[Fact]
 	public void AboutShowsTheCreditsOpensTheLinksAndSendsTheComments()
 	{
 		TestGame.StartAtMainMenu();
 		Config.mUsername = "Alice";
+		Config.saveMultiplayerConfig();
+		TestGame.Restart();
 		Press("mAboutButton");
 		Assert.Equal(MyUI.SCREEN_ABOUT, TestGame.ScreenId);
 		Assert.True(ShowsText(LanguageManager.GetText("labelCredits1")));

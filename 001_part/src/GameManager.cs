@@ -243,6 +243,8 @@ public class GameManager : MonoBehaviour
 		mConfig.loadCountryConfig();
 		mConfig.loadSoldierConfig();
 		mConfig.loadWeaponsConfig();
+		mConfig.loadMultiplayerConfig();
+		mConfig.loadMultiplayerConfig1();
 		mAppManager = new AppManager(GameObject.Find("AdvancedPlayer"));
 		// The multiplayer match (it waits for On_MP_Match_Launch)
 		matchmaking = gameObject.AddComponent<Matchmaking>();
