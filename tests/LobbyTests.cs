@@ -54,12 +54,13 @@ public class LobbyTests
 		return GameObject.Find("UISoldierHD").GetComponentsInChildren<Transform>().Skip(1).Select(t => t.name).First(n => char.IsDigit(n[0]));
 	}
 
-	// Job 18: the player's own stats as the server holds them, the server and its ping; the region dialog
+	// Job 18: the player's own stats as the server holds them (a K/D of 0 before any match), the server and its ping; the region dialog
 	// connects to another region, which the lobby then shows.
 	[Fact]
 	public void TheLobbyShowsOwnStatsAndServerAndARegionCanBeChosen()
 	{
 		SignIn();
+		Assert.True(Shows("labelKDRatio", 0f));
 		Server.SubmitMatch("alice", 300, true, 7, 3, 2, p => { });
 		SignInAgain();
 		Assert.True(TestGame.Shows("\"5300\""));
@@ -152,8 +153,8 @@ public class LobbyTests
 		Assert.True(TestGame.Shows("\"2\""));
 	}
 
-	// Job 20: the friends list, first empty, then with a friend online in a room and one offline; one is removed,
-	// the room of the other is joined from their profile.
+	// Job 20: the friends list, first empty, then with a friend online in a room and one offline (in a clan); one is
+	// removed, name and clan, the room of the other is joined from their profile.
 	[Fact]
 	public void FriendsShowTheirOnlineStateAndCanBeRemovedOrJoined()
 	{
@@ -166,21 +167,23 @@ public class LobbyTests
 		LoginTests.OtherAccount("carol", "pass1");
 		Server.AddFriend("alice", "bob");
 		Server.AddFriend("alice", "carol");
+		Server.SignIn("carol", "pass1", "RED", "FR", "1.0", (s, p) => { });
 		PhotonNetwork.AddRemoteRoom("bobroom", 8, new ExitGames.Client.Photon.Hashtable(), "bob");
 		TestGame.Tap("friends.png", 100);
 		Assert.True(TestGame.Shows("ui button online.png"));
 		Assert.True(TestGame.Shows("ui button offline.png"));
 
-		TapPlayer("carol");
+		TapPlayer("[RED] carol");
 		TestGame.TapKey("btnRemoveFriend");
 		Assert.Equal(new[] { "bob" }, Friends("alice"));
-		Assert.False(TestGame.Shows("\"carol\""));
+		Assert.False(TestGame.Shows("carol\""));
 		Assert.False(TestGame.Shows("ui button offline.png"));
 
 		TapPlayer("bob");
 		TestGame.TapKey("btnJoinGame", 150);
 		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
 		Assert.Equal("bobroom", PhotonNetwork.room.name);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	// Job 21: the players' leaderboard, best score first, guests left out.

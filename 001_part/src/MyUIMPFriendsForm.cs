@@ -325,7 +325,7 @@ public class MyUIMPFriendsForm : MyUIForm {
 				// are ignored.
 				mFormIsReady = false;
 				this.navigateTo(MyUINavigation.JOIN_FRIEND_FORM, null);
-				
+				return;
 			} else if (aReturnCode == MyUIDialog.RETURN_ACTION_REMOVE_FRIEND) {
 				MyUIContext profileCtx = mProfileDialog.getCtx();
 				for (int i = 0; i < mPlayersItem.Length; i++) { 

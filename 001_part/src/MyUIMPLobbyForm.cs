@@ -227,9 +227,7 @@ public class MyUIMPLobbyForm : MyUIForm
 
 		mRatioButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", tButtonLeft, tButtonTop, MAIN_Z);
 		mRatioButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
-		// Kills divided by deaths in float. With zero deaths this yields Infinity, or NaN when
-		// both are zero, and that text is shown as is.
-		mRatioCaption = mTextCreator.addTextInstance(String.Format(LanguageManager.GetText("labelKDRatio"), ((float)GameManager.Manager.PlayerKillsStat / (float)GameManager.Manager.PlayerDeathsStat)), 0.0f, 0.0f, 0.65f, 9, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
+		mRatioCaption = mTextCreator.addTextInstance(String.Format(LanguageManager.GetText("labelKDRatio"), ((float)GameManager.Manager.PlayerKillsStat / (float)Mathf.Max(1, GameManager.Manager.PlayerDeathsStat))), 0.0f, 0.0f, 0.65f, 9, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
 		mRatioCaption.parentUIObject = mRatioButton;
 		mRatioCaption.positionFromTopLeft(0.0f, 0.0f);
 		mRatioButton.setSize(mRatioCaption.width, mRatioCaption.height);

@@ -177,18 +177,14 @@ public class MyUIMPRankingForm : MyUIForm
 			});
 
 			// Every earlier row is torn down before rebuilding, so switching between players and
-			// countries never stacks rows; its name-overlay entry is removed under the same
-			// "[clan] name" key it was shown with.
+			// countries never stacks rows; its name-overlay entry is removed under the plain name
+			// it was shown with.
 			for (int i = 0; i < mPlayersItem.Length; i++)
 			{
 				if(mPlayersItem[i] != null)
 				{
 					string playerNameWClan = (string) mPlayersItem[i].mPlayersName.userDataExtended;
 
-					if(!string.IsNullOrEmpty(mPlayersItem[i].getClan()))
-					{
-						playerNameWClan = "[" + mPlayersItem[i].getClan() + "] " + playerNameWClan;
-					}
 					MyUI.removePlayerNameInfo(playerNameWClan);
 
 					mPlayersItem[i].destroy();

@@ -737,13 +737,6 @@ public class MyUIPlayerItem
             if (aClear) 
             { 
                 string tmpUserData = (string)mPlayersName.userDataExtended;
-                
-                if (!string.IsNullOrEmpty(mPlayerInfo.clan))
-                {
-                    // The overlay is keyed by the displayed name, which includes a "[clan] "
-                    // prefix when a clan is set; without it the removal would not find the entry.
-                    tmpUserData = "[" + mPlayerInfo.clan + "] " + tmpUserData;
-                }
 
                 MyUI.removePlayerNameInfo(tmpUserData);
                 mPlayersName.text = String.Empty;

@@ -144,9 +144,7 @@ public class MyUIProfileDialog : MyUIDialog
 
         mRatioButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, MAIN_Z);       
 
-        // The float division never throws. With zero deaths the ratio is Infinity, or NaN when
-        // kills are also zero, and that value is formatted as it is.
-        mRatioCaption = MyUIForm.mTextCreator.addTextInstance(string.Format(LanguageManager.GetText("labelKDRatio"), (((float) mContext.statKills)/((float) mContext.statDeaths))), 0, 0, 0.65f, 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
+        mRatioCaption = MyUIForm.mTextCreator.addTextInstance(string.Format(LanguageManager.GetText("labelKDRatio"), (((float) mContext.statKills)/((float) Mathf.Max(1, mContext.statDeaths)))), 0, 0, 0.65f, 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
         mRatioCaption.parentUIObject = mRatioButton;
         mRatioCaption.positionFromTopLeft(0, 0); 
         mRatioButton.setSize(mRatioCaption.width, mRatioCaption.height);
