@@ -18,7 +18,7 @@ public class ControllerTests
 	{
 		get
 		{
-			UIObject vFocus = UIToolkit.findVisible("focus_selected.png");
+			UIObject vFocus = TestGame.FindVisible("focus_selected.png");
 			return vFocus == null ? (Vector2?)null : Centre(vFocus);
 		}
 	}
@@ -69,8 +69,8 @@ public class ControllerTests
 	public void TheFocusStopsAtTheEndsADialogTakesItAndASliderMovesByAStep()
 	{
 		TestGame.StartAtMainMenu();
-		Vector2 vAbout = Centre(UIToolkit.findVisible("about.png"));
-		Vector2 vOptions = Centre(UIToolkit.findVisible("settings.png"));
+		Vector2 vAbout = Centre(TestGame.FindVisible("about.png"));
+		Vector2 vOptions = Centre(TestGame.FindVisible("settings.png"));
 		for (int i = 0; i < 3; i++)
 			Press("Down");
 		AssertFocusOn(vOptions);
@@ -95,7 +95,7 @@ public class ControllerTests
 		Assert.Equal(MyUI.SCREEN_CONTROLS, TestGame.ScreenId);
 		Press("A", 60);
 		Assert.Equal(MyUI.SCREEN_LAYOUT, TestGame.ScreenId);
-		UISlider vSlider = (UISlider)UIToolkit.findVisible("slider.png");
+		UISlider vSlider = (UISlider)TestGame.FindVisible("slider.png");
 		float vValue = vSlider.value;
 		Press("Down");
 		AssertFocusOn(Centre(vSlider));

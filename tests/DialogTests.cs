@@ -34,7 +34,7 @@ public class DialogTests
 		TestGame.TapText(Text("btnMultiplayer"));
 		TestGame.TapText(Text("btnPlayAsGuest"), 20);
 		Assert.True(TestGame.Shows("\"" + Text("labelLoggingIn") + "\""));
-		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("back.png")));
+		Assert.Null(UIToolkit.tapPoint(TestGame.FindVisible("back.png")));
 		TestGame.Run("tap 77 681", "frames 5");
 		Assert.Equal(MyUI.SCREEN_MPLOGIN, TestGame.ScreenId);
 
@@ -42,7 +42,7 @@ public class DialogTests
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
 		Assert.False(TestGame.Shows("\"" + Text("labelLoggingIn") + "\""));
 		Assert.True(TestGame.Shows("\"" + Text("errorMustUpgrade") + "\""));
-		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("about.png")));
+		Assert.Null(UIToolkit.tapPoint(TestGame.FindVisible("about.png")));
 		TestGame.TapText(Text("btnOk"), 10);
 		Assert.False(TestGame.Shows("\"" + Text("errorMustUpgrade") + "\""));
 		TestGame.TapText(Text("btnMainPractice"));
@@ -107,7 +107,7 @@ public class DialogTests
 	static void ShootDown(GameObject aTarget)
 	{
 		TestGame.LookAt(aTarget);
-		Vector2 vFire = UIToolkit.tapPoint(UIToolkit.findVisible("bullet.png")).Value;
+		Vector2 vFire = UIToolkit.tapPoint(TestGame.FindVisible("bullet.png")).Value;
 		for (int i = 0; i < 40 && aTarget.activeSelf; i++)
 			TestGame.Run(FormattableString.Invariant($"drag {vFire.x} {vFire.y} {vFire.x} {vFire.y}"));
 		Assert.False(aTarget.activeSelf);

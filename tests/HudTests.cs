@@ -25,7 +25,7 @@ public class HudTests
 	// A finger held on the button for some frames: the state while it is down, then released.
 	static void Hold(string aFrameName, int aFrames, Action aWhileDown)
 	{
-		Vector2 vPoint = UIToolkit.tapPoint(UIToolkit.findVisible(aFrameName)).Value;
+		Vector2 vPoint = UIToolkit.tapPoint(TestGame.FindVisible(aFrameName)).Value;
 		Vector2 vDevice = new Vector2(vPoint.x, Screen.height - vPoint.y);
 		Engine.TouchDown(0, vDevice);
 		Engine.Frames(aFrames);
@@ -54,7 +54,7 @@ public class HudTests
 		TestGame.Tap("weapons_hud.png", 100);
 		Assert.Equal(new[] { "30", "4" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
 		TestGame.Run("drag 1205 23 1005 23", "frames 30");
-		Assert.NotNull(UIToolkit.findVisible("weapon_hud_20.png"));
+		Assert.NotNull(TestGame.FindVisible("weapon_hud_20.png"));
 		Assert.Equal(new[] { "12", "5" }, new[] { Label("mLabelAmmo"), Label("mLabelClip") });
 	}
 
@@ -71,10 +71,10 @@ public class HudTests
 		Hold("aim.png", 10, () =>
 		{
 			Assert.Equal(45f, vCamera.fieldOfView);
-			Assert.Null(UIToolkit.findVisible("cross_aim0.png"));
+			Assert.Null(TestGame.FindVisible("cross_aim0.png"));
 		});
 		Assert.Equal(75f, vCamera.fieldOfView);
-		Assert.NotNull(UIToolkit.findVisible("cross_aim0.png"));
+		Assert.NotNull(TestGame.FindVisible("cross_aim0.png"));
 
 		float vGround = vPlayer.transform.position.y;
 		TestGame.Tap("jump.png", 10);
@@ -104,11 +104,11 @@ public class HudTests
 		Hold("aim.png", 10, () =>
 		{
 			Assert.Equal(30f, vCamera.fieldOfView);
-			Assert.NotNull(UIToolkit.findVisible("sniper_view_landscape.png"));
+			Assert.NotNull(TestGame.FindVisible("sniper_view_landscape.png"));
 		});
 		TestGame.Run("frames 30");
 		Assert.Equal(75f, vCamera.fieldOfView);
-		Assert.Null(UIToolkit.findVisible("sniper_view_landscape.png"));
+		Assert.Null(TestGame.FindVisible("sniper_view_landscape.png"));
 	}
 
 	// Job 27: in single player the clips never run out: the reload that takes the last clip refills them (20).
@@ -142,8 +142,8 @@ public class HudTests
 		Assert.Equal("1M4", vPlayer.CurrentWeaponName.Get());
 		TestGame.Tap("grenade_frag.png", 160);
 		TestGame.Tap("grenade_frag.png", 160);
-		Assert.Null(UIToolkit.findVisible("grenade_frag.png"));
-		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+		Assert.Null(TestGame.FindVisible("grenade_frag.png"));
+		Assert.NotNull(TestGame.FindVisible("bullet.png"));
 	}
 
 	// Job 27: pause opens the options over the game with the player's input off; resume comes back to the HUD.
@@ -173,7 +173,7 @@ public class HudTests
 		for (int i = 0; i < 100 && !vPlayer.Dead.Active; i++)
 			Seconds(0.2f);
 		Seconds(0.5f);
-		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		Assert.Null(TestGame.FindVisible("bullet.png"));
 		Assert.True(TestGame.Shows(string.Format(LanguageManager.GetText("labelNumberOfKill"), 0)));
 		TestGame.Run("frames 700");
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
@@ -186,14 +186,14 @@ public class HudTests
 	{
 		Play("btnHunting");
 		Assert.Equal(3, Program.Screen().FindAll(l => l.Contains("radar_dot.png")).Count);
-		Assert.NotNull(UIToolkit.findVisible("cross_aim_red0.png"));
+		Assert.NotNull(TestGame.FindVisible("cross_aim_red0.png"));
 		TestGame.Tap("bullet.png", 0);
-		Assert.Null(UIToolkit.findVisible("cross_aim_red0.png"));
+		Assert.Null(TestGame.FindVisible("cross_aim_red0.png"));
 		Assert.Contains(Program.Screen(), l => l.Contains("cross_aim_red"));
 		TestGame.Run("frames 20");
-		Assert.NotNull(UIToolkit.findVisible("cross_aim_red0.png"));
+		Assert.NotNull(TestGame.FindVisible("cross_aim_red0.png"));
 		TestGame.Run("drag 800 400 1000 400", "frames 20");
-		Assert.NotNull(UIToolkit.findVisible("cross_aim0.png"));
+		Assert.NotNull(TestGame.FindVisible("cross_aim0.png"));
 	}
 
 	// Job 27, in a match: the HUD is up from the start; the rival's kill shows in the kill feed (for 10 s) and offers
@@ -210,13 +210,13 @@ public class HudTests
 		Seconds(0.5f);
 		Assert.Equal(1, GuiLines(RIVAL));
 		Assert.Equal(1, GuiLines(GameManager.Manager.PlayerName));
-		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		Assert.Null(TestGame.FindVisible("bullet.png"));
 		TestGame.Tap("weapon_hud_5.png", 5);
-		Assert.Null(UIToolkit.findVisible("loadout.png"));
+		Assert.Null(TestGame.FindVisible("loadout.png"));
 		Seconds(4);
 		Assert.Equal("100%", Label("mLabelHealth"));
 		Assert.Equal("5Sniper", GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponName.Get());
-		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+		Assert.NotNull(TestGame.FindVisible("bullet.png"));
 
 		TestGame.Run("tap 640 32", "frames 60");
 		Assert.Equal(2, GuiLines(RIVAL));

@@ -292,11 +292,11 @@ public class MatchTests
 		Assert.Equal(MyUI.SCREEN_INGAME, ScreenId);
 		Seconds(1.5f);
 		Assert.Equal(new object[] { Me }, Assert.Single(Sent("SpeakerOwnershipAcquired")).Args);
-		Assert.NotNull(UIToolkit.findVisible("speaker.png"));
+		Assert.NotNull(TestGame.FindVisible("speaker.png"));
 		// the recording ends after its 5 s and the token is given back
 		Seconds(5);
 		Assert.Equal(new object[] { Me }, Assert.Single(Sent("ReleaseSpeakerOwnership")).Args);
-		Assert.Null(UIToolkit.findVisible("speaker.png"));
+		Assert.Null(TestGame.FindVisible("speaker.png"));
 		// with the rival speaking, a free-for-all has no room for a second speaker
 		Send(vRival, "AcquireSpeakerOwnership", RIVAL);
 		Seconds(0.2f);
@@ -305,7 +305,7 @@ public class MatchTests
 		TapKey("btnStartRecording");
 		Seconds(1.5f);
 		Assert.Equal(2, Sent("SpeakerOwnershipAcquired").Count);
-		Assert.Null(UIToolkit.findVisible("speaker.png"));
+		Assert.Null(TestGame.FindVisible("speaker.png"));
 	}
 
 	// Job 24: a player joining the running match is announced and taken in by the host (team, load, counts),

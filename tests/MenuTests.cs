@@ -155,7 +155,7 @@ public class MenuTests
 		TestGame.Tap("pause.png", TRANSITION);
 		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
 		Assert.True(TestGame.ShowsKey("btnResume") && TestGame.ShowsKey("btnSound") && TestGame.ShowsKey("btnControls") && TestGame.ShowsKey("btnGameSetting") && TestGame.ShowsKey("btnMainMenu"));
-		Assert.False(TestGame.ShowsKey("btnCountry") || TestGame.ShowsKey("btnStartSpectate") || UIToolkit.findVisible("back.png") != null);
+		Assert.False(TestGame.ShowsKey("btnCountry") || TestGame.ShowsKey("btnStartSpectate") || TestGame.FindVisible("back.png") != null);
 
 		TapField("mRecordingButton");
 		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
@@ -297,7 +297,7 @@ public class MenuTests
 		Config.saveControlsConfig();
 		TestGame.TapKey("btnMainPractice");
 		TestGame.TapKey("btnGunrange", 400);
-		Assert.Null(UIToolkit.findVisible("bullet.png"));
+		Assert.Null(TestGame.FindVisible("bullet.png"));
 		TestGame.Run("tap 900 300", "tap 900 300", "frames 20");
 		Assert.True(TestGame.Shows("\"  29\""));
 

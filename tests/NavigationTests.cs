@@ -75,7 +75,7 @@ public class NavigationTests
 	public void TheContextsErrorIdOpensTheErrorDialogOnTheNewScreen()
 	{
 		TestGame.StartAtMainMenu();
-		UIObject vSettings = UIToolkit.findVisible("settings.png");
+		UIObject vSettings = TestGame.FindVisible("settings.png");
 		TestGame.Tap("settings.png", 4);
 		Assert.True(vSettings.getAlpha() < 1f, "the main menu does not fade out");
 		TestGame.Run(TRANSITION);
@@ -87,7 +87,7 @@ public class NavigationTests
 		TestGame.Run(TRANSITION);
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
 		Assert.True(TestGame.Shows(LanguageManager.GetText("errorDisconnected")));
-		Assert.Null(UIToolkit.tapPoint(UIToolkit.findVisible("settings.png")));
+		Assert.Null(UIToolkit.tapPoint(TestGame.FindVisible("settings.png")));
 
 		TestGame.Tap("text_button.png", 2);
 		Assert.False(TestGame.Shows(LanguageManager.GetText("errorDisconnected")));

@@ -6,7 +6,7 @@ public class ReloaderTests
 	// Holds the HUD's fire button down for these frames.
 	static void Fire(int aFrames)
 	{
-		Vector2 vAt = UIToolkit.tapPoint(UIToolkit.findVisible("bullet.png")).Value;
+		Vector2 vAt = UIToolkit.tapPoint(TestGame.FindVisible("bullet.png")).Value;
 		Engine.TouchDown(0, new Vector2(vAt.x, Screen.height - vAt.y));
 		TestGame.Run("frames " + aFrames);
 		Engine.TouchUp(0, new Vector2(vAt.x, Screen.height - vAt.y));

@@ -29,8 +29,8 @@ public class StartTests
 	{
 		TestGame.Start();
 		TestGame.Run("frames 50");
-		float vClean = UIToolkit.findVisible("NBS_logo_clean_splash.png").getAlpha();
-		float vLogo = UIToolkit.findVisible("NBS_logo_splash.png").getAlpha();
+		float vClean = TestGame.FindVisible("NBS_logo_clean_splash.png").getAlpha();
+		float vLogo = TestGame.FindVisible("NBS_logo_splash.png").getAlpha();
 		Assert.True(vClean < 1f && vLogo > 0f, "the logos do not cross-fade");
 		Assert.Equal(1f, vClean + vLogo, 2);
 		TestGame.Run("frames 350");

@@ -129,7 +129,7 @@ public static class TestGame
 		int[] vPicks = { aMode, Array.IndexOf(MyConfig.GameLevels, aLevel) };
 		for (int vScreen = 0; vScreen < 2; vScreen++)
 		{
-			while (UIToolkit.findVisible("arrow_left.png") != null)
+			while (FindVisible("arrow_left.png") != null)
 				Tap("arrow_left.png", 5);
 			for (int i = 0; i < vPicks[vScreen]; i++)
 				Tap("arrow_right.png", 5);
@@ -175,10 +175,20 @@ public static class TestGame
 		get { return Form.mScreenId; }
 	}
 
+	// The visible sprite showing this frame (or made from it), the front one if several.
+	public static UIObject FindVisible(string aFrameName)
+	{
+		UIObject vFound = null;
+		foreach (UIObject vObject in UI.sObjects)
+			if (vObject is UISprite vSprite && vSprite.shown && (vSprite.frameName == aFrameName || vSprite.mFrame == aFrameName) && (vFound == null || UI.frontFirst(vSprite, vFound) < 0))
+				vFound = vSprite;
+		return vFound;
+	}
+
 	// Taps the visible sprite made from this frame, where a finger would reach it, and lets the fades run.
 	public static void Tap(string aFrameName, int aFrames = 60)
 	{
-		UIObject vObject = UIToolkit.findVisible(aFrameName);
+		UIObject vObject = FindVisible(aFrameName);
 		Assert.True(vObject != null, aFrameName + " is not on screen");
 		Vector2? vPoint = UIToolkit.tapPoint(vObject);
 		Assert.True(vPoint.HasValue, aFrameName + " is covered");

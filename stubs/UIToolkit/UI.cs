@@ -274,19 +274,6 @@ public class UIToolkit : MonoBehaviour
 		texturesLoaded = false;
 	}
 
-	// the visible sprite showing this frame (or made from it), the front one if several
-	public static UIObject findVisible(string aFrameName)
-	{
-		UIObject found = null;
-		foreach (UIObject o in UI.sObjects)
-		{
-			UISprite s = o as UISprite;
-			if (s != null && s.shown && (s.frameName == aFrameName || s.mFrame == aFrameName) && (found == null || UI.frontFirst(s, found) < 0))
-				found = s;
-		}
-		return found;
-	}
-
 	// a point inside the object where a tap reaches it (its centre when free), or null when covered
 	public static Vector2? tapPoint(UIObject aObject)
 	{

@@ -109,11 +109,6 @@ namespace UnityEngine
 			Input.FeedButton(name, down);
 		}
 
-		public static void Axis(string name, float value)
-		{
-			Input.FeedAxis(name, value);
-		}
-
 		public static void TypeText(string text)
 		{
 			Input.FeedText(text);

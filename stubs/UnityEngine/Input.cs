@@ -61,7 +61,6 @@ namespace UnityEngine
 		private static readonly List<Finger> sFingers = new List<Finger>();
 		private static readonly HashSet<string> sHeld = new HashSet<string>();
 		private static readonly HashSet<string> sDown = new HashSet<string>();
-		private static readonly Dictionary<string, float> sAxes = new Dictionary<string, float>();
 		private static Touch[] sTouches = new Touch[0];
 		private static Vector3 sMouse;
 		private static Vector2 sLastTapPos;
@@ -78,12 +77,11 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return sDown.Contains("k" + key); }
 		public static bool GetButtonDown(string name) { return sDown.Contains("b" + name); }
 
-		// Axes hold the fed value until it is fed again (no smoothing)
+		// No stick or mouse moves here: every axis rests at 0
 		public static float GetAxis(string name) { return GetAxisRaw(name); }
 		public static float GetAxisRaw(string name)
 		{
-			float v;
-			return sAxes.TryGetValue(name, out v) ? v : 0f;
+			return 0f;
 		}
 
 		// As on a phone, the first touch also acts as mouse button 0; other buttons are the Mouse keys
@@ -120,11 +118,6 @@ namespace UnityEngine
 			sFed.Add(new Fed { id = "b" + name, down = down });
 		}
 
-		public static void FeedAxis(string name, float value)
-		{
-			sAxes[name] = value;
-		}
-
 		// Typed text: it fills the open TouchScreenKeyboard and closes it as done; with no keyboard open
 		// it replaces the text of the GUI text field that has the focus, at its next OnGUI.
 		public static void FeedText(string text)
@@ -138,15 +131,6 @@ namespace UnityEngine
 			else
 			{
 				GUI.TypeText(text);
-			}
-		}
-
-		// The open TouchScreenKeyboard is dismissed without confirming
-		public static void FeedKeyboardCancel()
-		{
-			if (TouchScreenKeyboard.sOpen != null)
-			{
-				TouchScreenKeyboard.sOpen.Close(true);
 			}
 		}
 
@@ -262,7 +246,6 @@ namespace UnityEngine
 			sFingers.Clear();
 			sHeld.Clear();
 			sDown.Clear();
-			sAxes.Clear();
 			sTouches = new Touch[0];
 			sMouse = Vector3.zero;
 			sLastTapTime = -10f;
