@@ -80,7 +80,7 @@ public static class Scenes
 	}
 
 	// AdvancedPlayer: the UFPS player and its camera (with the weapon camera and the weapons, put away), the
-	// local soldier's Player and model-less ThirdPersonSimpleAnimation, and the inventory it starts with.
+	// local soldier's Player and model-less ThirdPersonSimpleAnimation, and the inventory it starts each life with.
 	static void BuildPlayer(List<string> aWeapons)
 	{
 		GameObject vPlayer = Root("AdvancedPlayer", typeof(CharacterController), typeof(AudioSource), typeof(vp_FPPlayerEventHandler),
@@ -97,11 +97,11 @@ public static class Scenes
 		// the sources of the player's music and sounds (AppManager)
 		foreach (string vSource in new[] { "PlayerMusic", "PlayerSound", "PlayerRunBG", "PlayerCatchBreathBG", "PlayerBreathBG" })
 			Make(vSource, vPlayer, typeof(AudioSource)).GetComponent<AudioSource>().playOnAwake = false;
+		Dictionary<string, int> vStock = vPlayer.GetComponent<vp_FPWeaponHandler>().StartItems;
+		vStock["AmmoClip"] = 5;
+		vStock["PistolClip"] = 5;
+		vStock[GRENADE_CLIP] = 3;
 		vPlayer.SetActive(true);
-		vp_FPPlayerEventHandler vEvents = vPlayer.GetComponent<vp_FPPlayerEventHandler>();
-		vEvents.AddItem.Try("AmmoClip", 5);
-		vEvents.AddItem.Try("PistolClip", 5);
-		vEvents.AddItem.Try(GRENADE_CLIP, 3);
 	}
 
 	const string GRENADE_CLIP = "GrenadeClip";

@@ -128,7 +128,7 @@ public class HudTests
 	}
 
 	// Job 27: the throwable button takes the grenades and throws one on release (looking up, far enough not to be
-	// hurt); once none is left it goes away.
+	// hurt); once none is left it goes away, until the next game.
 	[Fact]
 	public void TheGrenadeButtonThrowsUntilNoneIsLeft()
 	{
@@ -144,6 +144,11 @@ public class HudTests
 		TestGame.Tap("grenade_frag.png", 160);
 		Assert.Null(UIToolkit.findVisible("grenade_frag.png"));
 		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+		TestGame.Tap("pause.png", 100);
+		TestGame.TapKey("btnMainMenu", 700);
+		Play("btnGunrange", false);
+		Assert.Equal("3", vPlayer.GetItemCount.Send("GrenadeClip"));
+		Assert.NotNull(UIToolkit.findVisible("grenade_frag.png"));
 	}
 
 	// Job 27: pause opens the options over the game with the player's input off; resume comes back to the HUD.
@@ -197,14 +202,16 @@ public class HudTests
 	}
 
 	// Job 27, in a match: the HUD is up from the start; the rival's kill shows in the kill feed (for 10 s) and offers
-	// the loadout cards; the one picked is the weapon of the respawn, with the health back; the time button opens
-	// and closes the scoreboard.
+	// the loadout cards; the one picked is the weapon of the respawn, with the health and the clips back; the time
+	// button opens and closes the scoreboard.
 	[Fact]
 	public void InAMatchTheKillFeedLoadoutPickAndScoreboardShow()
 	{
 		PhotonPlayer vRival = PlayMatch();
 		TestGame.Tap("bullet.png", 20);
 		Assert.Equal("29", Label("mLabelAmmo"));
+		TestGame.Tap("weapons_hud.png", 100);
+		Assert.Equal("4", Label("mLabelClip"));
 
 		Send(vRival, "Damaged", RIVAL, GameManager.Manager.PlayerName, 100, false, true, 1, Vector3.zero, Vector3.zero);
 		Seconds(0.5f);
@@ -217,6 +224,7 @@ public class HudTests
 		Assert.Equal("100%", Label("mLabelHealth"));
 		Assert.Equal("5Sniper", GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponName.Get());
 		Assert.NotNull(UIToolkit.findVisible("bullet.png"));
+		Assert.Equal("5", GameManager.Manager.mAppManager.PlayerEventHandler.GetItemCount.Send("AmmoClip"));
 
 		TestGame.Run("tap 640 32", "frames 60");
 		Assert.Equal(2, GuiLines(RIVAL));

@@ -1,6 +1,7 @@
 // Stand-in for UFPS's vp_FPWeaponHandler (as modified by the project), with the player's inventory:
 // on the player, it wields one of the vp_FPWeapon children by id (SetWeapon; 0 holsters), keeps the
-// item counts (clips, grenades, ...) and answers the current weapon's values and the ammo attempts.
+// item counts (clips, grenades, ...) and answers the current weapon's values and the ammo attempts. Each life
+// (the end of the Dead activity) and each level start again with the start items and every weapon full.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,6 +12,9 @@ public class vp_FPWeaponHandler : MonoBehaviour
 	public static event OnWeaponEvent On_SetWeapon;
 
 	public float SwitchDuration = 0.2f;
+
+	// The items the player starts with (the inspector's start inventory), by name.
+	public Dictionary<string, int> StartItems = new Dictionary<string, int>();
 
 	vp_FPPlayerEventHandler m_Player;
 	vp_FPWeapon m_Current;
@@ -37,6 +41,31 @@ public class vp_FPWeaponHandler : MonoBehaviour
 		{
 			w.gameObject.SetActive(w == m_Current);
 		}
+	}
+
+	protected virtual void OnStop_Dead()
+	{
+		ResetInventory();
+	}
+
+	void OnLevelWasLoaded(int aLevel)
+	{
+		ResetInventory();
+	}
+
+	// The start items again, every weapon full, and the HUD's throwable button back.
+	void ResetInventory()
+	{
+		m_Items.Clear();
+		foreach (KeyValuePair<string, int> i in StartItems)
+		{
+			m_Items[i.Key] = i.Value;
+		}
+		foreach (vp_FPWeapon w in GetComponentsInChildren<vp_FPWeapon>(true))
+		{
+			w.AmmoCount = w.MaxAmmo;
+		}
+		GameManager.Manager.ThrowableAmmoEmpty = false;
 	}
 
 	// The id is the number the weapon's name starts with, else its place among the weapons (from 1).
