@@ -59,7 +59,7 @@ public class HudTests
 	}
 
 	// Job 27: aim zooms the camera while held; jump lifts the player until he lands; crouch and run last while held (run has its button with the Controls' run mode);
-	// slow motion slows time until toggled off.
+	// slow motion slows time (and the background sounds with it) until toggled off.
 	[Fact]
 	public void AimJumpCrouchRunAndSlowMotionActOnThePlayer()
 	{
@@ -87,10 +87,11 @@ public class HudTests
 		Hold("running.png", 5, () => Assert.True(vPlayer.Run.Active));
 		Assert.False(vPlayer.Run.Active);
 
-		TestGame.Tap("slomo.png", 10);
-		Assert.Equal(0.4f, Time.timeScale);
-		TestGame.Tap("slomo_press.png", 10);
-		Assert.Equal(1f, Time.timeScale);
+		AudioSource vBreath = GameManager.Manager.mAppManager.PlayerBreathBG;
+		TestGame.Tap("slomo.png", 30);
+		Assert.Equal(new[] { 0.4f, 0.4f }, new[] { Time.timeScale, vBreath.pitch });
+		TestGame.Tap("slomo_press.png", 20);
+		Assert.Equal(new[] { 1f, 1f }, new[] { Time.timeScale, vBreath.pitch });
 	}
 
 	// Job 27: with the sniper of the second loadout, aim opens the scope (its overlay and a narrower view) instead.

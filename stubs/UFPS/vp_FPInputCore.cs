@@ -1,7 +1,7 @@
 // Stand-in for UFPS's vp_FPInput (as modified by the project), part 1: on the player, it turns the
 // move and look axes (and, in part 2, the touches and the HUD's buttons) into the player's motion,
 // looking and Walk / WalkBack / StrafeLeft / StrafeRight activities, while gameplay input is allowed;
-// it also owns the SlomoActive value (slow motion through the time scale).
+// it also owns the SlomoActive value (slow motion through the time scale, told as it switches).
 using UnityEngine;
 
 [RequireComponent(typeof(vp_FPController))]
@@ -88,6 +88,15 @@ public partial class vp_FPInput : MonoBehaviour
 	protected virtual bool OnValue_SlomoActive
 	{
 		get { return m_Slomo; }
-		set { m_Slomo = value; Time.timeScale = value ? SlomoTimeScale : 1f; }
+		set
+		{
+			bool lChanged = m_Slomo != value;
+			m_Slomo = value;
+			Time.timeScale = value ? SlomoTimeScale : 1f;
+			if (lChanged && GameManager.On_MP_SlomoMode_Changed != null)
+			{
+				GameManager.On_MP_SlomoMode_Changed(value);
+			}
+		}
 	}
 }
