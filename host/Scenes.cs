@@ -244,14 +244,15 @@ public static class Scenes
 	}
 
 	// The hunting level: CPU soldiers ahead of the player's start that face him and shoot at him, and come
-	// back after they die.
+	// back after they die; each has its own name for the blasts that reach him.
 	static void BuildHunting()
 	{
 		Vector3 vStart = MyConfig.INIT_POS_ROCK;
 		Ground(vStart);
-		foreach (Vector3 vPlace in new[] { new Vector3(-6f, 0f, 25f), new Vector3(0f, 0f, 30f), new Vector3(7f, 0f, 22f) })
+		Vector3[] vPlaces = { new Vector3(-6f, 0f, 25f), new Vector3(0f, 0f, 30f), new Vector3(7f, 0f, 22f) };
+		for (int i = 0; i < vPlaces.Length; i++)
 		{
-			SoldierAI vSoldier = Enemy("Hunted", vStart + vPlace).GetComponent<SoldierAI>();
+			SoldierAI vSoldier = Enemy("Hunted" + (i + 1), vStart + vPlaces[i]).GetComponent<SoldierAI>();
 			vSoldier.Sniper = true;
 			vSoldier.mInvicible = false;
 			vp_Shooter vRifle = Make("Rifle", vSoldier.gameObject, typeof(AudioSource), typeof(vp_Shooter)).GetComponent<vp_Shooter>();
@@ -312,12 +313,12 @@ public static class Scenes
 		return vPickup;
 	}
 
-	// A CPU soldier that bullets can hit (a man-sized capsule from its feet).
+	// A CPU soldier that bullets and blasts can hit (its character controller, a man-sized capsule from its feet).
 	static GameObject Enemy(string aName, Vector3 aPosition)
 	{
-		GameObject vEnemy = Make(aName, null, typeof(CapsuleCollider), typeof(SkinnedMeshRenderer), typeof(SoldierAI));
+		GameObject vEnemy = Make(aName, null, typeof(CharacterController), typeof(SkinnedMeshRenderer), typeof(SoldierAI));
 		vEnemy.transform.position = aPosition;
-		CapsuleCollider vBody = vEnemy.GetComponent<CapsuleCollider>();
+		CharacterController vBody = vEnemy.GetComponent<CharacterController>();
 		vBody.center = new Vector3(0f, 1f, 0f);
 		vBody.radius = 0.4f;
 		return vEnemy;

@@ -118,7 +118,7 @@ public class DialogTests
 	public void TheScoreOfADeathWhileHuntingCountsTheSoldiersShotDown()
 	{
 		Hunt();
-		ShootDown(GameObject.Find("Hunted"));
+		ShootDown(GameObject.Find("Hunted1"));
 		for (int i = 0; i < 1500 && !GameManager.Manager.mAppManager.PlayerEventHandler.Dead.Active; i++)
 			Engine.Frame();
 		TestGame.Run("frames 10");

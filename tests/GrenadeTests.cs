@@ -110,6 +110,19 @@ public class GrenadeTests
 		Assert.Equal(100, vPlayer.Health.Get());
 	}
 
+	// Job 28 on the hunting level: a frag thrown over the CPU soldiers reaches each of them (all within 7.5 m, so
+	// all are killed).
+	[Fact]
+	public void AFragKillsTheHuntingSoldiersAroundIt()
+	{
+		TestGame.StartAtMainMenu();
+		TestGame.TapKey("btnMainPractice");
+		TestGame.TapKey("btnHunting", 400);
+		TestGame.Run("drag 800 500 800 400");
+		Fuse(Throw("grenade_frag.png", "Grenade_Frag_HD(Clone)"));
+		Assert.Equal(3, GameManager.Manager.SinglePlayerNumberOfKill);
+	}
+
 	// Job 28: a flashbang that goes off in sight whites the screen out and stops the gun for 3 s; the
 	// overlay lasts 9 s.
 	[Fact]

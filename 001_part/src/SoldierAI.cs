@@ -1,7 +1,7 @@
 using UnityEngine;
 
-// A CPU enemy (the tutorial's dummies and sniper, the hunting level's soldiers): it takes the bullets' damage
-// and tells when it dies
+// A CPU enemy (the tutorial's dummies and sniper, the hunting level's soldiers): it takes the bullets' and the
+// frags' damage and tells when it dies
 public class SoldierAI : vp_DamageHandler
 {
 	public delegate void OnCPUEnemyDeadEvent(string aCpuName);
@@ -20,6 +20,25 @@ public class SoldierAI : vp_DamageHandler
 		{
 			mSniper = value;
 			mInvicible = value;
+		}
+	}
+
+	void OnEnable()
+	{
+		GrenadeFrag.On_Damage_Grenade += onDamageGrenade;
+	}
+
+	void OnDisable()
+	{
+		GrenadeFrag.On_Damage_Grenade -= onDamageGrenade;
+	}
+
+	// A blast that reached this soldier
+	private void onDamageGrenade(Collider aHit, float aForce, float aRadius, Vector3 aPosition, int aDamage)
+	{
+		if (aHit.transform.root == transform)
+		{
+			Damage(aDamage, aPosition);
 		}
 	}
 
