@@ -187,7 +187,9 @@ public static class Scenes
 		vSoldier.tag = "Enemy";
 		foreach (Type vType in new[] { typeof(CharacterController), typeof(AudioSource), typeof(IOCcustom), typeof(PhotonView), typeof(ThirdPersonSimpleAnimation), typeof(Player) })
 			Fill(vSoldier.AddComponent(vType));
-		// the body's controller stays within the bones, below the head, so that shots reach the bones' zones
+		// the body's controller stays within the bones, below the head, on the layer that bullets and blasts pass
+		// (Ignore Raycast), so that they reach the bones' zones and rigidbodies
+		vSoldier.layer = LayerMask.NameToLayer("Ignore Raycast");
 		CharacterController vController = vSoldier.GetComponent<CharacterController>();
 		vController.center = new Vector3(0f, 0.75f, 0f);
 		vController.height = 1.5f;

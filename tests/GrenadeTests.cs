@@ -123,6 +123,31 @@ public class GrenadeTests
 		Assert.Equal(3, GameManager.Manager.SinglePlayerNumberOfKill);
 	}
 
+	// Job 28 in a match: a lethal frag on the rival's soldier throws his ragdoll and reports the kill; once he
+	// respawns (his bones back in pose) a rifle's bullet takes its full 10 from him.
+	[Fact]
+	public void AFragKillsARivalWhoComesBackWhole()
+	{
+		PhotonPlayer vRival = HudTests.PlayMatch();
+		GameObject vSoldier = GameManager.Manager.getEnemyForPlayer(vRival.name);
+		TestGame.Run("drag 800 500 800 400");
+		GameObject vGrenade = Throw("grenade_frag.png", "Grenade_Frag_HD(Clone)");
+		TestGame.Run("frames 75");
+		Vector3 vNear = vGrenade.transform.position + new Vector3(1.5f, 0f, 0f);
+		PhotonNetwork.SendRpcAs(vRival, GameManager.Manager.matchmaking.controller.photonView, "SyncPlayerUpdate", vRival.name, vNear, Quaternion.identity, 0f, "Idle_06", (short)1);
+		Fuse(vGrenade);
+		Assert.Contains(PhotonNetwork.SentRpcs, r => r.Method == "Damaged" && r.Args[1].Equals(vRival.name) && (bool)r.Args[4] && r.Args[5].Equals(31));
+		Assert.True(vSoldier.GetComponent<ThirdPersonSimpleAnimation>().isDead());
+
+		Vector3 vBack = GameManager.Manager.mAppManager.Player.transform.position + new Vector3(0f, 0f, 8f);
+		PhotonNetwork.SendRpcAs(vRival, GameManager.Manager.matchmaking.controller.photonView, "Respawn", vRival.name, vBack);
+		PhotonNetwork.SendRpcAs(vRival, GameManager.Manager.matchmaking.controller.photonView, "SyncPlayerUpdate", vRival.name, vBack, Quaternion.identity, 0f, "Idle_06", (short)2);
+		TestGame.Run("frames 50");
+		TestGame.LookAt(vSoldier);
+		TestGame.Tap("bullet.png", 20);
+		Assert.Equal(10, PhotonNetwork.SentRpcs.FindLast(r => r.Method == "Damaged").Args[2]);
+	}
+
 	// Job 28: a flashbang that goes off in sight whites the screen out and stops the gun for 3 s; the
 	// overlay lasts 9 s.
 	[Fact]

@@ -255,8 +255,8 @@ public class HudTests
 	}
 
 	// Multiplayer → guest → lobby → Play; a rival joins (with the profile its client sends) and both vote free for
-	// all; both load the level and the match runs.
-	static PhotonPlayer PlayMatch()
+	// all; both load the level (the rival's soldier comes once the local level asks for it) and the match runs.
+	internal static PhotonPlayer PlayMatch()
 	{
 		TestGame.StartAtMainMenu();
 		TestGame.TapKey("btnMultiplayer", 60);
@@ -280,7 +280,7 @@ public class HudTests
 		TestGame.TapKey("btnStart", 60);
 		Send(vRival, "Ready", RIVAL);
 		Send(vRival, "MatchSelected", RIVAL, "helipad", 0, false);
-		for (int i = 0; i < 40 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "LoadMatch"); i++)
+		for (int i = 0; i < 60 && !PhotonNetwork.SentRpcs.Exists(r => r.Method == "SendPhotonBasicPlayerInfo"); i++)
 			Seconds(0.5f);
 		Send(vRival, "LevelLoaded", RIVAL);
 		Send(vRival, "CreateRemotePlayer", RIVAL, vRival.ID, 0, 0, 0, 0, 0, "");

@@ -1,5 +1,6 @@
 // Stand-in for Unity's ParticleSystem and legacy Animation (Animation, AnimationState, AnimationClip): they keep
-// their state (playing, emission, clip, speed, wrap mode) with time measured in game time; nothing is drawn.
+// their state (playing, emission, clip, speed, wrap mode) with time measured in game time; nothing is drawn. The
+// clips hold no curves: the pose an Animation puts its bones in is the one they had when it first played.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -110,6 +111,8 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		List<AnimationState> mStates = new List<AnimationState>();
+		// The bones (the transforms under the animation) and their local pose, taken at the first play.
+		List<(Transform bone, Vector3 position, Quaternion rotation)> mPose;
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
@@ -118,6 +121,7 @@ namespace UnityEngine
 		{
 			Animation a = (Animation)base.ShallowCopy();
 			a.mStates = mStates.ConvertAll(s => new AnimationState { clip = s.clip, name = s.name, speed = s.speed, wrapMode = s.wrapMode, layer = s.layer });
+			a.mPose = null;
 			return a;
 		}
 
@@ -173,7 +177,30 @@ namespace UnityEngine
 					o.enabled = false;
 			s.enabled = true;
 			s.time = 0f;
+			Pose();
 			return true;
+		}
+
+		// A play samples the clip: the bones still under the animation go back to their pose (a ragdoll's, once
+		// the animation drives it again), unless the animation is disabled.
+		void Pose()
+		{
+			if (mPose == null)
+			{
+				mPose = new List<(Transform, Vector3, Quaternion)>();
+				foreach (Transform t in GetComponentsInChildren<Transform>(true))
+					if (t != transform)
+						mPose.Add((t, t.localPosition, t.localRotation));
+			}
+			else if (enabled)
+			{
+				foreach ((Transform bone, Vector3 position, Quaternion rotation) in mPose)
+					if (bone && bone.IsChildOf(transform))
+					{
+						bone.localPosition = position;
+						bone.localRotation = rotation;
+					}
+			}
 		}
 
 		public void CrossFade(string animation, float fadeLength = 0.3f)
