@@ -106,8 +106,9 @@ public static class Scenes
 
 	const string GRENADE_CLIP = "GrenadeClip";
 
-	// A weapon: its model (with the idle and reload clips that the reloader plays), its gun and its reloader; the
-	// grenades throw by their reload, with the hand controls and models that GrenadeManager shows and hides.
+	// A weapon: its model (with the idle and reload clips that the reloader plays), its gun and its reloader (and the
+	// M4 its red dot sight); the grenades throw by their reload, with the hand controls and models that GrenadeManager
+	// shows and hides.
 	static GameObject Weapon(GameObject aCamera, string aName)
 	{
 		int vId = int.Parse(aName.Substring(0, aName.Length - aName.TrimStart("0123456789".ToCharArray()).Length));
@@ -139,6 +140,9 @@ public static class Scenes
 			if (vId != 30)
 				vWeapon.AddComponent<vp_FPWeaponShooter>().ProjectileRange = vId == 25 ? 2f : 100f;
 			vReloader = vWeapon.AddComponent<vp_FPWeaponReloader>();
+			// the first rifle's sight, its red dot lit while aiming
+			if (vId == 1)
+				vWeapon.AddComponent<RedDot_example>().redDot = Make("RedDot", vModel.gameObject, typeof(MeshRenderer));
 		}
 		vReloader.AnimationReload = Clip(vModel, "reload", 1.5f);
 		return vWeapon;

@@ -29,13 +29,13 @@ public class SmallComponentsTests
 		Assert.False(vGrenade.GetComponent<AudioSource>().isPlaying);
 	}
 
-	// Job 32: the red dot shows while the right mouse button is held.
+	// Job 32: the red dot of the gun in hand (the M4, at the gun range) shows while the right mouse button is held.
 	[Fact]
 	public void TheRedDotShowsWhileTheRightButtonIsHeld()
 	{
-		TestGame.Start("grenades");
-		RedDot_example vSight = new GameObject("Sight").AddComponent<RedDot_example>();
-		vSight.redDot = new GameObject("RedDot", typeof(MeshRenderer));
+		GrenadeTests.GunRange(GrenadeTests.FRAG);
+		RedDot_example vSight = GameManager.Manager.mAppManager.Player.GetComponentInChildren<RedDot_example>();
+		Assert.False(vSight.redDot.GetComponent<Renderer>().enabled);
 		Engine.Key(KeyCode.Mouse1, true);
 		TestGame.Run("frames 2");
 		Assert.True(vSight.redDot.GetComponent<Renderer>().enabled);
