@@ -436,7 +436,11 @@ public static class Scenes
 			if (vField.FieldType == typeof(GameObject))
 			{
 				if (vField.Name.EndsWith("Grenade"))
+				{
+					// the body and collider of a thrown grenade (RegisterGrenades)
 					vObject.AddComponent<Rigidbody>();
+					vObject.AddComponent<SphereCollider>().radius = 0.05f;
+				}
 				vField.SetValue(vDemo, vObject);
 			}
 			else if (vField.FieldType == typeof(Texture2D))

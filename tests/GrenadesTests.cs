@@ -3,7 +3,8 @@ using Xunit;
 
 public class GrenadesTests
 {
-	// Job 33: Fire1 throws the held type, a throw in the respawn delay is refused, Fire2 moves to the next type.
+	// Job 33: Fire1 throws the held type, a throw in the respawn delay is refused, Fire2 moves to the next type; the
+	// frag lands and goes off on the ground, its scorch mark there.
 	[Fact]
 	public void Fire1ThrowsTheHeldTypeAndFire2CyclesIt()
 	{
@@ -16,6 +17,8 @@ public class GrenadesTests
 		TestGame.Run("frames 60", "key Fire2", "key Fire1");
 		Assert.Equal(1, TestGame.Count("SmokeGrenade(Clone)"));
 		Assert.Equal(1, TestGame.Count("Grenade(Clone)"));
+		TestGame.Run("frames 150");
+		Assert.InRange(GameObject.Find("GrenadeScorchMark(Clone)").transform.position.y, -0.2f, 0f);
 		Assert.Empty(Engine.Exceptions);
 	}
 
