@@ -80,7 +80,7 @@ public static class Scenes
 	}
 
 	// AdvancedPlayer: the UFPS player and its camera (with the weapon camera and the weapons, put away), the
-	// local soldier's Player and model-less ThirdPersonSimpleAnimation, and the inventory it starts with.
+	// local soldier's Player and model-less ThirdPersonSimpleAnimation, and the inventory it starts each life with.
 	static void BuildPlayer(List<string> aWeapons)
 	{
 		GameObject vPlayer = Root("AdvancedPlayer", typeof(CharacterController), typeof(AudioSource), typeof(vp_FPPlayerEventHandler),
@@ -97,17 +97,18 @@ public static class Scenes
 		// the sources of the player's music and sounds (AppManager)
 		foreach (string vSource in new[] { "PlayerMusic", "PlayerSound", "PlayerRunBG", "PlayerCatchBreathBG", "PlayerBreathBG" })
 			Make(vSource, vPlayer, typeof(AudioSource)).GetComponent<AudioSource>().playOnAwake = false;
+		Dictionary<string, int> vStock = vPlayer.GetComponent<vp_FPWeaponHandler>().StartItems;
+		vStock["AmmoClip"] = 5;
+		vStock["PistolClip"] = 5;
+		vStock[GRENADE_CLIP] = 3;
 		vPlayer.SetActive(true);
-		vp_FPPlayerEventHandler vEvents = vPlayer.GetComponent<vp_FPPlayerEventHandler>();
-		vEvents.AddItem.Try("AmmoClip", 5);
-		vEvents.AddItem.Try("PistolClip", 5);
-		vEvents.AddItem.Try(GRENADE_CLIP, 3);
 	}
 
 	const string GRENADE_CLIP = "GrenadeClip";
 
-	// A weapon: its model (with the idle and reload clips that the reloader plays), its gun and its reloader; the
-	// grenades throw by their reload, with the hand controls and models that GrenadeManager shows and hides.
+	// A weapon: its model (with the idle and reload clips that the reloader plays), its gun and its reloader (and the
+	// M4 its red dot sight); the grenades throw by their reload, with the hand controls and models that GrenadeManager
+	// shows and hides.
 	static GameObject Weapon(GameObject aCamera, string aName)
 	{
 		int vId = int.Parse(aName.Substring(0, aName.Length - aName.TrimStart("0123456789".ToCharArray()).Length));
@@ -139,6 +140,9 @@ public static class Scenes
 			if (vId != 30)
 				vWeapon.AddComponent<vp_FPWeaponShooter>().ProjectileRange = vId == 25 ? 2f : 100f;
 			vReloader = vWeapon.AddComponent<vp_FPWeaponReloader>();
+			// the first rifle's sight, its red dot lit while aiming
+			if (vId == 1)
+				vWeapon.AddComponent<RedDot_example>().redDot = Make("RedDot", vModel.gameObject, typeof(MeshRenderer));
 		}
 		vReloader.AnimationReload = Clip(vModel, "reload", 1.5f);
 		return vWeapon;
@@ -187,7 +191,9 @@ public static class Scenes
 		vSoldier.tag = "Enemy";
 		foreach (Type vType in new[] { typeof(CharacterController), typeof(AudioSource), typeof(IOCcustom), typeof(PhotonView), typeof(ThirdPersonSimpleAnimation), typeof(Player) })
 			Fill(vSoldier.AddComponent(vType));
-		// the body's controller stays within the bones, below the head, so that shots reach the bones' zones
+		// the body's controller stays within the bones, below the head, on the layer that bullets and blasts pass
+		// (Ignore Raycast), so that they reach the bones' zones and rigidbodies
+		vSoldier.layer = LayerMask.NameToLayer("Ignore Raycast");
 		CharacterController vController = vSoldier.GetComponent<CharacterController>();
 		vController.center = new Vector3(0f, 0.75f, 0f);
 		vController.height = 1.5f;
@@ -244,14 +250,15 @@ public static class Scenes
 	}
 
 	// The hunting level: CPU soldiers ahead of the player's start that face him and shoot at him, and come
-	// back after they die.
+	// back after they die; each has its own name for the blasts that reach him.
 	static void BuildHunting()
 	{
 		Vector3 vStart = MyConfig.INIT_POS_ROCK;
 		Ground(vStart);
-		foreach (Vector3 vPlace in new[] { new Vector3(-6f, 0f, 25f), new Vector3(0f, 0f, 30f), new Vector3(7f, 0f, 22f) })
+		Vector3[] vPlaces = { new Vector3(-6f, 0f, 25f), new Vector3(0f, 0f, 30f), new Vector3(7f, 0f, 22f) };
+		for (int i = 0; i < vPlaces.Length; i++)
 		{
-			SoldierAI vSoldier = Enemy("Hunted", vStart + vPlace).GetComponent<SoldierAI>();
+			SoldierAI vSoldier = Enemy("Hunted" + (i + 1), vStart + vPlaces[i]).GetComponent<SoldierAI>();
 			vSoldier.Sniper = true;
 			vSoldier.mInvicible = false;
 			vp_Shooter vRifle = Make("Rifle", vSoldier.gameObject, typeof(AudioSource), typeof(vp_Shooter)).GetComponent<vp_Shooter>();
@@ -320,12 +327,12 @@ public static class Scenes
 		return vPickup;
 	}
 
-	// A CPU soldier that bullets can hit (a man-sized capsule from its feet).
+	// A CPU soldier that bullets and blasts can hit (its character controller, a man-sized capsule from its feet).
 	static GameObject Enemy(string aName, Vector3 aPosition)
 	{
-		GameObject vEnemy = Make(aName, null, typeof(CapsuleCollider), typeof(SkinnedMeshRenderer), typeof(SoldierAI));
+		GameObject vEnemy = Make(aName, null, typeof(CharacterController), typeof(SkinnedMeshRenderer), typeof(SoldierAI));
 		vEnemy.transform.position = aPosition;
-		CapsuleCollider vBody = vEnemy.GetComponent<CapsuleCollider>();
+		CharacterController vBody = vEnemy.GetComponent<CharacterController>();
 		vBody.center = new Vector3(0f, 1f, 0f);
 		vBody.radius = 0.4f;
 		return vEnemy;
@@ -437,7 +444,11 @@ public static class Scenes
 			if (vField.FieldType == typeof(GameObject))
 			{
 				if (vField.Name.EndsWith("Grenade"))
+				{
+					// the body and collider of a thrown grenade (RegisterGrenades)
 					vObject.AddComponent<Rigidbody>();
+					vObject.AddComponent<SphereCollider>().radius = 0.05f;
+				}
 				vField.SetValue(vDemo, vObject);
 			}
 			else if (vField.FieldType == typeof(Texture2D))
