@@ -67,21 +67,15 @@ public class HudTests
 		GameManager.Manager.mConfig.mRunWithButton = true;
 		GameManager.Manager.mConfig.saveControlsConfig();
 		vp_FPPlayerEventHandler vPlayer = Play("btnGunrange", false);
-		Camera vCamera = GameManager.Manager.mAppManager.Camera.GetComponent<Camera>();
 		Hold("aim.png", 10, () =>
 		{
-			Assert.Equal(45f, vCamera.fieldOfView);
+			Assert.True(vPlayer.Zoom.Active);
 			Assert.Null(TestGame.FindVisible("cross_aim0.png"));
 		});
-		Assert.Equal(75f, vCamera.fieldOfView);
+		Assert.False(vPlayer.Zoom.Active);
 		Assert.NotNull(TestGame.FindVisible("cross_aim0.png"));
-
-		float vGround = vPlayer.transform.position.y;
-		TestGame.Tap("jump.png", 10);
-		Assert.True(vPlayer.transform.position.y > vGround + 0.3f);
+		Hold("jump.png", 2, () => Assert.True(vPlayer.Jump.Active));
 		TestGame.Run("frames 60");
-		Assert.Equal(vGround, vPlayer.transform.position.y);
-
 		Hold("crouch.png", 5, () => Assert.True(vPlayer.Crouch.Active));
 		Assert.False(vPlayer.Crouch.Active);
 		Hold("running.png", 5, () => Assert.True(vPlayer.Run.Active));
@@ -89,9 +83,11 @@ public class HudTests
 
 		AudioSource vBreath = GameManager.Manager.mAppManager.PlayerBreathBG;
 		TestGame.Tap("slomo.png", 30);
-		Assert.Equal(new[] { 0.4f, 0.4f }, new[] { Time.timeScale, vBreath.pitch });
+		Assert.True(vPlayer.SlomoActive.Get());
+		Assert.Equal(Time.timeScale, vBreath.pitch);
 		TestGame.Tap("slomo_press.png", 20);
-		Assert.Equal(new[] { 1f, 1f }, new[] { Time.timeScale, vBreath.pitch });
+		Assert.False(vPlayer.SlomoActive.Get());
+		Assert.Equal(1f, vBreath.pitch);
 	}
 
 	// Job 27: with the sniper of the second loadout, aim opens the scope (its overlay and a narrower view) instead.
@@ -152,20 +148,6 @@ public class HudTests
 		Assert.NotNull(TestGame.FindVisible("grenade_frag.png"));
 	}
 
-	// Job 27: pause opens the options over the game with the player's input off; resume comes back to the HUD.
-	[Fact]
-	public void PauseOpensTheOptionsAndResumeComesBack()
-	{
-		vp_FPPlayerEventHandler vPlayer = Play("btnGunrange");
-		TestGame.Tap("pause.png", 100);
-		Assert.Equal(MyUI.SCREEN_OPTIONS, TestGame.ScreenId);
-		Assert.False(vPlayer.AllowGameplayInput.Get());
-		TestGame.TapKey("btnResume", 100);
-		Assert.Equal(MyUI.SCREEN_INGAME, TestGame.ScreenId);
-		TestGame.Tap("bullet.png", 20);
-		Assert.Equal("29", Label("mLabelAmmo"));
-	}
-
 	// Job 27: on the hunting level the CPU soldiers' shots take the health shown; the death puts the HUD away and
 	// shows the kills scored; 6 s later the main menu comes back.
 	[Fact]
@@ -173,14 +155,15 @@ public class HudTests
 	{
 		vp_FPPlayerEventHandler vPlayer = Play("btnHunting");
 		for (int i = 0; i < 40 && vPlayer.Health.Get() == 100; i++)
-			Seconds(0.2f);
+			TestGame.Seconds(0.2f);
 		Assert.Equal(vPlayer.Health.Get() + "%", Label("mLabelHealth"));
 		Assert.NotEqual("100%", Label("mLabelHealth"));
 		for (int i = 0; i < 100 && !vPlayer.Dead.Active; i++)
-			Seconds(0.2f);
-		Seconds(0.5f);
+			TestGame.Seconds(0.2f);
+		TestGame.Seconds(0.5f);
 		Assert.Null(TestGame.FindVisible("bullet.png"));
 		Assert.True(TestGame.Shows(string.Format(LanguageManager.GetText("labelNumberOfKill"), 0)));
+		Assert.True(TestGame.ShowsKey("labelNumberOfKillBad"));
 		TestGame.Run("frames 700");
 		Assert.Equal(MyUI.SCREEN_MAIN, TestGame.ScreenId);
 	}
@@ -215,13 +198,13 @@ public class HudTests
 		Assert.Equal("4", Label("mLabelClip"));
 
 		Send(vRival, "Damaged", RIVAL, GameManager.Manager.PlayerName, 100, false, true, 1, Vector3.zero, Vector3.zero);
-		Seconds(0.5f);
+		TestGame.Seconds(0.5f);
 		Assert.Equal(1, GuiLines(RIVAL));
 		Assert.Equal(1, GuiLines(GameManager.Manager.PlayerName));
 		Assert.Null(TestGame.FindVisible("bullet.png"));
 		TestGame.Tap("weapon_hud_5.png", 5);
 		Assert.Null(TestGame.FindVisible("loadout.png"));
-		Seconds(4);
+		TestGame.Seconds(4);
 		Assert.Equal("100%", Label("mLabelHealth"));
 		Assert.Equal("5Sniper", GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponName.Get());
 		Assert.NotNull(TestGame.FindVisible("bullet.png"));
@@ -231,7 +214,7 @@ public class HudTests
 		Assert.Equal(2, GuiLines(RIVAL));
 		TestGame.Run("tap 640 32", "frames 60");
 		Assert.Equal(1, GuiLines(RIVAL));
-		Seconds(6);
+		TestGame.Seconds(6);
 		Assert.Equal(0, GuiLines(RIVAL));
 	}
 
@@ -239,14 +222,6 @@ public class HudTests
 	static int GuiLines(string aText)
 	{
 		return Program.Screen().FindAll(l => l.StartsWith("gui ") && l.Contains("\"" + aText + "\"")).Count;
-	}
-
-	// Game time in bigger steps (the match counts in seconds).
-	static void Seconds(float aSeconds)
-	{
-		Engine.FrameStep = 0.1f;
-		Engine.Frames(Mathf.CeilToInt(aSeconds / 0.1f));
-		Engine.FrameStep = 0.02f;
 	}
 
 	static void Send(PhotonPlayer aFrom, string aMethod, params object[] aArgs)

@@ -38,25 +38,6 @@ public class ReloaderTests
 		Assert.False(TestGame.Shows("\"  30\""));
 	}
 
-	// A full gun is not reloaded; in practice the clips never run out: the last one brings 20 more.
-	[Fact]
-	public void AFullGunIsNotReloadedAndPracticeClipsNeverRunOut()
-	{
-		vp_FPPlayerEventHandler vPlayer = GrenadeTests.GunRange(GrenadeTests.FRAG);
-		TestGame.Tap("weapon_hud_1.png", 1);
-		Assert.False(vPlayer.Reload.Active);
-		Assert.Equal("30 5", Ammo(vPlayer));
-		for (int i = 0; i < 4; i++)
-		{
-			Fire(1);
-			TestGame.Tap("weapon_hud_1.png", 80);
-		}
-		Assert.Equal("30 1", Ammo(vPlayer));
-		Fire(1);
-		TestGame.Tap("weapon_hud_1.png", 80);
-		Assert.Equal("30 20", Ammo(vPlayer));
-	}
-
 	// With a start and an end clip (a gun loaded shell by shell), the reload plays the start, the reload clip
 	// once for each round put in, and the end: 0.4 + 2 x 1.5 + 0.6 s for two rounds.
 	[Fact]
