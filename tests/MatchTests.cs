@@ -400,9 +400,9 @@ public class MatchTests
 		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Equal(RIVAL, Controller.getPlayerInfoByRank(1).playerName);
 		Assert.Equal(Me, Controller.getPlayerInfoByRank(2).playerName);
-		// the podium's MP scores, then the table's tally: the rival's match score (+6 for a win over a higher score)
-		// onto its 1000
-		Assert.True(Shows("\"1000\""));
+		// the podium's MP scores and K/D (the rival's profile has no deaths), then the table's tally: the rival's
+		// match score (+6 for a win over a higher score) onto its 1000
+		Assert.True(Shows("\"1000\"") && Shows("\"0.00\""));
 		Seconds(3);
 		Assert.True(Shows("\"1006\"") && Shows("\"    +6\""));
 		Assert.False(Shows("\"1007\""));

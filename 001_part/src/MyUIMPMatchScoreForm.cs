@@ -167,9 +167,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		mMedalLabels[aRank - 1].mLabelClanValue.hidden = false;
 		mMedalLabels[aRank - 1].mLabelRankValue.text = playerInfoByRank.rankMP.ToString();
 		mMedalLabels[aRank - 1].mLabelScoreValue.text = playerInfoByRank.scoreMP.ToString();
-		// statDeaths of zero makes this float division yield Infinity or NaN rather than throw, so
-		// a player with no deaths shows a non-numeric K/D instead of crashing the form.
-		mMedalLabels[aRank - 1].mLabelKDValue.text = string.Format("{0:0.00}", (float)playerInfoByRank.statKills / (float)playerInfoByRank.statDeaths);
+		mMedalLabels[aRank - 1].mLabelKDValue.text = string.Format("{0:0.00}", (float)playerInfoByRank.statKills / (float)Mathf.Max(1, playerInfoByRank.statDeaths));
 		// An empty or null clan shows a single space, so the label is given a non-empty string.
 		mMedalLabels[aRank - 1].mLabelClanValue.text = ((!string.IsNullOrEmpty(playerInfoByRank.clan)) ? playerInfoByRank.clan : " ");
 		// The name label's y is negated to fit the rect that setPlayerNameMedalInfo expects; only
