@@ -15,8 +15,8 @@ public class Rivals : MonoBehaviour
 
 	readonly HashSet<string> mProfilesSent = new HashSet<string>();
 
-	// rival NAME, vote NAME MODE LEVEL, loaded NAME, rpc NAME METHOD ARGS..., spawn NAME PREFAB, leave NAME,
-	// room HOST SECONDS [PLAYER...]; false for another command.
+	// rival NAME, vote NAME MODE LEVEL, loaded NAME, rpc NAME METHOD ARGS..., spawn NAME PREFAB,
+	// destroy NAME PREFAB, leave NAME, room HOST SECONDS [PLAYER...]; false for another command.
 	public static bool Command(string aCommand, string aRest)
 	{
 		string[] vWords = aRest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -40,6 +40,9 @@ public class Rivals : MonoBehaviour
 		case "spawn":
 			GameObject vSoldier = GameManager.Manager.getEnemyForPlayer(vWords[0]);
 			PhotonNetwork.InstantiateRemote(vWords[1], vSoldier != null ? vSoldier.transform.position : Vector3.zero, Quaternion.identity);
+			break;
+		case "destroy":
+			PhotonNetwork.DestroyRemote(vWords[1]);
 			break;
 		case "leave":
 			if (!PhotonNetwork.LobbyPlayers.Remove(vWords[0]))

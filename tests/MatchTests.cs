@@ -224,7 +224,8 @@ public class MatchTests
 				Seconds(RoundTime(5) - 5, 1f);
 				Assert.Equal(vRound, Controller.getRound());
 				Seconds(6, 1f);
-				UnityEngine.Object.Destroy(GameObject.Find("Bomb(Clone)"));
+				Run("destroy Rival Bomb");
+				Assert.Equal(0, Count("Bomb(Clone)"));
 			}
 			Assert.False(Controller.isLocalPlayerWinLastRound());
 			if (vRound < 2)

@@ -699,6 +699,12 @@ public static class PhotonNetwork
 		Enqueue(() => UnityEngine.Object.Instantiate((GameObject)Resources.Load(prefabName, typeof(GameObject)), position, rotation));
 	}
 
+	// A remote player's PhotonNetwork.Destroy of an object his game instantiated: next frame its clone is gone here too.
+	public static void DestroyRemote(string prefabName)
+	{
+		Enqueue(() => UnityEngine.Object.Destroy(GameObject.Find(prefabName + "(Clone)")));
+	}
+
 	// Back to the start: disconnected, no rooms, nothing queued (for tests, with Engine.Reset).
 	public static void ResetStandIn()
 	{
