@@ -1259,9 +1259,9 @@ public class MatchController : Photon.MonoBehaviour
   public void MatchSelected(string aPlayerName, string aLevelname, int aGameMode, bool aRandom)
   {
     GameManager.debugLog("MatchSelected(): " + aPlayerName + " has selected --> " + aLevelname + " - " + aGameMode + " - " + aRandom);
-    playerLevelSeleted.Add(aPlayerName, aLevelname);
-    playerGamemodeSeleted.Add(aPlayerName, aGameMode);
-    playerRandomSeleted.Add(aPlayerName, aRandom);
+    playerLevelSeleted[aPlayerName] = aLevelname;
+    playerGamemodeSeleted[aPlayerName] = aGameMode;
+    playerRandomSeleted[aPlayerName] = aRandom;
     
     // Refresh User information
     if ( GameManager.On_MP_Match_Joined != null)
