@@ -433,9 +433,12 @@ public class MyUIGameWizardP1Form : MyUIForm
 			streamReader = new StreamReader(path);
 			string str = streamReader.ReadLine();
 			string[] array = str.Split(separator);
-			// A stored index outside the range of game modes is not rejected here; the first read
-			// with it in updateSelectedItem throws, and that is not caught inside this try block.
+			// A stored index outside the range of game modes falls back on the default.
 			mSelectedIndex = Convert.ToInt32(array[0].Trim());
+			if (mSelectedIndex < 0 || mSelectedIndex >= mGameButton.Length)
+			{
+				setDefault();
+			}
 		}
 		catch
 		{
