@@ -1095,9 +1095,9 @@ public class MyUIMPCustomizePhotoForm : MyUIForm
 				// above.
 				rend.material.mainTexture.name = "__dyn__" + rend.material.mainTexture.name;
 				
-				// Saved scale factors below 1 are not applied here, so the card keeps whatever
-				// local scale it already had.
-				if (mConfig.mPhotoScaleFactor >= 1.0f)
+				// Any positive saved scale factor is applied here, so the card matches the saved
+				// crop.
+				if (mConfig.mPhotoScaleFactor > 0f)
 				{
 					mPhotoCardObject.transform.localScale = new Vector3(
 						mConfig.mPhotoCardWidth * mConfig.mPhotoScaleFactor,
