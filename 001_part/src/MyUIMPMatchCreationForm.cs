@@ -658,7 +658,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 			// This wraps at mPlayerCount, not at the array length, so only the first mPlayerCount
 			// slots are cycled. It assumes that joined players fill the slots from index 0 with no
 			// gaps.
-			if (mGameCurrentSelectedIndex == mPlayerCount - 1)
+			if (mGameCurrentSelectedIndex >= mPlayerCount - 1)
 			{
 				mGameCurrentSelectedIndex = 0;
 			}
