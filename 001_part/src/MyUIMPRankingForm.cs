@@ -193,6 +193,8 @@ public class MyUIMPRankingForm : MyUIForm
 			}
 
 			mScroller.removeAllChild(false);
+			mMsgButton.hidden = true;
+			mMsgCaption.hidden = true;
 
 			if (mShowingPlayer && GameManager.Manager.PlayerLeaderboardInfo.Count > 0)
 			{
