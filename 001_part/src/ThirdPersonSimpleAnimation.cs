@@ -62,16 +62,6 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
         dummy = (MyConfig.getChildGameObject(gameObject, "marineHD_NEW") == null);
         if(!dummy)
         {
-            // These are static events, so every live instance receives every bullet, grenade and
-            // match event. Each handler therefore filters by its own CharacterName. OnDisable must
-            // remove exactly these handlers.
-            vp_HitscanBullet.On_Damage += On_Damage;
-            GrenadeFrag.On_Damage_Grenade += On_DamageGrenade;
-
-            GameManager.On_MP_Enemy_Dead += onEnemyDead;
-            GameManager.On_MP_Enemy_Respawn += onEnemyRespawn;
-            GameManager.On_MP_Enemy_Damage_Received += onEnemyDamaged;
-
             mSoldier3DMesh = GetComponentInChildren<TextMesh>();
             mSoldier3DCam = MyConfig.getChildGameObject(gameObject, "EnemyCam");
             mEnergyBar = MyConfig.getChildGameObject(gameObject, "EnergyBar");
@@ -196,6 +186,22 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
                     }
                 }
             }
+        }
+    }
+
+    private void OnEnable()
+    {
+        if(!dummy)
+        {
+            // These are static events, so every live instance receives every bullet, grenade and
+            // match event. Each handler therefore filters by its own CharacterName. OnDisable must
+            // remove exactly these handlers.
+            vp_HitscanBullet.On_Damage += On_Damage;
+            GrenadeFrag.On_Damage_Grenade += On_DamageGrenade;
+
+            GameManager.On_MP_Enemy_Dead += onEnemyDead;
+            GameManager.On_MP_Enemy_Respawn += onEnemyRespawn;
+            GameManager.On_MP_Enemy_Damage_Received += onEnemyDamaged;
         }
     }
 
