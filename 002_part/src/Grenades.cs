@@ -42,9 +42,9 @@ public class Grenades : UnityEngine.MonoBehaviour
   private int GrenadeType = 1;
 
   /// <summary>
-  /// One slot per throw, indexed by the per-type counters, which only ever grow. Nothing created
-  /// here is destroyed by this script, so these arrays keep every clone and effect made this
-  /// session.
+  /// One slot per throw, indexed by the per-type counters, which wrap back to slot 1 after the
+  /// last slot. Nothing created here is destroyed by this script; these arrays keep the most
+  /// recent clones and effects of each type.
   /// </summary>
   private UnityEngine.GameObject[] GrenadeScorchMarkClone = new UnityEngine.GameObject[100];
   private UnityEngine.GameObject[] GrenadeExplodeParentClone = new UnityEngine.GameObject[100];
@@ -241,7 +241,7 @@ public class Grenades : UnityEngine.MonoBehaviour
     StartCoroutine(GrenadeRespawnDelay());
 
     //increase the number of grenades that are in the level
-    grenadecount++;
+    grenadecount = grenadecount % (GrenadeClone.Length - 1) + 1;
 
     //create a local var as a reference point for the object
     int grenadecountlocal;
@@ -345,7 +345,7 @@ public class Grenades : UnityEngine.MonoBehaviour
     StartCoroutine(GrenadeRespawnDelay());
 
     //increase the number of smoke grenades that are in the level
-    smokegrenadecount++;
+    smokegrenadecount = smokegrenadecount % (SmokeGrenadeClone.Length - 1) + 1;
 
     //create a local var as a reference point for the object
     int smokegrenadecountlocal;
@@ -389,7 +389,7 @@ public class Grenades : UnityEngine.MonoBehaviour
     StartCoroutine(GrenadeRespawnDelay());
 
     //increase the number of grenades that are in the level
-    plasmagrenadecount++;
+    plasmagrenadecount = plasmagrenadecount % (PlasmaGrenadeClone.Length - 1) + 1;
 
     //create a local var as a reference point for the object
     int plasmagrenadecountlocal;
@@ -477,7 +477,7 @@ public class Grenades : UnityEngine.MonoBehaviour
     StartCoroutine(GrenadeRespawnDelay());
 
     //increase the number of grenades that are in the level
-    flashbanggrenadecount++;
+    flashbanggrenadecount = flashbanggrenadecount % (FlashbangGrenadeClone.Length - 1) + 1;
 
     //create a local var as a reference point for the object
     int flashbanggrenadecountlocal;
