@@ -22,6 +22,19 @@ public class GrenadesTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Job 33: throws go on past the hundredth of a type.
+	[Fact]
+	public void TheHundredthThrowStillThrows()
+	{
+		TestGame.Start("grenades");
+		for (int i = 1; i < 100; i++)
+			TestGame.Run("key Fire1", "frames 60");
+		int vInFlight = TestGame.Count("Grenade(Clone)");
+		TestGame.Run("key Fire1");
+		Assert.Equal(vInFlight + 1, TestGame.Count("Grenade(Clone)"));
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	// Job 33: the fourth type, the flashbang, whites the screen out from 0.25 s after its 2 s fuse, fading
 	// over the 5 s that the overlay stays.
 	[Fact]

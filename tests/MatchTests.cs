@@ -118,6 +118,39 @@ public class MatchTests
 		Assert.False(PhotonNetwork.inRoom);
 	}
 
+	// Job 23: a player leaving while the roulette is on his slot, the last one, leaves it to the others: it still
+	// stops on one of them and their match loads.
+	[Fact]
+	public void APlayerLeavingDuringTheRouletteLeavesItToTheOthers()
+	{
+		IntoLobbyAsGuest();
+		Run("rival " + RIVAL, "rival Bob");
+		TapKey("btnPlay");
+		Seconds(2);
+		VoteOnWizard(3);
+		Run("vote " + RIVAL + " 3 " + LEVEL, "vote Bob 3 " + LEVEL);
+		for (int i = 0; i < 300 && !OnSlotOf("Bob"); i++)
+			Run("frames 1");
+		Assert.True(OnSlotOf("Bob"));
+		Run("leave Bob");
+		for (int i = 0; i < 60 && Sent("LoadMatch").Count == 0; i++)
+			Seconds(0.5f, 0.02f);
+		Assert.Single(Sent("LoadMatch"));
+	}
+
+	// The roulette's highlight is on this player's slot: the highlighted button is on the row of his name.
+	static bool OnSlotOf(string aName)
+	{
+		List<string> vScreen = Program.Screen();
+		string vName = vScreen.Find(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
+		string vSlot = vScreen.Find(l => l.Contains(" highlighted"));
+		if (vName == null || vSlot == null)
+			return false;
+		float vY = float.Parse(Regex.Match(vName, @",([\d.]+) ").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+		int vTop = int.Parse(Regex.Match(vSlot, @" y=(\d+)").Groups[1].Value);
+		return vY >= vTop && vY < vTop + int.Parse(Regex.Match(vSlot, @" h=(\d+)").Groups[1].Value);
+	}
+
 	// Job 24 (TDM): the rival's kills count for its team; the 50th ends the match for everyone, long before the
 	// time limit, and the winning side scores more.
 	[Fact]
