@@ -117,16 +117,16 @@ public class MyUIMPMatchCreationForm : MyUIForm
 
 	public override void createLayout()
 	{
-		int num = FIRST_COLUMN_TOP;
+		int rowTop = FIRST_COLUMN_TOP;
 		createBackButton();
 		mBackButton.onTouchUpInside += onButtonUp;
 		mVerticalPanel = UIVerticalPanel.create("frame.png", UIAbstractContainer.UILayoutType.AbsoluteLayout);
 		// This button is only used to measure the frame width for the layout. It is destroyed
 		// after the panel is built.
-		UIButton uIButton = UIButton.create(UI.firstToolkit, "frame.png", "frame.png", 0, 0);
-		uIButton.hidden = true;
+		UIButton frameTemplate = UIButton.create(UI.firstToolkit, "frame.png", "frame.png", 0, 0);
+		frameTemplate.hidden = true;
 		MyUIForm.mTextCreator.wrapMode = UITextLineWrapMode.MinimumLength;
-		MyUIForm.mTextCreator.lineWrapWidth = uIButton.width - 2 * (float)FIRST_COLUMN_LEFT;
+		MyUIForm.mTextCreator.lineWrapWidth = frameTemplate.width - 2 * FIRST_COLUMN_LEFT;
 		mPlayerCountButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", PLAYER_COUNT_LEFT, OK_BUTTON_TOP, 7);
 		mLabelPlayerCount = MyUIForm.mTextCreator.addTextInstance(getPlayerCountString(), 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mLabelPlayerCount.parentUIObject = mPlayerCountButton;
@@ -136,13 +136,13 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		mLabelTitle = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("labelMatchConnecting"), 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mLabelTitle.parentUIObject = mTitleButton;
 		mLabelTitle.positionFromTop(0f);
-		mTitleButton.setSize(uIButton.width - 2 * (float)FIRST_COLUMN_LEFT, mLabelTitle.height);
+		mTitleButton.setSize(frameTemplate.width - 2 * FIRST_COLUMN_LEFT, mLabelTitle.height);
 		mCounterButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", COUNTER_LEFT, FIRST_COLUMN_TOP, 7);
 		mCounterCaption = MyUIForm.mTextCreator.addTextInstance("0:000", 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mCounterCaption.parentUIObject = mCounterButton;
 		mCounterCaption.positionFromTop(0f);
 		mCounterButton.setSize(mCounterCaption.width, mCounterCaption.height);
-		num += (int)mCounterButton.height + ROW_SPACING;
+		rowTop += (int)mCounterButton.height + ROW_SPACING;
 		mCounterButton.hidden = true;
 		mCounterCaption.hidden = true;
 		mSpectatorButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, OK_BUTTON_TOP + 5, 7);
@@ -157,19 +157,19 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		{
 			// Even slots go in the left column and odd slots in the right one. The row offset only
 			// grows after an odd slot, so each pair shares a row.
-			bool num2 = i % 2 == 0;
-			float left = (num2 ? FIRST_COLUMN_LEFT : SECOND_COLUMN_LEFT);
+			bool leftColumn = i % 2 == 0;
+			float left = (leftColumn ? FIRST_COLUMN_LEFT : SECOND_COLUMN_LEFT);
 			mPlayersItem[i] = new MyUIPlayerItem(this, false, true, true, false, false, false, mContext != null && !mContext.matchRunning, false);
-			mPlayersItem[i].create(left, (int)uIButton.width, num, 7);
-			if (!num2)
+			mPlayersItem[i].create(left, (int)frameTemplate.width, rowTop, 7);
+			if (!leftColumn)
 			{
-				num += (int)mPlayersItem[i].mPlayersButton.height + ROW_SPACING;
+				rowTop += (int)mPlayersItem[i].mPlayersButton.height + ROW_SPACING;
 			}
 		}
 		// Splits the space left after the two button widths into three equal gaps. The random
 		// button goes after the first gap and the vote button after the second.
-		float num3 = (uIButton.width - CUSTOMIZED_TEXT_WIDTH * 2f) / 3f;
-		mRandomButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)num3, OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
+		float buttonGap = (frameTemplate.width - CUSTOMIZED_TEXT_WIDTH * 2f) / 3f;
+		mRandomButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)buttonGap, OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
 		mRandomButton.onTouchUpInside += onButtonUp;
 		mRandomCaption = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("btnRandom"), 0f, 0f, 0.65f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mRandomCaption.parentUIObject = mRandomButton;
@@ -178,7 +178,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		mRandomCaption.hidden = true;
 		mRandomButton.hidden = true;
 		mRandomButton.userDataExtended = 1;
-		mVoteButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)(num3 * 2f + CUSTOMIZED_TEXT_WIDTH), OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
+		mVoteButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)(buttonGap * 2f + CUSTOMIZED_TEXT_WIDTH), OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
 		mVoteButton.onTouchUpInside += onButtonUp;
 		mVoteCaption = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("btnVote"), 0f, 0f, 0.65f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mVoteCaption.parentUIObject = mVoteButton;
@@ -202,8 +202,8 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		mVerticalPanel.addChild(mSpectatorButton);
 		mVerticalPanel.endUpdates();
 		setFramePosition(mVerticalPanel);
-		uIButton.destroy();
-		uIButton = null;
+		frameTemplate.destroy();
+		frameTemplate = null;
 		mLoadingAnim.positionCenter();
 		mLoadingAnim.addSpriteAnimation("anim", 0.2f, "anim1.png", "anim2.png", "anim3.png", "anim4.png", "anim5.png", "anim6.png", "anim7.png", "anim8.png", "anim9.png", "anim10.png");
 		// With a context, this screen was reached from an earlier match. If that match is still
@@ -794,16 +794,16 @@ public class MyUIMPMatchCreationForm : MyUIForm
 	/// </summary>
 	private void onMatchJoined(string aMemberName, MyUIPlayerInfo aPlayerInfo, bool aLastMember)
 	{
-		bool flag = false;
+		bool alreadyShown = false;
 		for (int i = 0; i < mPlayersItem.Length; i++)
 		{
 			if (mPlayersItem[i].isThisSlotBusy() && aMemberName.Equals(mPlayersItem[i].mPlayersName.userDataExtended))
 			{
-				flag = true;
+				alreadyShown = true;
 				break;
 			}
 		}
-		if (flag)
+		if (alreadyShown)
 		{
 			return;
 		}
