@@ -364,12 +364,12 @@ public class MyUIGameWizardP1Form : MyUIForm
 		}
 		// Focus stays on the arrow that was pressed; if that arrow has just been hidden at the end
 		// of the list, focus moves to the opposite arrow.
-		UIButton uIButton = ( aNext ? mNextArrowButton : mPreviousArrowButton);
-		if (uIButton.hidden)
+		UIButton focusButton = ( aNext ? mNextArrowButton : mPreviousArrowButton);
+		if (focusButton.hidden)
 		{
-			uIButton = ( aNext ? mPreviousArrowButton : mNextArrowButton);
+			focusButton = ( aNext ? mPreviousArrowButton : mNextArrowButton);
 		}
-		setNavigationButtons(uIButton);
+		setNavigationButtons(focusButton);
 	}
 
 	private void updateSelectedItem(int aPreviousIndex)
@@ -431,10 +431,10 @@ public class MyUIGameWizardP1Form : MyUIForm
 		try
 		{
 			streamReader = new StreamReader(path);
-			string str = streamReader.ReadLine();
-			string[] array = str.Split(separator);
+			string firstLine = streamReader.ReadLine();
+			string[] tokens = firstLine.Split(separator);
 			// A stored index outside the range of game modes falls back on the default.
-			mSelectedIndex = Convert.ToInt32(array[0].Trim());
+			mSelectedIndex = Convert.ToInt32(tokens[0].Trim());
 			if (mSelectedIndex < 0 || mSelectedIndex >= mGameButton.Length)
 			{
 				setDefault();
