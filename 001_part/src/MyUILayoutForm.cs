@@ -135,15 +135,15 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 	public override void refreshLayout()
 	{
 		base.refreshLayout();
-		bool flag = mPlayerHandler.IsMFiControllerConnected.Get();
+		bool controllerConnected = mPlayerHandler.IsMFiControllerConnected.Get();
 		mRadar.hidden = true;
 		mPauseButton.hidden = true;
 		mSlomoButton.hidden = true;
-		if (flag)
+		if (controllerConnected)
 		{
-			// With a controller the diagram and widgets use a fixed 0.75, which matches
-			// ALPHA_GAMEPAD, instead of the saved HUD transparency.
-			setWidgetsAlpha(0.75f);
+			// With a controller the diagram and widgets use the fixed ALPHA_GAMEPAD instead of the
+			// saved HUD transparency.
+			setWidgetsAlpha(ALPHA_GAMEPAD);
 		}
 		else
 		{
@@ -155,7 +155,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 
 	public override void createLayout()
 	{
-		bool flag = mPlayerHandler.IsMFiControllerConnected.Get();
+		bool controllerConnected = mPlayerHandler.IsMFiControllerConnected.Get();
 		// The divider is 30 units wide and as tall as the screen. Its line is a stack of bar
 		// characters centred in it.
 		mDividerButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, 15);
@@ -165,8 +165,8 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		mDividerLine.positionCenter();
 		mDividerButton.positionFromTop(0f);
 		// The divider and the area labels are shown only for touch play with the joystick hidden.
-		mDividerButton.hidden = flag || mConfig.mJoystickVisible;
-		mDividerLine.hidden = flag || mConfig.mJoystickVisible;
+		mDividerButton.hidden = controllerConnected || mConfig.mJoystickVisible;
+		mDividerLine.hidden = controllerConnected || mConfig.mJoystickVisible;
 		mGamepadButton = UIButton.create(UI.firstToolkit, "gamepad.png", "gamepad.png", 0, 0, 10);
 		// The controller diagram is drawn at three times its texture size. The labels below are
 		// positioned relative to it.
@@ -241,29 +241,29 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		mTransparencyCaption.parentUIObject = mTransparencyButton;
 		mTransparencyCaption.positionFromLeft(0.01f);
 		mTransparencyButton.hidden = true;
-		string text = LanguageManager.GetText("labelMovement") + "\n" + LanguageManager.GetText("labelArea");
+		string areaCaption = LanguageManager.GetText("labelMovement") + "\n" + LanguageManager.GetText("labelArea");
 		// In these languages "Area" comes before the control name, so the two lines are swapped.
 		if (LanguageManager.isLanguageFrench() || LanguageManager.isLanguageSpanish() || LanguageManager.isLanguageItalian() || LanguageManager.isLanguagePortuguese())
 		{
-			text = LanguageManager.GetText("labelArea") + "\n" + LanguageManager.GetText("labelMovement");
+			areaCaption = LanguageManager.GetText("labelArea") + "\n" + LanguageManager.GetText("labelMovement");
 		}
 		mMoveAreaButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, 15);
-		mMoveCaption = MyUIForm.mTextCreator.addTextInstance(text, 0f, 0f, 0.85f, 14, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+		mMoveCaption = MyUIForm.mTextCreator.addTextInstance(areaCaption, 0f, 0f, 0.85f, 14, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mMoveCaption.parentUIObject = mMoveAreaButton;
 		mMoveCaption.positionCenter();
-		mMoveCaption.hidden = flag || mConfig.mJoystickVisible;
-		mMoveAreaButton.hidden = flag || mConfig.mJoystickVisible;
-		text = LanguageManager.GetText("labelAim") + "\n" + LanguageManager.GetText("labelArea");
+		mMoveCaption.hidden = controllerConnected || mConfig.mJoystickVisible;
+		mMoveAreaButton.hidden = controllerConnected || mConfig.mJoystickVisible;
+		areaCaption = LanguageManager.GetText("labelAim") + "\n" + LanguageManager.GetText("labelArea");
 		if (LanguageManager.isLanguageFrench() || LanguageManager.isLanguageSpanish() || LanguageManager.isLanguageItalian() || LanguageManager.isLanguagePortuguese())
 		{
-			text = LanguageManager.GetText("labelArea") + "\n" + LanguageManager.GetText("labelAim");
+			areaCaption = LanguageManager.GetText("labelArea") + "\n" + LanguageManager.GetText("labelAim");
 		}
 		mAimAreaButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, 15);
-		mAimCaption = MyUIForm.mTextCreator.addTextInstance(text, 0f, 0f, 0.85f, 14, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+		mAimCaption = MyUIForm.mTextCreator.addTextInstance(areaCaption, 0f, 0f, 0.85f, 14, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mAimCaption.parentUIObject = mAimAreaButton;
 		mAimCaption.positionCenter();
-		mAimCaption.hidden = flag || mConfig.mJoystickVisible;
-		mAimAreaButton.hidden = flag || mConfig.mJoystickVisible;
+		mAimCaption.hidden = controllerConnected || mConfig.mJoystickVisible;
+		mAimAreaButton.hidden = controllerConnected || mConfig.mJoystickVisible;
 		// The two area labels are spaced a quarter of the screen width apart. Left-handed mode
 		// swaps them to match the swapped controls.
 		mLabelLayout = new UIHorizontalLayout(UI.width / 4);
@@ -297,8 +297,8 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		mMainHud.onTouchDownDisabled += onButtonDownDisabled;
 		mSlomoButtonLayout.onTouchDownDisabled += onButtonDownDisabled;
 		mRadarButtonLayout.onTouchDownDisabled += onButtonDownDisabled;
-		mSlomoButtonLayout.hidden = flag;
-		mRadarButtonLayout.hidden = flag;
+		mSlomoButtonLayout.hidden = controllerConnected;
+		mRadarButtonLayout.hidden = controllerConnected;
 		mSlomoButton.hidden = true;
 		mPauseButton.hidden = true;
 		mRadar.hidden = true;
@@ -607,9 +607,9 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 			// skip this and grow by deltaPinch on both axes.
 			if (mOriginalW > 0f)
 			{
-				float num = mSelectedButton.width / mOriginalW;
-				mSelectedButton.setSize(mOriginalW * num, mOriginalH * num);
-				mOwnerSelectedButton.setSize(mOriginalW * num, mOriginalH * num);
+				float scale = mSelectedButton.width / mOriginalW;
+				mSelectedButton.setSize(mOriginalW * scale, mOriginalH * scale);
+				mOwnerSelectedButton.setSize(mOriginalW * scale, mOriginalH * scale);
 			}
 			// Resizing counts as having used the customisation, so the tip flag is set.
 			mConfig.mCustomizationTipShown = true;
@@ -625,9 +625,9 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 			// Same aspect-ratio correction as in On_PinchIn, applied after growing.
 			if (mOriginalW > 0f)
 			{
-				float num = mSelectedButton.width / mOriginalW;
-				mSelectedButton.setSize(mOriginalW * num, mOriginalH * num);
-				mOwnerSelectedButton.setSize(mOriginalW * num, mOriginalH * num);
+				float scale = mSelectedButton.width / mOriginalW;
+				mSelectedButton.setSize(mOriginalW * scale, mOriginalH * scale);
+				mOwnerSelectedButton.setSize(mOriginalW * scale, mOriginalH * scale);
 			}
 			mConfig.mCustomizationTipShown = true;
 		}
@@ -648,7 +648,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		{
 			return;
 		}
-		bool flag = mPlayerHandler.IsMFiControllerConnected.Get();
+		bool controllerConnected = mPlayerHandler.IsMFiControllerConnected.Get();
 		if (sender == mSaveButton)
 		{
 			// Clearing mFormIsReady first makes a repeated tap on Done return early. Saving and
@@ -670,7 +670,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		{
 			// Layout positions are reset only for touch controls. The slider is resynced to the
 			// transparency value in the config in both cases.
-			if (!flag)
+			if (!controllerConnected)
 			{
 				setDefaultButtonsSizeAndPos();
 			}
@@ -680,7 +680,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 
 	protected override void updateActionButtonsState(bool aActivate)
 	{
-		bool flag = mPlayerHandler.IsMFiControllerConnected.Get();
+		bool controllerConnected = mPlayerHandler.IsMFiControllerConnected.Get();
 		base.updateActionButtonsState(aActivate);
 		// Edit mode is the inverse of activation. Activating the buttons hides all edit controls.
 		mEditMode = !aActivate;
@@ -689,26 +689,26 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 		mDefaultButton.hidden = aActivate;
 		mDefaultCaption.hidden = aActivate;
 		// The area labels and divider need edit mode, touch input and a hidden joystick.
-		mAimAreaButton.hidden = aActivate || flag || mConfig.mJoystickVisible;
-		mAimCaption.hidden = aActivate || flag || mConfig.mJoystickVisible;
-		mMoveAreaButton.hidden = aActivate || flag || mConfig.mJoystickVisible;
-		mMoveCaption.hidden = aActivate || flag || mConfig.mJoystickVisible;
-		mDividerButton.hidden = aActivate || flag || mConfig.mJoystickVisible;
-		mDividerLine.hidden = aActivate || flag || mConfig.mJoystickVisible;
+		mAimAreaButton.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
+		mAimCaption.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
+		mMoveAreaButton.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
+		mMoveCaption.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
+		mDividerButton.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
+		mDividerLine.hidden = aActivate || controllerConnected || mConfig.mJoystickVisible;
 		// The diagram labels depend only on the controller, not on edit mode.
-		mGamepadButton.hidden = !flag;
-		mMFiFire.hidden = !flag;
-		mMFiJump.hidden = !flag;
-		mMFiCrouch.hidden = !flag;
-		mMFiSlowmotion.hidden = !flag;
-		mMFiReload.hidden = !flag;
-		mMFiZoomIn.hidden = !flag;
-		mMFiZoomOut.hidden = !flag;
-		mMFiAim.hidden = !flag;
-		mMFiPause.hidden = !flag;
-		mMFiMove.hidden = !flag;
-		mMFiLook.hidden = !flag;
-		mMFiMenu.hidden = !flag;
+		mGamepadButton.hidden = !controllerConnected;
+		mMFiFire.hidden = !controllerConnected;
+		mMFiJump.hidden = !controllerConnected;
+		mMFiCrouch.hidden = !controllerConnected;
+		mMFiSlowmotion.hidden = !controllerConnected;
+		mMFiReload.hidden = !controllerConnected;
+		mMFiZoomIn.hidden = !controllerConnected;
+		mMFiZoomOut.hidden = !controllerConnected;
+		mMFiAim.hidden = !controllerConnected;
+		mMFiPause.hidden = !controllerConnected;
+		mMFiMove.hidden = !controllerConnected;
+		mMFiLook.hidden = !controllerConnected;
+		mMFiMenu.hidden = !controllerConnected;
 		mRadar.hidden = true;
 		mAimSlider.hidden = aActivate;
 		mTransparencyCaption.hidden = aActivate;
