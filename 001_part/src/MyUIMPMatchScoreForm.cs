@@ -130,13 +130,13 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		{
 			return;
 		}
-		string text = "UISoldierHD_" + aRank;
-		GameObject gameObject = GameObject.Find(text);
+		string soldierName = "UISoldierHD_" + aRank;
+		GameObject soldier = GameObject.Find(soldierName);
 		GameManager.debugLog("customizeSoldier(): Customizing for " + playerInfoByRank.playerName);
 		// The local player's texture is looked up under a fixed name instead of the player's own
 		// name; every other player uses their player name.
 		string aFilename = ((!GameManager.Manager.IsLocalPlayer(playerInfoByRank.playerName)) ? playerInfoByRank.playerName : "PhotoNetwork");
-		mConfig.setSoldierTexture(aRank, gameObject, aFilename, playerInfoByRank.soldierColorIdx, playerInfoByRank.soldierHeadIdx, playerInfoByRank.soldierHeadColorIdx);
+		mConfig.setSoldierTexture(aRank, soldier, aFilename, playerInfoByRank.soldierColorIdx, playerInfoByRank.soldierHeadIdx, playerInfoByRank.soldierHeadColorIdx);
 		// The weapon index is shifted by one before it is passed on, so soldierWeaponIdx 0 is sent
 		// as 1.
 		GameManager.Manager.updateUISoldierWeapon(aRank, "UISoldierHD_" + aRank, playerInfoByRank.soldierWeaponIdx + 1, playerInfoByRank.soldierCamoIdx);
@@ -167,7 +167,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		mMedalLabels[aRank - 1].mLabelClanValue.hidden = false;
 		mMedalLabels[aRank - 1].mLabelRankValue.text = playerInfoByRank.rankMP.ToString();
 		mMedalLabels[aRank - 1].mLabelScoreValue.text = playerInfoByRank.scoreMP.ToString();
-		mMedalLabels[aRank - 1].mLabelKDValue.text = string.Format("{0:0.00}", (float)playerInfoByRank.statKills / (float)Mathf.Max(1, playerInfoByRank.statDeaths));
+		mMedalLabels[aRank - 1].mLabelKDValue.text = string.Format("{0:0.00}", (float)playerInfoByRank.statKills / Mathf.Max(1, playerInfoByRank.statDeaths));
 		// An empty or null clan shows a single space, so the label is given a non-empty string.
 		mMedalLabels[aRank - 1].mLabelClanValue.text = ((!string.IsNullOrEmpty(playerInfoByRank.clan)) ? playerInfoByRank.clan : " ");
 		// The name label's y is negated to fit the rect that setPlayerNameMedalInfo expects; only
@@ -182,7 +182,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 			return;
 		}
 		mCountryWinner = mConfig.mCountriesId[playerInfoByRank.countryIndex];
-		GameObject childGameObject = MyConfig.getChildGameObject(gameObject, "marineHD_NEW");
+		GameObject childGameObject = MyConfig.getChildGameObject(soldier, "marineHD_NEW");
 		if (childGameObject != null)
 		{
 			int kill = playerInfoByRank.kill;
@@ -340,11 +340,11 @@ public class MyUIMPMatchScoreForm : MyUIForm
 	public override void refreshLayout()
 	{
 		base.refreshLayout();
-		int num = getActivePlayer();
-		CharacterController component = GameManager.Manager.mAppManager.Player.GetComponent<CharacterController>();
+		int activePlayers = getActivePlayer();
+		CharacterController controller = GameManager.Manager.mAppManager.Player.GetComponent<CharacterController>();
 		// The CharacterController is turned off before the teleport and is not turned back on
 		// here, so the player stays frozen at the viewpoint while the form is open.
-		component.enabled = false;
+		controller.enabled = false;
 		if (GameManager.Manager.gameInfo.levelName.Equals("thecube"))
 		{
 			GameManager.Manager.mAppManager.Teleport(WC_POS_THECUBE, new Vector2(6.845215f, 226.1007f));
@@ -373,13 +373,13 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		}
 		// Soldiers must be activated before customizeSoldier runs, because it finds them with
 		// GameObject.Find, which skips inactive objects.
-		if (num == 1)
+		if (activePlayers == 1)
 		{
 			vp_Utility.Activate(MyUI.gUISoldierObj1, activate: true);
 			MyUI.gUISoldierObj1.transform.localPosition = getSoldierPositon(1);
 			customizeSoldier(1);
 		}
-		else if (num == 2)
+		else if (activePlayers == 2)
 		{
 			vp_Utility.Activate(MyUI.gUISoldierObj1, activate: true);
 			MyUI.gUISoldierObj1.transform.localPosition = getSoldierPositon(1);
@@ -388,7 +388,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 			MyUI.gUISoldierObj2.transform.localPosition = getSoldierPositon(2);
 			customizeSoldier(2);
 		}
-		else if (num > 2)
+		else if (activePlayers > 2)
 		{
 			vp_Utility.Activate(MyUI.gUISoldierObj1, activate: true);
 			MyUI.gUISoldierObj1.transform.localPosition = getSoldierPositon(1);
@@ -448,8 +448,8 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		mScreenTitleButton.positionFromTop(0.025f);
 		for (int i = 0; i < 3; i++)
 		{
-			string text = "winner_circle_" + (i + 1) + ".png";
-			mMedalButtons[i] = UIButton.create(UI.firstToolkit, text, text, 0, 0, MAIN_Z);
+			string medalFrame = "winner_circle_" + (i + 1) + ".png";
+			mMedalButtons[i] = UIButton.create(UI.firstToolkit, medalFrame, medalFrame, 0, 0, MAIN_Z);
 			mMedalButtons[i].onTouchUpInside += onButtonUp;
 			// A long blank string is used as the initial text, likely to reserve label space
 			// before the real values arrive.
