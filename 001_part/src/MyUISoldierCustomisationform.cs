@@ -115,37 +115,37 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		mPreviousArrowButton.userDataExtended = 1;
 		for (int i = 0; i < mCamosButton.Length; i++)
 		{
-			float num = 0.05f;
-			float num2 = 0.05f;
+			float right = 0.05f;
+			float top = 0.05f;
 			mCamosButton[i] = new UIButton[12];
 			for (int j = 0; j < 12; j++)
 			{
-				UIButton uIButton = null;
+				UIButton camoButton = null;
 				// Row 0 holds the body camos named "body1".."body12". Row i (i >= 1) holds the
 				// camos of head i-1, named like "<head>_1".."<head>_12", so asset index = UI head
 				// index + 1.
-				string text = ((i != 0) ? (mConfig.SoldierHeadNameRes[i - 1] + "_" + (j + 1)) : ("body" + (j + 1)));
-				uIButton = UIButton.create(mSoldierUiToolkit, text + ".png", text + ".png", 0, 0, 12);
-				if (uIButton != null)
+				string camoName = ((i != 0) ? (mConfig.SoldierHeadNameRes[i - 1] + "_" + (j + 1)) : ("body" + (j + 1)));
+				camoButton = UIButton.create(mSoldierUiToolkit, camoName + ".png", camoName + ".png", 0, 0, 12);
+				if (camoButton != null)
 				{
-					uIButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
-					uIButton.onTouchUpInside += onButtonUp;
-					uIButton.userDataExtended = 7;
+					camoButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
+					camoButton.onTouchUpInside += onButtonUp;
+					camoButton.userDataExtended = 7;
 					// userData carries the 1-based colour number that onButtonUp passes on to the
 					// soldier update calls.
-					uIButton.userData = (j + 1).ToString();
-					mCamosButton[i][j] = uIButton;
-					mVerticalPanel.addChild(uIButton);
-					uIButton.positionFromTopRight(num2, num);
-					uIButton.hidden = true;
+					camoButton.userData = (j + 1).ToString();
+					mCamosButton[i][j] = camoButton;
+					mVerticalPanel.addChild(camoButton);
+					camoButton.positionFromTopRight(top, right);
+					camoButton.hidden = true;
 					// Camos form a 3-column grid. Each button moves 0.13 right, and after every
 					// third (j = 2, 5, 8, 11) the column resets and the row drops 0.18. Four rows
 					// give 12 camos.
-					num += 0.13f;
+					right += 0.13f;
 					if (j == 2 || j == 5 || j == 8 || j == 11)
 					{
-						num = 0.05f;
-						num2 += 0.18f;
+						right = 0.05f;
+						top += 0.18f;
 					}
 				}
 			}
@@ -439,12 +439,10 @@ public class MyUISoldierCustomisationForm : MyUIForm
 	/// </summary>
 	private void udpateCamos(int newAssetIndex)
 	{
-		int num = mSelectedAssetIndex;
-		int num2 = newAssetIndex;
 		for (int i = 0; i < 12; i++)
 		{
-			mCamosButton[num][i].hidden = true;
-			mCamosButton[num2][i].hidden = false;
+			mCamosButton[mSelectedAssetIndex][i].hidden = true;
+			mCamosButton[newAssetIndex][i].hidden = false;
 		}
 		mSelectedAssetIndex = newAssetIndex;
 	}
