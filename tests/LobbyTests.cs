@@ -125,7 +125,7 @@ public class LobbyTests
 		Assert.False(Shows("btnDisableAds"));
 	}
 
-	// Job 19 (issue 13): another primary weapon, its camo, the secondary and the throwable are chosen on the weapon
+	// Job 19: another primary weapon, its camo, the secondary and the throwable are chosen on the weapon
 	// screen; the lobby's soldier holds the new primary after back, and the choice is there on the next start.
 	[Fact]
 	public void ChosenWeaponsAreSavedAndTheLobbySoldierHoldsThem()

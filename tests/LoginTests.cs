@@ -1,4 +1,4 @@
-// Jobs 17 and issue 10: the guest form (26) and the login form (20), driven through their buttons and the
+// Job 17: the guest form (26) and the login form (20), driven through their buttons and the
 // login fields that MyUI draws with OnGUI (a tap gives a field the focus, `type` fills it).
 using System;
 using System.Globalization;
@@ -58,7 +58,7 @@ public class LoginTests
 		return Program.Screen().Exists(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
 	}
 
-	// Job 17 and issue 10: an account made through the form signs in by itself on the next start; with automatic
+	// Job 17: an account made through the form signs in by itself on the next start; with automatic
 	// sign-in turned off, a wrong password is refused with status 2 and its message, and the right one is accepted.
 	[Fact]
 	public void AnAccountIsCreatedAWrongPasswordIsRefusedAndTheRightOneAccepted()

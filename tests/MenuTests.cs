@@ -284,7 +284,7 @@ public class MenuTests
 		Assert.Equal(MyUI.SCREEN_LAYOUT, TestGame.ScreenId);
 	}
 
-	// Issue 23: in play, with neither fire button a double tap on the look side fires; a look drag turns by the aim
+	// Job 6: in play, with neither fire button a double tap on the look side fires; a look drag turns by the aim
 	// sensitivity, the other way up with Invert Y; the static joystick (centre 164, 584 until the layout is saved)
 	// pushes from its place and leaves the rest of the screen to looking, the dynamic one starts where the touch does.
 	[Fact]

@@ -86,7 +86,7 @@ public class SettingsTests
 		Drag(vFrom, vFrom - new Vector2(vStep * aFlags, 0f));
 	}
 
-	// Job 8 and issue 8: the language chosen on the scroller is saved on Back, every text follows it, and the next
+	// Job 8: the language chosen on the scroller is saved on Back, every text follows it, and the next
 	// start comes up in it; English again once English is saved.
 	[Fact]
 	public void TheLanguageChosenOnTheScrollerChangesTheTextsAndStaysAfterARestart()
@@ -195,7 +195,7 @@ public class SettingsTests
 		Engine.Frames(5);
 	}
 
-	// Job 7 and issue 7: a widget is selected and dragged, a pinch makes it bigger, the slider sets the HUD's
+	// Job 7: a widget is selected and dragged, a pinch makes it bigger, the slider sets the HUD's
 	// transparency; Done writes the LayoutConfig files, a line each through MyConfig.encrypt, and the next start
 	// reads them back.
 	[Fact]
@@ -498,7 +498,7 @@ public class SettingsTests
 		Assert.Equal(1, Config.mSelectedHeadIndex);
 	}
 
-	// Issue 9: the unlock asked from the soldier screen ends unpaid; as MyUIForm.onPurchaseComplete says, the
+	// Job 12: the unlock asked from the soldier screen ends unpaid; as MyUIForm.onPurchaseComplete says, the
 	// lobby then shows the payment error.
 	[Fact]
 	public void TheSoldierUnlockEndsUnpaidAndTheLobbyShowsThePaymentError()

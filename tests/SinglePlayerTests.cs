@@ -1,5 +1,5 @@
 // Job 13: the single player menu (19): Hunting, Gun range and Tutorial each go through the loading screen (17) to
-// their level, with the player at the level's start; these levels have no music of their own (issue 23).
+// their level, with the player at the level's start; these levels have no music of their own.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
