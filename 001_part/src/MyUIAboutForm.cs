@@ -393,7 +393,7 @@ public class MyUIAboutForm : MyUIForm
 	{
 		MyUIContext ctx = new MyUIContext();
 		ctx.errorId = aPurchased ? 11 : 12;
-		navigateBack(1, ctx);
+		navigateBack(MyUI.SCREEN_MAIN, ctx);
 	}
 	
 	/// <summary>
@@ -412,7 +412,7 @@ public class MyUIAboutForm : MyUIForm
 			// Left false, since the form is leaving.
 			mFormIsReady = false;
 			
-			navigateBack(1, null);
+			navigateBack(MyUI.SCREEN_MAIN, null);
 		}
 		else if (sender == mFacebookButton)
 		{

@@ -582,7 +582,7 @@ public class MyUIControlsForm : MyUIForm
 				myUIContext.multiplayer = mContext.multiplayer;
 				myUIContext.gameModeId = mContext.gameModeId;
 				myUIContext.teamGamePlay = mContext.teamGamePlay;
-				navigateBack(2, myUIContext);
+				navigateBack(MyUI.SCREEN_OPTIONS, myUIContext);
 			}
 			else if (sender == mDefaultButton)
 			{
@@ -600,7 +600,7 @@ public class MyUIControlsForm : MyUIForm
 				myUIContext2.multiplayer = mContext.multiplayer;
 				myUIContext2.gameModeId = mContext.gameModeId;
 				myUIContext2.teamGamePlay = mContext.teamGamePlay;
-				navigateTo(5, myUIContext2);
+				navigateTo(MyUI.SCREEN_LAYOUT, myUIContext2);
 			}
 		}
 	}

@@ -303,7 +303,7 @@ public class MyUICountryForm : MyUIForm
         {
             mFormIsReady = false;
             saveConfig();
-            navigateBack(2, new MyUIContext());
+            navigateBack(MyUI.SCREEN_OPTIONS, new MyUIContext());
         }		
 	}
 

@@ -86,7 +86,7 @@ public abstract class MyUIForm
     /// </summary>
     void onPurchaseComplete(string aProductId, bool aPurchased)
     {
-        if (mScreenId == 24 || mScreenId == 1) return;
+        if (mScreenId == MyUI.SCREEN_ABOUT || mScreenId == MyUI.SCREEN_MAIN) return;
         GameManager.debugLog("onPurchaseComplete(): " + aProductId + " --> " + aPurchased);
 
         mFormIsReady = false;
@@ -95,12 +95,12 @@ public abstract class MyUIForm
         {
             GameManager.Manager.disconnectFromMPServer();
             ctx.errorId = 14;
-            navigateBack(1, ctx);
+            navigateBack(MyUI.SCREEN_MAIN, ctx);
         }
         else
         {
             ctx.errorId = 10;
-            navigateBack(12, ctx);
+            navigateBack(MyUI.SCREEN_MPLOBBY, ctx);
         }
     }
 
@@ -616,7 +616,7 @@ public abstract class MyUIForm
             {
                 GameManager.Manager.gameMPReadyForStartMatchSequence = false;
                 mContext.matchRunning = true;
-                navigateTo(15, mContext);
+                navigateTo(MyUI.SCREEN_MPMATCH_SCORE, mContext);
             }
             else
             {
@@ -995,7 +995,7 @@ public abstract class MyUIForm
         GameManager.Manager.gameInfo = new MyUIGameInfo();
         GameManager.Manager.gameInfo.gameModeId = lContext.gameModeId;
         GameManager.Manager.gameInfo.levelName = lContext.levelName;
-        navigateTo(14, lContext);
+        navigateTo(MyUI.SCREEN_MPMATCH_CREATE, lContext);
     }
 }
 

@@ -192,7 +192,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		}
 		else
 		{
-			if (mScreenId != 5)
+			if (mScreenId != MyUI.SCREEN_LAYOUT)
 			{
 				  // Set opacity for joystick button
 				setWidgetsAlpha(mConfig.mHUDTransparency);
@@ -481,7 +481,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		mJoystickButton.highlightedTouchOffsets = new UIEdgeOffsets((int)(20 * UI.UIScaleFactor));
 		// The joystick is shown only on screen 5, and only when it is static or set visible, and
 		// only without an MFi controller.
-		mJoystickButton.hidden = mScreenId != 5 ||
+		mJoystickButton.hidden = mScreenId != MyUI.SCREEN_LAYOUT ||
 								 (!mConfig.mJoystickStatic && !mConfig.mJoystickVisible) ||
 								 lMFiControllerConnected; 
 		// The joystick default is twice the fire default. It is computed from the fire values, so
@@ -878,7 +878,7 @@ public class MyUIGameLayoutForm : MyUIForm
 
 		base.updateWidgetsAlpha(aDecrease);
 
-		if (mScreenId != 5)
+		if (mScreenId != MyUI.SCREEN_LAYOUT)
 		{
 			mRadar.updateWidgetsAlpha(aDecrease);
 		}
@@ -900,7 +900,7 @@ public class MyUIGameLayoutForm : MyUIForm
 				mFireButton.decreaseAlpha(0.15f);
 				mAimButton.decreaseAlpha(0.15f);
 				mFire2Button.decreaseAlpha(0.15f);
-				if (mScreenId == 5)
+				if (mScreenId == MyUI.SCREEN_LAYOUT)
 				{
 					mJoystickButton.decreaseAlpha(0.15f);
 				}
@@ -942,7 +942,7 @@ public class MyUIGameLayoutForm : MyUIForm
 				mFireButton.increaseAlpha(0.15f);
 				mAimButton.increaseAlpha(0.15f);
 				mFire2Button.increaseAlpha(0.15f);
-				if (mScreenId == 5)
+				if (mScreenId == MyUI.SCREEN_LAYOUT)
 				{
 					mJoystickButton.increaseAlpha(0.15f);
 				}
@@ -990,7 +990,7 @@ public class MyUIGameLayoutForm : MyUIForm
 
 		base.setWidgetsAlpha(aPercentage);
 
-		if (mScreenId != 5)
+		if (mScreenId != MyUI.SCREEN_LAYOUT)
 		{
 			mRadar.setWidgetsAlpha(aPercentage);
 		}
@@ -1010,7 +1010,7 @@ public class MyUIGameLayoutForm : MyUIForm
 			mFireButton.setAlpha(aPercentage);
 			mAimButton.setAlpha(aPercentage);
 			mFire2Button.setAlpha(aPercentage);
-			if (mScreenId == 5)
+			if (mScreenId == MyUI.SCREEN_LAYOUT)
 			{
 				mJoystickButton.setAlpha(aPercentage);
 			}
@@ -1804,7 +1804,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		// Bomb planting and grenades leave the weapon HUD as it is.
 		if (!string.IsNullOrEmpty(weaponName) && !weaponName.Equals("30BombPlanting") && !weaponName.Equals("31Grenades"))
 		{
-			if (mScreenId != 16)
+			if (mScreenId != MyUI.SCREEN_TUTORIAL)
 			{
 				updateWeaponVisibility(true);
 
@@ -2120,7 +2120,7 @@ public class MyUIGameLayoutForm : MyUIForm
 
 	private void updateAmmoAndClip()
 	{
-		if (mScreenId != 16)
+		if (mScreenId != MyUI.SCREEN_TUTORIAL)
 		{
 			int lWeaponId = mPlayerHandler.CurrentWeaponID.Get();
 			// Weapon 25 has no ammo or clip display.
@@ -2687,7 +2687,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		mFire2Button.hidden = !mConfig.mFireWith2Buttons || !aShow || lMFiControllerConnected;
 		mRunButton.hidden = !mConfig.mRunWithButton || !aShow || lMFiControllerConnected;
 		mAimButton.hidden = !aShow || lMFiControllerConnected;
-		if (mScreenId == 5)
+		if (mScreenId == MyUI.SCREEN_LAYOUT)
 		{
 			mJoystickButton.hidden = (!mConfig.mJoystickStatic && !mConfig.mJoystickVisible) || !aShow || lMFiControllerConnected;
 			mThrowableButton.hidden = !aShow || lMFiControllerConnected;
@@ -2721,7 +2721,7 @@ public class MyUIGameLayoutForm : MyUIForm
 			mRoundLabel.setAlpha(aShow ? mConfig.mHUDTransparency : 0.15f);
 		}
 
-		if (mScreenId != 5)
+		if (mScreenId != MyUI.SCREEN_LAYOUT)
 		{
 			mRadar.hidden = !aShow;
 			if (mContext.multiplayer && lCharacter.enabled)
@@ -2776,7 +2776,7 @@ public class MyUIGameLayoutForm : MyUIForm
 	protected void updateWeaponVisibility(bool aShow)
 	{
 		// Screen 16 never shows the weapon HUD.
-		if (mScreenId == 16)
+		if (mScreenId == MyUI.SCREEN_TUTORIAL)
 		{
 			aShow = false;
 		}
@@ -3088,6 +3088,6 @@ public class MyUIGameLayoutForm : MyUIForm
 		myUIContext.multiplayer = mContext.multiplayer;
 		myUIContext.gameModeId = mContext.gameModeId;
 		myUIContext.teamGamePlay = mContext.teamGamePlay;
-		navigateTo(2, myUIContext);
+		navigateTo(MyUI.SCREEN_OPTIONS, myUIContext);
 	}
 }

@@ -561,7 +561,7 @@ public class MyUIGameSettingsForm : MyUIForm {
 			lContext.gameModeId = mContext.gameModeId;
 			lContext.teamGamePlay = mContext.teamGamePlay;
 
-			navigateBack(2, lContext);
+			navigateBack(MyUI.SCREEN_OPTIONS, lContext);
 		}
 		else if (sender == mSendButton) {
 			GameManager.debugLog("mConfig.mUsername = " + mConfig.mUsername + " refferedBy = " + MyUI.getPlayerLoginInfo("u"));

@@ -330,7 +330,7 @@ public class MyUIGameWizardP1Form : MyUIForm
 					myUIContext.textColor = new Color(mColorAnim.sprite.color.r, mColorAnim.sprite.color.g, mColorAnim.sprite.color.b);
 				}
 			}
-			navigateTo(9, myUIContext);
+			navigateTo(MyUI.SCREEN_GAMEWIZARD_P2, myUIContext);
 		}
 	}
 

@@ -276,7 +276,7 @@ public class MyUIHelpForm : MyUIForm
         if (sender == mBackButton)
         {
             mFormIsReady = false;
-            navigateBack(2, new MyUIContext());
+            navigateBack(MyUI.SCREEN_OPTIONS, new MyUIContext());
         }
         else if (sender == mPreviousArrowButton)
         {

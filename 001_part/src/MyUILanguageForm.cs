@@ -325,7 +325,7 @@ public class MyUILanguageForm : MyUIForm
 			// navigates twice.
 			mFormIsReady = false;
 			saveConfig();
-			navigateBack(2, new MyUIContext());
+			navigateBack(MyUI.SCREEN_OPTIONS, new MyUIContext());
 		}
     }
 

@@ -664,7 +664,7 @@ public class MyUILayoutForm : MyUIGameLayoutForm
 			myUIContext.multiplayer = mContext.multiplayer;
 			myUIContext.gameModeId = mContext.gameModeId;
 			myUIContext.teamGamePlay = mContext.teamGamePlay;
-			navigateBack(4, myUIContext);
+			navigateBack(MyUI.SCREEN_CONTROLS, myUIContext);
 		}
 		else if (sender == mDefaultButton)
 		{

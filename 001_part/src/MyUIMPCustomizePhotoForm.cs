@@ -859,7 +859,7 @@ public class MyUIMPCustomizePhotoForm : MyUIForm
 			
 			saveConfig();
 			
-			navigateBack(12, null);
+			navigateBack(MyUI.SCREEN_MPLOBBY, null);
 		}
 		
 		else if (sender == mTakePhotoButton)

@@ -826,14 +826,14 @@ public class MyUIMPLobbyForm : MyUIForm
 			GameManager.Manager.Shutdown();
 
 			saveConfig();
-			navigateBack(1, null);
+			navigateBack(MyUI.SCREEN_MAIN, null);
 		}
 		else if (sender == mCustomizeFaceButton)
 		{
 			mFormIsReady = false;
 			m3DUICamera.GetComponent<Camera>().enabled = false;
 
-			navigateTo(13, null);
+			navigateTo(MyUI.SCREEN_MPCUSTOMIZE_PHOTO, null);
 		}
 		else if (sender == mPlayButton)
 		{
@@ -843,7 +843,7 @@ public class MyUIMPLobbyForm : MyUIForm
 			// Checking if the device is allowed to play the game
 			if(GameManager.Manager.IsAllowedDevice())
 			{
-				navigateTo(14, null);
+				navigateTo(MyUI.SCREEN_MPMATCH_CREATE, null);
 			}
 			else
 			{
@@ -851,7 +851,7 @@ public class MyUIMPLobbyForm : MyUIForm
 				saveConfig();
 				MyUIContext tBackCtx = new MyUIContext();
 				tBackCtx.errorId = 7;
-				navigateBack(1, tBackCtx);
+				navigateBack(MyUI.SCREEN_MAIN, tBackCtx);
 			}
 		}
 		else if (sender == mWeaponButton)
@@ -859,21 +859,21 @@ public class MyUIMPLobbyForm : MyUIForm
 			mFormIsReady = false;
 			m3DUICamera.GetComponent<Camera>().enabled = false;
 
-			navigateTo(22, null);
+			navigateTo(MyUI.SCREEN_MPWEAPONS, null);
 		}
 		else if (sender == mFriendsButton)
 		{
 			mFormIsReady = false;
 			m3DUICamera.GetComponent<Camera>().enabled = false;
 
-			navigateTo(21, null);
+			navigateTo(MyUI.SCREEN_MPFRIENDS, null);
 		}
 		else if (sender == mRankingButton)
 		{
 			mFormIsReady = false;
 			m3DUICamera.GetComponent<Camera>().enabled = false;
 			 
-			navigateTo(23, null);
+			navigateTo(MyUI.SCREEN_RANKING, null);
 		}
 		else if (sender == mCustomizeButton)
 		{
@@ -884,7 +884,7 @@ public class MyUIMPLobbyForm : MyUIForm
 				mFormIsReady = false;
 				m3DUICamera.GetComponent<Camera>().enabled = false;
 
-				navigateTo(27, null);
+				navigateTo(MyUI.SCREEN_SOLDIER, null);
 			}
 			else
 			{

@@ -536,14 +536,14 @@ public class MyUIMPMatchCreationForm : MyUIForm
 				GameManager.On_MP_Match_Quit();
 			}
 			mLoadingAnim.stopSpriteAnimation("anim");
-			navigateBack(12, null);
+			navigateBack(MyUI.SCREEN_MPLOBBY, null);
 		}
 		else if (sender == mVoteButton)
 		{
 			mFormIsReady = false;
 			UI.loadUIToolkit("UIToolkit_game");
 			GameManager.Manager.gameMPSelectingMatch = true;
-			navigateTo(8, null);
+			navigateTo(MyUI.SCREEN_GAMEWIZARD_P1, null);
 		}
 		else if (sender == mRandomButton)
 		{

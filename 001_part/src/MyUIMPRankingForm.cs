@@ -475,7 +475,7 @@ public class MyUIMPRankingForm : MyUIForm
 		{
 			// Clearing the ready flag blocks repeated taps while the navigation is in progress.
 			mFormIsReady = false;
-			navigateBack(12, null);
+			navigateBack(MyUI.SCREEN_MPLOBBY, null);
 		}
 	}
 

@@ -292,13 +292,13 @@ public class MyUIMainForm : MyUIForm
 		if (sender == mOptionsButton)
 		{
 			mFormIsReady = false;
-			navigateTo(2, new MyUIContext());
+			navigateTo(MyUI.SCREEN_OPTIONS, new MyUIContext());
 		}
 		//Singleplayer Button
 		else if (sender == mSingleplayerButton)
 		{
 			mFormIsReady = false;
-			navigateTo(19, null);
+			navigateTo(MyUI.SCREEN_SINGLEPLAYER, null);
 		}
 		//Multiplayer Button
 		else if (sender == mMultiplayerButton)
@@ -314,12 +314,12 @@ public class MyUIMainForm : MyUIForm
 				{
 					MyUIContext tempCtx = new MyUIContext();
 					tempCtx.hasAccount = true;
-					navigateTo(20, tempCtx);
+					navigateTo(MyUI.SCREEN_MPLOGIN, tempCtx);
 				}
 				else
 				{
 					MyUIContext tempCtx = new MyUIContext();
-					navigateTo(26, tempCtx);
+					navigateTo(MyUI.SCREEN_GUEST_PLAYER, tempCtx);
 				}
 			}
 			else
@@ -334,7 +334,7 @@ public class MyUIMainForm : MyUIForm
 		{
 			mFormIsReady = false;
 			MyUIContext tempCtx = new MyUIContext();
-			navigateTo(24, tempCtx);
+			navigateTo(MyUI.SCREEN_ABOUT, tempCtx);
 		}
 	}
 	#endregion

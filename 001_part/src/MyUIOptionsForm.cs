@@ -425,7 +425,7 @@ public class MyUIOptionsForm : MyUIForm
 			{
 				// Outside a match only the back button can reach this branch, because the other
 				// three are never created there.
-				navigateBack(1);
+				navigateBack(MyUI.SCREEN_MAIN);
 			}
 			else
 			{
@@ -465,7 +465,7 @@ public class MyUIOptionsForm : MyUIForm
 				aContext.multiplayer = this.mContext.multiplayer;
 				aContext.gameModeId = mContext.gameModeId;
 				aContext.teamGamePlay = mContext.teamGamePlay;
-				navigateBack(11, aContext);
+				navigateBack(MyUI.SCREEN_INGAME, aContext);
 			}
 		}
 		else if(sender == mSoundsButton)
@@ -480,7 +480,7 @@ public class MyUIOptionsForm : MyUIForm
 			aContext.multiplayer = this.mContext.multiplayer;
 			aContext.gameModeId = mContext.gameModeId;
 			aContext.teamGamePlay = mContext.teamGamePlay;
-			navigateTo(3, aContext);
+			navigateTo(MyUI.SCREEN_SOUND, aContext);
 		}
 		else if(sender == mControlsButton)
 		{
@@ -493,7 +493,7 @@ public class MyUIOptionsForm : MyUIForm
 			aContext.multiplayer = this.mContext.multiplayer;
 			aContext.gameModeId = mContext.gameModeId;
 			aContext.teamGamePlay = mContext.teamGamePlay;
-			navigateTo(4, aContext);
+			navigateTo(MyUI.SCREEN_CONTROLS, aContext);
 		}
 		else if (sender == mGameSettingButton)
 		{
@@ -506,7 +506,7 @@ public class MyUIOptionsForm : MyUIForm
 			aContext.multiplayer = this.mContext.multiplayer;
 			aContext.gameModeId = mContext.gameModeId;
 			aContext.teamGamePlay = mContext.teamGamePlay;
-			navigateTo(18, aContext);
+			navigateTo(MyUI.SCREEN_GAMESETTINGS, aContext);
 		}
 		else if(sender == mMainmenuButton)
 		{
@@ -530,17 +530,17 @@ public class MyUIOptionsForm : MyUIForm
 			mFormIsReady = false;
 			// Country, language and help are only reachable outside a match, so no context is
 			// passed.
-			navigateTo(6);
+			navigateTo(MyUI.SCREEN_COUNTRY);
 		}
 		else if(sender==mLanguageButton)
 		{
 			mFormIsReady = false;
-			navigateTo(7);
+			navigateTo(MyUI.SCREEN_LANGUAGE);
 		}
 		else if(sender==mHelpButton)
 		{
 			mFormIsReady = false;
-			navigateTo(25);
+			navigateTo(MyUI.SCREEN_HELP);
 		}
 	}
 	

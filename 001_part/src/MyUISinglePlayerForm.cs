@@ -140,7 +140,7 @@ public class MyUISinglePlayerForm : MyUIForm
 		}
 		if (sender == mBackButton) {
 			mFormIsReady = false;
-			navigateBack(1, null);
+			navigateBack(MyUI.SCREEN_MAIN, null);
 		}
 		else if (sender == mGunrangeButton) {
 			mFormIsReady = false;

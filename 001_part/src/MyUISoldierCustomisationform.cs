@@ -323,7 +323,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 				m3DUICamera.GetComponent<Camera>().enabled = false;
 				// Saving happens only on back. It is a no-op unless the unlock was purchased.
 				saveConfig();
-				navigateBack(12, null);
+				navigateBack(MyUI.SCREEN_MPLOBBY, null);
 			}
 			else if (sender == mPurchaseButton)
 			{

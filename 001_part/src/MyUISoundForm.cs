@@ -196,7 +196,7 @@ public class MyUISoundForm : MyUIForm
 			myUIContext.gameModeId = mContext.gameModeId;
 			myUIContext.teamGamePlay = mContext.teamGamePlay;
 			MyUIContext aContext = myUIContext;
-			navigateBack(2, aContext);
+			navigateBack(MyUI.SCREEN_OPTIONS, aContext);
 		}
 	}
 
