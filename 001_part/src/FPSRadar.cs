@@ -45,11 +45,11 @@ public class FPSRadar : MonoBehaviour
 	{
 		if (aDecrease)
 		{
-			mBackground.decreaseAlpha(0.15f);
+			mBackground.decreaseAlpha(MyUIForm.ALPHA_STEP);
 		}
 		else
 		{
-			mBackground.increaseAlpha(0.15f);
+			mBackground.increaseAlpha(MyUIForm.ALPHA_STEP);
 		}
 	}
 

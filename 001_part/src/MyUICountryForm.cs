@@ -172,61 +172,61 @@ public class MyUICountryForm : MyUIForm
 
 		if(aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mLabelEnter.decreaseAlpha(0.15f);
-			mLabelTip.decreaseAlpha(0.15f);
-			mEnterButton.decreaseAlpha(0.15f);
-			mTipButton.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mLabelEnter.decreaseAlpha(ALPHA_STEP);
+			mLabelTip.decreaseAlpha(ALPHA_STEP);
+			mEnterButton.decreaseAlpha(ALPHA_STEP);
+			mTipButton.decreaseAlpha(ALPHA_STEP);
 			
 			
-			mSelectedButton.decreaseAlpha(0.15f);
-			mLabelSelected.decreaseAlpha(0.15f);
+			mSelectedButton.decreaseAlpha(ALPHA_STEP);
+			mLabelSelected.decreaseAlpha(ALPHA_STEP);
 			
 
 			if (mConfig.mSelectedIndexCountry == 0)
 			{
-			    mCountriesButton[0].decreaseAlpha(0.15f);
-				mCountriesButton[1].decreaseAlpha(0.15f);
+			    mCountriesButton[0].decreaseAlpha(ALPHA_STEP);
+				mCountriesButton[1].decreaseAlpha(ALPHA_STEP);
 			}
 			else if (mConfig.mSelectedIndexCountry < mCountriesButton.Length - 2)
 			{
-				mCountriesButton[mConfig.mSelectedIndexCountry-1].decreaseAlpha(0.15f);
-				mCountriesButton[mConfig.mSelectedIndexCountry].decreaseAlpha(0.15f);
-				mCountriesButton[mConfig.mSelectedIndexCountry+1].decreaseAlpha(0.15f);
+				mCountriesButton[mConfig.mSelectedIndexCountry-1].decreaseAlpha(ALPHA_STEP);
+				mCountriesButton[mConfig.mSelectedIndexCountry].decreaseAlpha(ALPHA_STEP);
+				mCountriesButton[mConfig.mSelectedIndexCountry+1].decreaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mCountriesButton[mCountriesButton.Length - 2].decreaseAlpha(0.15f);
-				mCountriesButton[mCountriesButton.Length - 1].decreaseAlpha(0.15f);
+				mCountriesButton[mCountriesButton.Length - 2].decreaseAlpha(ALPHA_STEP);
+				mCountriesButton[mCountriesButton.Length - 1].decreaseAlpha(ALPHA_STEP);
 			}
 
 		}
 		else
 		{	
-			mVerticalPanel.increaseAlpha(0.15f);
-            mLabelEnter.increaseAlpha(0.15f);
-			mLabelTip.increaseAlpha(0.15f);
-			mEnterButton.increaseAlpha(0.15f);
-			mTipButton.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
+            mLabelEnter.increaseAlpha(ALPHA_STEP);
+			mLabelTip.increaseAlpha(ALPHA_STEP);
+			mEnterButton.increaseAlpha(ALPHA_STEP);
+			mTipButton.increaseAlpha(ALPHA_STEP);
 			
-			mSelectedButton.increaseAlpha(0.15f);
-			mLabelSelected.increaseAlpha(0.15f);
+			mSelectedButton.increaseAlpha(ALPHA_STEP);
+			mLabelSelected.increaseAlpha(ALPHA_STEP);
 
 			if (mConfig.mSelectedIndexCountry == 0)
 			{
-				mCountriesButton[0].increaseAlpha(0.15f);
-				mCountriesButton[1].increaseAlpha(0.15f);
+				mCountriesButton[0].increaseAlpha(ALPHA_STEP);
+				mCountriesButton[1].increaseAlpha(ALPHA_STEP);
 			}
 			else if (mConfig.mSelectedIndexCountry < mCountriesButton.Length - 2)
 			{
-				mCountriesButton[mConfig.mSelectedIndexCountry-1].increaseAlpha(0.15f);
-				mCountriesButton[mConfig.mSelectedIndexCountry].increaseAlpha(0.15f);
-				mCountriesButton[mConfig.mSelectedIndexCountry+1].increaseAlpha(0.15f);
+				mCountriesButton[mConfig.mSelectedIndexCountry-1].increaseAlpha(ALPHA_STEP);
+				mCountriesButton[mConfig.mSelectedIndexCountry].increaseAlpha(ALPHA_STEP);
+				mCountriesButton[mConfig.mSelectedIndexCountry+1].increaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mCountriesButton[mCountriesButton.Length - 2].increaseAlpha(0.15f);
-				mCountriesButton[mCountriesButton.Length - 1].increaseAlpha(0.15f);
+				mCountriesButton[mCountriesButton.Length - 2].increaseAlpha(ALPHA_STEP);
+				mCountriesButton[mCountriesButton.Length - 1].increaseAlpha(ALPHA_STEP);
 			}
 		}
 	}

@@ -69,18 +69,18 @@ public abstract class MyUIDialog
 	{
 		if(aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(MyUIForm.ALPHA_STEP);
 			if (mBackButton != null)
 			{
-				mBackButton.decreaseAlpha(0.15f);
+				mBackButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
 			}
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(MyUIForm.ALPHA_STEP);
 			if (mBackButton != null)
 			{
-				mBackButton.increaseAlpha(0.15f);
+				mBackButton.increaseAlpha(MyUIForm.ALPHA_STEP);
 			}
 		}
 	}

@@ -154,19 +154,19 @@ public class MyUIErrorDialog : MyUIDialog
 		
 		if(aDecrease)
 		{
-			mOkButton.decreaseAlpha(0.15f);
-			mOkCaption.decreaseAlpha(0.15f);
+			mOkButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+			mOkCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
 			
-			mMessageButton.decreaseAlpha(0.15f);
-			mMessageCaption.decreaseAlpha(0.15f);
+			mMessageButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+			mMessageCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
 		}
 		else
 		{
-			mOkButton.increaseAlpha(0.15f);
-			mOkCaption.increaseAlpha(0.15f);
+			mOkButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+			mOkCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
 			
-			mMessageButton.increaseAlpha(0.15f);
-			mMessageCaption.increaseAlpha(0.15f);
+			mMessageButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+			mMessageCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
 		}
 	}
 

@@ -735,11 +735,11 @@ public abstract class MyUIForm
         {
             if (aDecrease)
             {
-                mBackButton.decreaseAlpha(0.15f);
+                mBackButton.decreaseAlpha(ALPHA_STEP);
             }
             else
             {
-                mBackButton.increaseAlpha(0.15f);
+                mBackButton.increaseAlpha(ALPHA_STEP);
             }
         }
     }

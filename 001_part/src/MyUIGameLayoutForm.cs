@@ -897,85 +897,85 @@ public class MyUIGameLayoutForm : MyUIForm
 		{
 			if (!lMFiControllerConnected)
 			{
-				mFireButton.decreaseAlpha(0.15f);
-				mAimButton.decreaseAlpha(0.15f);
-				mFire2Button.decreaseAlpha(0.15f);
+				mFireButton.decreaseAlpha(ALPHA_STEP);
+				mAimButton.decreaseAlpha(ALPHA_STEP);
+				mFire2Button.decreaseAlpha(ALPHA_STEP);
 				if (mScreenId == MyUI.SCREEN_LAYOUT)
 				{
-					mJoystickButton.decreaseAlpha(0.15f);
+					mJoystickButton.decreaseAlpha(ALPHA_STEP);
 				}
-				mRunButton.decreaseAlpha(0.15f);
-				mJumpButton.decreaseAlpha(0.15f);
-				mThrowableButton.decreaseAlpha(0.15f);
-				mCrouchButton.decreaseAlpha(0.15f);
-				mChatButton.decreaseAlpha(0.15f);
-				mSlomoButton.decreaseAlpha(0.15f);
-				mSlomoButtonLayout.decreaseAlpha(0.15f);
-				mRadarButtonLayout.decreaseAlpha(0.15f);
-				mPauseButton.decreaseAlpha(0.15f);
-				mTurnButton.decreaseAlpha(0.15f);
+				mRunButton.decreaseAlpha(ALPHA_STEP);
+				mJumpButton.decreaseAlpha(ALPHA_STEP);
+				mThrowableButton.decreaseAlpha(ALPHA_STEP);
+				mCrouchButton.decreaseAlpha(ALPHA_STEP);
+				mChatButton.decreaseAlpha(ALPHA_STEP);
+				mSlomoButton.decreaseAlpha(ALPHA_STEP);
+				mSlomoButtonLayout.decreaseAlpha(ALPHA_STEP);
+				mRadarButtonLayout.decreaseAlpha(ALPHA_STEP);
+				mPauseButton.decreaseAlpha(ALPHA_STEP);
+				mTurnButton.decreaseAlpha(ALPHA_STEP);
 			}
-			mMainHud.decreaseAlpha(0.15f);
-			mWeaponButton.decreaseAlpha(0.15f);
-			mLabelAmmo.decreaseAlpha(0.15f);
-			mLabelClip.decreaseAlpha(0.15f);
-			mLabelHealth.decreaseAlpha(0.15f);
-			mLabelGameTime.decreaseAlpha(0.15f);
-			mRoundLabel.decreaseAlpha(0.15f);
-			mLabelVoiceChat.decreaseAlpha(0.15f);
-			mLabelTextChat.decreaseAlpha(0.15f);
-			mVoiceChatHud.decreaseAlpha(0.15f);
-			mLabelKillInfo.decreaseAlpha(0.15f);
-			mTeamHud.decreaseAlpha(0.15f);
-			mTeamHud1.decreaseAlpha(0.15f);
-			mTeamHud2.decreaseAlpha(0.15f);
-			mGameModeHud.decreaseAlpha(0.15f);
-			mLabelGlobalMessage.decreaseAlpha(0.15f);
-			mLabelGlobalMessageBG.decreaseAlpha(0.15f);
-			mPreviousArrowButton.decreaseAlpha(0.15f);
-			mNextArrowButton.decreaseAlpha(0.15f);
+			mMainHud.decreaseAlpha(ALPHA_STEP);
+			mWeaponButton.decreaseAlpha(ALPHA_STEP);
+			mLabelAmmo.decreaseAlpha(ALPHA_STEP);
+			mLabelClip.decreaseAlpha(ALPHA_STEP);
+			mLabelHealth.decreaseAlpha(ALPHA_STEP);
+			mLabelGameTime.decreaseAlpha(ALPHA_STEP);
+			mRoundLabel.decreaseAlpha(ALPHA_STEP);
+			mLabelVoiceChat.decreaseAlpha(ALPHA_STEP);
+			mLabelTextChat.decreaseAlpha(ALPHA_STEP);
+			mVoiceChatHud.decreaseAlpha(ALPHA_STEP);
+			mLabelKillInfo.decreaseAlpha(ALPHA_STEP);
+			mTeamHud.decreaseAlpha(ALPHA_STEP);
+			mTeamHud1.decreaseAlpha(ALPHA_STEP);
+			mTeamHud2.decreaseAlpha(ALPHA_STEP);
+			mGameModeHud.decreaseAlpha(ALPHA_STEP);
+			mLabelGlobalMessage.decreaseAlpha(ALPHA_STEP);
+			mLabelGlobalMessageBG.decreaseAlpha(ALPHA_STEP);
+			mPreviousArrowButton.decreaseAlpha(ALPHA_STEP);
+			mNextArrowButton.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
 			if (!lMFiControllerConnected)
 			{
-				mFireButton.increaseAlpha(0.15f);
-				mAimButton.increaseAlpha(0.15f);
-				mFire2Button.increaseAlpha(0.15f);
+				mFireButton.increaseAlpha(ALPHA_STEP);
+				mAimButton.increaseAlpha(ALPHA_STEP);
+				mFire2Button.increaseAlpha(ALPHA_STEP);
 				if (mScreenId == MyUI.SCREEN_LAYOUT)
 				{
-					mJoystickButton.increaseAlpha(0.15f);
+					mJoystickButton.increaseAlpha(ALPHA_STEP);
 				}
-				mRunButton.increaseAlpha(0.15f);
-				mJumpButton.increaseAlpha(0.15f);
-				mThrowableButton.increaseAlpha(0.15f);
-				mCrouchButton.increaseAlpha(0.15f);
-				mChatButton.increaseAlpha(0.15f);
-				mSlomoButton.increaseAlpha(0.15f);
-				mSlomoButtonLayout.increaseAlpha(0.15f);
-				mRadarButtonLayout.increaseAlpha(0.15f);
-				mPauseButton.increaseAlpha(0.15f);
-				mTurnButton.increaseAlpha(0.15f);
+				mRunButton.increaseAlpha(ALPHA_STEP);
+				mJumpButton.increaseAlpha(ALPHA_STEP);
+				mThrowableButton.increaseAlpha(ALPHA_STEP);
+				mCrouchButton.increaseAlpha(ALPHA_STEP);
+				mChatButton.increaseAlpha(ALPHA_STEP);
+				mSlomoButton.increaseAlpha(ALPHA_STEP);
+				mSlomoButtonLayout.increaseAlpha(ALPHA_STEP);
+				mRadarButtonLayout.increaseAlpha(ALPHA_STEP);
+				mPauseButton.increaseAlpha(ALPHA_STEP);
+				mTurnButton.increaseAlpha(ALPHA_STEP);
 			}
-			mMainHud.increaseAlpha(0.15f);
-			mWeaponButton.increaseAlpha(0.15f);
-			mLabelAmmo.increaseAlpha(0.15f);
-			mLabelClip.increaseAlpha(0.15f);
-			mLabelHealth.increaseAlpha(0.15f);
-			mLabelGameTime.increaseAlpha(0.15f);
-			mRoundLabel.increaseAlpha(0.15f);
-			mLabelVoiceChat.increaseAlpha(0.15f);
-			mLabelTextChat.increaseAlpha(0.15f);
-			mVoiceChatHud.increaseAlpha(0.15f);
-			mLabelKillInfo.increaseAlpha(0.15f);
-			mTeamHud.increaseAlpha(0.15f);
-			mTeamHud1.increaseAlpha(0.15f);
-			mTeamHud2.increaseAlpha(0.15f);
-			mGameModeHud.increaseAlpha(0.15f);
-			mLabelGlobalMessage.increaseAlpha(0.15f);
-			mLabelGlobalMessageBG.increaseAlpha(0.15f);
-			mPreviousArrowButton.increaseAlpha(0.15f);
-			mNextArrowButton.increaseAlpha(0.15f);
+			mMainHud.increaseAlpha(ALPHA_STEP);
+			mWeaponButton.increaseAlpha(ALPHA_STEP);
+			mLabelAmmo.increaseAlpha(ALPHA_STEP);
+			mLabelClip.increaseAlpha(ALPHA_STEP);
+			mLabelHealth.increaseAlpha(ALPHA_STEP);
+			mLabelGameTime.increaseAlpha(ALPHA_STEP);
+			mRoundLabel.increaseAlpha(ALPHA_STEP);
+			mLabelVoiceChat.increaseAlpha(ALPHA_STEP);
+			mLabelTextChat.increaseAlpha(ALPHA_STEP);
+			mVoiceChatHud.increaseAlpha(ALPHA_STEP);
+			mLabelKillInfo.increaseAlpha(ALPHA_STEP);
+			mTeamHud.increaseAlpha(ALPHA_STEP);
+			mTeamHud1.increaseAlpha(ALPHA_STEP);
+			mTeamHud2.increaseAlpha(ALPHA_STEP);
+			mGameModeHud.increaseAlpha(ALPHA_STEP);
+			mLabelGlobalMessage.increaseAlpha(ALPHA_STEP);
+			mLabelGlobalMessageBG.increaseAlpha(ALPHA_STEP);
+			mPreviousArrowButton.increaseAlpha(ALPHA_STEP);
+			mNextArrowButton.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

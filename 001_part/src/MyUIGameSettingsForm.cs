@@ -431,76 +431,76 @@ public class MyUIGameSettingsForm : MyUIForm {
 		if (aDecrease) {
 			// Every widget must be listed in all three alpha methods. A widget missing from one of
 			// them fades out of step with the rest of the screen.
-			mVerticalPanel.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
 			
-            mAutoSigninToggleButton.decreaseAlpha(0.15f);
-            mLabelOn.decreaseAlpha(0.15f);
-            mLabelOff.decreaseAlpha(0.15f);
-            mAutoLoginLabelButton.decreaseAlpha(0.15f);
-            mAutoLoginLabelCaption.decreaseAlpha(0.15f);
+            mAutoSigninToggleButton.decreaseAlpha(ALPHA_STEP);
+            mLabelOn.decreaseAlpha(ALPHA_STEP);
+            mLabelOff.decreaseAlpha(ALPHA_STEP);
+            mAutoLoginLabelButton.decreaseAlpha(ALPHA_STEP);
+            mAutoLoginLabelCaption.decreaseAlpha(ALPHA_STEP);
             
-            mInvertedYToggleButton.decreaseAlpha(0.15f);
-            mLabelOn1.decreaseAlpha(0.15f);
-            mLabelOff1.decreaseAlpha(0.15f);
-            mInvertedYLabelButton.decreaseAlpha(0.15f);
-            mInvertedYLabelCaption.decreaseAlpha(0.15f);
+            mInvertedYToggleButton.decreaseAlpha(ALPHA_STEP);
+            mLabelOn1.decreaseAlpha(ALPHA_STEP);
+            mLabelOff1.decreaseAlpha(ALPHA_STEP);
+            mInvertedYLabelButton.decreaseAlpha(ALPHA_STEP);
+            mInvertedYLabelCaption.decreaseAlpha(ALPHA_STEP);
             
-            mFPSLabelButton.decreaseAlpha(0.15f);
-            mFPSLabelCaption.decreaseAlpha(0.15f);
-            mNextArrowButton.decreaseAlpha(0.15f);
-            mPreviousArrowButton.decreaseAlpha(0.15f);
-            mFPSValueButton.decreaseAlpha(0.15f);
-            mFPSValueCaption.decreaseAlpha(0.15f);
+            mFPSLabelButton.decreaseAlpha(ALPHA_STEP);
+            mFPSLabelCaption.decreaseAlpha(ALPHA_STEP);
+            mNextArrowButton.decreaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton.decreaseAlpha(ALPHA_STEP);
+            mFPSValueButton.decreaseAlpha(ALPHA_STEP);
+            mFPSValueCaption.decreaseAlpha(ALPHA_STEP);
             
-            mGraphicLabelButton.decreaseAlpha(0.15f);
-            mGraphicLabelCaption.decreaseAlpha(0.15f);
-            mNextArrowButton1.decreaseAlpha(0.15f);
-            mPreviousArrowButton1.decreaseAlpha(0.15f);
-            mGraphicValueButton.decreaseAlpha(0.15f);
-            mGraphicValueCaption.decreaseAlpha(0.15f);
+            mGraphicLabelButton.decreaseAlpha(ALPHA_STEP);
+            mGraphicLabelCaption.decreaseAlpha(ALPHA_STEP);
+            mNextArrowButton1.decreaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton1.decreaseAlpha(ALPHA_STEP);
+            mGraphicValueButton.decreaseAlpha(ALPHA_STEP);
+            mGraphicValueCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mReferralTitleButton.decreaseAlpha(0.15f);
-			mReferralTitleCaption.decreaseAlpha(0.15f);
-			mSendButton.decreaseAlpha(0.15f);
-			mSendCaption.decreaseAlpha(0.15f);
-			mReferralStatusButton.decreaseAlpha(0.15f);
-			mReferralStatusCaption.decreaseAlpha(0.15f);
+			mReferralTitleButton.decreaseAlpha(ALPHA_STEP);
+			mReferralTitleCaption.decreaseAlpha(ALPHA_STEP);
+			mSendButton.decreaseAlpha(ALPHA_STEP);
+			mSendCaption.decreaseAlpha(ALPHA_STEP);
+			mReferralStatusButton.decreaseAlpha(ALPHA_STEP);
+			mReferralStatusCaption.decreaseAlpha(ALPHA_STEP);
 		}
 		else {
-			mVerticalPanel.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
 			
-            mAutoSigninToggleButton.increaseAlpha(0.15f);
-            mLabelOn.increaseAlpha(0.15f);
-            mLabelOff.increaseAlpha(0.15f);
-            mAutoLoginLabelButton.increaseAlpha(0.15f);
-            mAutoLoginLabelCaption.increaseAlpha(0.15f);
+            mAutoSigninToggleButton.increaseAlpha(ALPHA_STEP);
+            mLabelOn.increaseAlpha(ALPHA_STEP);
+            mLabelOff.increaseAlpha(ALPHA_STEP);
+            mAutoLoginLabelButton.increaseAlpha(ALPHA_STEP);
+            mAutoLoginLabelCaption.increaseAlpha(ALPHA_STEP);
             
-            mInvertedYToggleButton.increaseAlpha(0.15f);
-            mLabelOn1.increaseAlpha(0.15f);
-            mLabelOff1.increaseAlpha(0.15f);
-            mInvertedYLabelButton.increaseAlpha(0.15f);
-            mInvertedYLabelCaption.increaseAlpha(0.15f);
+            mInvertedYToggleButton.increaseAlpha(ALPHA_STEP);
+            mLabelOn1.increaseAlpha(ALPHA_STEP);
+            mLabelOff1.increaseAlpha(ALPHA_STEP);
+            mInvertedYLabelButton.increaseAlpha(ALPHA_STEP);
+            mInvertedYLabelCaption.increaseAlpha(ALPHA_STEP);
             
-            mFPSLabelButton.increaseAlpha(0.15f);
-            mFPSLabelCaption.increaseAlpha(0.15f);
-            mNextArrowButton.increaseAlpha(0.15f);
-            mPreviousArrowButton.increaseAlpha(0.15f);
-            mFPSValueButton.increaseAlpha(0.15f);
-            mFPSValueCaption.increaseAlpha(0.15f);
+            mFPSLabelButton.increaseAlpha(ALPHA_STEP);
+            mFPSLabelCaption.increaseAlpha(ALPHA_STEP);
+            mNextArrowButton.increaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton.increaseAlpha(ALPHA_STEP);
+            mFPSValueButton.increaseAlpha(ALPHA_STEP);
+            mFPSValueCaption.increaseAlpha(ALPHA_STEP);
             
-            mGraphicLabelButton.increaseAlpha(0.15f);
-            mGraphicLabelCaption.increaseAlpha(0.15f);
-            mNextArrowButton1.increaseAlpha(0.15f);
-            mPreviousArrowButton1.increaseAlpha(0.15f);
-            mGraphicValueButton.increaseAlpha(0.15f);
-            mGraphicValueCaption.increaseAlpha(0.15f);
+            mGraphicLabelButton.increaseAlpha(ALPHA_STEP);
+            mGraphicLabelCaption.increaseAlpha(ALPHA_STEP);
+            mNextArrowButton1.increaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton1.increaseAlpha(ALPHA_STEP);
+            mGraphicValueButton.increaseAlpha(ALPHA_STEP);
+            mGraphicValueCaption.increaseAlpha(ALPHA_STEP);
 			
-			mReferralTitleButton.increaseAlpha(0.15f);
-			mReferralTitleCaption.increaseAlpha(0.15f);
-			mSendButton.increaseAlpha(0.15f);
-			mSendCaption.increaseAlpha(0.15f);
-			mReferralStatusButton.increaseAlpha(0.15f);
-			mReferralStatusCaption.increaseAlpha(0.15f);
+			mReferralTitleButton.increaseAlpha(ALPHA_STEP);
+			mReferralTitleCaption.increaseAlpha(ALPHA_STEP);
+			mSendButton.increaseAlpha(ALPHA_STEP);
+			mSendCaption.increaseAlpha(ALPHA_STEP);
+			mReferralStatusButton.increaseAlpha(ALPHA_STEP);
+			mReferralStatusCaption.increaseAlpha(ALPHA_STEP);
 		}
 	}
 	

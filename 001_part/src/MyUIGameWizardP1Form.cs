@@ -189,41 +189,41 @@ public class MyUIGameWizardP1Form : MyUIForm
 	{
 		if (aDecrease)
 		{
-			mLabelScreenTitle.decreaseAlpha(0.15f);
-			mScreenTitleButton.decreaseAlpha(0.15f);
-			mLabelSelected.decreaseAlpha(0.15f);
-			mDescSelected.decreaseAlpha(0.15f);
+			mLabelScreenTitle.decreaseAlpha(ALPHA_STEP);
+			mScreenTitleButton.decreaseAlpha(ALPHA_STEP);
+			mLabelSelected.decreaseAlpha(ALPHA_STEP);
+			mDescSelected.decreaseAlpha(ALPHA_STEP);
 			if (mLabelSelected.parentUIObject != null)
 			{
-				mGameButton[mSelectedIndex].decreaseAlpha(0.15f);
+				mGameButton[mSelectedIndex].decreaseAlpha(ALPHA_STEP);
 			}
-			mContinueButton.decreaseAlpha(0.15f);
-			mContinueCaption.decreaseAlpha(0.15f);
-			mNextArrowButton.decreaseAlpha(0.15f);
-			mPreviousArrowButton.decreaseAlpha(0.15f);
-			mPreviousButton.decreaseAlpha(0.15f);
-			mPreviousCaption.decreaseAlpha(0.15f);
-			mCounterButton.decreaseAlpha(0.15f);
-			mCounterCaption.decreaseAlpha(0.15f);
+			mContinueButton.decreaseAlpha(ALPHA_STEP);
+			mContinueCaption.decreaseAlpha(ALPHA_STEP);
+			mNextArrowButton.decreaseAlpha(ALPHA_STEP);
+			mPreviousArrowButton.decreaseAlpha(ALPHA_STEP);
+			mPreviousButton.decreaseAlpha(ALPHA_STEP);
+			mPreviousCaption.decreaseAlpha(ALPHA_STEP);
+			mCounterButton.decreaseAlpha(ALPHA_STEP);
+			mCounterCaption.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mLabelScreenTitle.increaseAlpha(0.15f);
-			mScreenTitleButton.increaseAlpha(0.15f);
-			mLabelSelected.increaseAlpha(0.15f);
-			mDescSelected.increaseAlpha(0.15f);
+			mLabelScreenTitle.increaseAlpha(ALPHA_STEP);
+			mScreenTitleButton.increaseAlpha(ALPHA_STEP);
+			mLabelSelected.increaseAlpha(ALPHA_STEP);
+			mDescSelected.increaseAlpha(ALPHA_STEP);
 			if (mLabelSelected.parentUIObject != null)
 			{
-				mGameButton[mSelectedIndex].increaseAlpha(0.15f);
+				mGameButton[mSelectedIndex].increaseAlpha(ALPHA_STEP);
 			}
-			mContinueButton.increaseAlpha(0.15f);
-			mContinueCaption.increaseAlpha(0.15f);
-			mNextArrowButton.increaseAlpha(0.15f);
-			mPreviousArrowButton.increaseAlpha(0.15f);
-			mPreviousButton.increaseAlpha(0.15f);
-			mPreviousCaption.increaseAlpha(0.15f);
-			mCounterButton.increaseAlpha(0.15f);
-			mCounterCaption.increaseAlpha(0.15f);
+			mContinueButton.increaseAlpha(ALPHA_STEP);
+			mContinueCaption.increaseAlpha(ALPHA_STEP);
+			mNextArrowButton.increaseAlpha(ALPHA_STEP);
+			mPreviousArrowButton.increaseAlpha(ALPHA_STEP);
+			mPreviousButton.increaseAlpha(ALPHA_STEP);
+			mPreviousCaption.increaseAlpha(ALPHA_STEP);
+			mCounterButton.increaseAlpha(ALPHA_STEP);
+			mCounterCaption.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

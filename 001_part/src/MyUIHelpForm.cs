@@ -208,39 +208,39 @@ public class MyUIHelpForm : MyUIForm
 
         if (aDecrease)
         {
-            mLabelScreenTitle.decreaseAlpha(0.15f);
-            mScreenTitleButton.decreaseAlpha(0.15f);
+            mLabelScreenTitle.decreaseAlpha(ALPHA_STEP);
+            mScreenTitleButton.decreaseAlpha(ALPHA_STEP);
 
-            mLabelSelected.decreaseAlpha(0.15f);
-            mDescSelected.decreaseAlpha(0.15f);
+            mLabelSelected.decreaseAlpha(ALPHA_STEP);
+            mDescSelected.decreaseAlpha(ALPHA_STEP);
             if (mLabelSelected.parentUIObject != null)
-                mGameButton[mSelectedIndex].decreaseAlpha(0.15f);
+                mGameButton[mSelectedIndex].decreaseAlpha(ALPHA_STEP);
 
-            mNextArrowButton.decreaseAlpha(0.15f);
-            mPreviousArrowButton.decreaseAlpha(0.15f);
-            mPreviousButton.decreaseAlpha(0.15f);
-            mPreviousCaption.decreaseAlpha(0.15f);
+            mNextArrowButton.decreaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton.decreaseAlpha(ALPHA_STEP);
+            mPreviousButton.decreaseAlpha(ALPHA_STEP);
+            mPreviousCaption.decreaseAlpha(ALPHA_STEP);
 
-            mCounterButton.decreaseAlpha(0.15f);
-            mCounterCaption.decreaseAlpha(0.15f);
+            mCounterButton.decreaseAlpha(ALPHA_STEP);
+            mCounterCaption.decreaseAlpha(ALPHA_STEP);
         }
         else
         {
-            mLabelScreenTitle.increaseAlpha(0.15f);
-            mScreenTitleButton.increaseAlpha(0.15f);
+            mLabelScreenTitle.increaseAlpha(ALPHA_STEP);
+            mScreenTitleButton.increaseAlpha(ALPHA_STEP);
 
-            mLabelSelected.increaseAlpha(0.15f);
-            mDescSelected.increaseAlpha(0.15f);
+            mLabelSelected.increaseAlpha(ALPHA_STEP);
+            mDescSelected.increaseAlpha(ALPHA_STEP);
             if (mLabelSelected.parentUIObject != null)
-                mGameButton[mSelectedIndex].increaseAlpha(0.15f);
+                mGameButton[mSelectedIndex].increaseAlpha(ALPHA_STEP);
 
-            mNextArrowButton.increaseAlpha(0.15f);
-            mPreviousArrowButton.increaseAlpha(0.15f);
-            mPreviousButton.increaseAlpha(0.15f);
-            mPreviousCaption.increaseAlpha(0.15f);
+            mNextArrowButton.increaseAlpha(ALPHA_STEP);
+            mPreviousArrowButton.increaseAlpha(ALPHA_STEP);
+            mPreviousButton.increaseAlpha(ALPHA_STEP);
+            mPreviousCaption.increaseAlpha(ALPHA_STEP);
 
-            mCounterButton.increaseAlpha(0.15f);
-            mCounterCaption.increaseAlpha(0.15f);
+            mCounterButton.increaseAlpha(ALPHA_STEP);
+            mCounterCaption.increaseAlpha(ALPHA_STEP);
         }        
     }
 

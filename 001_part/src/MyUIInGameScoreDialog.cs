@@ -170,17 +170,17 @@ public class MyUIInGameScoreDialog : MyUIDialog
 
         if (aDecrease)
         {
-            mRedButton.decreaseAlpha(0.15f);
-            mRedCaption.decreaseAlpha(0.15f);
-            mGreenButton.decreaseAlpha(0.15f);
-            mGreenCaption.decreaseAlpha(0.15f);
+            mRedButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mRedCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mGreenButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mGreenCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
         }
         else
         {
-            mRedButton.increaseAlpha(0.15f);
-            mRedCaption.increaseAlpha(0.15f);
-            mGreenButton.increaseAlpha(0.15f);
-            mGreenCaption.increaseAlpha(0.15f);
+            mRedButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mRedCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mGreenButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mGreenCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
         }
     }
 

@@ -200,57 +200,57 @@ public class MyUILanguageForm : MyUIForm
 
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-            mLabelEnter.decreaseAlpha(0.15f);
-            mEnterButton.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+            mLabelEnter.decreaseAlpha(ALPHA_STEP);
+            mEnterButton.decreaseAlpha(ALPHA_STEP);
 
-			mSelectedButton.decreaseAlpha(0.15f);
-            mLabelSelected.decreaseAlpha(0.15f);
+			mSelectedButton.decreaseAlpha(ALPHA_STEP);
+            mLabelSelected.decreaseAlpha(ALPHA_STEP);
 
 			// Only the flags around the selection are faded: the first two at the start, the
 			// selection and its neighbours in the middle, and the last two near the end.
 			if (mConfig.mSelectedLangIndexCountry == 0)
 			{
-				mLanguagesButton[0].decreaseAlpha(0.15f);
-				mLanguagesButton[1].decreaseAlpha(0.15f);
+				mLanguagesButton[0].decreaseAlpha(ALPHA_STEP);
+				mLanguagesButton[1].decreaseAlpha(ALPHA_STEP);
 
 			}
 			else if (mConfig.mSelectedLangIndexCountry < mLanguagesButton.Length - 2)
 			{
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry - 1].decreaseAlpha(0.15f);
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry].decreaseAlpha(0.15f);
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry + 1].decreaseAlpha(0.15f);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry - 1].decreaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry].decreaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry + 1].decreaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mLanguagesButton[mLanguagesButton.Length - 2].decreaseAlpha(0.15f);
-				mLanguagesButton[mLanguagesButton.Length - 1].decreaseAlpha(0.15f);
+				mLanguagesButton[mLanguagesButton.Length - 2].decreaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mLanguagesButton.Length - 1].decreaseAlpha(ALPHA_STEP);
 			}
 		}
 		else
 		{
-            mVerticalPanel.increaseAlpha(0.15f);
-            mLabelEnter.increaseAlpha(0.15f);
-            mEnterButton.increaseAlpha(0.15f);
+            mVerticalPanel.increaseAlpha(ALPHA_STEP);
+            mLabelEnter.increaseAlpha(ALPHA_STEP);
+            mEnterButton.increaseAlpha(ALPHA_STEP);
 
-			mSelectedButton.increaseAlpha(0.15f);
-            mLabelSelected.increaseAlpha(0.15f);
+			mSelectedButton.increaseAlpha(ALPHA_STEP);
+            mLabelSelected.increaseAlpha(ALPHA_STEP);
 			
 			if (mConfig.mSelectedLangIndexCountry == 0)
 			{
-				mLanguagesButton[0].increaseAlpha(0.15f);
-				mLanguagesButton[1].increaseAlpha(0.15f);
+				mLanguagesButton[0].increaseAlpha(ALPHA_STEP);
+				mLanguagesButton[1].increaseAlpha(ALPHA_STEP);
 			}
 			else if (mConfig.mSelectedLangIndexCountry < mLanguagesButton.Length - 2)
 			{
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry - 1].increaseAlpha(0.15f);
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry].increaseAlpha(0.15f);
-				mLanguagesButton[mConfig.mSelectedLangIndexCountry + 1].increaseAlpha(0.15f);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry - 1].increaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry].increaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mConfig.mSelectedLangIndexCountry + 1].increaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mLanguagesButton[mLanguagesButton.Length - 2].increaseAlpha(0.15f);
-				mLanguagesButton[mLanguagesButton.Length - 1].increaseAlpha(0.15f);
+				mLanguagesButton[mLanguagesButton.Length - 2].increaseAlpha(ALPHA_STEP);
+				mLanguagesButton[mLanguagesButton.Length - 1].increaseAlpha(ALPHA_STEP);
 			}
 		}
 	}

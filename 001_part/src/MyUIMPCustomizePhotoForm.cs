@@ -627,63 +627,63 @@ public class MyUIMPCustomizePhotoForm : MyUIForm
 		
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
 			
-			mPhotoTipsButton.decreaseAlpha(0.15f);
-			mPhotoTipsCaption.decreaseAlpha(0.15f);
+			mPhotoTipsButton.decreaseAlpha(ALPHA_STEP);
+			mPhotoTipsCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mPhotoRemoveButton.decreaseAlpha(0.15f);
-			mPhotoRemoveCaption.decreaseAlpha(0.15f);
+			mPhotoRemoveButton.decreaseAlpha(ALPHA_STEP);
+			mPhotoRemoveCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mSale1Button.decreaseAlpha(0.15f);
-			mSale1Caption.decreaseAlpha(0.15f);
+			mSale1Button.decreaseAlpha(ALPHA_STEP);
+			mSale1Caption.decreaseAlpha(ALPHA_STEP);
 			
-			mSale2Button.decreaseAlpha(0.15f);
-			mSale2Caption.decreaseAlpha(0.15f);
+			mSale2Button.decreaseAlpha(ALPHA_STEP);
+			mSale2Caption.decreaseAlpha(ALPHA_STEP);
 			
-			mSale3Button.decreaseAlpha(0.15f);
-			mSale3Caption.decreaseAlpha(0.15f);
+			mSale3Button.decreaseAlpha(ALPHA_STEP);
+			mSale3Caption.decreaseAlpha(ALPHA_STEP);
 			
-			mPhotoButton.decreaseAlpha(0.15f);
-			mPhotoButtonOveray.decreaseAlpha(0.15f);
+			mPhotoButton.decreaseAlpha(ALPHA_STEP);
+			mPhotoButtonOveray.decreaseAlpha(ALPHA_STEP);
 			
-			mTakePhotoButton.decreaseAlpha(0.15f);
-			mTakePhotoCaption.decreaseAlpha(0.15f);
+			mTakePhotoButton.decreaseAlpha(ALPHA_STEP);
+			mTakePhotoCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mPurchaseButton.decreaseAlpha(0.15f);
-			mPurchaseCaption.decreaseAlpha(0.15f);
+			mPurchaseButton.decreaseAlpha(ALPHA_STEP);
+			mPurchaseCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mPhotoTurnButton.decreaseAlpha(0.15f);
+			mPhotoTurnButton.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
 			
-			mPhotoTipsButton.increaseAlpha(0.15f);
-			mPhotoTipsCaption.increaseAlpha(0.15f);
+			mPhotoTipsButton.increaseAlpha(ALPHA_STEP);
+			mPhotoTipsCaption.increaseAlpha(ALPHA_STEP);
 			
-			mPhotoRemoveButton.increaseAlpha(0.15f);
-			mPhotoRemoveCaption.increaseAlpha(0.15f);
+			mPhotoRemoveButton.increaseAlpha(ALPHA_STEP);
+			mPhotoRemoveCaption.increaseAlpha(ALPHA_STEP);
 			
-			mSale1Button.increaseAlpha(0.15f);
-			mSale1Caption.increaseAlpha(0.15f);
+			mSale1Button.increaseAlpha(ALPHA_STEP);
+			mSale1Caption.increaseAlpha(ALPHA_STEP);
 			
-			mSale2Button.increaseAlpha(0.15f);
-			mSale2Caption.increaseAlpha(0.15f);
+			mSale2Button.increaseAlpha(ALPHA_STEP);
+			mSale2Caption.increaseAlpha(ALPHA_STEP);
 			
-			mSale3Button.increaseAlpha(0.15f);
-			mSale3Caption.increaseAlpha(0.15f);
+			mSale3Button.increaseAlpha(ALPHA_STEP);
+			mSale3Caption.increaseAlpha(ALPHA_STEP);
 			
-			mPhotoButton.increaseAlpha(0.15f);
-			mPhotoButtonOveray.increaseAlpha(0.15f);
+			mPhotoButton.increaseAlpha(ALPHA_STEP);
+			mPhotoButtonOveray.increaseAlpha(ALPHA_STEP);
 			
-			mTakePhotoButton.increaseAlpha(0.15f);
-			mTakePhotoCaption.increaseAlpha(0.15f);
+			mTakePhotoButton.increaseAlpha(ALPHA_STEP);
+			mTakePhotoCaption.increaseAlpha(ALPHA_STEP);
 			
-			mPurchaseButton.increaseAlpha(0.15f);
-			mPurchaseCaption.increaseAlpha(0.15f);
+			mPurchaseButton.increaseAlpha(ALPHA_STEP);
+			mPurchaseCaption.increaseAlpha(ALPHA_STEP);
 			
-			mPhotoTurnButton.increaseAlpha(0.15f);
+			mPhotoTurnButton.increaseAlpha(ALPHA_STEP);
 		}
 	}
 	

@@ -440,21 +440,21 @@ public class MyUIMPFriendsForm : MyUIForm {
 		}
 		
 		if (aDecrease) {
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mTitleButton.decreaseAlpha(0.15f);
-			mTitleCaption.decreaseAlpha(0.15f);
-			mMsgButton.decreaseAlpha(0.15f);
-			mMsgCaption.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mTitleButton.decreaseAlpha(ALPHA_STEP);
+			mTitleCaption.decreaseAlpha(ALPHA_STEP);
+			mMsgButton.decreaseAlpha(ALPHA_STEP);
+			mMsgCaption.decreaseAlpha(ALPHA_STEP);
 			
 			// Name labels are cleared while fading out because they are drawn apart from the faded
 			// widgets.
 			MyUI.clearPlayerNameInfo();
 		} else {
-			mVerticalPanel.increaseAlpha(0.15f);
-			mTitleButton.increaseAlpha(0.15f);
-			mTitleCaption.increaseAlpha(0.15f);
-			mMsgButton.increaseAlpha(0.15f);
-			mMsgCaption.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
+			mTitleButton.increaseAlpha(ALPHA_STEP);
+			mTitleCaption.increaseAlpha(ALPHA_STEP);
+			mMsgButton.increaseAlpha(ALPHA_STEP);
+			mMsgCaption.increaseAlpha(ALPHA_STEP);
 		}
 	}
 	

@@ -504,99 +504,99 @@ public class MyUIMPLobbyForm : MyUIForm
 	
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
 			
-			mFriendsButton.decreaseAlpha(0.15f);
-			mRankingButton.decreaseAlpha(0.15f);
-			mCustomizeFaceButton.decreaseAlpha(0.15f);
-			mScoreButton.decreaseAlpha(0.15f);
-			mScoreCaption.decreaseAlpha(0.15f);
-			mRankButton.decreaseAlpha(0.15f);
-			mRankCaption.decreaseAlpha(0.15f);
-			mNameButton.decreaseAlpha(0.15f);
-			mNameCaption.decreaseAlpha(0.15f);
+			mFriendsButton.decreaseAlpha(ALPHA_STEP);
+			mRankingButton.decreaseAlpha(ALPHA_STEP);
+			mCustomizeFaceButton.decreaseAlpha(ALPHA_STEP);
+			mScoreButton.decreaseAlpha(ALPHA_STEP);
+			mScoreCaption.decreaseAlpha(ALPHA_STEP);
+			mRankButton.decreaseAlpha(ALPHA_STEP);
+			mRankCaption.decreaseAlpha(ALPHA_STEP);
+			mNameButton.decreaseAlpha(ALPHA_STEP);
+			mNameCaption.decreaseAlpha(ALPHA_STEP);
 			
-			mCountryButton.decreaseAlpha(0.15f);
+			mCountryButton.decreaseAlpha(ALPHA_STEP);
 
-			mWeaponButton.decreaseAlpha(0.15f);
+			mWeaponButton.decreaseAlpha(ALPHA_STEP);
 
-			mGamePlayedButton.decreaseAlpha(0.15f);
-			mGamePlayedCaption.decreaseAlpha(0.15f);
+			mGamePlayedButton.decreaseAlpha(ALPHA_STEP);
+			mGamePlayedCaption.decreaseAlpha(ALPHA_STEP);
 
-			mKillsButton.decreaseAlpha(0.15f);
-			mKillsCaption.decreaseAlpha(0.15f);
+			mKillsButton.decreaseAlpha(ALPHA_STEP);
+			mKillsCaption.decreaseAlpha(ALPHA_STEP);
 
-			mDeathsButton.decreaseAlpha(0.15f);
-			mDeathsCaption.decreaseAlpha(0.15f);
+			mDeathsButton.decreaseAlpha(ALPHA_STEP);
+			mDeathsCaption.decreaseAlpha(ALPHA_STEP);
 
-			mRatioButton.decreaseAlpha(0.15f);
-			mRatioCaption.decreaseAlpha(0.15f);
+			mRatioButton.decreaseAlpha(ALPHA_STEP);
+			mRatioCaption.decreaseAlpha(ALPHA_STEP);
 
-			mHeadshotButton.decreaseAlpha(0.15f);
-			mHeadshotCaption.decreaseAlpha(0.15f);
+			mHeadshotButton.decreaseAlpha(ALPHA_STEP);
+			mHeadshotCaption.decreaseAlpha(ALPHA_STEP);
 
-			mRegionsButton.decreaseAlpha(0.15f);
-			mServerButton.decreaseAlpha(0.15f);
-			mServerCaption.decreaseAlpha(0.15f);
-			mPingButton.decreaseAlpha(0.15f);
-			mPingCaption.decreaseAlpha(0.15f);
+			mRegionsButton.decreaseAlpha(ALPHA_STEP);
+			mServerButton.decreaseAlpha(ALPHA_STEP);
+			mServerCaption.decreaseAlpha(ALPHA_STEP);
+			mPingButton.decreaseAlpha(ALPHA_STEP);
+			mPingCaption.decreaseAlpha(ALPHA_STEP);
 
-			mCustomizeButton.decreaseAlpha(0.15f);
-			mCustomizeCaption.decreaseAlpha(0.15f);
+			mCustomizeButton.decreaseAlpha(ALPHA_STEP);
+			mCustomizeCaption.decreaseAlpha(ALPHA_STEP);
 
-			mRemoveAdsButton.decreaseAlpha(0.15f);
-			mRemoveAdsCaption.decreaseAlpha(0.15f);
+			mRemoveAdsButton.decreaseAlpha(ALPHA_STEP);
+			mRemoveAdsCaption.decreaseAlpha(ALPHA_STEP);
 
-			mPlayButton.decreaseAlpha(0.15f);
-			mPlayCaption.decreaseAlpha(0.15f);
+			mPlayButton.decreaseAlpha(ALPHA_STEP);
+			mPlayCaption.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
 
-			mFriendsButton.increaseAlpha(0.15f);
-			mRankingButton.increaseAlpha(0.15f);
-			mCustomizeFaceButton.increaseAlpha(0.15f);
-			mScoreButton.increaseAlpha(0.15f);
-			mScoreCaption.increaseAlpha(0.15f);
-			mRankButton.increaseAlpha(0.15f);
-			mRankCaption.increaseAlpha(0.15f);
-			mNameButton.increaseAlpha(0.15f);
-			mNameCaption.increaseAlpha(0.15f);
+			mFriendsButton.increaseAlpha(ALPHA_STEP);
+			mRankingButton.increaseAlpha(ALPHA_STEP);
+			mCustomizeFaceButton.increaseAlpha(ALPHA_STEP);
+			mScoreButton.increaseAlpha(ALPHA_STEP);
+			mScoreCaption.increaseAlpha(ALPHA_STEP);
+			mRankButton.increaseAlpha(ALPHA_STEP);
+			mRankCaption.increaseAlpha(ALPHA_STEP);
+			mNameButton.increaseAlpha(ALPHA_STEP);
+			mNameCaption.increaseAlpha(ALPHA_STEP);
 
 			mCountryButton.setAlpha(0.3f);
 
-			mWeaponButton.increaseAlpha(0.15f);
+			mWeaponButton.increaseAlpha(ALPHA_STEP);
 
-			mGamePlayedButton.increaseAlpha(0.15f);
-			mGamePlayedCaption.increaseAlpha(0.15f);
+			mGamePlayedButton.increaseAlpha(ALPHA_STEP);
+			mGamePlayedCaption.increaseAlpha(ALPHA_STEP);
 
-			mKillsButton.increaseAlpha(0.15f);
-			mKillsCaption.increaseAlpha(0.15f);
+			mKillsButton.increaseAlpha(ALPHA_STEP);
+			mKillsCaption.increaseAlpha(ALPHA_STEP);
 
-			mDeathsButton.increaseAlpha(0.15f);
-			mDeathsCaption.increaseAlpha(0.15f);
+			mDeathsButton.increaseAlpha(ALPHA_STEP);
+			mDeathsCaption.increaseAlpha(ALPHA_STEP);
 
-			mRatioButton.increaseAlpha(0.15f);
-			mRatioCaption.increaseAlpha(0.15f);
+			mRatioButton.increaseAlpha(ALPHA_STEP);
+			mRatioCaption.increaseAlpha(ALPHA_STEP);
 
-			mHeadshotButton.increaseAlpha(0.15f);
-			mHeadshotCaption.increaseAlpha(0.15f);
+			mHeadshotButton.increaseAlpha(ALPHA_STEP);
+			mHeadshotCaption.increaseAlpha(ALPHA_STEP);
 
-			mRegionsButton.increaseAlpha(0.15f);
-			mServerButton.increaseAlpha(0.15f);
-			mServerCaption.increaseAlpha(0.15f);
-			mPingButton.increaseAlpha(0.15f);
-			mPingCaption.increaseAlpha(0.15f);
+			mRegionsButton.increaseAlpha(ALPHA_STEP);
+			mServerButton.increaseAlpha(ALPHA_STEP);
+			mServerCaption.increaseAlpha(ALPHA_STEP);
+			mPingButton.increaseAlpha(ALPHA_STEP);
+			mPingCaption.increaseAlpha(ALPHA_STEP);
 
-			mCustomizeButton.increaseAlpha(0.15f);
-			mCustomizeCaption.increaseAlpha(0.15f);
+			mCustomizeButton.increaseAlpha(ALPHA_STEP);
+			mCustomizeCaption.increaseAlpha(ALPHA_STEP);
 
-			mRemoveAdsButton.increaseAlpha(0.15f);
-			mRemoveAdsCaption.increaseAlpha(0.15f);
+			mRemoveAdsButton.increaseAlpha(ALPHA_STEP);
+			mRemoveAdsCaption.increaseAlpha(ALPHA_STEP);
 
-			mPlayButton.increaseAlpha(0.15f);
-			mPlayCaption.increaseAlpha(0.15f);
+			mPlayButton.increaseAlpha(ALPHA_STEP);
+			mPlayCaption.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

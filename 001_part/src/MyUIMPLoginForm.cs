@@ -308,46 +308,46 @@ public class MyUIMPLoginForm : MyUIForm
 
         if (aDecrease)
         {
-            mVerticalPanel.decreaseAlpha(0.15f);
-            mErrorButton.decreaseAlpha(0.15f);
-            mErrorCaption.decreaseAlpha(0.15f);
+            mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+            mErrorButton.decreaseAlpha(ALPHA_STEP);
+            mErrorCaption.decreaseAlpha(ALPHA_STEP);
 
-            mTitleButton.decreaseAlpha(0.15f);
-            mTitleCaption.decreaseAlpha(0.15f);
-            mPwdLabelButton.decreaseAlpha(0.15f);
-            mPwdLabelCaption.decreaseAlpha(0.15f);
-            mUserLabelButton.decreaseAlpha(0.15f);
-            mUserLabelCaption.decreaseAlpha(0.15f);
-            mEmailLabelButton.decreaseAlpha(0.15f);
-            mEmailLabelCaption.decreaseAlpha(0.15f);
-            mSigninButton.decreaseAlpha(0.15f);
-            mSigninCaption.decreaseAlpha(0.15f);
-            this.mAutoSigninToggleButton.decreaseAlpha(0.15f);
-            this.mLabelOn.decreaseAlpha(0.15f);
-            this.mLabelOff.decreaseAlpha(0.15f);
-            this.mAutoLoginLabelButton.decreaseAlpha(0.15f);
-            this.mAutoLoginLabelCaption.decreaseAlpha(0.15f);
+            mTitleButton.decreaseAlpha(ALPHA_STEP);
+            mTitleCaption.decreaseAlpha(ALPHA_STEP);
+            mPwdLabelButton.decreaseAlpha(ALPHA_STEP);
+            mPwdLabelCaption.decreaseAlpha(ALPHA_STEP);
+            mUserLabelButton.decreaseAlpha(ALPHA_STEP);
+            mUserLabelCaption.decreaseAlpha(ALPHA_STEP);
+            mEmailLabelButton.decreaseAlpha(ALPHA_STEP);
+            mEmailLabelCaption.decreaseAlpha(ALPHA_STEP);
+            mSigninButton.decreaseAlpha(ALPHA_STEP);
+            mSigninCaption.decreaseAlpha(ALPHA_STEP);
+            this.mAutoSigninToggleButton.decreaseAlpha(ALPHA_STEP);
+            this.mLabelOn.decreaseAlpha(ALPHA_STEP);
+            this.mLabelOff.decreaseAlpha(ALPHA_STEP);
+            this.mAutoLoginLabelButton.decreaseAlpha(ALPHA_STEP);
+            this.mAutoLoginLabelCaption.decreaseAlpha(ALPHA_STEP);
         }
         else
         {
-            mVerticalPanel.increaseAlpha(0.15f);
-            mErrorButton.increaseAlpha(0.15f);
-            mErrorCaption.increaseAlpha(0.15f);
-            mTitleButton.increaseAlpha(0.15f);
-            mTitleCaption.increaseAlpha(0.15f);
-            mPwdLabelButton.increaseAlpha(0.15f);
-            mPwdLabelCaption.increaseAlpha(0.15f);
-            mUserLabelButton.increaseAlpha(0.15f);
-            mUserLabelCaption.increaseAlpha(0.15f);
-            mEmailLabelButton.increaseAlpha(0.15f);
-            mEmailLabelCaption.increaseAlpha(0.15f);
-            mSigninButton.increaseAlpha(0.15f);
-            mSigninCaption.increaseAlpha(0.15f);
-            this.mAutoSigninToggleButton.increaseAlpha(0.15f);
-            this.mLabelOn.increaseAlpha(0.15f);
-            this.mLabelOff.increaseAlpha(0.15f);
-            this.mAutoLoginLabelButton.increaseAlpha(0.15f);
-            this.mAutoLoginLabelCaption.increaseAlpha(0.15f);
+            mVerticalPanel.increaseAlpha(ALPHA_STEP);
+            mErrorButton.increaseAlpha(ALPHA_STEP);
+            mErrorCaption.increaseAlpha(ALPHA_STEP);
+            mTitleButton.increaseAlpha(ALPHA_STEP);
+            mTitleCaption.increaseAlpha(ALPHA_STEP);
+            mPwdLabelButton.increaseAlpha(ALPHA_STEP);
+            mPwdLabelCaption.increaseAlpha(ALPHA_STEP);
+            mUserLabelButton.increaseAlpha(ALPHA_STEP);
+            mUserLabelCaption.increaseAlpha(ALPHA_STEP);
+            mEmailLabelButton.increaseAlpha(ALPHA_STEP);
+            mEmailLabelCaption.increaseAlpha(ALPHA_STEP);
+            mSigninButton.increaseAlpha(ALPHA_STEP);
+            mSigninCaption.increaseAlpha(ALPHA_STEP);
+            this.mAutoSigninToggleButton.increaseAlpha(ALPHA_STEP);
+            this.mLabelOn.increaseAlpha(ALPHA_STEP);
+            this.mLabelOff.increaseAlpha(ALPHA_STEP);
+            this.mAutoLoginLabelButton.increaseAlpha(ALPHA_STEP);
+            this.mAutoLoginLabelCaption.increaseAlpha(ALPHA_STEP);
         }
     }
 

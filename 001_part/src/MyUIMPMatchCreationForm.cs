@@ -460,37 +460,37 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		}
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mLabelTitle.decreaseAlpha(0.15f);
-			mTitleButton.decreaseAlpha(0.15f);
-			mLabelPlayerCount.decreaseAlpha(0.15f);
-			mPlayerCountButton.decreaseAlpha(0.15f);
-			mLoadingAnim.decreaseAlpha(0.15f);
-			mVoteButton.decreaseAlpha(0.15f);
-			mVoteCaption.decreaseAlpha(0.15f);
-			mRandomButton.decreaseAlpha(0.15f);
-			mRandomCaption.decreaseAlpha(0.15f);
-			mCounterCaption.decreaseAlpha(0.15f);
-			mCounterButton.decreaseAlpha(0.15f);
-			mSpectatorLabel.decreaseAlpha(0.15f);
-			mSpectatorButton.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mLabelTitle.decreaseAlpha(ALPHA_STEP);
+			mTitleButton.decreaseAlpha(ALPHA_STEP);
+			mLabelPlayerCount.decreaseAlpha(ALPHA_STEP);
+			mPlayerCountButton.decreaseAlpha(ALPHA_STEP);
+			mLoadingAnim.decreaseAlpha(ALPHA_STEP);
+			mVoteButton.decreaseAlpha(ALPHA_STEP);
+			mVoteCaption.decreaseAlpha(ALPHA_STEP);
+			mRandomButton.decreaseAlpha(ALPHA_STEP);
+			mRandomCaption.decreaseAlpha(ALPHA_STEP);
+			mCounterCaption.decreaseAlpha(ALPHA_STEP);
+			mCounterButton.decreaseAlpha(ALPHA_STEP);
+			mSpectatorLabel.decreaseAlpha(ALPHA_STEP);
+			mSpectatorButton.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
-			mLabelTitle.increaseAlpha(0.15f);
-			mTitleButton.increaseAlpha(0.15f);
-			mLabelPlayerCount.increaseAlpha(0.15f);
-			mPlayerCountButton.increaseAlpha(0.15f);
-			mLoadingAnim.increaseAlpha(0.15f);
-			mVoteButton.increaseAlpha(0.15f);
-			mVoteCaption.increaseAlpha(0.15f);
-			mRandomButton.increaseAlpha(0.15f);
-			mRandomCaption.increaseAlpha(0.15f);
-			mCounterCaption.increaseAlpha(0.15f);
-			mCounterButton.increaseAlpha(0.15f);
-			mSpectatorLabel.increaseAlpha(0.15f);
-			mSpectatorButton.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
+			mLabelTitle.increaseAlpha(ALPHA_STEP);
+			mTitleButton.increaseAlpha(ALPHA_STEP);
+			mLabelPlayerCount.increaseAlpha(ALPHA_STEP);
+			mPlayerCountButton.increaseAlpha(ALPHA_STEP);
+			mLoadingAnim.increaseAlpha(ALPHA_STEP);
+			mVoteButton.increaseAlpha(ALPHA_STEP);
+			mVoteCaption.increaseAlpha(ALPHA_STEP);
+			mRandomButton.increaseAlpha(ALPHA_STEP);
+			mRandomCaption.increaseAlpha(ALPHA_STEP);
+			mCounterCaption.increaseAlpha(ALPHA_STEP);
+			mCounterButton.increaseAlpha(ALPHA_STEP);
+			mSpectatorLabel.increaseAlpha(ALPHA_STEP);
+			mSpectatorButton.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

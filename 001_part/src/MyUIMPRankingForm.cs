@@ -413,15 +413,15 @@ public class MyUIMPRankingForm : MyUIForm
 
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mTitleButton.decreaseAlpha(0.15f);
-			mTitleCaption.decreaseAlpha(0.15f);
-			mMsgButton.decreaseAlpha(0.15f);
-			mMsgCaption.decreaseAlpha(0.15f);
-			mPlayerButton.decreaseAlpha(0.15f);
-			mCountryButton.decreaseAlpha(0.15f);
-			mLabelPlayer.decreaseAlpha(0.15f);
-			mLabelCountry.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mTitleButton.decreaseAlpha(ALPHA_STEP);
+			mTitleCaption.decreaseAlpha(ALPHA_STEP);
+			mMsgButton.decreaseAlpha(ALPHA_STEP);
+			mMsgCaption.decreaseAlpha(ALPHA_STEP);
+			mPlayerButton.decreaseAlpha(ALPHA_STEP);
+			mCountryButton.decreaseAlpha(ALPHA_STEP);
+			mLabelPlayer.decreaseAlpha(ALPHA_STEP);
+			mLabelCountry.decreaseAlpha(ALPHA_STEP);
 
 			// Name overlays are cleared when the form fades, because the overlays do not follow
 			// its alpha.
@@ -429,15 +429,15 @@ public class MyUIMPRankingForm : MyUIForm
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
-			mTitleButton.increaseAlpha(0.15f);
-			mTitleCaption.increaseAlpha(0.15f);
-			mMsgButton.increaseAlpha(0.15f);
-			mMsgCaption.increaseAlpha(0.15f);
-			mPlayerButton.increaseAlpha(0.15f);
-			mCountryButton.increaseAlpha(0.15f);
-			mLabelPlayer.increaseAlpha(0.15f);
-			mLabelCountry.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
+			mTitleButton.increaseAlpha(ALPHA_STEP);
+			mTitleCaption.increaseAlpha(ALPHA_STEP);
+			mMsgButton.increaseAlpha(ALPHA_STEP);
+			mMsgCaption.increaseAlpha(ALPHA_STEP);
+			mPlayerButton.increaseAlpha(ALPHA_STEP);
+			mCountryButton.increaseAlpha(ALPHA_STEP);
+			mLabelPlayer.increaseAlpha(ALPHA_STEP);
+			mLabelCountry.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

@@ -134,25 +134,25 @@ public class MyUIMainForm : MyUIForm
 
 		if (aDecrease)
 		{
-			mSingleplayerButton.decreaseAlpha(0.15f);
-			mSingleplayerCaption.decreaseAlpha(0.15f);
+			mSingleplayerButton.decreaseAlpha(ALPHA_STEP);
+			mSingleplayerCaption.decreaseAlpha(ALPHA_STEP);
 
-			mMultiplayerButton.decreaseAlpha(0.15f);
-			mMultiplayerCaption.decreaseAlpha(0.15f);
+			mMultiplayerButton.decreaseAlpha(ALPHA_STEP);
+			mMultiplayerCaption.decreaseAlpha(ALPHA_STEP);
 
-			mOptionsButton.decreaseAlpha(0.15f);
-			mAboutButton.decreaseAlpha(0.15f);
+			mOptionsButton.decreaseAlpha(ALPHA_STEP);
+			mAboutButton.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mSingleplayerButton.increaseAlpha(0.15f);
-			mSingleplayerCaption.increaseAlpha(0.15f);
+			mSingleplayerButton.increaseAlpha(ALPHA_STEP);
+			mSingleplayerCaption.increaseAlpha(ALPHA_STEP);
 
-			mMultiplayerButton.increaseAlpha(0.15f);
-			mMultiplayerCaption.increaseAlpha(0.15f);
+			mMultiplayerButton.increaseAlpha(ALPHA_STEP);
+			mMultiplayerCaption.increaseAlpha(ALPHA_STEP);
 
-			mOptionsButton.increaseAlpha(0.15f);
-			mAboutButton.increaseAlpha(0.15f);
+			mOptionsButton.increaseAlpha(ALPHA_STEP);
+			mAboutButton.increaseAlpha(ALPHA_STEP);
 		}
 
 		//Dialogs

@@ -297,73 +297,73 @@ public class MyUIOptionsForm : MyUIForm
 		// buttons during a fade.
 		if(aDecrease)
 		{
-			mSoundsCaption.decreaseAlpha(0.15f);
-			mControlsCaption.decreaseAlpha(0.15f);
-			mGameSettingCaption.decreaseAlpha(0.15f);
-			mSoundsButton.decreaseAlpha(0.15f);
-			mControlsButton.decreaseAlpha(0.15f);
-			mGameSettingButton.decreaseAlpha(0.15f);
+			mSoundsCaption.decreaseAlpha(ALPHA_STEP);
+			mControlsCaption.decreaseAlpha(ALPHA_STEP);
+			mGameSettingCaption.decreaseAlpha(ALPHA_STEP);
+			mSoundsButton.decreaseAlpha(ALPHA_STEP);
+			mControlsButton.decreaseAlpha(ALPHA_STEP);
+			mGameSettingButton.decreaseAlpha(ALPHA_STEP);
 			if(!mInGameOptions)
 			{
-				mCountryButton.decreaseAlpha(0.15f);
-				mLanguageButton.decreaseAlpha(0.15f);
-				mCountryCaption.decreaseAlpha(0.15f);
-				mLanguageCaption.decreaseAlpha(0.15f);
-				mHelpButton.decreaseAlpha(0.15f);
-				mHelpCaption.decreaseAlpha(0.15f);
+				mCountryButton.decreaseAlpha(ALPHA_STEP);
+				mLanguageButton.decreaseAlpha(ALPHA_STEP);
+				mCountryCaption.decreaseAlpha(ALPHA_STEP);
+				mLanguageCaption.decreaseAlpha(ALPHA_STEP);
+				mHelpButton.decreaseAlpha(ALPHA_STEP);
+				mHelpCaption.decreaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mMainmenuButton.decreaseAlpha(0.15f);
-				mMainmenuCaption.decreaseAlpha(0.15f);
-				mResumeButton.decreaseAlpha(0.15f);
-				mResumeCaption.decreaseAlpha(0.15f);
+				mMainmenuButton.decreaseAlpha(ALPHA_STEP);
+				mMainmenuCaption.decreaseAlpha(ALPHA_STEP);
+				mResumeButton.decreaseAlpha(ALPHA_STEP);
+				mResumeCaption.decreaseAlpha(ALPHA_STEP);
                 // This uses the same null-caption test as destroy to skip a spectate button that
                 // was never created.
                 if (mSpectateCaption != null)
                 {
-                    mSpectateButton.decreaseAlpha(0.15f);
-                    mSpectateCaption.decreaseAlpha(0.15f);
+                    mSpectateButton.decreaseAlpha(ALPHA_STEP);
+                    mSpectateCaption.decreaseAlpha(ALPHA_STEP);
                 }
                 if (GameManager.Manager.isRecordingAvailable())
                 {
-                    mRecordingButton.decreaseAlpha(0.15f);
-                    mRecordingCaption.decreaseAlpha(0.15f);
+                    mRecordingButton.decreaseAlpha(ALPHA_STEP);
+                    mRecordingCaption.decreaseAlpha(ALPHA_STEP);
                 }
 			}
 		}
 		else
 		{
-			mSoundsCaption.increaseAlpha(0.15f);
-			mControlsCaption.increaseAlpha(0.15f);
-			mGameSettingCaption.increaseAlpha(0.15f);
-			mSoundsButton.increaseAlpha(0.15f);
-			mControlsButton.increaseAlpha(0.15f);
-			mGameSettingButton.increaseAlpha(0.15f);
+			mSoundsCaption.increaseAlpha(ALPHA_STEP);
+			mControlsCaption.increaseAlpha(ALPHA_STEP);
+			mGameSettingCaption.increaseAlpha(ALPHA_STEP);
+			mSoundsButton.increaseAlpha(ALPHA_STEP);
+			mControlsButton.increaseAlpha(ALPHA_STEP);
+			mGameSettingButton.increaseAlpha(ALPHA_STEP);
 			if(!mInGameOptions)
 			{
-				mCountryButton.increaseAlpha(0.15f);
-				mLanguageButton.increaseAlpha(0.15f);
-				mCountryCaption.increaseAlpha(0.15f);
-				mLanguageCaption.increaseAlpha(0.15f);
-				mHelpButton.increaseAlpha(0.15f);
-				mHelpCaption.increaseAlpha(0.15f);
+				mCountryButton.increaseAlpha(ALPHA_STEP);
+				mLanguageButton.increaseAlpha(ALPHA_STEP);
+				mCountryCaption.increaseAlpha(ALPHA_STEP);
+				mLanguageCaption.increaseAlpha(ALPHA_STEP);
+				mHelpButton.increaseAlpha(ALPHA_STEP);
+				mHelpCaption.increaseAlpha(ALPHA_STEP);
 			}
 			else
 			{
-				mMainmenuButton.increaseAlpha(0.15f);
-				mMainmenuCaption.increaseAlpha(0.15f);
-				mResumeButton.increaseAlpha(0.15f);
-				mResumeCaption.increaseAlpha(0.15f);
+				mMainmenuButton.increaseAlpha(ALPHA_STEP);
+				mMainmenuCaption.increaseAlpha(ALPHA_STEP);
+				mResumeButton.increaseAlpha(ALPHA_STEP);
+				mResumeCaption.increaseAlpha(ALPHA_STEP);
                 if (mSpectateCaption != null)
                 {
-                    mSpectateButton.increaseAlpha(0.15f);
-                    mSpectateCaption.increaseAlpha(0.15f);
+                    mSpectateButton.increaseAlpha(ALPHA_STEP);
+                    mSpectateCaption.increaseAlpha(ALPHA_STEP);
                 }
                 if (GameManager.Manager.isRecordingAvailable())
                 {
-                    mRecordingButton.increaseAlpha(0.15f);
-                    mRecordingCaption.increaseAlpha(0.15f);
+                    mRecordingButton.increaseAlpha(ALPHA_STEP);
+                    mRecordingCaption.increaseAlpha(ALPHA_STEP);
                 }
 			}
 		}

@@ -218,12 +218,12 @@ public class MyUIPlayerItem
 				mPlayersMPScore.decreaseAlpha (0.15f);
 				mPlayersScore.decreaseAlpha (0.15f);
 				mPlayersRank.decreaseAlpha (0.15f);
-                mPlayersCountry.decreaseAlpha(0.15f);
-                mPlayersKill.decreaseAlpha(0.15f);
-                mPlayersKillCounter.decreaseAlpha(0.15f);
-                mPlayersDeath.decreaseAlpha(0.15f);
-                mPlayersDeathCounter.decreaseAlpha(0.15f);
-                mPlayersOnline.decreaseAlpha(0.15f);
+                mPlayersCountry.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersKill.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersKillCounter.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersDeath.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersDeathCounter.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersOnline.decreaseAlpha(MyUIForm.ALPHA_STEP);
 			}
 			else
 			{
@@ -233,12 +233,12 @@ public class MyUIPlayerItem
 				mPlayersMPScore.increaseAlpha (0.15f);
 				mPlayersScore.increaseAlpha (0.15f);
 				mPlayersRank.increaseAlpha (0.15f);
-                mPlayersCountry.increaseAlpha(0.15f);
-                mPlayersKill.increaseAlpha(0.15f);
-                mPlayersKillCounter.increaseAlpha(0.15f);
-                mPlayersDeath.increaseAlpha(0.15f);
-                mPlayersDeathCounter.increaseAlpha(0.15f);
-                mPlayersOnline.increaseAlpha(0.15f);
+                mPlayersCountry.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersKill.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersKillCounter.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersDeath.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersDeathCounter.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mPlayersOnline.increaseAlpha(MyUIForm.ALPHA_STEP);
 			}
 		}
 	}

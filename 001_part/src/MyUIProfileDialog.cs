@@ -374,72 +374,72 @@ public class MyUIProfileDialog : MyUIDialog
         
         if (aDecrease)
         {
-            mOkButton.decreaseAlpha(0.15f);
-            mOkCaption.decreaseAlpha(0.15f);
-            mScoreButton.decreaseAlpha(0.15f);
-            mScoreCaption.decreaseAlpha(0.15f);
-            mRankButton.decreaseAlpha(0.15f);
-            mRankCaption.decreaseAlpha(0.15f);
+            mOkButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mOkCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mScoreButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mScoreCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mRankButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mRankCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
             // The stat rows are excluded only when mIsFromFriendScreen is true, which matches the
             // rows createDialog hides.
             if (!mIsFromFriendScreen)
             {
-                mKillsButton.decreaseAlpha(0.15f);
-                mKillsCaption.decreaseAlpha(0.15f);
-                mDeathsButton.decreaseAlpha(0.15f);
-                mDeathsCaption.decreaseAlpha(0.15f);
-                mRatioButton.decreaseAlpha(0.15f);
-                mRatioCaption.decreaseAlpha(0.15f);
-                mHeadshotButton.decreaseAlpha(0.15f);
-                mHeadshotCaption.decreaseAlpha(0.15f);
-                mGamePlayedButton.decreaseAlpha(0.15f);
-                mGamePlayedCaption.decreaseAlpha(0.15f);
+                mKillsButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mKillsCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mDeathsButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mDeathsCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mRatioButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mRatioCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mHeadshotButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mHeadshotCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mGamePlayedButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+                mGamePlayedCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
             }
-            mNameButton.decreaseAlpha(0.15f);
-            mNameCaption.decreaseAlpha(0.15f);          
+            mNameButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mNameCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);          
             mCountryButton.setAlpha(0.3f);
-            mAddFriendButton.decreaseAlpha(0.15f);
-            mAddFriendCaption.decreaseAlpha(0.15f);
-            mJoinGameButton.decreaseAlpha(0.15f);
-            mJoinGameCaption.decreaseAlpha(0.15f);
-            mRemoveFriendButton.decreaseAlpha(0.15f);
-            mRemoveFriendCaption.decreaseAlpha(0.15f);
-            mReportButton.decreaseAlpha(0.15f);
-            mReportCaption.decreaseAlpha(0.15f);
+            mAddFriendButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mAddFriendCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mJoinGameButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mJoinGameCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mRemoveFriendButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mRemoveFriendCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mReportButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mReportCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);
             
         }
         else
         {
-            mOkButton.increaseAlpha(0.15f);
-            mOkCaption.increaseAlpha(0.15f);
-            mScoreButton.increaseAlpha(0.15f);
-            mScoreCaption.increaseAlpha(0.15f);
-            mRankButton.increaseAlpha(0.15f);
-            mRankCaption.increaseAlpha(0.15f);
+            mOkButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mOkCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mScoreButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mScoreCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mRankButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mRankCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
             if (!mIsFromFriendScreen)
             {
-                mKillsButton.increaseAlpha(0.15f);
-                mKillsCaption.increaseAlpha(0.15f);
-                mDeathsButton.increaseAlpha(0.15f);
-                mDeathsCaption.increaseAlpha(0.15f);
-                mRatioButton.increaseAlpha(0.15f);
-                mRatioCaption.increaseAlpha(0.15f);
-                mHeadshotButton.increaseAlpha(0.15f);
-                mHeadshotCaption.increaseAlpha(0.15f);
-                mGamePlayedButton.increaseAlpha(0.15f);
-                mGamePlayedCaption.increaseAlpha(0.15f);
+                mKillsButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mKillsCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mDeathsButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mDeathsCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mRatioButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mRatioCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mHeadshotButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mHeadshotCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mGamePlayedButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+                mGamePlayedCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
             }
-            mNameButton.increaseAlpha(0.15f);
-            mNameCaption.increaseAlpha(0.15f);
+            mNameButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mNameCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
             mCountryButton.setAlpha(0.3f);
-            mAddFriendButton.increaseAlpha(0.15f);
-            mAddFriendCaption.increaseAlpha(0.15f);
-            mJoinGameButton.increaseAlpha(0.15f);
-            mJoinGameCaption.increaseAlpha(0.15f);
-            mRemoveFriendButton.increaseAlpha(0.15f);
-            mRemoveFriendCaption.increaseAlpha(0.15f);
-            mReportButton.increaseAlpha(0.15f);
-            mReportCaption.increaseAlpha(0.15f);
+            mAddFriendButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mAddFriendCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mJoinGameButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mJoinGameCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mRemoveFriendButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mRemoveFriendCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mReportButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mReportCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
         }
     }
     

@@ -79,13 +79,13 @@ public class MyUIProgressDialog : MyUIDialog
         
         if (aDecrease)
         {
-            mProgressLabelButton.decreaseAlpha(0.15f);
-            mProgressLabelCaption.decreaseAlpha(0.15f);            
+            mProgressLabelButton.decreaseAlpha(MyUIForm.ALPHA_STEP);
+            mProgressLabelCaption.decreaseAlpha(MyUIForm.ALPHA_STEP);            
         }
         else
         {
-            mProgressLabelButton.increaseAlpha(0.15f);
-            mProgressLabelCaption.increaseAlpha(0.15f);
+            mProgressLabelButton.increaseAlpha(MyUIForm.ALPHA_STEP);
+            mProgressLabelCaption.increaseAlpha(MyUIForm.ALPHA_STEP);
         }       
     }
 

@@ -239,16 +239,16 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		base.updateWidgetsAlpha(aDecrease);
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mPurchaseButton.decreaseAlpha(0.15f);
-			mPurchaseCaption.decreaseAlpha(0.15f);
-			mNextArrowButton.decreaseAlpha(0.15f);
-			mPreviousArrowButton.decreaseAlpha(0.15f);
-			mBodyButton.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mPurchaseButton.decreaseAlpha(ALPHA_STEP);
+			mPurchaseCaption.decreaseAlpha(ALPHA_STEP);
+			mNextArrowButton.decreaseAlpha(ALPHA_STEP);
+			mPreviousArrowButton.decreaseAlpha(ALPHA_STEP);
+			mBodyButton.decreaseAlpha(ALPHA_STEP);
 			// Only the selected head button is ever shown, so only that one fades.
 			if (mSelectedHeadIndex >= 0 && mSelectedHeadIndex < mHeadsButton.Length)
 			{
-				mHeadsButton[mSelectedHeadIndex].decreaseAlpha(0.15f);
+				mHeadsButton[mSelectedHeadIndex].decreaseAlpha(ALPHA_STEP);
 			}
 			for (int i = 0; i < mCamosButton.Length; i++)
 			{
@@ -256,21 +256,21 @@ public class MyUISoldierCustomisationForm : MyUIForm
 				{
 					if (mCamosButton[i][j] != null)
 					{
-						mCamosButton[i][j].decreaseAlpha(0.15f);
+						mCamosButton[i][j].decreaseAlpha(ALPHA_STEP);
 					}
 				}
 			}
 			return;
 		}
-		mVerticalPanel.increaseAlpha(0.15f);
-		mPurchaseButton.increaseAlpha(0.15f);
-		mPurchaseCaption.increaseAlpha(0.15f);
-		mNextArrowButton.increaseAlpha(0.15f);
-		mPreviousArrowButton.increaseAlpha(0.15f);
-		mBodyButton.increaseAlpha(0.15f);
+		mVerticalPanel.increaseAlpha(ALPHA_STEP);
+		mPurchaseButton.increaseAlpha(ALPHA_STEP);
+		mPurchaseCaption.increaseAlpha(ALPHA_STEP);
+		mNextArrowButton.increaseAlpha(ALPHA_STEP);
+		mPreviousArrowButton.increaseAlpha(ALPHA_STEP);
+		mBodyButton.increaseAlpha(ALPHA_STEP);
 		if (mSelectedHeadIndex >= 0 && mSelectedHeadIndex < mHeadsButton.Length)
 		{
-			mHeadsButton[mSelectedHeadIndex].increaseAlpha(0.15f);
+			mHeadsButton[mSelectedHeadIndex].increaseAlpha(ALPHA_STEP);
 		}
 		for (int k = 0; k < mCamosButton.Length; k++)
 		{
@@ -278,7 +278,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 			{
 				if (mCamosButton[k][l] != null)
 				{
-					mCamosButton[k][l].increaseAlpha(0.15f);
+					mCamosButton[k][l].increaseAlpha(ALPHA_STEP);
 				}
 			}
 		}

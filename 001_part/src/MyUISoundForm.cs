@@ -137,31 +137,31 @@ public class MyUISoundForm : MyUIForm
 		base.updateWidgetsAlpha(aDecrease);
 		if (aDecrease)
 		{
-			mVerticalPanel.decreaseAlpha(0.15f);
-			mSoundButton.decreaseAlpha(0.15f);
-			mMusicButton.decreaseAlpha(0.15f);
-			mLabelSfx.decreaseAlpha(0.15f);
-			mLabelMusic.decreaseAlpha(0.15f);
-			mSFXToogleButton.decreaseAlpha(0.15f);
-			mLabelOn.decreaseAlpha(0.15f);
-			mLabelOff.decreaseAlpha(0.15f);
-			mMusicToogleButton.decreaseAlpha(0.15f);
-			mLabelOn1.decreaseAlpha(0.15f);
-			mLabelOff1.decreaseAlpha(0.15f);
+			mVerticalPanel.decreaseAlpha(ALPHA_STEP);
+			mSoundButton.decreaseAlpha(ALPHA_STEP);
+			mMusicButton.decreaseAlpha(ALPHA_STEP);
+			mLabelSfx.decreaseAlpha(ALPHA_STEP);
+			mLabelMusic.decreaseAlpha(ALPHA_STEP);
+			mSFXToogleButton.decreaseAlpha(ALPHA_STEP);
+			mLabelOn.decreaseAlpha(ALPHA_STEP);
+			mLabelOff.decreaseAlpha(ALPHA_STEP);
+			mMusicToogleButton.decreaseAlpha(ALPHA_STEP);
+			mLabelOn1.decreaseAlpha(ALPHA_STEP);
+			mLabelOff1.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mVerticalPanel.increaseAlpha(0.15f);
-			mSoundButton.increaseAlpha(0.15f);
-			mMusicButton.increaseAlpha(0.15f);
-			mLabelSfx.increaseAlpha(0.15f);
-			mLabelMusic.increaseAlpha(0.15f);
-			mSFXToogleButton.increaseAlpha(0.15f);
-			mLabelOn.increaseAlpha(0.15f);
-			mLabelOff.increaseAlpha(0.15f);
-			mMusicToogleButton.increaseAlpha(0.15f);
-			mLabelOn1.increaseAlpha(0.15f);
-			mLabelOff1.increaseAlpha(0.15f);
+			mVerticalPanel.increaseAlpha(ALPHA_STEP);
+			mSoundButton.increaseAlpha(ALPHA_STEP);
+			mMusicButton.increaseAlpha(ALPHA_STEP);
+			mLabelSfx.increaseAlpha(ALPHA_STEP);
+			mLabelMusic.increaseAlpha(ALPHA_STEP);
+			mSFXToogleButton.increaseAlpha(ALPHA_STEP);
+			mLabelOn.increaseAlpha(ALPHA_STEP);
+			mLabelOff.increaseAlpha(ALPHA_STEP);
+			mMusicToogleButton.increaseAlpha(ALPHA_STEP);
+			mLabelOn1.increaseAlpha(ALPHA_STEP);
+			mLabelOff1.increaseAlpha(ALPHA_STEP);
 		}
 	}
 

@@ -356,25 +356,25 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 
 		if (aDecrease)
 		{
-			mHowtoMoveButton.decreaseAlpha(0.15f);
-			mHowtoLookTip.decreaseAlpha(0.15f);
-			mHowtoMoveTip.decreaseAlpha(0.15f);
-			mHowtoMoveTitle.decreaseAlpha(0.15f);
-			mHowtoLookButton.decreaseAlpha(0.15f);
-			mHowtoLookTitle.decreaseAlpha(0.15f);
-			mHowtoMoveFwdButton.decreaseAlpha(0.15f);
-			mHowtoMoveFwdTip.decreaseAlpha(0.15f);
+			mHowtoMoveButton.decreaseAlpha(ALPHA_STEP);
+			mHowtoLookTip.decreaseAlpha(ALPHA_STEP);
+			mHowtoMoveTip.decreaseAlpha(ALPHA_STEP);
+			mHowtoMoveTitle.decreaseAlpha(ALPHA_STEP);
+			mHowtoLookButton.decreaseAlpha(ALPHA_STEP);
+			mHowtoLookTitle.decreaseAlpha(ALPHA_STEP);
+			mHowtoMoveFwdButton.decreaseAlpha(ALPHA_STEP);
+			mHowtoMoveFwdTip.decreaseAlpha(ALPHA_STEP);
 		}
 		else
 		{
-			mHowtoMoveButton.increaseAlpha(0.15f);
-			mHowtoLookTip.increaseAlpha(0.15f);
-			mHowtoMoveTip.increaseAlpha(0.15f);
-			mHowtoMoveTitle.increaseAlpha(0.15f);
-			mHowtoLookButton.increaseAlpha(0.15f);
-			mHowtoLookTitle.increaseAlpha(0.15f);
-			mHowtoMoveFwdButton.increaseAlpha(0.15f);
-			mHowtoMoveFwdTip.increaseAlpha(0.15f);
+			mHowtoMoveButton.increaseAlpha(ALPHA_STEP);
+			mHowtoLookTip.increaseAlpha(ALPHA_STEP);
+			mHowtoMoveTip.increaseAlpha(ALPHA_STEP);
+			mHowtoMoveTitle.increaseAlpha(ALPHA_STEP);
+			mHowtoLookButton.increaseAlpha(ALPHA_STEP);
+			mHowtoLookTitle.increaseAlpha(ALPHA_STEP);
+			mHowtoMoveFwdButton.increaseAlpha(ALPHA_STEP);
+			mHowtoMoveFwdTip.increaseAlpha(ALPHA_STEP);
 		}
 	}
 
