@@ -353,7 +353,7 @@ public abstract class MyUIForm
     {
         lLeftOffSet = 0;
         lTopOffSet = 0;
-        if (lUserData == 1)
+        if (lUserData == MyUI.FOCUS_BUTTON_TYPE_STD)
         {
             lWidth = aButton.width + 6 * UI.UIScaleFactor;
             lHeight = aButton.height + 6 * UI.UIScaleFactor;
@@ -363,18 +363,18 @@ public abstract class MyUIForm
             mFocusSelectionButton.position = new Vector3(aButton.position.x - lLeftOffSet, aButton.position.y + lTopOffSet, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 4)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_MEDIUM)
         {
             lWidth = 116 * UI.UIScaleFactor;
             lHeight = 56 * UI.UIScaleFactor;
             lLeftOffSet = (aButton.width - lWidth) / 2f;
             lTopOffSet = (aButton.height - lHeight) / 2f;
             mFocusSelectionButton.setSize(lWidth, lHeight);
-            // Only kind 4 nudges the highlight 3 units up, and this offset is not scaled.
+            // Only the medium kind nudges the highlight 3 units up, and this offset is not scaled.
             mFocusSelectionButton.position = new Vector3(aButton.position.x + lLeftOffSet, aButton.position.y - lTopOffSet + 3, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 3)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_SMALL)
         {
             lWidth = 84 * UI.UIScaleFactor;
             lHeight = 56 * UI.UIScaleFactor;
@@ -384,7 +384,7 @@ public abstract class MyUIForm
             mFocusSelectionButton.position = new Vector3(aButton.position.x + lLeftOffSet, aButton.position.y - lTopOffSet, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 7)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_EXYSMALL)
         {
             lWidth = 66 * UI.UIScaleFactor;
             lHeight = 66 * UI.UIScaleFactor;
@@ -394,7 +394,7 @@ public abstract class MyUIForm
             mFocusSelectionButton.position = new Vector3(aButton.position.x + lLeftOffSet, aButton.position.y - lTopOffSet, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 2)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_EXSMALL)
         {
             lWidth = 56 * UI.UIScaleFactor;
             lHeight = 56 * UI.UIScaleFactor;
@@ -404,7 +404,7 @@ public abstract class MyUIForm
             mFocusSelectionButton.position = new Vector3(aButton.position.x + lLeftOffSet, aButton.position.y - lTopOffSet, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 5)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_EXXSMALL)
         {
             lWidth = 46 * UI.UIScaleFactor;
             lHeight = 48 * UI.UIScaleFactor;
@@ -414,9 +414,9 @@ public abstract class MyUIForm
             mFocusSelectionButton.position = new Vector3(aButton.position.x + lLeftOffSet, aButton.position.y - lTopOffSet, aButton.position.z);
             mFocusButton = aButton;
         }
-        else if (lUserData == 6)
+        else if (lUserData == MyUI.FOCUS_BUTTON_TYPE_SCROLLBUTTON)
         {
-            // Kind 6 moves focus only if scroll() reports that it moved, so the base scroll(),
+            // The scroll button kind moves focus only if scroll() reports that it moved, so the base scroll(),
             // which returns false, never lets focus land here.
             int lOrientation = aNext ? 1 : -1;
             if (scroll(lOrientation, true))
@@ -620,7 +620,7 @@ public abstract class MyUIForm
             }
             else
             {
-                mContext.screenIdToNavigate = 1;
+                mContext.screenIdToNavigate = MyUI.SCREEN_MAIN;
                 MyUIGameInfo lInfo = new MyUIGameInfo();
                 lInfo.levelName = "mainui";
                 lInfo.context = mContext;
@@ -661,7 +661,7 @@ public abstract class MyUIForm
     {
         GameManager.debugLog("onMatchLeftIndirectly(): mScreenId = " + mScreenId);
         MyUIContext lContext = new MyUIContext();
-        lContext.screenIdToNavigate = 1;
+        lContext.screenIdToNavigate = MyUI.SCREEN_MAIN;
         lContext.errorId = 9;
         MyUIGameInfo lInfo = new MyUIGameInfo();
         lInfo.levelName = "mainui";
@@ -757,8 +757,8 @@ public abstract class MyUIForm
         mBackButton = UIButton.create("back.png", "back_press.png", 0, 0);
         mBackButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
         mBackButton.positionFromBottomLeft(0.01f, 0.01f);
-        // Kind 3 gives the back button the fixed 84x56 focus box in adjustSelection.
-        mBackButton.userDataExtended = 3;
+        // The small kind gives the back button the fixed 84x56 focus box in adjustSelection.
+        mBackButton.userDataExtended = MyUI.FOCUS_BUTTON_TYPE_SMALL;
         mBackButton.client.name = mBackButton.client.name + "_BACK_";
     }
 
@@ -849,7 +849,7 @@ public abstract class MyUIForm
         aOff.hidden = aSelected;
         if (!aOff.hidden)
         {
-            aOff.setAlpha(0.35f);
+            aOff.setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
         }
     }
 
@@ -875,13 +875,13 @@ public abstract class MyUIForm
         {
             aFirst.setAlpha(1.0f);
             ((UITextInstance)aFirst.userData).setAlpha(1.0f);
-            aSecond.setAlpha(0.4f);
-            ((UITextInstance)aSecond.userData).setAlpha(0.35f);
+            aSecond.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aSecond.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
         }
         else
         {
-            aFirst.setAlpha(0.4f);
-            ((UITextInstance)aFirst.userData).setAlpha(0.35f);
+            aFirst.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aFirst.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             aSecond.setAlpha(1.0f);
             ((UITextInstance)aSecond.userData).setAlpha(1.0f);
         }
@@ -926,26 +926,26 @@ public abstract class MyUIForm
             {
                 ((UITextInstance)aFirst.userData1).setAlpha(1.0f);
             }
-            aSecond.setAlpha(0.4f);
-            ((UITextInstance)aSecond.userData).setAlpha(0.35f);
+            aSecond.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aSecond.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aSecond.userData1 != null)
             {
-                ((UITextInstance)aSecond.userData1).setAlpha(0.35f);
+                ((UITextInstance)aSecond.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
-            aThird.setAlpha(0.4f);
-            ((UITextInstance)aThird.userData).setAlpha(0.35f);
+            aThird.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aThird.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aThird.userData1 != null)
             {
-                ((UITextInstance)aThird.userData1).setAlpha(0.35f);
+                ((UITextInstance)aThird.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
         }
         else if (aSecond.selected)
         {
-            aFirst.setAlpha(0.4f);
-            ((UITextInstance)aFirst.userData).setAlpha(0.35f);
+            aFirst.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aFirst.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aFirst.userData1 != null)
             {
-                ((UITextInstance)aFirst.userData1).setAlpha(0.35f);
+                ((UITextInstance)aFirst.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
             aSecond.setAlpha(1.0f);
             ((UITextInstance)aSecond.userData).setAlpha(1.0f);
@@ -953,26 +953,26 @@ public abstract class MyUIForm
             {
                 ((UITextInstance)aSecond.userData1).setAlpha(1.0f);
             }
-            aThird.setAlpha(0.4f);
-            ((UITextInstance)aThird.userData).setAlpha(0.35f);
+            aThird.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aThird.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aThird.userData1 != null)
             {
-                ((UITextInstance)aThird.userData1).setAlpha(0.35f);
+                ((UITextInstance)aThird.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
         }
         else
         {
-            aFirst.setAlpha(0.4f);
-            ((UITextInstance)aFirst.userData).setAlpha(0.35f);
+            aFirst.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aFirst.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aFirst.userData1 != null)
             {
-                ((UITextInstance)aFirst.userData1).setAlpha(0.35f);
+                ((UITextInstance)aFirst.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
-            aSecond.setAlpha(0.4f);
-            ((UITextInstance)aSecond.userData).setAlpha(0.35f);
+            aSecond.setAlpha(MyUI.TOGGLE_BUTTON_OFF_ALPHA);
+            ((UITextInstance)aSecond.userData).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             if (aSecond.userData1 != null)
             {
-                ((UITextInstance)aSecond.userData1).setAlpha(0.35f);
+                ((UITextInstance)aSecond.userData1).setAlpha(MyUI.TOGGLE_BUTTON_TEXT_OFF_ALPHA);
             }
             aThird.setAlpha(1.0f);
             ((UITextInstance)aThird.userData).setAlpha(1.0f);
