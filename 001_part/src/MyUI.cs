@@ -223,7 +223,7 @@ public class MyUI : MonoBehaviour
 
 	private void Init()
 	{
-		GameObject mAppCtrl 	= GameObject.Find("AppControler");
+		GameObject appCtrl 	= GameObject.Find("AppControler");
 		mPlayerObj 	     	= GameObject.Find("AdvancedPlayer");
 		gFPSCameraComponent = GameObject.Find("FPSCamera").GetComponent<Camera>();
 
@@ -233,7 +233,7 @@ public class MyUI : MonoBehaviour
 		gUISoldierObj3 	= GameObject.Find("UISoldierHD_3");
 		gPhotoCardObj 	= GameObject.Find("PhotoCard");
 		
-		mFPSRateHelper = mAppCtrl.GetComponent<FPSHUD>();
+		mFPSRateHelper = appCtrl.GetComponent<FPSHUD>();
 			
 		mAppManager 		= new AppManager(mPlayerObj);
 
@@ -1450,8 +1450,8 @@ public class MyUI : MonoBehaviour
 			gFPSCameraComponent.enabled = false;
 			GameManager.Manager.mAppManager.playMusic(GameManager.Manager.MainMusic, true);
 
-			// Screen id 0 is SCREEN_INVALID, so a missing target falls back to the options screen.
-			if (aInfo.context != null && aInfo.context.screenIdToNavigate != 0) {
+			// A missing target (SCREEN_INVALID) falls back to the options screen.
+			if (aInfo.context != null && aInfo.context.screenIdToNavigate != SCREEN_INVALID) {
 				
 				mCurrentScreen.navigateBack(aInfo.context.screenIdToNavigate, aInfo.context);
 				
@@ -1496,7 +1496,7 @@ public class MyUI : MonoBehaviour
 		// navigation started before that point would read 0.
 		float vOriginalValue = mOrthoGraphicSize;
 		
-		// ORTHOGONAL CAMERA
+		// ORTHOGRAPHIC CAMERA
 		if (mCurrentScreen != null) {
 			try {
 				
@@ -1596,7 +1596,7 @@ public class MyUI : MonoBehaviour
 	{
 		float vOriginalValue = mOrthoGraphicSize;
 
-		// ORTHOGONAL CAMERA
+		// ORTHOGRAPHIC CAMERA
 		if (mCurrentScreen != null) {
 			try {
 				

@@ -91,7 +91,7 @@ public class MyUIErrorDialog : MyUIDialog
         {
             errorText = LanguageManager.GetText("errorPaymentSuccess");
         }
-        else if (mContext.errorId == 17)
+        else if (mContext.errorId == (int)GameManager.eNavigationWarnings.AD_WARNING)
         {
             errorText = LanguageManager.GetText("labelAdsDisabledByInApp");
         }
