@@ -118,9 +118,9 @@ public class GrenadeFrag : MonoBehaviour, IGrenadeWorker {
 				// Only roots with a CharacterController count, and roots named wolf or wolf(Clone)
 				// are skipped.
 				if (player != null && !hit.transform.root.transform.name.Equals("wolf") && !hit.transform.root.transform.name.Equals("wolf(Clone)")) {
-					// This is a falloff factor, not a distance: 1 at the centre and 0 at Radius.
+					// 1 at the centre and 0 at Radius.
 					// With Radius 15, a collider 6 m away gives 0.6, so hitDamage is 120.
-					float distance = 1 - (Vector3.Distance(myTransform.position, hit.transform.position) / Radius);
+					float falloff = 1 - (Vector3.Distance(myTransform.position, hit.transform.position) / Radius);
 					if (isFragReallyHittingObject(hit.transform.position)) {
 						string soldierName = hit.transform.root.transform.name;
 						AnimalAI animalAI = player.gameObject.GetComponent<AnimalAI>();
@@ -143,13 +143,13 @@ public class GrenadeFrag : MonoBehaviour, IGrenadeWorker {
 
 						GameManager.debugLog("generateDamage(): hit collider --> " + soldierName + ", collider name --> " + hit.name);
 						
-						int hitDamage = (int)(200f * distance);
+						int hitDamage = (int)(200f * falloff);
 						// In multiplayer, only the client whose PlayerName equals PlayerOwner
 						// reports the damage, and every other client skips it.
 						if (GameManager.Manager.IsMPGameRunning()){
 							if (!string.IsNullOrEmpty(PlayerOwner) && PlayerOwner.Equals(GameManager.Manager.PlayerName)) {
 								if (hit.transform.root.transform.name.Equals("AdvancedPlayer")) {
-									GameManager.Manager.matchmaking.onEnemyDamaged(GameManager.Manager.PlayerName, hitDamage, false, false, 31, myTransform.position, hit.transform.position);
+									GameManager.Manager.matchmaking.onEnemyDamaged(GameManager.Manager.PlayerName, hitDamage, false, false, GameManager.MULTIPLAYER_WEAPONS.EXPLOSION, myTransform.position, hit.transform.position);
 								} else if (On_Damage_Grenade != null) {
 									// Force is scaled by the inverse time scale: at timeScale 0.5
 									// a Force of 1000 becomes 2000. At timeScale 0 it becomes
@@ -175,7 +175,7 @@ public class GrenadeFrag : MonoBehaviour, IGrenadeWorker {
 						// falloff factor.
 						if (hit.transform.root.transform.name.Equals("AdvancedPlayer")) {
 							if (GameManager.On_Player_Shockwave != null) {
-								GameManager.On_Player_Shockwave(distance, myTransform.position);
+								GameManager.On_Player_Shockwave(falloff, myTransform.position);
 							}
 						}
 					}
