@@ -1218,7 +1218,7 @@ public class MatchController : Photon.MonoBehaviour
   public void ThrowGrenade(string aPlayerName, int aGrenadeType)
   {
     GameManager.debugLog("ThrowGrenade():  " + aPlayerName + " is throwing a grenade type: " + aGrenadeType);
-    string grenadeName = (aGrenadeType == 2) ? "Grenade_Frag_HD" : ((aGrenadeType == 0) ? "Grenade_Flashbang_HD" : "Grenade_Smoke_HD");
+    string grenadeName = (aGrenadeType == (int)GameManager.BACKPACK_ITEMS.FRAG) ? "Grenade_Frag_HD" : ((aGrenadeType == (int)GameManager.BACKPACK_ITEMS.FLASH) ? "Grenade_Flashbang_HD" : "Grenade_Smoke_HD");
     GameObject grenadePrefab = Instantiate(Resources.Load(grenadeName, typeof(GameObject))) as GameObject;
     GameObject resultPlayer = GameManager.Manager.getEnemyForPlayer(aPlayerName);
     
@@ -1230,7 +1230,7 @@ public class MatchController : Photon.MonoBehaviour
       StartCoroutine(processGrenadeAsync(grenadePrefab));
       
       GameManager.debugLog("ThrowGrenade(): Grenade active for and rdy for: " + aPlayerName);
-      if((aGrenadeType == 2) && GameManager.Manager.mConfig.mSFXSoundEnabled)
+      if((aGrenadeType == (int)GameManager.BACKPACK_ITEMS.FRAG) && GameManager.Manager.mConfig.mSFXSoundEnabled)
       {
         int indexFragSound = UnityEngine.Random.Range(0, GameManager.Manager.FragSound.Length);
         resultPlayer.GetComponent<AudioSource>().PlayOneShot(GameManager.Manager.FragSound[indexFragSound]);
@@ -2034,7 +2034,7 @@ public class MatchController : Photon.MonoBehaviour
   }
   
   [PunRPC]
-  public void SyncGameMPKills(string aMemberName, long aRank)
+  public void SyncGameMPKills(string aMemberName, long aKills)
   {
     if (!playerMPKills.ContainsKey(aMemberName))
     {
@@ -2042,15 +2042,15 @@ public class MatchController : Photon.MonoBehaviour
       AddMember(PhotonNetwork.room, aMemberName);
     }
 
-    playerMPKills[aMemberName] = aRank;
-    GameManager.debugLog("SyncGameMPKills(): Kills for " + aMemberName + " has been updated to " + aRank);
+    playerMPKills[aMemberName] = aKills;
+    GameManager.debugLog("SyncGameMPKills(): Kills for " + aMemberName + " has been updated to " + aKills);
     
     // complete join
     completePlayerJoin(aMemberName);
   }
   
   [PunRPC]
-  public void SyncGameMPDeaths(string aMemberName, long aRank)
+  public void SyncGameMPDeaths(string aMemberName, long aDeaths)
   {
     if (!playerMPDeaths.ContainsKey(aMemberName))
     {
@@ -2058,15 +2058,15 @@ public class MatchController : Photon.MonoBehaviour
       AddMember(PhotonNetwork.room, aMemberName);
     }
 
-    playerMPDeaths[aMemberName] = aRank;
-    GameManager.debugLog("SyncGameMPDeaths(): Deaths for " + aMemberName + " has been updated to " + aRank);
+    playerMPDeaths[aMemberName] = aDeaths;
+    GameManager.debugLog("SyncGameMPDeaths(): Deaths for " + aMemberName + " has been updated to " + aDeaths);
     
     // complete join
     completePlayerJoin(aMemberName);
   }
   
   [PunRPC]
-  public void SyncGameMPHeadshot(string aMemberName, long aRank)
+  public void SyncGameMPHeadshot(string aMemberName, long aHeadshots)
   {
     if (!playerMPHeadshot.ContainsKey(aMemberName))
     {
@@ -2074,15 +2074,15 @@ public class MatchController : Photon.MonoBehaviour
       AddMember(PhotonNetwork.room, aMemberName);
     }
 
-    playerMPHeadshot[aMemberName] = aRank;
-    GameManager.debugLog("SyncGameMPHeadshot(): HS for " + aMemberName + " has been updated to " + aRank);
+    playerMPHeadshot[aMemberName] = aHeadshots;
+    GameManager.debugLog("SyncGameMPHeadshot(): HS for " + aMemberName + " has been updated to " + aHeadshots);
     
     // complete join
     completePlayerJoin(aMemberName);
   }
   
   [PunRPC]
-  public void SyncGameMPGameplayed(string aMemberName, int aRank)
+  public void SyncGameMPGameplayed(string aMemberName, int aGamesPlayed)
   {
     if (!playerMPGameplayed.ContainsKey(aMemberName))
     {
@@ -2090,8 +2090,8 @@ public class MatchController : Photon.MonoBehaviour
       AddMember(PhotonNetwork.room, aMemberName);
     }
 
-    playerMPGameplayed[aMemberName] = aRank;
-    GameManager.debugLog("SyncGameMPGameplayed(): GP for " + aMemberName + " has been updated to " + aRank);
+    playerMPGameplayed[aMemberName] = aGamesPlayed;
+    GameManager.debugLog("SyncGameMPGameplayed(): GP for " + aMemberName + " has been updated to " + aGamesPlayed);
     
     // complete join
     completePlayerJoin(aMemberName);
@@ -2316,17 +2316,17 @@ public class MatchController : Photon.MonoBehaviour
   {
     if(playerSyncData.ContainsKey(aMemberName))
     {
-      Player.PlayerSyncData temp = playerSyncData[aMemberName];
-      temp.pos = aPos;
-      temp.rot = aRot;
-      temp.animName = aAnim;
-      temp.rotCamX = aRotX;
-      temp.packeId = aPackedId;
+      Player.PlayerSyncData syncData = playerSyncData[aMemberName];
+      syncData.pos = aPos;
+      syncData.rot = aRot;
+      syncData.animName = aAnim;
+      syncData.rotCamX = aRotX;
+      syncData.packeId = aPackedId;
       
-      temp.posG = Vector3.zero; //reset the grenade target position to Zero
-      temp.rotG = Quaternion.identity;
+      syncData.posG = Vector3.zero; //reset the grenade target position to Zero
+      syncData.rotG = Quaternion.identity;
       
-      playerSyncData[aMemberName] = temp;
+      playerSyncData[aMemberName] = syncData;
     }
   }
   
@@ -2335,16 +2335,16 @@ public class MatchController : Photon.MonoBehaviour
   {
     if(playerSyncData.ContainsKey(aMemberName))
     {
-      Player.PlayerSyncData temp = playerSyncData[aMemberName];
-      temp.pos = aPos;
-      temp.rot = aRot;
-      temp.animName = aAnim;
-      temp.rotCamX = aRotX;
-      temp.packeId = aPackedId;
-      temp.posG = aPosGrenade;
-      temp.rotG = aRotGrenade;
+      Player.PlayerSyncData syncData = playerSyncData[aMemberName];
+      syncData.pos = aPos;
+      syncData.rot = aRot;
+      syncData.animName = aAnim;
+      syncData.rotCamX = aRotX;
+      syncData.packeId = aPackedId;
+      syncData.posG = aPosGrenade;
+      syncData.rotG = aRotGrenade;
       
-      playerSyncData[aMemberName] = temp;
+      playerSyncData[aMemberName] = syncData;
     }
   }
   
@@ -2480,9 +2480,9 @@ public class MatchController : Photon.MonoBehaviour
       
       if(playerSyncData.ContainsKey(photonPlayer.name))
       {
-        Player.PlayerSyncData temp = playerSyncData[photonPlayer.name];
-        temp.packeId = 0;
-        playerSyncData[photonPlayer.name] = temp;
+        Player.PlayerSyncData syncData = playerSyncData[photonPlayer.name];
+        syncData.packeId = 0;
+        playerSyncData[photonPlayer.name] = syncData;
       }
     }
   }
