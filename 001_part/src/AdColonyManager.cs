@@ -43,7 +43,7 @@ public class AdColonyManager {
             return true;
         }
 
-        // ChartBoost
+        // Chartboost
         GameManager.debugLog("Video Not Available on AdColony, falling back on ChartBoost");
         if (ChartboostSDK.Chartboost.hasInterstitial(ChartboostSDK.CBLocation.Default)) {
             GameManager.debugLog("ChartBoost video cached, show it!");

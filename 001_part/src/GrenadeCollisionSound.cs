@@ -9,10 +9,10 @@ public class GrenadeCollisionSound : MonoBehaviour {
     {
      
         // If GrenadeCollisionAudio is empty, the Play call throws whenever SFX is enabled.
-        int rn = Random.Range(0, GrenadeCollisionAudio.Length);
+        int soundIndex = Random.Range(0, GrenadeCollisionAudio.Length);
         if (GameManager.Manager.mConfig.mSFXSoundEnabled)
         {
-            GrenadeCollisionAudio[rn].Play();
+            GrenadeCollisionAudio[soundIndex].Play();
         }
 
 

@@ -153,10 +153,10 @@ public class GrenadeManager : MonoBehaviour
             }
             if (aType == ((int)GameManager.BACKPACK_ITEMS.FRAG) && GameManager.Manager.mConfig.mSFXSoundEnabled)
             {
-                // Random.Range with ints excludes the upper bound, so rn is always a valid index.
+                // Random.Range with ints excludes the upper bound, so soundIndex is always a valid index.
                 // FragSound must not be empty.
-                int rn = Random.Range(0, GameManager.Manager.FragSound.Length);
-                GameManager.Manager.mAppManager.playSound(GameManager.Manager.FragSound[rn], false);
+                int soundIndex = Random.Range(0, GameManager.Manager.FragSound.Length);
+                GameManager.Manager.mAppManager.playSound(GameManager.Manager.FragSound[soundIndex], false);
             }
         }
     }

@@ -127,7 +127,7 @@ public class MyUIControlsForm : MyUIForm
 		// With UIScaleFactor 1 the rows sit at tops 30, 100, 170, 240 and 310. The last row uses
 		// 5.5 rows instead of 5, giving 30 + 385 = 415, which leaves half a row of gap above the
 		// Default and Layout buttons.
-		SIXTH_COLUMN_TOP = (int)((float)FIRST_COLUMN_TOP + 5.5f * (float)COLUMN_HEIGHT);
+		SIXTH_COLUMN_TOP = (int)(FIRST_COLUMN_TOP + 5.5f * COLUMN_HEIGHT);
 	}
 
 	public override void refreshLayout()
@@ -226,13 +226,13 @@ public class MyUIControlsForm : MyUIForm
 		mRunDTButton.userDataExtended = 1;
 		// For French, Spanish, Italian and Portuguese, the two words are put in the reverse order,
 		// one per line.
-		string aText = LanguageManager.GetText("labelVirtual") + "\n" + LanguageManager.GetText("labelJoystick");
+		string labelText = LanguageManager.GetText("labelVirtual") + "\n" + LanguageManager.GetText("labelJoystick");
 		if (LanguageManager.isLanguageFrench() || LanguageManager.isLanguageSpanish() || LanguageManager.isLanguageItalian() || LanguageManager.isLanguagePortuguese())
 		{
-			aText = LanguageManager.GetText("labelJoystick") + "\n" + LanguageManager.GetText("labelVirtual");
+			labelText = LanguageManager.GetText("labelJoystick") + "\n" + LanguageManager.GetText("labelVirtual");
 		}
 		mJoystickButton = UIButton.create("text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, FOURTH_COLUMN_TOP);
-		mLabelJoystick = MyUIForm.mTextCreator.addTextInstance(aText, 0f, 0f, 0.65f, -1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
+		mLabelJoystick = MyUIForm.mTextCreator.addTextInstance(labelText, 0f, 0f, 0.65f, -1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
 		mLabelJoystick.parentUIObject = mJoystickButton;
 		mLabelJoystick.positionFromLeft(0f);
 		mJoystickButton.setSize(COLUMN_WIDTH, mJoystickButton.height);
@@ -263,13 +263,13 @@ public class MyUIControlsForm : MyUIForm
 		mDynamicButton.userData = mLabelDynamic;
 		mDynamicButton.userDataExtended = 1;
 		// The same word-order swap is applied to the aim-sensitivity label.
-		aText = LanguageManager.GetText("labelAim") + "\n" + LanguageManager.GetText("labelSensitivity");
+		labelText = LanguageManager.GetText("labelAim") + "\n" + LanguageManager.GetText("labelSensitivity");
 		if (LanguageManager.isLanguageFrench() || LanguageManager.isLanguageSpanish() || LanguageManager.isLanguageItalian() || LanguageManager.isLanguagePortuguese())
 		{
-			aText = LanguageManager.GetText("labelSensitivity") + "\n" + LanguageManager.GetText("labelAim");
+			labelText = LanguageManager.GetText("labelSensitivity") + "\n" + LanguageManager.GetText("labelAim");
 		}
 		mAimButton = UIButton.create("text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, FIFTH_COLUMN_TOP);
-		mLabelAim = MyUIForm.mTextCreator.addTextInstance(aText, 0f, 0f, 0.65f, -1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
+		mLabelAim = MyUIForm.mTextCreator.addTextInstance(labelText, 0f, 0f, 0.65f, -1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
 		mLabelAim.parentUIObject = mAimButton;
 		mLabelAim.positionFromLeft(0f);
 		mAimButton.setSize(COLUMN_WIDTH, mAimButton.height);
@@ -575,14 +575,14 @@ public class MyUIControlsForm : MyUIForm
 				// transition do nothing.
 				mFormIsReady = false;
 				// A new context carries over only these fields from the current one.
-				MyUIContext myUIContext = new MyUIContext();
-				myUIContext.inGameOptions = mContext.inGameOptions;
-				myUIContext.matchRunning = mContext.matchRunning;
-				myUIContext.sniperViewActive = mContext.sniperViewActive;
-				myUIContext.multiplayer = mContext.multiplayer;
-				myUIContext.gameModeId = mContext.gameModeId;
-				myUIContext.teamGamePlay = mContext.teamGamePlay;
-				navigateBack(MyUI.SCREEN_OPTIONS, myUIContext);
+				MyUIContext backContext = new MyUIContext();
+				backContext.inGameOptions = mContext.inGameOptions;
+				backContext.matchRunning = mContext.matchRunning;
+				backContext.sniperViewActive = mContext.sniperViewActive;
+				backContext.multiplayer = mContext.multiplayer;
+				backContext.gameModeId = mContext.gameModeId;
+				backContext.teamGamePlay = mContext.teamGamePlay;
+				navigateBack(MyUI.SCREEN_OPTIONS, backContext);
 			}
 			else if (sender == mDefaultButton)
 			{
@@ -593,14 +593,14 @@ public class MyUIControlsForm : MyUIForm
 			else if (sender == mLayoutButton)
 			{
 				mFormIsReady = false;
-				MyUIContext myUIContext2 = new MyUIContext();
-				myUIContext2.inGameOptions = mContext.inGameOptions;
-				myUIContext2.matchRunning = mContext.matchRunning;
-				myUIContext2.sniperViewActive = mContext.sniperViewActive;
-				myUIContext2.multiplayer = mContext.multiplayer;
-				myUIContext2.gameModeId = mContext.gameModeId;
-				myUIContext2.teamGamePlay = mContext.teamGamePlay;
-				navigateTo(MyUI.SCREEN_LAYOUT, myUIContext2);
+				MyUIContext layoutContext = new MyUIContext();
+				layoutContext.inGameOptions = mContext.inGameOptions;
+				layoutContext.matchRunning = mContext.matchRunning;
+				layoutContext.sniperViewActive = mContext.sniperViewActive;
+				layoutContext.multiplayer = mContext.multiplayer;
+				layoutContext.gameModeId = mContext.gameModeId;
+				layoutContext.teamGamePlay = mContext.teamGamePlay;
+				navigateTo(MyUI.SCREEN_LAYOUT, layoutContext);
 			}
 		}
 	}
