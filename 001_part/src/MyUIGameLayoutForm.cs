@@ -1202,8 +1202,8 @@ public class MyUIGameLayoutForm : MyUIForm
 	{
 		GameManager.debugLog("onHotJoinTooLate(): BEGIN");
 		MyUIContext myUIContext = new MyUIContext();
-		// The player goes back to the main menu, screen 14, as single player.
-		myUIContext.screenIdToNavigate = 14;
+		// The player goes back to the match creation screen, with multiplayer off.
+		myUIContext.screenIdToNavigate = MyUI.SCREEN_MPMATCH_CREATE;
 		myUIContext.multiplayer = false;
 		myUIContext.matchRunning = true;
 		MyUIGameInfo gameInfo = new MyUIGameInfo();

@@ -373,7 +373,7 @@ public class MyUIGameWizardP2Form : MyUIForm
 					aContext.textColor = new Color (mColorAnim.sprite.color.r, mColorAnim.sprite.color.g, mColorAnim.sprite.color.b);
 				}		
 			}
-			navigateBack (8, aContext);
+			navigateBack (MyUI.SCREEN_GAMEWIZARD_P1, aContext);
 		} else if(sender == mPreviousArrowButton) {
 			selectNextItem (false);
 		} else if(sender == mNextArrowButton) {
@@ -388,7 +388,7 @@ public class MyUIGameWizardP2Form : MyUIForm
 			// mContext is used with no null check, so this screen must be opened with a context.
 			aContext.gameModeId = mContext.gameModeId;
 			aContext.levelName = MyConfig.GameLevels[mSelectedIndex];
-			navigateTo (14, aContext);
+			navigateTo (MyUI.SCREEN_MPMATCH_CREATE, aContext);
 		}
 	}
 

@@ -135,7 +135,7 @@ public class MyUIGuestPlayerForm : MyUIForm
 		// nothing.
 		if (sender == mBackButton) {
 			mFormIsReady = false;
-			navigateBack (1, null);
+			navigateBack (MyUI.SCREEN_MAIN, null);
 		} else if (sender == mCreateAccount) {
 			mFormIsReady = false;
 
@@ -143,19 +143,19 @@ public class MyUIGuestPlayerForm : MyUIForm
 			// Create and use account differ only in hasAccount; guest sets playAsGuest and leaves
 			// hasAccount at its default.
 			aContext.hasAccount = false;
-			navigateTo (20, aContext);
+			navigateTo (MyUI.SCREEN_MPLOGIN, aContext);
 		} else if (sender == mUseAccount) {
 			mFormIsReady = false;
 
 			MyUIContext aContext = new MyUIContext();
 			aContext.hasAccount = true;
-			navigateTo (20, aContext);
+			navigateTo (MyUI.SCREEN_MPLOGIN, aContext);
 		} else if(sender == mGuestButton) {
 			mFormIsReady = false;
 
 			MyUIContext aContext = new MyUIContext();
 			aContext.playAsGuest = true;
-			navigateTo (20, aContext);
+			navigateTo (MyUI.SCREEN_MPLOGIN, aContext);
 		}
 	}
 }

@@ -689,7 +689,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		GameManager.debugLog("onCompleteShowingScore(): BEGIN");
 		// A successful score submission goes to screen 14, a failed one to screen 1; both reload
 		// the main UI level with multiplayer turned off.
-		mContext.screenIdToNavigate = (aSuccess ? (short)14 : (short)1);
+		mContext.screenIdToNavigate = (aSuccess ? MyUI.SCREEN_MPMATCH_CREATE : MyUI.SCREEN_MAIN);
 		MyUIGameInfo myUIGameInfo = new MyUIGameInfo();
 		myUIGameInfo.levelName = "mainui";
 		myUIGameInfo.context = mContext;

@@ -515,7 +515,7 @@ public class MyUIOptionsForm : MyUIForm
 			
 			// The target screen is 12 while a multiplayer game runs, otherwise 1. It is read after
 			// the "mainui" level has loaded.
-			aContext.screenIdToNavigate = GameManager.Manager.IsMPGameRunning() ? (short)12 : (short)1;
+			aContext.screenIdToNavigate = GameManager.Manager.IsMPGameRunning() ? MyUI.SCREEN_MPLOBBY : MyUI.SCREEN_MAIN;
 			// Quit listeners are notified before the level load starts. The event is invoked only
 			// when someone is subscribed.
 			if(GameManager.On_MP_Match_Quit != null)
