@@ -133,8 +133,8 @@ public class MyUIGameLayoutForm : MyUIForm
 	private int mChatLineId = 0;
 	private int mKillLineId = 0;
 	private string mVoicePlayerName;
-	private UIButton[] mCrossAimButtons = new UIButton[10];
-	private UIButton[] mCrossAimRedButtons = new UIButton[10];
+	private UIButton[] mCrossAimButtons = new UIButton[CROSS_AIM_LEVEL];
+	private UIButton[] mCrossAimRedButtons = new UIButton[CROSS_AIM_LEVEL];
 
 	private int mEnemyCamIdx = 0;
 
@@ -690,9 +690,9 @@ public class MyUIGameLayoutForm : MyUIForm
 		mPreviousArrowButton.userDataExtended = 1;
 		mPreviousArrowButton.hidden = true;
 
-		// Ten crosshair images per colour, one per spread level, matching CROSS_AIM_LEVEL. They
+		// Ten crosshair images per colour, one per spread level (CROSS_AIM_LEVEL). They
 		// start hidden and fully transparent until showCrossAim sets their alpha.
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < CROSS_AIM_LEVEL; i++)
 		{
 			mCrossAimButtons[i] = UIButton.create(UI.firstToolkit, ("cross_aim" + i + ".png"), ("cross_aim" + i + ".png"), 0, 0, MAIN_Z + 2);
 			mCrossAimButtons[i].setSize(mCrossAimButtons[i].width * 1.5f, mCrossAimButtons[i].height * 1.5f);
@@ -701,7 +701,7 @@ public class MyUIGameLayoutForm : MyUIForm
 			mCrossAimButtons[i].hidden = true;
 		}
 
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < CROSS_AIM_LEVEL; i++)
 		{
 			mCrossAimRedButtons[i] = UIButton.create(UI.firstToolkit, ("cross_aim_red" + i + ".png"), ("cross_aim_red" + i + ".png"), 0, 0, MAIN_Z + 2);
 			mCrossAimRedButtons[i].setSize(mCrossAimRedButtons[i].width * 1.5f, mCrossAimRedButtons[i].height * 1.5f);
@@ -841,7 +841,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		mNextArrowButton.destroy();
 		mNextArrowButton = null;
 
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < CROSS_AIM_LEVEL; i++)
 		{
 			mCrossAimButtons[i].destroy();
 			mCrossAimButtons[i] = null;

@@ -65,7 +65,7 @@ public class MyUIGameWizardP1Form : MyUIForm
 		mLabelScreenTitle = mTextCreator.addTextInstance(LanguageManager.GetText("labelGameSelection"), 0f, 0f, 0.85f, -1, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mLabelScreenTitle.parentUIObject = mScreenTitleButton;
 		mLabelScreenTitle.positionCenter();
-		mScreenTitleButton.positionFromTop(0.025f);
+		mScreenTitleButton.positionFromTop(MyUI.POSITION_SCREEN_TITLE);
 		mLabelSelected = mTextCreator.addTextInstance("TEST", 0f, 0f, 0.85f, -1, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mLabelSelected.parentUIObject = null;
 		mDescSelected = mTextCreator.addTextInstance("TEST", 0f, 0f, 0.65f, -1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Top);

@@ -96,7 +96,7 @@ public class MyUIGameWizardP2Form : MyUIForm
 		mLabelScreenTitle = mTextCreator.addTextInstance (LanguageManager.GetText ("labelLevelSelection"), 0, 0,0.85f);
 		mLabelScreenTitle.parentUIObject = mScreenTitleButton;
 		mLabelScreenTitle.positionCenter ();
-		mScreenTitleButton.positionFromTop (0.025f);
+		mScreenTitleButton.positionFromTop (MyUI.POSITION_SCREEN_TITLE);
 
 		mLabelSelected = mTextCreator.addTextInstance ("TEST", 0, 0,0.85f);
 		// Parent stays null until updateSelectedItem; the alpha helpers check this parent before

@@ -67,7 +67,7 @@ public class MyUIHelpForm : MyUIForm
         mLabelScreenTitle = mTextCreator.addTextInstance(LanguageManager.GetText("labelHelpGameMode"), 0,0, 0.85f);
         mLabelScreenTitle.parentUIObject = mScreenTitleButton;
         mLabelScreenTitle.positionCenter();
-        mScreenTitleButton.positionFromTop(0.025f);
+        mScreenTitleButton.positionFromTop(MyUI.POSITION_SCREEN_TITLE);
 
         // ITEM SELECTED
         mLabelSelected = mTextCreator.addTextInstance("TEST", 0,0, 0.85f);        

@@ -288,7 +288,7 @@ public class MyUIMPCustomizePhotoForm : MyUIForm
 		mPhotoButton = UIButton.create(
 			UI.firstToolkit,
 			"photo_place_holder.png", "photo_place_holder.png",
-			FIRST_COLUMN_LEFT, FIRST_COLUMN_TOP, 8
+			FIRST_COLUMN_LEFT, FIRST_COLUMN_TOP, MAIN_Z
 			);
 		
 		mPhotoButtonOveray = UIButton.create(

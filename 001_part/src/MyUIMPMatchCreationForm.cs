@@ -127,17 +127,17 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		frameTemplate.hidden = true;
 		MyUIForm.mTextCreator.wrapMode = UITextLineWrapMode.MinimumLength;
 		MyUIForm.mTextCreator.lineWrapWidth = frameTemplate.width - 2 * FIRST_COLUMN_LEFT;
-		mPlayerCountButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", PLAYER_COUNT_LEFT, OK_BUTTON_TOP, 7);
+		mPlayerCountButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", PLAYER_COUNT_LEFT, OK_BUTTON_TOP, MAIN_Z);
 		mLabelPlayerCount = MyUIForm.mTextCreator.addTextInstance(getPlayerCountString(), 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mLabelPlayerCount.parentUIObject = mPlayerCountButton;
 		mLabelPlayerCount.positionFromTop(0f);
 		mPlayerCountButton.setSize(mLabelPlayerCount.width, mLabelPlayerCount.height);
-		mTitleButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, FIRST_COLUMN_TOP, 7);
+		mTitleButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, FIRST_COLUMN_TOP, MAIN_Z);
 		mLabelTitle = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("labelMatchConnecting"), 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mLabelTitle.parentUIObject = mTitleButton;
 		mLabelTitle.positionFromTop(0f);
 		mTitleButton.setSize(frameTemplate.width - 2 * FIRST_COLUMN_LEFT, mLabelTitle.height);
-		mCounterButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", COUNTER_LEFT, FIRST_COLUMN_TOP, 7);
+		mCounterButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", COUNTER_LEFT, FIRST_COLUMN_TOP, MAIN_Z);
 		mCounterCaption = MyUIForm.mTextCreator.addTextInstance("0:000", 0f, 0f, 0.85f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Top);
 		mCounterCaption.parentUIObject = mCounterButton;
 		mCounterCaption.positionFromTop(0f);
@@ -145,7 +145,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		rowTop += (int)mCounterButton.height + ROW_SPACING;
 		mCounterButton.hidden = true;
 		mCounterCaption.hidden = true;
-		mSpectatorButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, OK_BUTTON_TOP + 5, 7);
+		mSpectatorButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", FIRST_COLUMN_LEFT, OK_BUTTON_TOP + 5, MAIN_Z);
 		mSpectatorLabel = MyUIForm.mTextCreator.addTextInstance(string.Format(LanguageManager.GetText("labelSpectatorTips"), 30), 0f, 0f, 0.65f, 6, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Top);
 		mSpectatorLabel.parentUIObject = mSpectatorButton;
 		mSpectatorLabel.positionFromTopLeft(0f, 0f);
@@ -160,7 +160,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 			bool leftColumn = i % 2 == 0;
 			float left = (leftColumn ? FIRST_COLUMN_LEFT : SECOND_COLUMN_LEFT);
 			mPlayersItem[i] = new MyUIPlayerItem(this, false, true, true, false, false, false, mContext != null && !mContext.matchRunning, false);
-			mPlayersItem[i].create(left, (int)frameTemplate.width, rowTop, 7);
+			mPlayersItem[i].create(left, (int)frameTemplate.width, rowTop, MAIN_Z);
 			if (!leftColumn)
 			{
 				rowTop += (int)mPlayersItem[i].mPlayersButton.height + ROW_SPACING;
@@ -169,7 +169,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		// Splits the space left after the two button widths into three equal gaps. The random
 		// button goes after the first gap and the vote button after the second.
 		float buttonGap = (frameTemplate.width - CUSTOMIZED_TEXT_WIDTH * 2f) / 3f;
-		mRandomButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)buttonGap, OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
+		mRandomButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)buttonGap, OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), MAIN_Z);
 		mRandomButton.onTouchUpInside += onButtonUp;
 		mRandomCaption = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("btnRandom"), 0f, 0f, 0.65f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mRandomCaption.parentUIObject = mRandomButton;
@@ -178,7 +178,7 @@ public class MyUIMPMatchCreationForm : MyUIForm
 		mRandomCaption.hidden = true;
 		mRandomButton.hidden = true;
 		mRandomButton.userDataExtended = 1;
-		mVoteButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)(buttonGap * 2f + CUSTOMIZED_TEXT_WIDTH), OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), 7);
+		mVoteButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", (int)(buttonGap * 2f + CUSTOMIZED_TEXT_WIDTH), OK_BUTTON_TOP - (int)(10f * UI.UIScaleFactor), MAIN_Z);
 		mVoteButton.onTouchUpInside += onButtonUp;
 		mVoteCaption = MyUIForm.mTextCreator.addTextInstance(LanguageManager.GetText("btnVote"), 0f, 0f, 0.65f, 6, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mVoteCaption.parentUIObject = mVoteButton;

@@ -402,7 +402,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		}
 		// Turns on the per-frame updateGeneric calls; preDestroy turns them off with the same 0.7
 		// value.
-		processUpdateGeneric(aStart: true, 0.7f);
+		processUpdateGeneric(aStart: true, MyUI.GENERIC_UPDATE_RATE);
 	}
 
 	/// <summary>
@@ -445,7 +445,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		mLabelScreenTitle.parentUIObject = mScreenTitleButton;
 		mLabelScreenTitle.positionCenter();
 		mScreenTitleButton.setSize(mLabelScreenTitle.width, mLabelScreenTitle.height);
-		mScreenTitleButton.positionFromTop(0.025f);
+		mScreenTitleButton.positionFromTop(MyUI.POSITION_SCREEN_TITLE);
 		for (int i = 0; i < 3; i++)
 		{
 			string medalFrame = "winner_circle_" + (i + 1) + ".png";
@@ -522,7 +522,7 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		base.preDestroy();
 		MyUI.clearPlayerNameInfo();
 		MyUI.clearMedalPlayerNameInfo();
-		processUpdateGeneric(aStart: false, 0.7f);
+		processUpdateGeneric(aStart: false, MyUI.GENERIC_UPDATE_RATE);
 	}
 
 	public override void destroy()

@@ -75,7 +75,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		mVerticalPanel.beginUpdates();
 		for (int i = 0; i < mConfig.SoldierHeadNameRes.Length; i++)
 		{
-			mHeadsButton[i] = UIButton.create(mSoldierUiToolkit, mConfig.SoldierHeadNameRes[i] + ".png", mConfig.SoldierHeadNameRes[i] + ".png", 0, 0, 12);
+			mHeadsButton[i] = UIButton.create(mSoldierUiToolkit, mConfig.SoldierHeadNameRes[i] + ".png", mConfig.SoldierHeadNameRes[i] + ".png", 0, 0, MAIN_Z);
 			mHeadsButton[i].onTouchUpInside += onButtonUp;
 			mHeadsButton[i].userData = mConfig.SoldierHeadNameRes[i];
 			mVerticalPanel.addChild(mHeadsButton[i]);
@@ -87,7 +87,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		{
 			aValue = string.Format(LanguageManager.GetText("btnUnlockSoldier"), GameManager.Manager.getInAppPriceTag("nbs.inapp.soldier_cuztomization"));
 		}
-		mPurchaseButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", 0, 0, 12);
+		mPurchaseButton = UIButton.create(UI.firstToolkit, "text_button.png", "text_button_press.png", 0, 0, MAIN_Z);
 		mPurchaseButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		mPurchaseButton.onTouchUpInside += onButtonUp;
 		mPurchaseCaption = mTextCreator.addTextInstance(aValue, 0f, 0f, 0.45f, 11, Color.white, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
@@ -95,11 +95,11 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		mPurchaseButton.setSize(mPurchaseCaption.width + 30f * UI.UIScaleFactor, mPurchaseButton.height);
 		mPurchaseCaption.positionCenter();
 		mPurchaseButton.userDataExtended = 1;
-		mBodyButton = UIButton.create(mSoldierUiToolkit, "body.png", "body.png", 0, 0, 12);
+		mBodyButton = UIButton.create(mSoldierUiToolkit, "body.png", "body.png", 0, 0, MAIN_Z);
 		mBodyButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		mBodyButton.onTouchUpInside += onButtonUp;
 		mBodyButton.userDataExtended = 1;
-		mNextArrowButton = UIButton.create(UI.firstToolkit, "arrow_right.png", "arrow_right_press.png", 0, 0, 12);
+		mNextArrowButton = UIButton.create(UI.firstToolkit, "arrow_right.png", "arrow_right_press.png", 0, 0, MAIN_Z);
 		mNextArrowButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		mNextArrowButton.onTouchUpInside += onButtonUp;
 		// Shrinks to a third, then scales by 2 x 1.2, which nets 2/3 width and 0.4 height of the
@@ -107,7 +107,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 		mNextArrowButton.setSize(mNextArrowButton.width / 3f, mNextArrowButton.height / 3f);
 		mNextArrowButton.setSize(mNextArrowButton.width * 2f, mNextArrowButton.height * 1.2f);
 		mNextArrowButton.userDataExtended = 1;
-		mPreviousArrowButton = UIButton.create(UI.firstToolkit, "arrow_left.png", "arrow_left_press.png", 0, 0, 12);
+		mPreviousArrowButton = UIButton.create(UI.firstToolkit, "arrow_left.png", "arrow_left_press.png", 0, 0, MAIN_Z);
 		mPreviousArrowButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);
 		mPreviousArrowButton.onTouchUpInside += onButtonUp;
 		mPreviousArrowButton.setSize(mPreviousArrowButton.width / 3f, mPreviousArrowButton.height / 3f);
@@ -125,7 +125,7 @@ public class MyUISoldierCustomisationForm : MyUIForm
 				// camos of head i-1, named like "<head>_1".."<head>_12", so asset index = UI head
 				// index + 1.
 				string camoName = ((i != 0) ? (mConfig.SoldierHeadNameRes[i - 1] + "_" + (j + 1)) : ("body" + (j + 1)));
-				camoButton = UIButton.create(mSoldierUiToolkit, camoName + ".png", camoName + ".png", 0, 0, 12);
+				camoButton = UIButton.create(mSoldierUiToolkit, camoName + ".png", camoName + ".png", 0, 0, MAIN_Z);
 				if (camoButton != null)
 				{
 					camoButton.highlightedTouchOffsets = new UIEdgeOffsets(EDGE_STD_OFFSET);

@@ -267,7 +267,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 
 		// updateGeneric runs every 0.7 s, not every frame. All timers in this class are
 		// decremented by 0.7 per call to match that period.
-		processUpdateGeneric(true, 0.7f);
+		processUpdateGeneric(true, MyUI.GENERIC_UPDATE_RATE);
 	}
 
 	/// <summary>
@@ -277,7 +277,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 	{
 		base.preDestroy();
 
-		processUpdateGeneric(false, 0.7f);
+		processUpdateGeneric(false, MyUI.GENERIC_UPDATE_RATE);
 	}
 
 	public override void destroy()
@@ -444,13 +444,13 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 
 		// This counts down in 0.7 s ticks. MESSAGE_WAITING of 2 lasts 3 ticks, about 2.1 s, during
 		// which a swipe start will not overwrite the failure message.
-		mMessageWaiting -= 0.7f;
+		mMessageWaiting -= MyUI.GENERIC_UPDATE_RATE;
 
 		if (!mMsgAnimDone)
 		{
 			// MSG_ANIM_TIME of 5 gives 8 ticks of pulsing (5 - 7 * 0.7 = 0.1 is still above zero)
 			// before the tip settles at full alpha.
-			mMsgTime -= 0.7f;
+			mMsgTime -= MyUI.GENERIC_UPDATE_RATE;
 			if (mMsgTime <= 0.0f)
 			{
 				// mMsgAnimDone is never set here, so the tip is re-set to opaque on every later
@@ -468,7 +468,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 	{
 		if (mStateDone)
 		{
-			mCounter -= 0.7f;
+			mCounter -= MyUI.GENERIC_UPDATE_RATE;
 			if (mCounter <= 0.0f)
 			{
 				// The prefix ++ writes the next enum value into mTutorialState before setState

@@ -130,13 +130,13 @@ public class vp_FPWeaponReloader : MonoBehaviour
 		if (AnimationReload != null && currentWeaponName.Equals (transform.name)) {
 			if(mGrenadeManager != null)
 			{
-				// GrenadeType 2 uses the base reload clip, 1 uses the "1" clip, and any other
-				// value uses the "2" clip. This mapping must stay in step with the one in
+				// A frag uses the base reload clip, a smoke the "1" clip, and any other type
+				// the "2" clip. This mapping must stay in step with the one in
 				// PlayReloadAnimation.
-				if (GameManager.Manager.GrenadeType == 2) {
+				if (GameManager.Manager.GrenadeType == (int)GameManager.BACKPACK_ITEMS.FRAG) {
 					m_Weapon.WeaponModel.GetComponent<Animation> () [AnimationReload.name].speed = AnimationSpeed;
 					ReloadDuration = AnimationReload.length / AnimationSpeed;
-				} else if (GameManager.Manager.GrenadeType == 1) {
+				} else if (GameManager.Manager.GrenadeType == (int)GameManager.BACKPACK_ITEMS.SMOKE) {
 					m_Weapon.WeaponModel.GetComponent<Animation> () [AnimationReload1.name].speed = AnimationSpeed;
 					ReloadDuration = AnimationReload1.length / AnimationSpeed;
 				} else {
@@ -214,9 +214,9 @@ public class vp_FPWeaponReloader : MonoBehaviour
 
 			if(mGrenadeManager != null)
 			{
-				if (GameManager.Manager.GrenadeType == 2) {
+				if (GameManager.Manager.GrenadeType == (int)GameManager.BACKPACK_ITEMS.FRAG) {
 					anim.Play (AnimationReload.name);
-				} else if (GameManager.Manager.GrenadeType == 1) {
+				} else if (GameManager.Manager.GrenadeType == (int)GameManager.BACKPACK_ITEMS.SMOKE) {
 					anim.Play  (AnimationReload1.name);
 				} else {
 					anim.Play (AnimationReload2.name);
