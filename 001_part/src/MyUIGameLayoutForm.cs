@@ -586,26 +586,26 @@ public class MyUIGameLayoutForm : MyUIForm
 
 		mLabelHealth = mTextCreator.addTextInstance("100%", 0, 0, 0.45f, MAIN_Z + 2, Color.white, UITextAlignMode.Right, UITextVerticalAlignMode.Top);
 		mLabelHealth.parentUIObject = mMainHud;
-		float yx = 0.05f;
+		float bottomOffset = 0.05f;
 		// Right-aligns the label so its right edge sits at the given fraction of the HUD width.
 		// Example: a 60 px label on a 400 px HUD with 0.826 gives (1 - 60/330.4) * 0.826 = 0.676,
 		// and 0.676 + 60/400 = 0.826.
-		float yy = (1 - ((float)mLabelHealth.width / (HEALTH_HUD_WIDTH * (float)mMainHud.width))) * HEALTH_HUD_WIDTH;
-		mLabelHealth.positionFromBottomLeft(yx, yy);
+		float leftOffset = (1 - (mLabelHealth.width / (HEALTH_HUD_WIDTH * mMainHud.width))) * HEALTH_HUD_WIDTH;
+		mLabelHealth.positionFromBottomLeft(bottomOffset, leftOffset);
 		mLabelHealth.hidden = true;
 
 		mLabelAmmo = mTextCreator.addTextInstance("    0", 0, 0, 0.45f, MAIN_Z + 2, Color.white, UITextAlignMode.Right, UITextVerticalAlignMode.Top);
 		mLabelAmmo.parentUIObject = mMainHud;
-		yx = 0.05f;
-		yy = (1 - ((float)mLabelAmmo.width / (BULLET_HUD_WIDTH * (float)mMainHud.width))) * BULLET_HUD_WIDTH;
-		mLabelAmmo.positionFromBottomLeft(yx, yy);
+		bottomOffset = 0.05f;
+		leftOffset = (1 - (mLabelAmmo.width / (BULLET_HUD_WIDTH * mMainHud.width))) * BULLET_HUD_WIDTH;
+		mLabelAmmo.positionFromBottomLeft(bottomOffset, leftOffset);
 		mLabelAmmo.hidden = true;
 
 		mLabelClip = mTextCreator.addTextInstance("  0", 0, 0, 0.45f, MAIN_Z + 2, Color.white, UITextAlignMode.Right, UITextVerticalAlignMode.Top);
 		mLabelClip.parentUIObject = mMainHud;
-		yx = 0.05f;
-		yy = (1 - ((float)mLabelClip.width / (CLIP_HUD_WIDTH * (float)mMainHud.width))) * CLIP_HUD_WIDTH;
-		mLabelClip.positionFromBottomLeft(yx, yy);
+		bottomOffset = 0.05f;
+		leftOffset = (1 - (mLabelClip.width / (CLIP_HUD_WIDTH * mMainHud.width))) * CLIP_HUD_WIDTH;
+		mLabelClip.positionFromBottomLeft(bottomOffset, leftOffset);
 		mLabelClip.hidden = true;
 
 		mGameTimeButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, MAIN_Z + 3);
@@ -638,7 +638,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		// Places the label just right of the speaker icon plus 0.01, vertically centred on a 0.4
 		// band. Example: on a 768 px screen, a 48 px icon and a 24 px label give a top of 0.4 +
 		// (0.0625 - 0.03125) / 2 = 0.4156.
-		mLabelVoiceChat.positionFromTopLeft((.4f + (((float)mVoiceChatHud.height / (float)UI.height) - ((float)mLabelVoiceChat.height / (float)UI.height)) / 2), 0.02f + (((float)mVoiceChatHud.width / (float)UI.width) + .01f));
+		mLabelVoiceChat.positionFromTopLeft((.4f + ((mVoiceChatHud.height / (float)UI.height) - (mLabelVoiceChat.height / (float)UI.height)) / 2), 0.02f + ((mVoiceChatHud.width / (float)UI.width) + .01f));
 		mLabelVoiceChat.hidden = true;
 
 		mLabelTextChat = mTextCreator.addTextInstance(string.Empty, 0, 0, 0.65f, MAIN_Z + 2, Color.white, UITextAlignMode.Right, UITextVerticalAlignMode.Top);
@@ -1822,9 +1822,9 @@ public class MyUIGameLayoutForm : MyUIForm
 				// Centres the weapon image in a box of 67% of the HUD height and 97.89% of its
 				// width. Example: a 47 px image in a 100 px tall HUD gives (1 - 47/67) / 2 = 0.149
 				// from the top.
-				float yx = (1 - ((float)mWeaponButton.height / (WEAPON_HUD_HEIGHT * (float)mMainHud.height))) / 2;
-				float yy = (1 - ((float)mWeaponButton.width / (WEAPON_HUD_WIDTH * (float)mMainHud.width))) / 2;
-				mWeaponButton.positionFromTopRight(yx, yy);
+				float topOffset = (1 - (mWeaponButton.height / (WEAPON_HUD_HEIGHT * mMainHud.height))) / 2;
+				float rightOffset = (1 - (mWeaponButton.width / (WEAPON_HUD_WIDTH * mMainHud.width))) / 2;
+				mWeaponButton.positionFromTopRight(topOffset, rightOffset);
 
 				setWidgetsAlpha(mConfig.mHUDTransparency);
 

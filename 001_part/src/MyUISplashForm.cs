@@ -61,23 +61,23 @@ public class MyUISplashForm : MonoBehaviour
 		float levelRatioW = mSplashButton.width/UI.width;
 		if(levelRatioH < levelRatioW)
 		{
-			float mHeight = UI.height;
+			float splashHeight = UI.height;
 			// Stretches width by the amount the height ratio falls short of 1, e.g. height ratio
 			// 0.8 gives width x1.2, then clamps so the splash always covers the screen width.
-			float mWidth = (((1.0f-levelRatioH)+1.0f)*mSplashButton.width);
-			if(mWidth < UI.width)
-				mWidth = UI.width;
-			mSplashButton.setSize(mWidth, mHeight);
+			float splashWidth = (((1.0f-levelRatioH)+1.0f)*mSplashButton.width);
+			if(splashWidth < UI.width)
+				splashWidth = UI.width;
+			mSplashButton.setSize(splashWidth, splashHeight);
 		}
 		else
 		{
-			float mWidth = UI.width;
+			float splashWidth = UI.width;
 			// Same stretch on the other axis: width ratio 0.75 gives height x1.25, clamped to at
 			// least the screen height.
-			float mHeight = (((1.0f-levelRatioW)+1.0f)*mSplashButton.height);
-			if(mHeight < UI.height)
-				mHeight = UI.height;
-			mSplashButton.setSize(mWidth, mHeight);
+			float splashHeight = (((1.0f-levelRatioW)+1.0f)*mSplashButton.height);
+			if(splashHeight < UI.height)
+				splashHeight = UI.height;
+			mSplashButton.setSize(splashWidth, splashHeight);
 		}
 
 
@@ -108,14 +108,14 @@ public class MyUISplashForm : MonoBehaviour
 		mMyNameLocalized.Add("Portuguese",  AUTHOR_NAME_BR);
 		
 		String appName = APP_NAME_ENGLISH;
-		string myName = AUTHOR_NAME_EN;
+		string authorName = AUTHOR_NAME_EN;
 		
 		// Languages not in the table keep the English defaults; both tables have the same keys, so
 		// the second lookup cannot miss once the first key is found.
 		if (mAppNameLocalized.ContainsKey(Application.systemLanguage.ToString()))
 		{
-			appName = (string)mAppNameLocalized[Application.systemLanguage.ToString()];
-			myName = (string)mMyNameLocalized[Application.systemLanguage.ToString()];
+			appName = mAppNameLocalized[Application.systemLanguage.ToString()];
+			authorName = mMyNameLocalized[Application.systemLanguage.ToString()];
 		}
 		
 		Color textColor = new Color(0.0f, 0.0f, 0.0f);
@@ -124,7 +124,7 @@ public class MyUISplashForm : MonoBehaviour
 		mTitleCaption = mTextCreator.addTextInstance(appName, 0, 0, 0.85f, MAIN_Z - 1, textColor, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mTitleCaption.positionFromTopLeft(0.08f, 0.08f);
 	
-		mAuthorCaption = mTextCreator.addTextInstance(myName, 0, 0, 0.45f, MAIN_Z -1, textContourColor, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
+		mAuthorCaption = mTextCreator.addTextInstance(authorName, 0, 0, 0.45f, MAIN_Z -1, textContourColor, UITextAlignMode.Center, UITextVerticalAlignMode.Middle);
 		mAuthorCaption.positionFromBottomRight(0.03f, 0.04f);
 		
 		StartCoroutine(showSplashScreen());

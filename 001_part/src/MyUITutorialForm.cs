@@ -623,7 +623,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 				// main menu.
 				vp_Timer.In(8, ()=>{
 									MyUIContext lContext = new MyUIContext();
-									lContext.screenIdToNavigate = (short)(mContext.manualLaunch ? (short)UIIds.UIID_customize : (short)UIIds.UIID_main);
+									lContext.screenIdToNavigate = mContext.manualLaunch ? (short)UIIds.UIID_customize : (short)UIIds.UIID_main;
 									MyUIGameInfo lGameInfo = new MyUIGameInfo();
 									lGameInfo.levelName = "mainui";
 									lGameInfo.context = lContext;
@@ -708,7 +708,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 	void onMFiJoystickUpdate(bool aMoveJoystick)
 	{
 		// HowtoLook or HowtoMove do
-		if (((int)mTutorialState == (int)TutorialState.HowtoLook && !aMoveJoystick) ||
+		if ((mTutorialState == TutorialState.HowtoLook && !aMoveJoystick) ||
 			(mTutorialState == TutorialState.HowtoMove && aMoveJoystick))
 		{
 			mStateDuration -= Time.deltaTime;
@@ -724,7 +724,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 			}
 			// Joystick input can advance the step directly. Touch swipes advance only when the
 			// swipe ends (On_SwipeEnd).
-			if (((int)mTutorialState == (int)TutorialState.HowtoLook && mProgress1.value >= 1f) ||
+			if ((mTutorialState == TutorialState.HowtoLook && mProgress1.value >= 1f) ||
 				(mTutorialState == TutorialState.HowtoMove && mProgress2.value >= 1f))
 			{
 				setState(++mTutorialState);
@@ -743,7 +743,7 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 	private void On_Swipe(Gesture gesture)
 	{
 		// HowtoLook or HowtoMove or HowtoMoveFwd do
-		if (((int)mTutorialState == (int)TutorialState.HowtoLook && mFpInput.isGestureInJoystickZone("c", gesture)) ||
+		if ((mTutorialState == TutorialState.HowtoLook && mFpInput.isGestureInJoystickZone("c", gesture)) ||
 			(mTutorialState == TutorialState.HowtoMove && mFpInput.isGestureInJoystickZone("m", gesture)) ||
 			(mTutorialState == TutorialState.HowtoMoveFwd && mFpInput.isGestureInJoystickZone("m", gesture)))
 		{
@@ -762,10 +762,10 @@ public class MyUITutorialForm : MyUIGameLayoutForm
 	private void On_SwipeEnd( Gesture gesture )
 	{
 		// HowtoLook or HowtoMove do
-		if (((int)mTutorialState == (int)TutorialState.HowtoLook) ||
+		if ((mTutorialState == TutorialState.HowtoLook) ||
 			(mTutorialState == TutorialState.HowtoMove))
 		{
-			if (((int)mTutorialState == (int)TutorialState.HowtoLook && mProgress1.value >= 1f) ||
+			if ((mTutorialState == TutorialState.HowtoLook && mProgress1.value >= 1f) ||
 				(mTutorialState == TutorialState.HowtoMove && mProgress2.value >= 1f))
 			{
 				setState(++mTutorialState);

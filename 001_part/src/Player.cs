@@ -194,14 +194,14 @@ public class Player : MonoBehaviour {
 						// The first entry stores the rate itself as an absolute time, so a new
 						// player is first sent to once the ms-since-start count passes that rate.
 						if (!playersNextTick.ContainsKey(player.name)) {
-							playersNextTick.Add(player.name, (int)syncRate);
+							playersNextTick.Add(player.name, syncRate);
 						}
 						
 						// A send is due only when the current time has passed the player's next
 						// tick, which is then pushed forward by the rate.
 						if (currentMsSinceStart > playersNextTick[player.name]) {
 							players8[selectedCount] = player;
-							playersNextTick[player.name] = (int)(currentMsSinceStart + syncRate);
+							playersNextTick[player.name] = currentMsSinceStart + syncRate;
 							selectedCount++;
 						}
 					}
@@ -589,7 +589,7 @@ public class Player : MonoBehaviour {
 				isPistol = (weaponHandler.transform.name.IndexOf("Pistol") >= 0);
 				isKnife = (weaponHandler.transform.name.IndexOf("Knife") >= 0);
 			}
-			string mAnimation = mPreviousAnimation;
+			string restoredAnimation = mPreviousAnimation;
 			if (AnimationName.Equals("hit_02") 
 			    || AnimationName.Equals("hit_02_pistol") 
 			    || AnimationName.Equals("hit_02_knife") 
@@ -607,9 +607,9 @@ public class Player : MonoBehaviour {
 					|| mPreviousAnimation.Equals("working_01")
 					|| mPreviousAnimation.Equals("jump_start")) {
 					
-					mAnimation = isPistol ? "firing_pistol_idle":isKnife ? "knife_attack_idle":"Idle_06";	
+					restoredAnimation = isPistol ? "firing_pistol_idle":isKnife ? "knife_attack_idle":"Idle_06";	
 				}
-				AnimationName = mAnimation;
+				AnimationName = restoredAnimation;
 			}
 		}
 	}
@@ -639,23 +639,23 @@ public class Player : MonoBehaviour {
 	/// </summary>
 	void updateAnimation(bool aDamaging = false) {
 		if (IsOriginal) {
-			bool firing_03 = false;
-			bool firing_02 = false;
-			bool firing_01 = false;
+			bool slowFiring = false;
+			bool mediumFiring = false;
+			bool fastFiring = false;
 			bool isPistol = false;
 			bool isKnife = false;
 			int currentWeaponID = GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponID.Get();
 			vp_Shooter weaponHandler = GameManager.Manager.mAppManager.Player.GetComponentInChildren<vp_Shooter>();
 			if (weaponHandler!=null) {
 				// The firing rate picks the rifle firing animation. For example, rate 0.1 gives
-				// firing_01, which plays "firing_03_standing"; 0.25 gives "firing_02_standing";
+				// fastFiring, which plays "firing_03_standing"; 0.25 gives "firing_02_standing";
 				// 0.5 gives "firing_01_standing".
 				if (weaponHandler.ProjectileFiringRate < 0.2f) {
-					firing_01 = true;
+					fastFiring = true;
 				} else if (weaponHandler.ProjectileFiringRate < 0.3f) {
-					firing_02 = true;
+					mediumFiring = true;
 				} else {
-					firing_03 = true;
+					slowFiring = true;
 				}
 				isPistol = (weaponHandler.transform.name.IndexOf("Pistol") >= 0);
 				isKnife = (weaponHandler.transform.name.IndexOf("Knife") >= 0);
@@ -685,7 +685,7 @@ public class Player : MonoBehaviour {
 						AnimationName = isPistol ? "squat_walk_01_pistol":isKnife ? "squat_walk_01_knife":"squat_walk_01";
 					}
 				} else if (mPlayerEventHandler.Attack.Active) {
-					AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":firing_03 ? "firing_01_standing":firing_02 ? "firing_02_standing":"firing_03_standing";
+					AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":slowFiring ? "firing_01_standing":mediumFiring ? "firing_02_standing":"firing_03_standing";
 				} else {
 					AnimationName = isPistol ? "walk_02_pistol":isKnife ? "walk_02_knife":"walk_02";
 				}
@@ -699,7 +699,7 @@ public class Player : MonoBehaviour {
 						AnimationName = isPistol ? "squat_back_pistol":isKnife ? "squat_back_knife":"squat_back";
 					} 
 				} else if (mPlayerEventHandler.Attack.Active) {
-					AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":firing_03 ? "firing_01_standing":firing_02 ? "firing_02_standing":"firing_03_standing";
+					AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":slowFiring ? "firing_01_standing":mediumFiring ? "firing_02_standing":"firing_03_standing";
 				} else {
 					AnimationName = isPistol ? "walk_back_pistol":isKnife ? "walk_back_knife":"walk_back";
 				}
@@ -735,12 +735,12 @@ public class Player : MonoBehaviour {
 				setJumpAnimation(isPistol, isKnife, isPistol ? "jump_start_pistol":isKnife ? "jump_start_knife":"jump_start");
 			} else if (mPlayerEventHandler.Crouch.Active) {
 				if (mPlayerEventHandler.Attack.Active) {
-					AnimationName = isPistol ? "firing_02_squat_pistol":isKnife ? "fire_02_squat_knife":firing_03 ? "firing_01_squat":firing_02 ? "firing_02_squat":"firing_03_squat";
+					AnimationName = isPistol ? "firing_02_squat_pistol":isKnife ? "fire_02_squat_knife":slowFiring ? "firing_01_squat":mediumFiring ? "firing_02_squat":"firing_03_squat";
 				} else {
 					AnimationName = isPistol ? "squat_idle_02_pistol":isKnife ? "squat_idle_02_knife":"squat_idle_02";
 				}
 			} else if (mPlayerEventHandler.Attack.Active) {
-				AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":firing_03 ? "firing_01_standing":firing_02 ? "firing_02_standing":"firing_03_standing";
+				AnimationName = isPistol ? "firing_pistol_02":isKnife ? "knife_attack_01":slowFiring ? "firing_01_standing":mediumFiring ? "firing_02_standing":"firing_03_standing";
 			} else if (aDamaging) {
 				// A hit taken during a hit animation stores idle as the previous animation, so the
 				// restore ends the hit instead of replaying it.
