@@ -309,9 +309,7 @@ public class MyUIPlayerItem
     {
         if(aNewName != null)
         {
-            string tmpClan = mPlayerInfo.clan;
-
-            MyUI.setPlayerNameInfo(aNewName, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), tmpClan);
+            MyUI.setPlayerNameInfo(aNewName, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), mPlayerInfo.clan);
         }
     }
     /// <summary>
@@ -407,14 +405,14 @@ public class MyUIPlayerItem
         // Pads to a fixed width by digit count: 5 gives "{0:000}" = "005", so it gets four spaces
         // and becomes "    +5"; 42 gives "042" and becomes "  +42". Negative scores get two spaces
         // instead of "+".
-        string testStr = string.Format ("{0:000}", mPlayerInfo.score);
+        string padded = string.Format ("{0:000}", mPlayerInfo.score);
         string sign = mPlayerInfo.score >= 0?"+":"  ";
         
-        if (testStr.StartsWith ("00"))
+        if (padded.StartsWith ("00"))
         {
             mPlayersScore.text = "    " + sign + mPlayerInfo.score;
         }
-        else if (testStr.StartsWith ("0"))
+        else if (padded.StartsWith ("0"))
         {
             mPlayersScore.text = "  " + sign + mPlayerInfo.score;
         }
@@ -483,17 +481,17 @@ public class MyUIPlayerItem
     {
         // Same padding as the game score but to four digits: 7 gives "0007", so six spaces are
         // added.
-        string testStr = string.Format ("{0:0000}", mPlayerInfo.scoreMP);
+        string padded = string.Format ("{0:0000}", mPlayerInfo.scoreMP);
         
-        if (testStr.StartsWith ("000"))
+        if (padded.StartsWith ("000"))
         {
             mPlayersMPScore.text = "      " + mPlayerInfo.scoreMP;
         }
-        else if (testStr.StartsWith ("00"))
+        else if (padded.StartsWith ("00"))
         {
             mPlayersMPScore.text = "    " + mPlayerInfo.scoreMP;
         }
-        else if (testStr.StartsWith ("0"))
+        else if (padded.StartsWith ("0"))
         {
             mPlayersMPScore.text = "  " + mPlayerInfo.scoreMP;
         }
@@ -507,13 +505,13 @@ public class MyUIPlayerItem
 
     public void updatePlayerKillDeath()
     {
-        string testStr = string.Format("{0:000}", mPlayerInfo.kill);
+        string padded = string.Format("{0:000}", mPlayerInfo.kill);
 
-        if (testStr.StartsWith("00"))
+        if (padded.StartsWith("00"))
         {
             mPlayersKillCounter.text = "    " + mPlayerInfo.kill;
         }
-        else if (testStr.StartsWith("0"))
+        else if (padded.StartsWith("0"))
         {
             mPlayersKillCounter.text = "  " + mPlayerInfo.kill;
         }
@@ -525,13 +523,13 @@ public class MyUIPlayerItem
         mPlayersKillCounter.hidden = false;
         mPlayersKill.hidden = false;
 
-        testStr = string.Format("{0:000}", mPlayerInfo.death);
+        padded = string.Format("{0:000}", mPlayerInfo.death);
 
-        if (testStr.StartsWith("00"))
+        if (padded.StartsWith("00"))
         {
             mPlayersDeathCounter.text = "    " + mPlayerInfo.death;
         }
-        else if (testStr.StartsWith("0"))
+        else if (padded.StartsWith("0"))
         {
             mPlayersDeathCounter.text = "  " + mPlayerInfo.death;
         }
@@ -642,14 +640,13 @@ public class MyUIPlayerItem
             animTarget.onMove += o => {
                 if(mPlayersName != null)
                 {
-                    string tmpUserData = (string)mPlayersName.userDataExtended;
+                    string playerName = (string)mPlayersName.userDataExtended;
         
-                    if(!string.IsNullOrEmpty(tmpUserData))
+                    if(!string.IsNullOrEmpty(playerName))
                     {
-                        string tmpClan = mPlayerInfo.clan;
                         // Screen Y is negated because the UI toolkit position grows downward as a
                         // negative value.
-                        MyUI.setPlayerNameInfo(tmpUserData, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), tmpClan);
+                        MyUI.setPlayerNameInfo(playerName, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), mPlayerInfo.clan);
                         MyUI.showPlayerNameInfo(mLongItem);
                     }
                 }
@@ -675,9 +672,7 @@ public class MyUIPlayerItem
             }
             else if(!mAnimEnter)
             {
-                string tmpUserData = aMemberName;
-                string tmpClan = mPlayerInfo.clan;
-                MyUI.setPlayerNameInfo(tmpUserData, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), tmpClan);
+                MyUI.setPlayerNameInfo(aMemberName, new Rect(mPlayersName.position.x, -mPlayersName.position.y, 0, 0), mPlayerInfo.clan);
                 MyUI.showPlayerNameInfo(mLongItem);
             }
         }
@@ -736,9 +731,9 @@ public class MyUIPlayerItem
         {
             if (aClear) 
             { 
-                string tmpUserData = (string)mPlayersName.userDataExtended;
+                string playerName = (string)mPlayersName.userDataExtended;
 
-                MyUI.removePlayerNameInfo(tmpUserData);
+                MyUI.removePlayerNameInfo(playerName);
                 mPlayersName.text = String.Empty;
                 mPlayersName.userData = null;
                 mPlayersName.userDataExtended = null;

@@ -195,8 +195,7 @@ public class MyUISoundForm : MyUIForm
 			myUIContext.multiplayer = mContext.multiplayer;
 			myUIContext.gameModeId = mContext.gameModeId;
 			myUIContext.teamGamePlay = mContext.teamGamePlay;
-			MyUIContext aContext = myUIContext;
-			navigateBack(MyUI.SCREEN_OPTIONS, aContext);
+			navigateBack(MyUI.SCREEN_OPTIONS, myUIContext);
 		}
 	}
 

@@ -327,7 +327,7 @@ public class Grenades : UnityEngine.MonoBehaviour
       t += UnityEngine.Time.deltaTime;
       // Lerp clamps its third argument, so intensity falls from 5 to 0 over about one second of
       // scaled time, e.g. 2.5 at t = 0.5. The last frame can push t past 1 and still gives 0.
-      this.GrenadeExplodeLightClone[grenadecountlocal].intensity = UnityEngine.Mathf.Lerp(5, 0, t / 1);
+      this.GrenadeExplodeLightClone[grenadecountlocal].intensity = UnityEngine.Mathf.Lerp(5, 0, t);
       yield return null;
     }
     // Stops new particles only; those already emitted live out their lifetime.
@@ -447,7 +447,6 @@ public class Grenades : UnityEngine.MonoBehaviour
     {
       this.PlasmaGrenadeScorchMarkClone[plasmagrenadecountlocal].SetActive(true);
       this.PlasmaGrenadeScorchMarkClone[plasmagrenadecountlocal].transform.Rotate(0, UnityEngine.Random.Range(1, 360), 0); //random rotation
-      scorchscale = 1;
       // Range 0.1 to 0.4, so with a prefab scale of 1 a plasma mark ends 0.6 to 0.9 on X and Z.
       scorchscale = UnityEngine.Random.Range(0.1f, 0.4f);
       this.PlasmaGrenadeScorchMarkClone[plasmagrenadecountlocal].transform.localScale -= new UnityEngine.Vector3(scorchscale, 0, scorchscale); //random scale
@@ -534,11 +533,9 @@ public class Grenades : UnityEngine.MonoBehaviour
       // over the five seconds the flag stays on. Clamp01 keeps it within 0 to 1.
       alpha += this.fadeDir * this.fadeSpeed * UnityEngine.Time.deltaTime;
       alpha = UnityEngine.Mathf.Clamp01(alpha);
-      UnityEngine.Color b;
-      b = UnityEngine.GUI.color;
-      var x = alpha;
-      b.a = (x);
-      UnityEngine.GUI.color = b;
+      UnityEngine.Color guiColor = UnityEngine.GUI.color;
+      guiColor.a = alpha;
+      UnityEngine.GUI.color = guiColor;
       UnityEngine.GUI.depth = this.drawDepth;
       // Covers the whole screen with FlashTexture, tinted by the alpha set on GUI.color above.
       UnityEngine.GUI.DrawTexture(new UnityEngine.Rect(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height), FlashTexture);
