@@ -367,7 +367,7 @@ public class MyUIGameLayoutForm : MyUIForm
 		mZoomView.hidden = true;
 
 		// Loadout
-		int backup = mConfig.mSelectedLoadoutIndex;
+		int savedLoadoutIndex = mConfig.mSelectedLoadoutIndex;
 		// The selected loadout index is switched in turn to 0, 1 and 2 so the config getters
 		// report each loadout's weapons. It is restored after the loop, and any exception thrown
 		// inside the loop would leave it changed.
@@ -419,7 +419,7 @@ public class MyUIGameLayoutForm : MyUIForm
 			mLoadout[i].mSecondary.hidden = true;
 			mLoadout[i].mThrowable.hidden = true;
 		}
-		mConfig.mSelectedLoadoutIndex = backup;
+		mConfig.mSelectedLoadoutIndex = savedLoadoutIndex;
 
 		mFireButton = UIButton.create(UI.firstToolkit, "bullet.png", "bullet_press.png", 0, 0, MAIN_Z + 3);
 		// The fire button's touch area is extended by a fifth of the screen width on each side,
@@ -1966,22 +1966,22 @@ public class MyUIGameLayoutForm : MyUIForm
 			mSniperSnapInFov = (mOriginalZoomFov * lSnapInZoomScale - mOriginalZoomFov);
 			sniperScopeSnapIn();
 
-			UIAnimation lAnimation = mZoomView.scaleFromTo(lSnapTimeSec, new Vector3(1f, 1f, 1f), 
+			UIAnimation lScaleAnimation = mZoomView.scaleFromTo(lSnapTimeSec, new Vector3(1f, 1f, 1f), 
 															             new Vector3(lOriginalZoomScale, lOriginalZoomScale, 1f),
 															             Easing.Exponential.easeOut);
-			lAnimation.autoreverse = true;
+			lScaleAnimation.autoreverse = true;
 
 			// Moves the image up and left by half of its growth so the scale looks centred.
 			// Example: a 1000 px wide view gives -(1050 - 1000) / 2 = -25.
 			float lOriginalZoomOffsetX = -(lOriginalZoomScale * mZoomView.width - mZoomView.width);
 			float lOriginalZoomOffsetY = (lOriginalZoomScale * mZoomView.height - mZoomView.height);
 
-			UIAnimation lAnimation2 = mZoomView.positionFromTo(lSnapTimeSec, 
+			UIAnimation lPositionAnimation = mZoomView.positionFromTo(lSnapTimeSec, 
 															  mZoomView.position,
 			                                                  new Vector3(lOriginalZoomOffsetX / 2, lOriginalZoomOffsetY / 2, mZoomView.position.z),
 			                                                  Easing.Exponential.easeOut);
 
-			lAnimation2.autoreverse = true;
+			lPositionAnimation.autoreverse = true;
 
 			// Snaps back at 0.0595 s, just before the 0.07 s animation reverses.
 			vp_Timer.In(lSnapTimeSec * 0.85f, sniperScopeSnapBackToNormal);

@@ -290,23 +290,23 @@ public class MyUIGameSettingsForm : MyUIForm {
         float previousArrowRightX = fpsValueRightX + mPreviousArrowButton.width / mVerticalPanel.width - 0.01f;
         float qualityLabelRightX = previousArrowRightX + mFPSLabelButton.width / mVerticalPanel.width + 0.01f;
         
-        float listButtonAlign = 0.05f + ((mPreviousArrowButton.height / mVerticalPanel.height) - (mFPSLabelButton.height / mVerticalPanel.height )) / 2;
+        float fpsRowTop = 0.05f + ((mPreviousArrowButton.height / mVerticalPanel.height) - (mFPSLabelButton.height / mVerticalPanel.height )) / 2;
         
         mNextArrowButton.positionFromTopRight(0.05f, nextArrowRight);
-        mFPSValueButton.positionFromTopRight(listButtonAlign, fpsValueRightX);
+        mFPSValueButton.positionFromTopRight(fpsRowTop, fpsValueRightX);
         mPreviousArrowButton.positionFromTopRight(0.05f, previousArrowRightX);
-        mFPSLabelButton.positionFromTopRight(listButtonAlign, qualityLabelRightX);
+        mFPSLabelButton.positionFromTopRight(fpsRowTop, qualityLabelRightX);
         
         
         
         // The graphics row reuses the frame-rate row's right offsets plus extra spacing, because
         // its value captions are wider than the numbers.
-        float listButtonAlign1 = 0.25f + ((mPreviousArrowButton1.height / mVerticalPanel.height) - (mGraphicLabelButton.height / mVerticalPanel.height )) / 2;
+        float graphicsRowTop = 0.25f + ((mPreviousArrowButton1.height / mVerticalPanel.height) - (mGraphicLabelButton.height / mVerticalPanel.height )) / 2;
         
         mNextArrowButton1.positionFromTopRight(0.25f, nextArrowRight);
-        mGraphicValueButton.positionFromTopRight(listButtonAlign1, fpsValueRightX + 0.04f);
+        mGraphicValueButton.positionFromTopRight(graphicsRowTop, fpsValueRightX + 0.04f);
         mPreviousArrowButton1.positionFromTopRight(0.25f, previousArrowRightX + 0.05f);
-        mGraphicLabelButton.positionFromTopRight(listButtonAlign1, qualityLabelRightX + 0.05f);
+        mGraphicLabelButton.positionFromTopRight(graphicsRowTop, qualityLabelRightX + 0.05f);
 		
 		
 		if (isReferralDisabled()) {
@@ -583,19 +583,19 @@ public class MyUIGameSettingsForm : MyUIForm {
         else if (sender == mPreviousArrowButton1 || sender == mNextArrowButton1) {
             // Graphics quality runs 0 to 3 and wraps at both ends. Previous from 0 gives 3, and
             // next from 3 gives 0.
-            int qual = mConfig.mGraphicSetting;
+            int graphicsLevel = mConfig.mGraphicSetting;
             if (sender == mPreviousArrowButton1) {
-                qual--;
-                if (qual < 0) qual = 3;
+                graphicsLevel--;
+                if (graphicsLevel < 0) graphicsLevel = 3;
             } else {
-                qual++;
-                if (qual > 3) qual = 0;
+                graphicsLevel++;
+                if (graphicsLevel > 3) graphicsLevel = 0;
             }
             // This mapping must match the one used when the caption is first filled in
             // createLayout. Any stored value above 2, even one outside the range, shows the top
             // label.
-            mGraphicValueCaption.text = (qual == 0) ? "Low" : (qual == 1) ? "Medium" : (qual == 2) ? "Good" : "Nice!";
-            mConfig.mGraphicSetting = qual;
+            mGraphicValueCaption.text = (graphicsLevel == 0) ? "Low" : (graphicsLevel == 1) ? "Medium" : (graphicsLevel == 2) ? "Good" : "Nice!";
+            mConfig.mGraphicSetting = graphicsLevel;
             mConfig.saveGameSettingsConfig2();
         }
 	}
@@ -614,23 +614,23 @@ public class MyUIGameSettingsForm : MyUIForm {
     }
 	
 	private void onReferralCompleted(int aStatus) {
-		string st = LanguageManager.GetText("labelReferralSuccess");
+		string referralStatus = LanguageManager.GetText("labelReferralSuccess");
 		
 		// Any status not listed here, including 1, keeps the success text, but only status 1 is
 		// coloured green and locks the referral. So an unknown code shows the success message in
 		// red.
 		if (aStatus == 4) {
-			st = LanguageManager.GetText("errorReferralAlready");
+			referralStatus = LanguageManager.GetText("errorReferralAlready");
 		}
 		else if (aStatus == 2) {
-			st = LanguageManager.GetText("errorReferralUserDontExist");
+			referralStatus = LanguageManager.GetText("errorReferralUserDontExist");
 		}
 		else if (aStatus == 6) {
-			st = LanguageManager.GetText("errorReferralGeneral");
+			referralStatus = LanguageManager.GetText("errorReferralGeneral");
 		}
 		mReferralStatusButton.hidden = false;
 		mReferralStatusCaption.hidden = false;
-		mReferralStatusCaption.text = st;
+		mReferralStatusCaption.text = referralStatus;
 		mReferralStatusCaption.color = (aStatus == 1) ? UnityEngine.Color.green : UnityEngine.Color.red;
 		// On success the send button leaves the focus list before it is hidden, so keyboard or pad
 		// navigation cannot land on a hidden button. The flag is saved so isReferralDisabled hides

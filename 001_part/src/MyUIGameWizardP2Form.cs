@@ -490,10 +490,10 @@ public class MyUIGameWizardP2Form : MyUIForm
 		
 		try {
 			fileReader = new StreamReader (aFilePath);
-			string language_id_line = fileReader.ReadLine();
+			string selectedIndexLine = fileReader.ReadLine();
 			// Only the first space separated token is read; text that is not a number throws and
 			// falls back to index 0.
-			string[] tokens = language_id_line.Split (delimiterChars);
+			string[] tokens = selectedIndexLine.Split (delimiterChars);
 			mSelectedIndex = Convert.ToInt32 (tokens[0].Trim());
 			// An index that is out of range, for example after levels are removed, resets to the
 			// first level.

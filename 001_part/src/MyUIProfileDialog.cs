@@ -489,12 +489,12 @@ public class MyUIProfileDialog : MyUIDialog
     private void updateExternalPlayerInfo()
     {
         string name = mContext.playerName;
-        int point = mContext.scoreMP;
+        int score = mContext.scoreMP;
         long rank = mContext.rankMP;
 
-        if (name != null && point != 0)
+        if (name != null && score != 0)
         {
-            mScoreCaption.text = String.Empty + point;
+            mScoreCaption.text = String.Empty + score;
             mRankCaption.text = String.Format(LanguageManager.GetText("labelMPRank"), rank);
             mRankButton.setSize(mRankCaption.width, mRankCaption.height);
 

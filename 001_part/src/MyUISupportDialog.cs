@@ -58,8 +58,8 @@ public class MyUISupportDialog : MyUIDialog
 
 		//Message btn
 		mMessageButton = UIButton.create(UI.firstToolkit, "text_button_transparent.png", "text_button_transparent.png", 0, 0, MAIN_Z);
-		string mText = LanguageManager.GetText("labelSupport");
-		mMessageCaption = MyUIForm.mTextCreator.addTextInstance(mText, 0, 0, 0.65f, MAIN_Z - 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
+		string supportText = LanguageManager.GetText("labelSupport");
+		mMessageCaption = MyUIForm.mTextCreator.addTextInstance(supportText, 0, 0, 0.65f, MAIN_Z - 1, Color.white, UITextAlignMode.Left, UITextVerticalAlignMode.Middle);
 		mMessageCaption.parentUIObject = mMessageButton;
 		// Sized from the caption after wrapping, so the button grows with the localized message
 		// height.

@@ -174,8 +174,8 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
             ResurectSoldier();
             if(HeadShotExplodeFx != null)
             {
-                Transform[] t = transform.GetComponentsInChildren<Transform>();
-                foreach(Transform child in t)
+                Transform[] childTransforms = transform.GetComponentsInChildren<Transform>();
+                foreach(Transform child in childTransforms)
                 {
                     // Takes the first child whose name starts with "head_". It is hidden when a
                     // headshot bursts the head.
@@ -631,12 +631,12 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
                 bool isHeadshot = (hit.transform.name.LastIndexOf("Head") >= 0);
 
                 Vector3 screenPos = GameManager.Manager.mAppManager.PlayerCamera.GetComponent<Camera>().WorldToScreenPoint(hit.point);
-                HMInfo cInfo = new HMInfo();
-                cInfo.remainingTime = 0.5f;
+                HMInfo hitMarker = new HMInfo();
+                hitMarker.remainingTime = 0.5f;
                 // WorldToScreenPoint measures y from the bottom of the screen and GUI measures it
                 // from the top, so y is flipped against UI.height.
-                cInfo.pos = new Vector2(screenPos.x, UI.height - screenPos.y);
-                mHitmakers.Add(cInfo);
+                hitMarker.pos = new Vector2(screenPos.x, UI.height - screenPos.y);
+                mHitmakers.Add(hitMarker);
                 
                 GameManager.Manager.mAppManager.playSound(GameManager.Manager.Hitmarker, false);
 
@@ -723,11 +723,11 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
                     {
                         // Range(0, 5) yields 0 to 4. Gotcha plays on 2 (1 in 5), or on 0 to 2 (3
                         // in 5) when the current weapon name contains "Sniper".
-                        int tmpRand = UnityEngine.Random.Range(0, 5);
+                        int gotchaRoll = UnityEngine.Random.Range(0, 5);
                         string weaponName = GameManager.Manager.mAppManager.PlayerEventHandler.CurrentWeaponName.Get();
-                        bool lSniper = (weaponName != null) && weaponName.IndexOf("Sniper") >= 0 && tmpRand <= 2;
+                        bool lSniper = (weaponName != null) && weaponName.IndexOf("Sniper") >= 0 && gotchaRoll <= 2;
                         
-                        if((2 == tmpRand) || lSniper)
+                        if((2 == gotchaRoll) || lSniper)
                         {
                             vp_Timer.In(0.5f, delegate()
                             {
@@ -906,9 +906,9 @@ public class ThirdPersonSimpleAnimation : Photon.MonoBehaviour
             rb.isKinematic = !aActivate;
         }
         
-        CharacterController c = transform.GetComponent<CharacterController>();
-        c.enabled = !aActivate;
-        c.detectCollisions = !aActivate;
+        CharacterController characterController = transform.GetComponent<CharacterController>();
+        characterController.enabled = !aActivate;
+        characterController.detectCollisions = !aActivate;
 
         mMarineAnim.enabled = !aActivate;
         mPhysicsActivated = aActivate;

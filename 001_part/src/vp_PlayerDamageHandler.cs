@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// PlayerDamageHandler is a subclass of vr_DamageHandler that
+// PlayerDamageHandler is a subclass of vp_DamageHandler that
 // regenerates health, plays fall impact sounds, handles death and
 // respawn and drives the running / breathing sounds. Drop this on the Player.
 [RequireComponent(typeof(vp_FPPlayerEventHandler))]
@@ -231,11 +231,11 @@ public class vp_PlayerDamageHandler : vp_DamageHandler
                 {
                     // Rerolls while the point collides with enemies, at most 31 times (counter 30
                     // down to 0). After that the last pick is used even if it still collides.
-                    int checkDewau = 30;
-                    while ( GameManager.Manager.isPositionCollidingWithEnemies(respawnPos.transform.position) && checkDewau >= 0)
+                    int retriesLeft = 30;
+                    while ( GameManager.Manager.isPositionCollidingWithEnemies(respawnPos.transform.position) && retriesLeft >= 0)
                     {
                         respawnPos = GameManager.Manager.mConfig.getRespawnPosition(false);
-                        checkDewau--;
+                        retriesLeft--;
                     }
                 }
             }else
@@ -353,11 +353,11 @@ public class vp_PlayerDamageHandler : vp_DamageHandler
     /// </summary>
     protected virtual void OnMessage_FallImpact(string aImpact)
     {
-        float val = 0;
-        // On a parse failure val stays 0, so with a positive threshold the message is ignored.
-        float.TryParse(aImpact, out val);
+        float impact = 0;
+        // On a parse failure impact stays 0, so with a positive threshold the message is ignored.
+        float.TryParse(aImpact, out impact);
 
-        if (m_Player.Dead.Active || val <= FallImpactThreshold)
+        if (m_Player.Dead.Active || impact <= FallImpactThreshold)
             return;
 
         if (m_Audio != null && GameManager.Manager.mConfig.mSFXSoundEnabled)
