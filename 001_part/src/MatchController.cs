@@ -1089,10 +1089,10 @@ public class MatchController : Photon.MonoBehaviour
     {
       GameManager.debugLog("MatchController.RemoveMember: " + aPlayerName + " has carry the wolf!!, release it before!");
       
-      GameObject wolf = GameManager.Manager.getEnemyForPlayer(aPlayerName);
-      if(wolf)
+      GameObject carrier = GameManager.Manager.getEnemyForPlayer(aPlayerName);
+      if(carrier)
       {
-        AnimalAI anAnimalAI = (AnimalAI)wolf.GetComponentInChildren(typeof(AnimalAI));
+        AnimalAI anAnimalAI = (AnimalAI)carrier.GetComponentInChildren(typeof(AnimalAI));
         if(anAnimalAI != null)
         {
           anAnimalAI.releaseTheWolf(false, aPlayerName);

@@ -290,10 +290,10 @@ public abstract class MyUIForm
         }
         if (mFocusButton != null)
         {
-            MyUIPlayerItem lPlayerItem1 = mFocusButton.userDataExtended as MyUIPlayerItem;
-            if (lPlayerItem1 != null)
+            MyUIPlayerItem lPreviousItem = mFocusButton.userDataExtended as MyUIPlayerItem;
+            if (lPreviousItem != null)
             {
-                lPlayerItem1.highlight(false);
+                lPreviousItem.highlight(false);
             }
         }
         // userDataExtended holds a boxed int selecting the highlight shape, or some other object
@@ -327,18 +327,18 @@ public abstract class MyUIForm
         else
         {
             mFocusSelectionButton.hidden = true;
-            MyUIPlayerItem lPlayerItem2 = aButton.userDataExtended as MyUIPlayerItem;
-            if (lPlayerItem2 != null)
+            MyUIPlayerItem lNewItem = aButton.userDataExtended as MyUIPlayerItem;
+            if (lNewItem != null)
             {
-                if (lPlayerItem2.mPlayersButton.hidden)
+                if (lNewItem.mPlayersButton.hidden)
                 {
                     // Moving forward scrolls to the item's rank and moving back scrolls one row
                     // earlier. For example, with a row height of 60, a scale of 1 and rank 3,
                     // forward scrolls by -(60+10)*3 = -210 and back by -(60+10)*2 = -140.
                     float lOffSet = aNext ? 0f : -1f;
-                    scroll((int)((lPlayerItem2.mPlayersButton.height + 10 * UI.UIScaleFactor) * (lPlayerItem2.getRank() + lOffSet)) * -1, true);
+                    scroll((int)((lNewItem.mPlayersButton.height + 10 * UI.UIScaleFactor) * (lNewItem.getRank() + lOffSet)) * -1, true);
                 }
-                lPlayerItem2.highlight(true);
+                lNewItem.highlight(true);
             }
             mFocusButton = aButton;
         }
