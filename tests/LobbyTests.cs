@@ -35,7 +35,7 @@ public class LobbyTests
 	// Taps a player's row where MyUI draws the name.
 	static void TapPlayer(string aName, int aFrames = 60)
 	{
-		string vLine = Program.Screen().Find(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
+		string vLine = TestGame.NameLabel(aName);
 		Assert.True(vLine != null, aName + " is not on screen");
 		Match vRect = Regex.Match(vLine, @"\[(-?[\d.]+),(-?[\d.]+) ([\d.]+)x([\d.]+)\]");
 		float x = float.Parse(vRect.Groups[1].Value, CultureInfo.InvariantCulture) + 10f;

@@ -55,7 +55,7 @@ public class LoginTests
 	// The name that MyUI draws over the lobby.
 	static bool ShowsName(string aName)
 	{
-		return Program.Screen().Exists(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
+		return TestGame.NameLabel(aName) != null;
 	}
 
 	// Job 17: an account made through the form signs in by itself on the next start; with automatic

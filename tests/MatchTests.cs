@@ -141,9 +141,8 @@ public class MatchTests
 	// The roulette's highlight is on this player's slot: the highlighted button is on the row of his name.
 	static bool OnSlotOf(string aName)
 	{
-		List<string> vScreen = Program.Screen();
-		string vName = vScreen.Find(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
-		string vSlot = vScreen.Find(l => l.Contains(" highlighted"));
+		string vName = NameLabel(aName);
+		string vSlot = Program.Screen().Find(l => l.Contains(" highlighted"));
 		if (vName == null || vSlot == null)
 			return false;
 		float vY = float.Parse(Regex.Match(vName, @",([\d.]+) ").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);

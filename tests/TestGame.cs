@@ -225,6 +225,12 @@ public static class TestGame
 		Run(FormattableString.Invariant($"drag 960 360 {960 + vYaw / vPixels} {360 + vPitch / vPixels}"));
 	}
 
+	// The line where MyUI draws this player's name with OnGUI, null where it isn't drawn.
+	public static string NameLabel(string aName)
+	{
+		return Program.Screen().Find(l => l.StartsWith("gui label") && l.EndsWith("\"" + aName + "\""));
+	}
+
 	public static bool ShowsKey(string aKey)
 	{
 		return Shows("\"" + LanguageManager.GetText(aKey) + "\"");
