@@ -186,6 +186,21 @@ public class LobbyTests
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// Job 20: more friends than the list's 30 rows: it opens on the first ones, one under another.
+	[Fact]
+	public void MoreThanThirtyFriendsListTheFirstThirty()
+	{
+		SignIn();
+		for (int i = 1; i <= 31; i++)
+		{
+			LoginTests.OtherAccount("f" + i.ToString("00"), "pass1");
+			Server.AddFriend("alice", "f" + i.ToString("00"));
+		}
+		TestGame.Tap("friends.png", 100);
+		Assert.Empty(Engine.Exceptions);
+		Assert.NotEqual(TestGame.NameLabel("f01").Replace("f01", ""), TestGame.NameLabel("f02").Replace("f02", ""));
+	}
+
 	// Job 21: the players' leaderboard, best score first, guests left out.
 	[Fact]
 	public void TheRankingListsPlayersByScore()

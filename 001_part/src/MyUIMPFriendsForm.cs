@@ -153,6 +153,10 @@ public class MyUIMPFriendsForm : MyUIForm {
 			if (GameManager.Manager.PlayerFriendsInfo.Count > 0 && PhotonNetwork.Friends != null) {
 				mScroller.beginUpdates();
 				foreach (FriendInfo friend in PhotonNetwork.Friends) {
+					// The item array holds 30 slots, so the rows stop when they are used.
+					if (mPlayerItemCount >= mPlayersItem.Length) {
+						break;
+					}
 					MyUIPlayerInfo playerInfo = new MyUIPlayerInfo();
 					playerInfo.playerName = friend.Name;
 					playerInfo.roomId = friend.Room;
@@ -182,9 +186,8 @@ public class MyUIMPFriendsForm : MyUIForm {
 							}
 						}
 						
-						// The item array holds 30 slots and mPlayerItemCount is never reset here,
-						// so each matching friend takes the next slot; a 31st friend, or a second
-						// call that adds more, indexes past the end and throws.
+						// mPlayerItemCount is never reset here, so each matching friend takes the
+						// next slot.
 						mPlayersItem[mPlayerItemCount] = new MyUIPlayerItem(this, true, false, true, false, false, false, false, true);
 						mPlayersItem[mPlayerItemCount].create(0, 0, 0, MAIN_Z);
 						mPlayersItem[mPlayerItemCount].showPlayer(playerInfo.playerName, playerInfo, false);
