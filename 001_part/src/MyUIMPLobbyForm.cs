@@ -764,11 +764,10 @@ public class MyUIMPLobbyForm : MyUIForm
 		if (tServerName.Equals("NONE"))
 		{
 			// While no server is connected the first slot shows a spinner character instead of the
-			// server name. mNextChar walks 0,1,2 and wraps at 3, so the fourth character of
-			// PROGRESS_SEQUENCE is never shown.
+			// server name. mNextChar walks through PROGRESS_SEQUENCE and wraps at its end.
 			mServerCaption.text = String.Format(LanguageManager.GetText("labelPlayerOnline"), PROGRESS_SEQUENCE[mNextChar++], "---", "---");
 			mPingCaption.text = String.Format(LanguageManager.GetText("labelServerPing"), "---");
-			if (mNextChar >= 3)
+			if (mNextChar >= PROGRESS_SEQUENCE.Length)
 			{
 				mNextChar = 0;
 			}
