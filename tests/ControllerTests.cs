@@ -106,4 +106,21 @@ public class ControllerTests
 		Assert.Equal(vValue - 0.05f, vSlider.value, 3);
 		AssertFocusOn(Centre(vSlider));
 	}
+
+	// A form's highlight goes with it: A on the level picker's Start leaves none of it over the match room.
+	[Fact]
+	public void AFormsHighlightGoesWithTheForm()
+	{
+		TestGame.IntoLobbyAsGuest();
+		TestGame.Run("rival " + TestGame.RIVAL);
+		TestGame.TapKey("btnPlay");
+		TestGame.Seconds(2);
+		TestGame.TapKey("btnVote");
+		TestGame.TapKey("btnNext");
+		Press("Right");
+		Assert.True(Focus.HasValue);
+		Press("A", 60);
+		Assert.Equal(MyUI.SCREEN_MPMATCH_CREATE, TestGame.ScreenId);
+		Assert.Null(Focus);
+	}
 }

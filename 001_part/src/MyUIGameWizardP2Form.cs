@@ -193,6 +193,7 @@ public class MyUIGameWizardP2Form : MyUIForm
 
 	public override void preDestroy ()
 	{
+		base.preDestroy ();
 		// Unloads the toolkits the constructor loaded, using the same names.
 		for(int i = 0; i < MyConfig.GameLevels.Length; i++)
 		{
