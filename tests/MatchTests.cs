@@ -433,6 +433,8 @@ public class MatchTests
 		Assert.Equal(MyUI.SCREEN_MPMATCH_SCORE, ScreenId);
 		Assert.Equal(RIVAL, Controller.getPlayerInfoByRank(1).playerName);
 		Assert.Equal(Me, Controller.getPlayerInfoByRank(2).playerName);
+		// the winner, of no country, gets the win music
+		Assert.Equal(GameManager.Manager.WinEndMatchMusic, GameManager.Manager.mAppManager.PlayerMusic.clip);
 		// the podium's MP scores and K/D (the rival's profile has no deaths), then the table's tally: the rival's
 		// match score (+6 for a win over a higher score) onto its 1000
 		Assert.True(Shows("\"1000\"") && Shows("\"0.00\""));

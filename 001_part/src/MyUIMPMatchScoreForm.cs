@@ -175,9 +175,8 @@ public class MyUIMPMatchScoreForm : MyUIForm
 		MyUI.setPlayerNameMedalInfo(playerInfoByRank.playerName, new Rect(mMedalLabels[aRank - 1].mLabelName.position.x, 0f - mMedalLabels[aRank - 1].mLabelName.position.y, 0f, 0f), playerInfoByRank.clan);
 		MyUI.showPlayerNameInfoMedal();
 		// Only the rank 1 player gets the winner country, the victory animation and the end music;
-		// the bounds check keeps countryIndex inside mCountriesId, and index 0 is excluded as
-		// well.
-		if (aRank != 1 || playerInfoByRank.countryIndex <= 0 || playerInfoByRank.countryIndex >= mConfig.mCountriesId.Length)
+		// the bounds check keeps countryIndex inside mCountriesId, index 0 (no country) included.
+		if (aRank != 1 || playerInfoByRank.countryIndex < 0 || playerInfoByRank.countryIndex >= mConfig.mCountriesId.Length)
 		{
 			return;
 		}
