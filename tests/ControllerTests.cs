@@ -111,10 +111,7 @@ public class ControllerTests
 	[Fact]
 	public void AFormsHighlightGoesWithTheForm()
 	{
-		TestGame.IntoLobbyAsGuest();
-		TestGame.Run("rival " + TestGame.RIVAL);
-		TestGame.TapKey("btnPlay");
-		TestGame.Seconds(2);
+		TestGame.IntoRoomWithRival();
 		TestGame.TapKey("btnVote");
 		TestGame.TapKey("btnNext");
 		Press("Right");

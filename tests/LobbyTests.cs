@@ -193,8 +193,9 @@ public class LobbyTests
 		SignIn();
 		for (int i = 1; i <= 31; i++)
 		{
-			LoginTests.OtherAccount("f" + i.ToString("00"), "pass1");
-			Server.AddFriend("alice", "f" + i.ToString("00"));
+			string vName = "f" + i.ToString("00");
+			LoginTests.OtherAccount(vName, "pass1");
+			Server.AddFriend("alice", vName);
 		}
 		TestGame.Tap("friends.png", 100);
 		Assert.Empty(Engine.Exceptions);

@@ -137,13 +137,19 @@ public static class TestGame
 		}
 	}
 
-	// From the lobby, with the rival online: Play, both vote this mode, the roulette, the load; the match runs.
-	public static void PlayMatch(int aMode)
+	// From the lobby, with the rival online: Play; the rival joins the room.
+	public static void IntoRoomWithRival()
 	{
 		IntoLobbyAsGuest();
 		Run("rival " + RIVAL);
 		TapKey("btnPlay");
 		Seconds(2);
+	}
+
+	// From the lobby, with the rival online: Play, both vote this mode, the roulette, the load; the match runs.
+	public static void PlayMatch(int aMode)
+	{
+		IntoRoomWithRival();
 		VoteOnWizard(aMode);
 		Run("vote " + RIVAL + " " + aMode + " " + LEVEL);
 		// once the local level is loaded (its client asks the others for their soldiers)
