@@ -51,10 +51,10 @@ public class MyUIGameWizardP2Form : MyUIForm
 			mLevelInfo[i].mLevelUiToolkitName = "UIToolkit_" + level;
 			mLevelInfo[i].mLevelNameImage = level + ".png";
 			// Each level needs a scene object named "UIToolkit_" plus the level name; this lookup
-			// runs before the matching loadUIToolkit call.
-			mLevelInfo[i].mLevelUiToolkit = GameObject.Find(mLevelInfo[i].mLevelUiToolkitName).GetComponent<UIToolkit>();
-
+			// runs after the matching loadUIToolkit call.
 			UI.loadUIToolkit(mLevelInfo[i].mLevelUiToolkitName);
+
+			mLevelInfo[i].mLevelUiToolkit = GameObject.Find(mLevelInfo[i].mLevelUiToolkitName).GetComponent<UIToolkit>();
 		}
 	}
 

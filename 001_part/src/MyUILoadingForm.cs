@@ -54,12 +54,12 @@ public class MyUILoadingForm : MyUIForm
                 {
                     mLevelUiToolkitName = "UIToolkit_" + level;
                     mLevelNameImage = level + ".png";
-                    // The level toolkit object must be found by name before it is loaded. If no
+                    // The level toolkit object is found by name once it is loaded. If no
                     // configured level matches the current level name, the toolkit and image name
                     // stay unset.
-                    mLevelUiToolkit = GameObject.Find(mLevelUiToolkitName).GetComponent<UIToolkit>();
                     //enable the game object that we're using
                     UI.loadUIToolkit(mLevelUiToolkitName );
+                    mLevelUiToolkit = GameObject.Find(mLevelUiToolkitName).GetComponent<UIToolkit>();
 
                     break;
                 }
